@@ -1,0 +1,8 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emCastCenter
+    {
+        Caster,
+        Target
+    }
+}

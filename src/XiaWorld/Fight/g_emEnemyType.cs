@@ -1,0 +1,9 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emEnemyType
+    {
+        None,
+        Attacker,
+        Joiner
+    }
+}

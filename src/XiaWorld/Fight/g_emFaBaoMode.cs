@@ -1,0 +1,11 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emFaBaoMode
+    {
+        None,
+        Jie,
+        Practice,
+        Zhen,
+        Boss
+    }
+}

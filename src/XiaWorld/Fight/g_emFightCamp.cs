@@ -1,0 +1,10 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emFightCamp
+    {
+        None,
+        Player,
+        Friend,
+        Enemy
+    }
+}

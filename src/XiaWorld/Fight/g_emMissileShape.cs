@@ -1,0 +1,9 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emMissileShape
+    {
+        Point,
+        Line,
+        Circle
+    }
+}

@@ -1,0 +1,11 @@
+namespace XiaWorld.Fight
+{
+    public enum g_emSkillShape
+    {
+        None,
+        Missile,
+        Single,
+        Aoe,
+        Link
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace XiaWorld
+{
+    public class JobFindAndCarry : JobBase
+    {
+        public JobFindAndCarry()
+        {
+        }
+    }
+}

@@ -1,0 +1,324 @@
+namespace XiaWorld
+{
+    using Newtonsoft.Json;
+    using System.Collections.Generic;
+    using UnityEngine;
+
+    /// <summary>
+    /// Only members marked [JsonProperty] are saved, so the owning manager reference is not
+    /// serialized and Init must be called after loading.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class NpcSkillData
+    {
+        [JsonObject(MemberSerialization.OptIn)]
+        public class NpcSkillUnit
+        {
+            [JsonProperty]
+            public g_emNpcSkillType Type;
+
+            [JsonProperty]
+            public int BaseLevel;
+
+            [JsonProperty]
+            public int Love;
+
+            [JsonProperty]
+            public float Exp;
+
+            [JsonProperty]
+            public bool Ban;
+
+            [JsonProperty]
+            public int Addv;
+
+            [JsonProperty]
+            public int Addv2;
+
+            public int Level
+            {
+                get
+                {
+                    // Base plus bonus is capped to 0..20 first, then Addv2 is added outside the
+                    // cap, so it is the only way a level goes above 20.
+                    return Mathf.Clamp(this.BaseLevel + this.Addv, 0, 20) + Addv2;
+                }
+            }
+
+
+            public float MaxExp
+            {
+                get
+                {
+                    return GetMaxExp(Level);
+                }
+            }
+
+            /// <summary>
+            /// Cost of leaving level l is (l+1)*1000, doubled whenever l+1 is a multiple of 5:
+            /// level 3 needs 4000, level 4 needs 10000, level 9 needs 20000.
+            /// </summary>
+            public static float GetMaxExp(int l)
+            {
+                float maxExp = (l + 1) * 1000f;
+                if ((l + 1) % 5 == 0)
+                    maxExp *= 2;
+                return maxExp;
+            }
+
+            /// <summary>
+            /// Each level change keeps progress as a fraction of MaxExp, so half-way at the old
+            /// level stays half-way at the new level.
+            /// </summary>
+            public void AddBase(int v)
+            {
+                float rer = this.Exp / (float)MaxExp;
+                // The += writes BaseLevel before the clamp and the clamp result then overwrites
+                // it, so the stored value always ends within 0..20.
+                this.BaseLevel = Mathf.Clamp(this.BaseLevel += v, 0, 20);
+                this.Exp = rer * MaxExp;
+            }
+
+            public void Addion(int v)
+            {
+                float rer = this.Exp / (float)MaxExp;
+                this.Addv += v;
+                this.Exp = rer * MaxExp;
+            }
+
+            public void AddionOver(int v)
+            {
+                float rer = this.Exp / (float)MaxExp;
+                this.Addv2 += v;
+                this.Exp = rer * MaxExp;
+            }
+
+            /// <summary>
+            /// Returns true only when a level is gained, and at most one level per call; any
+            /// surplus above the next MaxExp stays in Exp.
+            /// </summary>
+            public bool AddExp(float v)
+            {
+                // Level is at most 20 + Addv2, so this stops gain exactly at the cap reported by
+                // GetSkillMaxLevel.
+                if (this.Level >= 20 + Addv2)
+                    return false;
+                this.Exp += v;
+                if ((double)this.Exp >= MaxExp)
+                {
+                    // MaxExp is read before BaseLevel rises, so the cost of the finished level is
+                    // subtracted.
+                    this.Exp -= MaxExp;
+                    ++this.BaseLevel;
+                    return true;
+                }
+                else
+                    return false;
+            }
+        }
+
+        private NpcPropertyMgr Mgr;
+
+        [JsonProperty]
+        private Dictionary<g_emNpcSkillType, NpcSkillUnit> m_mapSkills = new Dictionary<g_emNpcSkillType, NpcSkillUnit>();
+
+        public NpcSkillData()
+        {
+        }
+
+        public void Init(NpcPropertyMgr mgr)
+        {
+            this.Mgr = mgr;
+        }
+
+        /// <summary>
+        /// Repairs values loaded from a save: BaseLevel goes to 0..20 and Love to 0..2, and Exp is
+        /// rescaled so the same fraction of the level is kept.
+        /// </summary>
+        public void FixSkillData()
+        {
+            foreach (var rer in this.m_mapSkills)
+            {
+                float rer2 = rer.Value.Exp / (float)rer.Value.MaxExp;
+                rer.Value.BaseLevel = Mathf.Clamp(rer.Value.BaseLevel, 0, 20);
+                rer.Value.Love = Mathf.Clamp(rer.Value.Love, 0, 2);
+                rer.Value.Exp = rer2 * rer.Value.MaxExp;
+            }
+        }
+
+        public NpcSkillUnit GetSkill(g_emNpcSkillType type)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+                return null;
+            return rer;
+        }
+
+        /// <summary>
+        /// Missing or banned skills report level 0; GetSkill still returns a banned unit.
+        /// </summary>
+        public int GetSkillLevel(g_emNpcSkillType type)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+                return 0;
+            if (rer.Ban)
+                return 0;
+            return rer.Level;
+        }
+
+        public int GetSkillMaxLevel(g_emNpcSkillType type)
+        {
+            int rer = 20;
+            NpcSkillUnit rer2;
+            if (!this.m_mapSkills.TryGetValue(type, out rer2))
+                return rer;
+            rer += rer2.Addv2;
+            return rer;
+        }
+
+        public int GetSkillLove(g_emNpcSkillType type)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+                return 0;
+            if (rer.Ban)
+                return 0;
+            return rer.Love;
+        }
+
+        /// <summary>
+        /// During creation Love is not clamped, so several creation steps can add up before
+        /// FixSkillData clamps it.
+        /// </summary>
+        public void AddSkillLove(g_emNpcSkillType type, int v, bool oncreate = false)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            {
+                rer = new NpcSkillUnit();
+                rer.Type = type;
+                this.m_mapSkills[type] = rer;
+            }
+
+            rer.Love += v;
+            if (!oncreate)
+                rer.Love = Mathf.Clamp(rer.Love, 0, 2);
+        }
+
+        public void AddSkillBaseLevel(g_emNpcSkillType type, int v, bool oncreate = false)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            {
+                rer = new NpcSkillUnit();
+                rer.Type = type;
+                this.m_mapSkills[type] = rer;
+            }
+
+            if (oncreate)
+            {
+                rer.BaseLevel += v;
+                rer.BaseLevel = Mathf.Clamp(rer.BaseLevel, 0, 20);
+            }
+            else
+            {
+                // If bonuses have pushed the clamped sum below zero, Addv is raised so BaseLevel +
+                // Addv is 0 before AddBase, so a raise in base level is not absorbed by the
+                // negative bonus.
+                int fix = 0;
+                if (rer.BaseLevel + rer.Addv < 0)
+                {
+                    rer.Addv += -(rer.BaseLevel + rer.Addv);
+                }
+
+                rer.AddBase(v + fix);
+            }
+        }
+
+        public void AddSkillLevelAddion(g_emNpcSkillType type, int v)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            {
+                rer = new NpcSkillUnit();
+                rer.Type = type;
+                this.m_mapSkills[type] = rer;
+            }
+
+            rer.Addion(v);
+        }
+
+        public void AddSkillLevelOverAddion(g_emNpcSkillType type, int v)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            {
+                rer = new NpcSkillUnit();
+                rer.Type = type;
+                this.m_mapSkills[type] = rer;
+            }
+
+            rer.AddionOver(v);
+        }
+
+
+        /// <summary>
+        /// Does nothing for a skill with no entry; it never creates one.
+        /// </summary>
+        public void BanSkill(g_emNpcSkillType type, bool b = true)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer))
+                return;
+            rer.Ban = b;
+        }
+
+        public void AddSkillExp(g_emNpcSkillType type, float v)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer) || rer.Ban || v == 0f)
+                return;
+            // Love 0, 1 and 2 scale experience by 1, 1.4 and 3, then by the intelligence property:
+            // with love 1 and a property of 1.5, 100 exp adds 210.
+            float rer2 = 1f;
+            if (rer.Love == 1)
+                rer2 = 1.4f;
+            if (rer.Love == 2)
+                rer2 = 3f;
+            rer2 *= this.Mgr.GetProperty("IntelligenceSkillEXPConstant", false, false);
+            // Level-up messages and achievement checks apply only to player-owned characters.
+            if (rer.AddExp(v * rer2) && this.Mgr.me.IsPlayerThing)
+            {
+                if (MessageMgr.UseOldMessage)
+                {
+                    // The second argument asks for the disciple form of the skill name.
+                    MsgMgr.Instance.AddMsg(40, Mgr.me, GameDefine.GetSkillName(type, this.Mgr.me.Rank == g_emNpcRank.Disciple), 0, true, false);
+                }
+                else
+                {
+                    MessageMgr.Instance.AddMessage(32, new List<Thing>() { Mgr.me }, GameDefine.GetSkillName(type, this.Mgr.me.Rank == g_emNpcRank.Disciple), -1, 0, 0);
+                }
+                if (Mgr.me.IsDisciple && Mgr.me.IsPlayerThing && !Mgr.me.IsVistor)
+                {
+                    GameWatch.Instance.Achievement.CheckAchievement(g_emAchievementCountKind.DSkillLevel, GetSkillLevel(type), type.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns (SkillAbility_X, MaxSkillAbility_X) from the property manager, or zero when the
+        /// skill is missing or banned.
+        /// </summary>
+        public UnityEngine.Vector2 GetSkillEvaluate(g_emNpcSkillType type)
+        {
+            NpcSkillUnit rer;
+            if (!this.m_mapSkills.TryGetValue(type, out rer) || rer.Ban)
+                return UnityEngine.Vector2.zero;
+            string rer2 = string.Format("MaxSkillAbility_{0}", type);
+            string rer3 = string.Format("SkillAbility_{0}", type);
+
+            return new UnityEngine.Vector2(this.Mgr.GetProperty(rer3, false, false), this.Mgr.GetProperty(rer2, false, false));
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace XiaWorld
+{
+    public enum g_emThingDir
+    {
+        /// <summary>
+        /// None is 0, so a default value means no direction.
+        /// </summary>
+        None,
+        Up,
+        Right,
+        Down,
+        Left
+    }
+}

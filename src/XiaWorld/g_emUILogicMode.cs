@@ -1,0 +1,14 @@
+namespace XiaWorld
+{
+    public enum g_emUILogicMode
+    {
+        None,
+        Select,
+        Command,
+        Build,
+        Area,
+        IndividualCommand,
+        MagicCommand,
+        Lua
+    }
+}

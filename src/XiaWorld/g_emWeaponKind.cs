@@ -1,0 +1,12 @@
+namespace XiaWorld
+{
+    public enum g_emWeaponKind
+    {
+        None,
+        Sword,
+        Spear,
+        Glove,
+        Bow,
+        Double
+    }
+}

@@ -1,0 +1,11 @@
+namespace XiaWorld
+{
+    public enum g_emWeatherKind
+    {
+        None,
+        Rain,
+        Snow,
+        Hail,
+        SandMist
+    }
+}
