@@ -1,0 +1,172 @@
+// Stands in for FairyGUI's pointer and keyboard input: the Player and the tests read the screen as
+// text and click, type and pick by path (window class name, then child names or list indices).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+namespace FairyGUI
+{
+    public static class UIDriver
+    {
+        /// <summary>The screen as text: each shown window or popup, then each of its objects as one line.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (GObject top in GRoot.inst.GetChildren())
+            {
+                string root = TopName(top);
+                sb.Append(root).Append(" [").Append(top.GetType().Name).Append(']');
+                if (top is Window w && w.modal)
+                    sb.Append(" modal");
+                sb.Append('\n');
+                GComponent body = top is Window win ? win.contentPane : top as GComponent;
+                if (body != null)
+                    Describe(body, root, sb);
+            }
+            return sb.ToString();
+        }
+
+        static string TopName(GObject top)
+        {
+            if (top is Window)
+                return top.GetType().Name;
+            return string.IsNullOrEmpty(top.name) ? top.GetType().Name : top.name;
+        }
+
+        static void Describe(GComponent com, string path, StringBuilder sb)
+        {
+            for (int i = 0; i < com.numChildren; i++)
+            {
+                GObject c = com.GetChildAt(i);
+                string p = path + "/" + (com is GList || string.IsNullOrEmpty(c.name) ? i.ToString(CultureInfo.InvariantCulture) : c.name);
+                sb.Append(p).Append(' ').Append(c.GetType().Name);
+                if (!c.visible)
+                    sb.Append(" hidden");
+                if (c.grayed)
+                    sb.Append(" grayed");
+                string text = c.text;
+                if (!string.IsNullOrEmpty(text))
+                    sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+                if (c is GButton b && b.selected)
+                    sb.Append(" selected");
+                if (c is GProgressBar pb)
+                    sb.Append(" value=").Append(pb.value.ToString(CultureInfo.InvariantCulture)).Append('/').Append(pb.max.ToString(CultureInfo.InvariantCulture));
+                if (c is GSlider sl)
+                    sb.Append(" value=").Append(sl.value.ToString(CultureInfo.InvariantCulture)).Append('/').Append(sl.max.ToString(CultureInfo.InvariantCulture));
+                if (c is GComboBox cb)
+                    sb.Append(" value=").Append(cb.value).Append(" items=[").Append(string.Join("|", cb.items)).Append(']');
+                if (c is GList list && list.selectedIndex >= 0)
+                    sb.Append(" selectedIndex=").Append(list.selectedIndex);
+                if (c is GLoader loader && !string.IsNullOrEmpty(loader.url))
+                    sb.Append(" url=").Append(loader.url);
+                sb.Append('\n');
+                if (c is GComponent cc && c.visible)
+                    Describe(cc, p, sb);
+            }
+        }
+
+        /// <summary>The object at path, or null.</summary>
+        public static GObject Find(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string[] parts = path.Split('/');
+            GObject cur = null;
+            GObject[] tops = GRoot.inst.GetChildren();
+            for (int i = tops.Length - 1; i >= 0; i--)
+                if (TopName(tops[i]) == parts[0])
+                {
+                    cur = tops[i];
+                    break;
+                }
+            if (cur == null)
+                return null;
+            for (int i = 1; i < parts.Length && cur != null; i++)
+            {
+                GComponent com = cur is Window w ? w.contentPane : cur as GComponent;
+                if (com == null)
+                    return null;
+                GObject next = com is GList ? null : com.GetChild(parts[i]);
+                if (next == null && int.TryParse(parts[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out int index) && index >= 0 && index < com.numChildren)
+                    next = com.GetChildAt(index);
+                cur = next;
+            }
+            return cur;
+        }
+
+        /// <summary>
+        /// Clicks the object at path: a button's selection changes by its mode, onClick fires, a
+        /// list item is then selected and its list's onClickItem fires; PATH/INDEX on a combo box
+        /// picks that item.
+        /// </summary>
+        public static bool Click(string path)
+        {
+            GObject obj = Find(path);
+            if (obj == null)
+            {
+                int slash = path.LastIndexOf('/');
+                if (slash > 0 && Find(path.Substring(0, slash)) is GComboBox combo && int.TryParse(path.Substring(slash + 1), out int pick))
+                {
+                    combo.UserSelect(pick);
+                    return true;
+                }
+                return false;
+            }
+            Stage.inst.touchTarget = obj;
+            try
+            {
+                if (obj is GButton button)
+                    button.PerformClick();
+                else
+                    obj.onClick.Call();
+                if (obj.parent is GList list)
+                    list.ItemClicked(obj);
+            }
+            finally
+            {
+                Stage.inst.touchTarget = null;
+            }
+            return true;
+        }
+
+        /// <summary>Types text into the object at path (an input, a label holding an input, a combo box by item or value, a slider by number) and fires onChanged.</summary>
+        public static bool Type(string path, string text)
+        {
+            GObject obj = Find(path);
+            if (obj == null)
+                return false;
+            if (obj is GLabel || obj is GButton)
+            {
+                GObject title = ((GComponent)obj).GetChild("title");
+                if (title is GTextInput)
+                    obj = title;
+            }
+            switch (obj)
+            {
+                case GTextInput input:
+                    if (!input.Accepts(text))
+                        return false;
+                    input.text = text;
+                    input.inputTextField.caretPosition = input.text.Length;
+                    input.onChanged.Call();
+                    return true;
+                case GComboBox combo:
+                    int i = Array.IndexOf(combo.items, text);
+                    if (i == -1)
+                        i = Array.IndexOf(combo.values, text);
+                    if (i == -1)
+                        return false;
+                    combo.UserSelect(i);
+                    return true;
+                case GSlider slider:
+                    if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double v))
+                        return false;
+                    slider.UserSetValue(v);
+                    return true;
+                default:
+                    return false;
+            }
+        }
+    }
+}

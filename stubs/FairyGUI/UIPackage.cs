@@ -1,0 +1,190 @@
+// Stands in for FairyGUI: UIPackage. With no package files, an item is the binder class registered
+// for it; creating it builds the binder's controllers, transitions and children from its fields.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using FairyGUI.Utils;
+
+namespace FairyGUI
+{
+    public class UIPackage
+    {
+        public const string URL_PREFIX = "ui://";
+
+        static readonly Dictionary<string, UIPackage> _packages = new Dictionary<string, UIPackage>();
+        static readonly Dictionary<string, Type> _itemsByURL = new Dictionary<string, Type>();
+        static readonly Dictionary<string, Type> _itemsByName = new Dictionary<string, Type>();
+        static readonly Dictionary<Type, string> _urlsByType = new Dictionary<Type, string>();
+        static readonly Dictionary<string, Dictionary<string, string>> _stringsSource = new Dictionary<string, Dictionary<string, string>>();
+
+        public string id { get; private set; }
+        public string name { get; private set; }
+        public string assetPath { get; private set; }
+
+        public static string branch;
+
+        /// <summary>Adds a package by its path; the views come from the registered binders, so any path is taken.</summary>
+        public static UIPackage AddPackage(string descFilePath)
+        {
+            string pkgName = System.IO.Path.GetFileNameWithoutExtension(descFilePath ?? string.Empty);
+            if (pkgName.EndsWith("_fui", StringComparison.Ordinal))
+                pkgName = pkgName.Substring(0, pkgName.Length - 4);
+            if (!_packages.TryGetValue(pkgName, out UIPackage pkg))
+            {
+                pkg = new UIPackage { id = pkgName, name = pkgName, assetPath = descFilePath };
+                _packages[pkgName] = pkg;
+            }
+            return pkg;
+        }
+
+        public static UIPackage AddPackage(string assetPath, object loadFunc) { return AddPackage(assetPath); }
+
+        public static void RemovePackage(string packageIdOrName) { _packages.Remove(packageIdOrName); }
+        public static void RemoveAllPackages() { _packages.Clear(); }
+
+        public static UIPackage GetByName(string name) { return _packages.TryGetValue(name, out UIPackage p) ? p : null; }
+        public static UIPackage GetById(string id) { return GetByName(id); }
+        public static List<UIPackage> GetPackages() { return new List<UIPackage>(_packages.Values); }
+
+        /// <summary>
+        /// Called by UIObjectFactory.SetPackageItemExtension: the item is known by its URL and by
+        /// package/name, the package being the last part of the binder's namespace and the name
+        /// the class name less "UI_".
+        /// </summary>
+        internal static void RegisterItem(string url, Type type)
+        {
+            _itemsByURL[url] = type;
+            _urlsByType[type] = url;
+            string pkg = type.Namespace == null ? string.Empty : type.Namespace.Substring(type.Namespace.LastIndexOf('.') + 1);
+            string item = type.Name.StartsWith("UI_", StringComparison.Ordinal) ? type.Name.Substring(3) : type.Name;
+            _itemsByName[pkg + "/" + item] = type;
+        }
+
+        public static string GetItemURL(string pkgName, string resName)
+        {
+            return _itemsByName.TryGetValue(pkgName + "/" + resName, out Type t) && _urlsByType.TryGetValue(t, out string url) ? url : null;
+        }
+
+        public static GObject CreateObject(string pkgName, string resName)
+        {
+            if (!_itemsByName.TryGetValue(pkgName + "/" + resName, out Type t))
+                return null;
+            return Build(t, _urlsByType[t], 0);
+        }
+
+        public static GObject CreateObject(string pkgName, string resName, Type userClass)
+        {
+            if (!_itemsByName.TryGetValue(pkgName + "/" + resName, out Type t))
+                return null;
+            return Build(userClass ?? t, _urlsByType[t], 0);
+        }
+
+        public static GObject CreateObjectFromURL(string url)
+        {
+            if (url == null || !_itemsByURL.TryGetValue(url, out Type t))
+                return null;
+            return Build(t, url, 0);
+        }
+
+        public static GObject CreateObjectFromURL(string url, Type userClass)
+        {
+            if (url == null || !_itemsByURL.TryGetValue(url, out Type t))
+                return null;
+            return Build(userClass ?? t, url, 0);
+        }
+
+        public GObject CreateObject(string resName) { return CreateObject(name, resName); }
+
+        /// <summary>A binder class: a FairyGUI object type of the game that declares its URL.</summary>
+        static bool IsBinder(Type t)
+        {
+            return t.Assembly != typeof(UIPackage).Assembly && t.GetField("URL", BindingFlags.Public | BindingFlags.Static) != null;
+        }
+
+        static GObject Build(Type t, string url, int depth)
+        {
+            if (depth > 32)
+                throw new InvalidOperationException("UI item nests itself: " + t.Name);
+            var obj = (GObject)Activator.CreateInstance(t);
+            obj.resourceURL = url;
+            if (obj is GComponent com)
+            {
+                foreach (FieldInfo f in BinderFields(t))
+                {
+                    string childName = f.Name.StartsWith("m_", StringComparison.Ordinal) ? f.Name.Substring(2) : f.Name;
+                    Type ft = f.FieldType;
+                    if (typeof(Controller).IsAssignableFrom(ft))
+                        com.AddController(new Controller { name = childName });
+                    else if (typeof(Transition).IsAssignableFrom(ft))
+                        com.AddTransition(new Transition { name = childName });
+                    else if (typeof(GObject).IsAssignableFrom(ft))
+                        com.AddChild(MakeChild(ft, childName, depth));
+                }
+                com.ConstructFromXML(XML.Create("component"));
+            }
+            return obj;
+        }
+
+        static GObject MakeChild(Type ft, string childName, int depth)
+        {
+            GObject child;
+            if (_urlsByType.TryGetValue(ft, out string childUrl))
+                child = Build(ft, childUrl, depth + 1);
+            else if (IsBinder(ft))
+                child = Build(ft, (string)ft.GetField("URL", BindingFlags.Public | BindingFlags.Static).GetValue(null), depth + 1);
+            else if (ft == typeof(GLoader))
+                child = UIObjectFactory.NewLoader();
+            else if (ft.IsAbstract || ft == typeof(GObject))
+                child = new GComponent();
+            else
+                child = (GObject)Activator.CreateInstance(ft);
+            child.name = childName;
+            return child;
+        }
+
+        /// <summary>The instance fields a binder declares, base binders first, each in declaration order.</summary>
+        static List<FieldInfo> BinderFields(Type t)
+        {
+            var chain = new List<Type>();
+            for (Type c = t; c != null && c.Assembly != typeof(UIPackage).Assembly; c = c.BaseType)
+                chain.Insert(0, c);
+            var fields = new List<FieldInfo>();
+            foreach (Type c in chain)
+            {
+                FieldInfo[] fs = c.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                Array.Sort(fs, (a, b) => a.MetadataToken.CompareTo(b.MetadataToken));
+                fields.AddRange(fs);
+            }
+            return fields;
+        }
+
+        /// <summary>Translated strings for the packages' texts: &lt;string name="itemId-elementId"&gt;text&lt;/string&gt;.</summary>
+        public static void SetStringsSource(XML source)
+        {
+            _stringsSource.Clear();
+            foreach (XML cxml in source.Elements("string"))
+            {
+                string key = cxml.GetAttribute("name");
+                if (key == null)
+                    continue;
+                int i = key.IndexOf('-');
+                if (i == -1)
+                    continue;
+                string key2 = key.Substring(0, i);
+                string key3 = key.Substring(i + 1);
+                if (!_stringsSource.TryGetValue(key2, out Dictionary<string, string> col))
+                {
+                    col = new Dictionary<string, string>();
+                    _stringsSource[key2] = col;
+                }
+                col[key3] = cxml.text;
+            }
+        }
+
+        /// <summary>The translated string of an element of an item, or null.</summary>
+        public static string GetString(string itemId, string elementId)
+        {
+            return _stringsSource.TryGetValue(itemId, out Dictionary<string, string> col) && col.TryGetValue(elementId, out string s) ? s : null;
+        }
+    }
+}
