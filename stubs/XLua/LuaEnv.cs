@@ -1,0 +1,158 @@
+// Stands in for XLua: the Lua environment. The work is handed on to NLua (real Lua 5.4 through
+// KeraLua): chunks, `require` through the game's loaders, the global table, and the conversions
+// between Lua values and the C# types the game asks for.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using KeraLua;
+
+namespace XLua
+{
+    public class LuaEnv : IDisposable
+    {
+        /// <summary>
+        /// Finds the bytes of a module for `require`; may rewrite filepath to the path it read
+        /// (used as the chunk name). Returns null when this loader does not have the module.
+        /// </summary>
+        public delegate byte[] CustomLoader(ref string filepath);
+
+        internal NLua.Lua L;
+
+        private readonly List<CustomLoader> customLoaders = new List<CustomLoader>();
+
+        private NLua.LuaTable global;
+
+        public LuaEnv()
+        {
+            L = new NLua.Lua();
+            L.State.Encoding = Encoding.UTF8;
+            RegisterExtractors();
+            L.RegisterFunction("__xlua_search", this, typeof(LuaEnv).GetMethod(nameof(SearchLoaders), BindingFlags.NonPublic | BindingFlags.Instance));
+            L.DoString(
+                "local search = __xlua_search\n" +
+                "__xlua_search = nil\n" +
+                "table.insert(package.searchers, 2, function(name)\n" +
+                "  local r = search(name)\n" +
+                "  if type(r) == 'function' then return r, name end\n" +
+                "  return r\n" +
+                "end\n", "xlua_init");
+            global = (NLua.LuaTable)L.DoString("return _G", "xlua_init")[0];
+            Global = (LuaTable)LuaConvert.Wrap(this, global);
+        }
+
+        /// <summary>The Lua global table (_G).</summary>
+        public LuaTable Global { get; private set; }
+
+        /// <summary>Adds a loader that `require` asks, in the order added, before Lua's own file search.</summary>
+        public void AddLoader(CustomLoader loader)
+        {
+            customLoaders.Add(loader);
+        }
+
+        /// <summary>
+        /// Runs a chunk and returns what it returns (tables and functions as LuaTable and
+        /// LuaFunction); with env, the chunk sees env as its globals.
+        /// </summary>
+        public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null)
+        {
+            if (env == null)
+            {
+                return LuaConvert.WrapAll(this, L.DoString(chunk, chunkName));
+            }
+            using (NLua.LuaFunction f = L.LoadString(chunk, chunkName))
+            {
+                L.Push(f);
+                L.Push(env);
+                L.State.SetUpValue(-2, 1);
+                L.State.Pop(1);
+                return LuaConvert.WrapAll(this, f.Call());
+            }
+        }
+
+        /// <summary>A new empty Lua table.</summary>
+        public LuaTable NewTable()
+        {
+            L.State.NewTable();
+            int reference = L.State.Ref(LuaRegistry.Index);
+            return new LuaTable(reference, this);
+        }
+
+        /// <summary>Called about once a second: lets the Lua collector do a step of work.</summary>
+        public void Tick()
+        {
+            L.State.GarbageCollector(LuaGC.Step, 0);
+        }
+
+        public void Dispose()
+        {
+            if (L == null)
+            {
+                return;
+            }
+            Global = null;
+            global = null;
+            L.Dispose();
+            L = null;
+        }
+
+        /// <summary>The package.searchers entry: the first custom loader that has the module gives its chunk.</summary>
+        internal object SearchLoaders(string name)
+        {
+            foreach (CustomLoader loader in customLoaders)
+            {
+                string path = name;
+                byte[] bytes = loader(ref path);
+                if (bytes == null)
+                {
+                    continue;
+                }
+                // Lua's own file reader skips a UTF-8 byte-order mark; a loaded buffer does not.
+                if (bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF)
+                {
+                    byte[] rest = new byte[bytes.Length - 3];
+                    Array.Copy(bytes, 3, rest, 0, rest.Length);
+                    bytes = rest;
+                }
+                return L.LoadString(bytes, "@" + path);
+            }
+            return "\n\tno custom loader found '" + name + "'";
+        }
+
+        /// <summary>
+        /// Lets NLua hand Lua tables and functions to C# parameters typed LuaTable and LuaFunction
+        /// (NLua knows only its own base types). NLua keeps its extractors in a private table.
+        /// </summary>
+        private void RegisterExtractors()
+        {
+            const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            object translator = typeof(NLua.Lua).GetProperty("Translator", Any).GetValue(L);
+            object checker = translator.GetType().GetField("typeChecker", Any).GetValue(translator);
+            IDictionary extractors = (IDictionary)checker.GetType().GetField("_extractValues", Any).GetValue(checker);
+            Type extractType = typeof(NLua.Lua).Assembly.GetType("NLua.Method.ExtractValue");
+            extractors[typeof(LuaTable)] = Delegate.CreateDelegate(extractType, this, typeof(LuaEnv).GetMethod(nameof(ExtractTable), Any));
+            extractors[typeof(LuaFunction)] = Delegate.CreateDelegate(extractType, this, typeof(LuaEnv).GetMethod(nameof(ExtractFunction), Any));
+        }
+
+        private object ExtractTable(KeraLua.Lua state, int index)
+        {
+            if (state.Type(index) != LuaType.Table)
+            {
+                return null;
+            }
+            state.PushCopy(index);
+            return new LuaTable(state.Ref(LuaRegistry.Index), this);
+        }
+
+        private object ExtractFunction(KeraLua.Lua state, int index)
+        {
+            if (state.Type(index) != LuaType.Function)
+            {
+                return null;
+            }
+            state.PushCopy(index);
+            return new LuaFunction(state.Ref(LuaRegistry.Index), this);
+        }
+    }
+}
