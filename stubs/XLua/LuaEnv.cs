@@ -2,7 +2,6 @@
 // KeraLua): chunks, `require` through the game's loaders, the global table, and the conversions
 // between Lua values and the C# types the game asks for.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
@@ -28,7 +27,6 @@ namespace XLua
         {
             L = new NLua.Lua();
             L.State.Encoding = Encoding.UTF8;
-            RegisterExtractors();
             L.RegisterFunction("__xlua_search", this, typeof(LuaEnv).GetMethod(nameof(SearchLoaders), BindingFlags.NonPublic | BindingFlags.Instance));
             L.DoString(
                 "local search = __xlua_search\n" +
@@ -37,7 +35,7 @@ namespace XLua
                 "  local r = search(name)\n" +
                 "  if type(r) == 'function' then return r, name end\n" +
                 "  return r\n" +
-                "end\n", "xlua_init");
+                "end)\n", "xlua_init");
             global = (NLua.LuaTable)L.DoString("return _G", "xlua_init")[0];
             Global = (LuaTable)LuaConvert.Wrap(this, global);
         }
@@ -118,41 +116,6 @@ namespace XLua
                 return L.LoadString(bytes, "@" + path);
             }
             return "\n\tno custom loader found '" + name + "'";
-        }
-
-        /// <summary>
-        /// Lets NLua hand Lua tables and functions to C# parameters typed LuaTable and LuaFunction
-        /// (NLua knows only its own base types). NLua keeps its extractors in a private table.
-        /// </summary>
-        private void RegisterExtractors()
-        {
-            const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-            object translator = typeof(NLua.Lua).GetProperty("Translator", Any).GetValue(L);
-            object checker = translator.GetType().GetField("typeChecker", Any).GetValue(translator);
-            IDictionary extractors = (IDictionary)checker.GetType().GetField("_extractValues", Any).GetValue(checker);
-            Type extractType = typeof(NLua.Lua).Assembly.GetType("NLua.Method.ExtractValue");
-            extractors[typeof(LuaTable)] = Delegate.CreateDelegate(extractType, this, typeof(LuaEnv).GetMethod(nameof(ExtractTable), Any));
-            extractors[typeof(LuaFunction)] = Delegate.CreateDelegate(extractType, this, typeof(LuaEnv).GetMethod(nameof(ExtractFunction), Any));
-        }
-
-        private object ExtractTable(KeraLua.Lua state, int index)
-        {
-            if (state.Type(index) != LuaType.Table)
-            {
-                return null;
-            }
-            state.PushCopy(index);
-            return new LuaTable(state.Ref(LuaRegistry.Index), this);
-        }
-
-        private object ExtractFunction(KeraLua.Lua state, int index)
-        {
-            if (state.Type(index) != LuaType.Function)
-            {
-                return null;
-            }
-            state.PushCopy(index);
-            return new LuaFunction(state.Ref(LuaRegistry.Index), this);
         }
     }
 }
