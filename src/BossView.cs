@@ -12,7 +12,6 @@ using XiaWorld.Fight;
 using UnityEngine.Events;
 using XiaWorld.TalentEff;
 using static XiaWorld.GameDefine;
-using Log = XiaWorld.WLog;
 
 public class BossViewHelperBase : NpcViewHelperBase
 {

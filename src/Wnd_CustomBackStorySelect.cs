@@ -1,6 +1,5 @@
 using XiaWorld.UI.InGame;
 using FairyGUI;
-using KL;
 using System.Collections.Generic;
 using XiaWorld;
 using System;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Algorithm;
 using Newtonsoft.Json;
-using Framework.Event;
 using XiaWorld.SaveLoad;
 using TableConfig;
 

@@ -4,8 +4,6 @@ using Newtonsoft.Json;
 using XiaWorld.Fight;
 using DG.Tweening;
 using XiaWorld.SaveLoad;
-using Algorithm;
-using Framework.Plan;
 
 namespace XiaWorld
 {
