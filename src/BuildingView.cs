@@ -782,7 +782,7 @@ public class BuildingView : ThingViewBase
             if (Building.def.Building.Produces == null
                 || Building.def.Building.Produces.Count == 0)
             {
-                if (Building.def.Building.ProduceKind == g_emBuildingProduceKind.None)
+                if (Building.def.Building.ProduceKind == g_emProduceKind.None)
                 {
                     if (hud != null)
                     {

@@ -82,7 +82,7 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     var npc = t as Npc;
-                    if(npc.HealthState!=g_emHealthState.Normal)
+                    if(npc.HealthState!=g_emNpcHealthState.Normal)
                         return false;
                     return npc.IsPlayerThing && !npc.IsDeath&&npc.IsValid;
                 },
@@ -105,7 +105,7 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     var npc = t as Npc;
-                    if(npc.HealthState!=g_emHealthState.Normal)
+                    if(npc.HealthState!=g_emNpcHealthState.Normal)
                         return false;
                     return npc.IsPlayerThing && !npc.IsDeath&&npc.IsValid;
                 },
@@ -277,13 +277,13 @@ public class ThingUICommandDefine
                     BuildingHelperZhen zhen = building.Helper as BuildingHelperZhen;
                     // Any state at or past WaitNpc counts as active, so a second click closes the
                     // formation.
-                    return zhen.State >= g_emZhenState.WaitNpc;
+                    return zhen.State >= BuildingHelperZhen.ZhenState.Open;
                 },
                 Act= delegate (Thing t, AreaBase a)
                 {
                     BuildingThing building = t as BuildingThing;
                     BuildingHelperZhen zhen = building.Helper as BuildingHelperZhen;
-                    if(zhen.State >= g_emZhenState.WaitNpc)
+                    if(zhen.State >= BuildingHelperZhen.ZhenState.Open)
                     {
                         zhen.CloseCMD();
                     }
@@ -1064,7 +1064,7 @@ public class ThingUICommandDefine
                                 Wnd_Message.Show(string.Format(TFMgr.Get("{0}已经学过这本秘籍了"), npc.GetName()));
                                 return;
                             }
-                            if (npc.CheckEquipCell(item) == EquipKind.None)
+                            if (npc.CheckEquipCell(item) == g_emEquipType.None)
                             {
                                 Wnd_Message.Show(string.Format(TFMgr.Get("{0}没有对应的装备槽位了"), npc.GetName()));
                                 return;
@@ -1930,7 +1930,7 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     Npc npc = t as Npc;
-                    if (!npc.CanDoMagic()||npc.IsVistor || npc.PropertyMgr.Practice.GongStateLevel < g_emGongStateLevel.GuanFu)
+                    if (!npc.CanDoMagic()||npc.IsVistor || npc.PropertyMgr.Practice.GongStateLevel < g_emGongStageLevel.Dan1)
                         return false;
                     return npc.IsPlayerThing && !npc.IsDeath&&npc.IsValid&& npc.Rank == g_emNpcRank.Disciple;
                 },
@@ -2161,7 +2161,7 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     Npc npc = t as Npc;
-                    return npc.IsPlayerThing && !npc.IsVistor && npc.IsSleeping && npc.HealthState == g_emHealthState.Normal && npc.IsSmartRace;
+                    return npc.IsPlayerThing && !npc.IsVistor && npc.IsSleeping && npc.HealthState == g_emNpcHealthState.Normal && npc.IsSmartRace;
                 },
                 Act = delegate (Thing t, AreaBase a)
                 {
@@ -2399,7 +2399,7 @@ public class ThingUICommandDefine
                             // A master must be someone other than this NPC, not a god, at GuanFu
                             // or higher, not this NPC's own apprentice, and have fewer than 8
                             // apprentices.
-                            return !onpc.IsGod && onpc.PropertyMgr.Practice.GongStateLevel >= g_emGongStateLevel.GuanFu && onpc.PropertyMgr.Practice.MasterID != npc.ID && (onpc.PropertyMgr.Practice.ApprenticeList == null || onpc.PropertyMgr.Practice.ApprenticeList.Count < 8);
+                            return !onpc.IsGod && onpc.PropertyMgr.Practice.GongStateLevel >= g_emGongStageLevel.Dan1 && onpc.PropertyMgr.Practice.MasterID != npc.ID && (onpc.PropertyMgr.Practice.ApprenticeList == null || onpc.PropertyMgr.Practice.ApprenticeList.Count < 8);
                         },TFMgr.Get("请选择合适的内门弟子"));
                     }
                 },

@@ -146,7 +146,7 @@ public class Wnd_SkillTree : Window
             EsotericaDef def = EsotericaMgr.Instance.GetEsotericaTemplate(esoterica.TID);
             float exp = npc.PropertyMgr.Practice.GetTreeExpNeed(esoterica.GetRealDifficulty(npc.PropertyMgr.Practice.Gong.ElementKind));
             string tips = string.Format(TFMgr.Get("提高道行: {0}\n"), esoterica.GetRealDifficultyDesc(npc.PropertyMgr.Practice.Gong.ElementKind));
-            if (esoterica.Element != g_emNpcDiscipleFaction.None)
+            if (esoterica.Element != g_emElementKind.None)
             {
                 item.m_five.visible = true;
                 item.m_five.m_Fouls.selectedIndex = (int)esoterica.Element;
@@ -411,7 +411,7 @@ public class Wnd_SkillTree : Window
                         EsotericaDef def = EsotericaMgr.Instance.GetEsotericaTemplate(esoterica.TID);
                         item.m_Level.selectedIndex = def.StarLevel;
                         item.m_icon.url = def.GetIcon();
-                        if (esoterica.Element != g_emNpcDiscipleFaction.None)
+                        if (esoterica.Element != g_emElementKind.None)
                         {
                             item.m_five.visible = true;
                             item.m_five.m_Fouls.selectedIndex = (int)esoterica.Element;

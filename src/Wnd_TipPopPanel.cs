@@ -178,7 +178,7 @@ public class Wnd_TipPopPanel : Window
 	{
 		BuildingThing def = thing as BuildingThing;
 
-		if (World.Instance.Fengshui && def.FengShui != g_emFengShui.None)
+		if (World.Instance.Fengshui && def.FengShui != g_emFengshuiRank.None)
 		{
 			UIInfo.m_Type.selectedIndex = 1;
 			UIInfo.m_fengshui.m_Fs.selectedIndex = (int)def.FengShui;
@@ -290,7 +290,7 @@ public class Wnd_TipPopPanel : Window
 			tempstr += string.Format(TFMgr.Get("\n拥有者: {0}"), values);
 		}
 
-		if (def.def.Building.ProduceKind != g_emWork.None)
+		if (def.def.Building.ProduceKind != g_emProduceKind.None)
 		{
 			wrap = true;
 			tempstr += string.Format(TFMgr.Get("\n所属工作: {0}"), GameDefine.GetWorkName(GameDefine.ProdeceLinkWork[def.def.Building.ProduceKind]));
@@ -376,7 +376,7 @@ public class Wnd_TipPopPanel : Window
 				st += string.Format(TFMgr.Get("<font color=#D06508>[植物]</font>\n生长效率:{0:N1}%"), def.GrowEfficiency * 100);
 
 				// 枯萎原因显示
-				if (def.WitherReason != g_emPlantWartherReason.None)
+				if (def.WitherReason != g_emPlantWitherReason.None)
                 {
 					st += string.Format("[color=#FF0000]{0}[/color]", GameDefine.GetWitherReason(def.WitherReason));
 				}
@@ -573,7 +573,7 @@ public class Wnd_TipPopPanel : Window
             string FsState = string.Empty;
             if (def.AtRoom != null)
             {
-                if (def.AtRoom.FengShui == g_emFengShui.None)
+                if (def.AtRoom.FengShui == g_emFengshuiRank.None)
                 {
                     FsState = TFMgr.Get("<font color=#888888>(无风水)</font>");
                 }

@@ -172,7 +172,7 @@ namespace XiaWorld
             var modifierScale = 1f;
             // A withering plant always gives its fixed wither modifier, whatever its LingShaValue
             // is.
-            if (plant.WitherReason != PlantThing.g_emAutoWitherReason.None)
+            if (plant.WitherReason != g_emPlantWitherReason.None)
             {
                 modifierDef = "Modifier_LingZhi_DiaoXie";
             }

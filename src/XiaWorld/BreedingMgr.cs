@@ -65,7 +65,7 @@ namespace XiaWorld
                 if (!npc.IsValid) continue;
                 if (!npc.AtG) continue;
                 if (npc.Camp != Fight.g_emFightCamp.Player) continue;
-                if (npc.Race.RaceType != Race.g_emRaceType.Animal) continue;
+                if (npc.Race.RaceType != g_emNpcRaceType.Animal) continue;
                 if (npc.BrAnimalData == null) continue;
 
                 TryProduct(npc);

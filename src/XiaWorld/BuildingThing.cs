@@ -315,7 +315,7 @@ namespace XiaWorld
             }
 
             BuildPercentage = 0;
-            if (def.Building.ProduceKind != g_emBuildingProducerKind.None)
+            if (def.Building.ProduceKind != g_emProduceKind.None)
             {
                 ProduceMachine = new BuildingProduce(this, def.Building.Produces);
             }
@@ -1311,7 +1311,7 @@ namespace XiaWorld
             if (world.NewBee && def.Name == "Well")
                 TeachMgr.Instance.FinishTask(4);
 
-            if (def.Building.ProduceKind != g_emBuildingProducerKind.None)
+            if (def.Building.ProduceKind != g_emProduceKind.None)
             {
                 UILogicMgr.Instance.ShowMiniHelp(18, true);
             }

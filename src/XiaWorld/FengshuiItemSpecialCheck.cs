@@ -279,7 +279,7 @@ namespace XiaWorld
 				int count = 0;
 				foreach (Thing thing in atRoom.m_lisThingsInRoom)
 				{
-					if (thing != null && thing.ThingType == g_emThingType.Building && thing.ElementKind != g_emElement.None)
+					if (thing != null && thing.ThingType == g_emThingType.Building && thing.ElementKind != g_emElementKind.None)
 					{
 						if (GameDefine.ElementBornMap[(int)thing.ElementKind] == (int)item.ElementKind)
 						{
@@ -304,7 +304,7 @@ namespace XiaWorld
 				int count = 0;
 				foreach (Thing thing in atRoom.m_lisThingsInRoom)
 				{
-					if (thing != null && thing.ThingType == g_emThingType.Building && thing.ElementKind != g_emElement.None)
+					if (thing != null && thing.ThingType == g_emThingType.Building && thing.ElementKind != g_emElementKind.None)
 					{
 						if (GameDefine.ElementContraryMap[(int)thing.ElementKind] == (int)item.ElementKind)
 						{

@@ -402,7 +402,7 @@ namespace XiaWorld
             {
                 npc = _CreateSpNpc(index);
             }
-            MessageMgr.Instance.AddMessage(GameDefine.g_emMessageFlag.Nick_p, new List<Thing>() { npc });
+            MessageMgr.Instance.AddMessage(g_emMessage.Nick_p, new List<Thing>() { npc });
             return npc;
         }
         /// <summary>
