@@ -10,7 +10,6 @@ using AssetLoader;
 using Debug = UnityEngine.Debug;
 using XiaWorld.Fight;
 using UnityEngine.Events;
-using XiaWorld.TalentEff;
 using static XiaWorld.GameDefine;
 using Log = XiaWorld.WLog;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 using XiaWorld.SaveLoad;
-using XiaWorld.RandomTerrain;
 
 namespace XiaWorld
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
-using XiaWorld.Module;
 using System.Threading;
 using Newtonsoft.Json;
 

@@ -2,8 +2,6 @@ using LuaInterface;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
-using XiaWorld.GF;
-using XiaWorld.Ps;
 
 namespace XiaWorld {
     public class ActionCondition {

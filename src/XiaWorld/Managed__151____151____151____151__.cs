@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
-using XiaWorld.GF;
-using XiaWorld.Ps;
 
 namespace XiaWorld {
     public class TagDef {

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using XLua;
-using XiaWorld.CommandNs;
-using XiaWorld.Message;
-using XiaWorld.Event;
-using XiaWorld.RandEvent;
 using XiaWorld.ThingStep;
 using XiaWorld.SaveLoad;
-using XiaWorld.Widget.Story;
 
 namespace XiaWorld
 {

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 using XLua;
 using XiaWorld.Fight;
-using XiaWorld.Fight.Item;
 using XiaWorld.SaveLoad;
 
 namespace XiaWorld

@@ -2,7 +2,6 @@ using UnityEngine;
 using CampDefine;
 using CustomLitJson;
 using TableDataDefine;
-using XiaWorld.ConfigModel;
 using XiaWorld.Fight;
 
 namespace XiaWorld

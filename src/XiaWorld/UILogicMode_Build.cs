@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TableDataDefine;
 using DG.Tweening;
-using XiaWorld.ConfigModel;
 using XiaWorld.Fight;
 using System.Collections;
 

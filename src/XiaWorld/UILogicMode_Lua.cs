@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FairyGUI;
 using UnityEngine;
-using XiaWorld.GPath;
 using XLua;
 
 namespace XiaWorld

@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
 using XiaWorld;
-using XiaWorld.Pop;
 using XLua;
 
 namespace XiaWorld.Fight
