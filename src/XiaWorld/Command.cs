@@ -438,7 +438,7 @@ namespace XiaWorld
         /// Ends the order once. With interrupt set (a cancel) the jobs working on it are stopped and
         /// it counts as not done. With debug set the manager drops it at once.
         /// </summary>
-        public void FinishCommand(bool interrupt, bool debug = false)
+        public void FinishCommand(bool interrupt = false, bool debug = false)
         {
             if (debug)
             {

@@ -26,7 +26,7 @@ namespace XiaWorld
         [JsonProperty]
         public g_emJobToilState State { get; private set; }
         [JsonProperty]
-        public string Flag { get; private set; }
+        public string Flag { get; set; }
         [JsonProperty]
         public float NpcStoryP { get; private set; }
 
