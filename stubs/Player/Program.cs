@@ -1,14 +1,127 @@
-// Stands in for the Unity player: the start of the game (scenes, frame loop and commands come with the Player's issue).
+// Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, wait, quit).
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using FairyGUI;
+using UnityEngine;
 
 namespace Player
 {
     public static class Program
     {
+        private static Assembly Game => typeof(XiaWorld.ListFix).Assembly;
+
         public static int Main(string[] args)
         {
-            Console.WriteLine("XiaWorld player");
+            RegisterScenes();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+            bool terminal = !Console.IsInputRedirected;
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                    lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true };
+            reader.Start();
+
+            var clock = Stopwatch.StartNew();
+            long frames = 0;
+            while (!UnityPlayer.QuitRequested)
+            {
+                string line = null;
+                if (terminal)
+                {
+                    lines.TryTake(out line);
+                    long due = (long)(frames * UnityPlayer.FrameTime * 1000);
+                    if (line == null && clock.ElapsedMilliseconds < due)
+                        Thread.Sleep((int)(due - clock.ElapsedMilliseconds));
+                }
+                else if (!lines.TryTake(out line, Timeout.Infinite))
+                    line = null;
+                if (line == null && lines.IsCompleted)
+                {
+                    // The end of input quits as the game's own quit does.
+                    QuitAsTheGameDoes();
+                }
+                else if (line != null)
+                {
+                    Run(line.Trim());
+                }
+                UnityPlayer.Frame();
+                frames++;
+            }
             return 0;
+        }
+
+        /// <summary>The scenes the game loads by name, each holding what the code expects to find in it.</summary>
+        public static void RegisterScenes()
+        {
+            UnityPlayer.RegisterScene("MainMenu", () =>
+            {
+                Type watch = Game.GetType("GameWatch");
+                if (watch.GetProperty("Instance").GetValue(null) == null)
+                    new GameObject("GameWatch").AddComponent(watch);
+                if (!UnityPlayer.QuitRequested)
+                    Game.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
+            });
+            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+        }
+
+        private static void QuitAsTheGameDoes()
+        {
+            MethodInfo quit = Game.GetType("GameWatch")?.GetMethod("QuitApplication", BindingFlags.Public | BindingFlags.Static);
+            if (quit != null)
+                quit.Invoke(null, null);
+            else
+                Application.Quit();
+        }
+
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, wait SECONDS, quit.</summary>
+        public static void Run(string line)
+        {
+            if (line.Length == 0)
+                return;
+            string[] parts = line.Split(new[] { ' ' }, 3);
+            string arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "show":
+                    Console.Write(UIDriver.Show());
+                    Console.WriteLine("--");
+                    break;
+                case "click":
+                    if (!UIDriver.Click(arg))
+                        Console.WriteLine("no such object: " + arg);
+                    break;
+                case "type":
+                    if (!UIDriver.Type(arg, parts.Length > 2 ? parts[2] : ""))
+                        Console.WriteLine("no such object: " + arg);
+                    break;
+                case "key":
+                    if (Enum.TryParse(arg, true, out KeyCode key))
+                        UnityPlayer.PressKey(key);
+                    else
+                        Console.WriteLine("no such key: " + arg);
+                    break;
+                case "wait":
+                    int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
+                    for (int i = 1; i < frames && !UnityPlayer.QuitRequested; i++)
+                        UnityPlayer.Frame();
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + parts[0]);
+                    break;
+            }
         }
     }
 }
