@@ -10,6 +10,7 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
         internal bool m_DontDestroyOnLoad;
         internal int m_Scene;
+        internal bool m_IsAsset;
 
         public GameObject() : this("New Game Object") { }
 
@@ -22,6 +23,7 @@ namespace UnityEngine
             t.m_GameObject = this;
             m_Components.Add(t);
             m_Scene = UnityPlayer.ActiveSceneHandle;
+            m_IsAsset = UnityPlayer.s_BuildingAsset;
             UnityPlayer.Register(this);
             foreach (Type c in components) AddComponent(c);
         }
@@ -46,7 +48,7 @@ namespace UnityEngine
             {
                 if (m_Destroyed) return false;
                 for (Transform t = transform; t != null; t = t.parent)
-                    if (!t.gameObject.m_ActiveSelf) return false;
+                    if (!t.gameObject.m_ActiveSelf || t.gameObject.m_IsAsset) return false;
                 return true;
             }
         }
@@ -57,10 +59,11 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
-            bool parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
+            bool was = activeInHierarchy;
             m_ActiveSelf = value;
-            if (!parentActive || m_Destroyed) return;
-            if (value) UnityPlayer.Activate(this);
+            bool now = activeInHierarchy;
+            if (was == now) return;
+            if (now) UnityPlayer.Activate(this);
             else UnityPlayer.Deactivate(this);
         }
 

@@ -13,12 +13,64 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
-        /// <summary>A TextAsset of a matching file under Data/Resources when there is one, else a blank placeholder.</summary>
+        /// <summary>
+        /// The same asset for the same path and type: what UnityPlayer.RegisterResource builds for the path, else
+        /// a file under Data/Resources (its extension says its type), else a blank placeholder of the type asked for
+        /// (a hidden, inactive GameObject when no type is asked).
+        /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
             Type t = systemTypeInstance ?? typeof(Object);
-            Object o = Placeholder(path, t);
+            string key = t.FullName + "|" + path;
+            if (s_Cache.TryGetValue(key, out Object cached) && Object.IsAlive(cached)) return cached;
+            Object o = UnityPlayer.BuildResource(path, t) ?? FromFile(path, t) ?? Placeholder(path, t);
+            s_Cache[key] = o;
             return o;
+        }
+
+        private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+
+        internal static void ClearCache() => s_Cache.Clear();
+
+        private static Object FromFile(string path, Type t)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            string full = Path.Combine(UnityPlayer.DataFolder, "Resources", path);
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            string name = Path.GetFileName(path);
+            foreach (string file in Directory.GetFiles(dir, name + ".*"))
+            {
+                Object o = FileAsset(file, name);
+                if (o != null && t.IsInstanceOfType(o)) return o;
+            }
+            return null;
+        }
+
+        private static Object FileAsset(string file, string name)
+        {
+            switch (Path.GetExtension(file).ToLowerInvariant())
+            {
+                case ".txt": case ".bytes": case ".json": case ".xml": case ".csv": case ".lua": case ".html": case ".yaml":
+                    return new TextAsset(File.ReadAllBytes(file)) { name = name };
+                case ".png": case ".jpg": case ".jpeg": case ".tga":
+                    Texture2D tex = new Texture2D(1, 1) { name = name };
+                    tex.LoadImage(File.ReadAllBytes(file));
+                    return tex;
+                case ".wav": case ".ogg": case ".mp3":
+                    return AudioClip.Create(name, 1, 1, 44100, false);
+                case ".mixer":
+                    return new Audio.AudioMixer { name = name };
+                case ".mat":
+                    return new Material((Shader)null) { name = name };
+                case ".controller":
+                    return new RuntimeAnimatorController { name = name };
+                case ".anim":
+                    return new AnimationClip { name = name };
+                case ".prefab":
+                    return new PrefabGameObject(name).m_Root;
+            }
+            return null;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];
@@ -48,13 +100,7 @@ namespace UnityEngine
         internal static Object Placeholder(string path, Type t)
         {
             string name = string.IsNullOrEmpty(path) ? "" : Path.GetFileName(path);
-            if (t == typeof(TextAsset))
-            {
-                string file = Path.Combine(UnityPlayer.DataFolder, "Resources", path ?? "");
-                foreach (string candidate in new[] { file, file + ".txt", file + ".bytes", file + ".json", file + ".xml" })
-                    if (File.Exists(candidate)) return new TextAsset(File.ReadAllBytes(candidate)) { name = name };
-                return new TextAsset("") { name = name };
-            }
+            if (t == typeof(TextAsset)) return new TextAsset("") { name = name };
             if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(1, 1) { name = name };
             if (t == typeof(AudioClip)) return AudioClip.Create(name, 1, 1, 44100, false);
             if (t == typeof(GameObject) || t == typeof(Object)) return new PrefabGameObject(name).m_Root;
@@ -75,7 +121,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A prefab is an inactive, hidden object that Instantiate copies.</summary>
+        /// <summary>A prefab is an asset outside every scene (never active, never woken) that Instantiate copies.</summary>
         private sealed class PrefabGameObject
         {
             internal readonly GameObject m_Root;
@@ -83,9 +129,8 @@ namespace UnityEngine
             internal PrefabGameObject(string name)
             {
                 m_Root = new GameObject(name);
-                m_Root.SetActive(false);
+                m_Root.m_IsAsset = true;
                 m_Root.m_DontDestroyOnLoad = true;
-                m_Root.hideFlags = HideFlags.HideAndDontSave;
             }
         }
     }

@@ -84,7 +84,7 @@ namespace UnityEngine
         {
             List<GameObject> r = new List<GameObject>(s_Objects.Count);
             foreach (GameObject go in s_Objects)
-                if (!go.m_Destroyed) r.Add(go);
+                if (!go.m_Destroyed && !go.transform.root.gameObject.m_IsAsset) r.Add(go);
             return r;
         }
 
@@ -429,6 +429,48 @@ namespace UnityEngine
             }
         }
 
+        // ---- resources the game loads by path (its prefabs, mixers, ...), built on demand
+
+        private static readonly List<KeyValuePair<string, Func<string, Object>>> s_Resources = new List<KeyValuePair<string, Func<string, Object>>>();
+
+        /// <summary>
+        /// Registers how Resources.Load builds the asset at a path (a path ending in '/' covers everything under
+        /// it; the builder gets the full path). Resources.Load keeps what it built for later loads of that path.
+        /// </summary>
+        public static void RegisterResource(string path, Func<string, Object> build)
+        {
+            s_Resources.RemoveAll(p => p.Key == path);
+            s_Resources.Add(new KeyValuePair<string, Func<string, Object>>(path, build));
+        }
+
+        internal static bool s_BuildingAsset;
+
+        internal static Object BuildResource(string path, Type type)
+        {
+            if (path == null) return null;
+            KeyValuePair<string, Func<string, Object>> best = default(KeyValuePair<string, Func<string, Object>>);
+            foreach (KeyValuePair<string, Func<string, Object>> p in s_Resources)
+            {
+                bool match = p.Key == path || (p.Key.EndsWith("/") && path.StartsWith(p.Key, StringComparison.Ordinal));
+                if (match && (best.Key == null || p.Key.Length > best.Key.Length)) best = p;
+            }
+            if (best.Key == null) return null;
+            // What the builder makes is an asset (a prefab): outside every scene, never woken; Instantiate copies it.
+            bool outer = s_BuildingAsset;
+            s_BuildingAsset = true;
+            Object o;
+            try
+            {
+                o = best.Value(path);
+            }
+            finally
+            {
+                s_BuildingAsset = outer;
+            }
+            if (o is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
+            return o != null && type.IsInstanceOfType(o) ? o : null;
+        }
+
         // ---- the frame
 
         /// <summary>
@@ -534,6 +576,8 @@ namespace UnityEngine
             Time.ResetAll();
             PlayerPrefs.Forget();
             ResourcesLoads.Clear();
+            Resources.ClearCache();
+            s_Resources.Clear();
         }
     }
 }
