@@ -10,9 +10,7 @@ using AssetLoader;
 using Debug = UnityEngine.Debug;
 using XiaWorld.Fight;
 using UnityEngine.Events;
-using XiaWorld.TalentEff;
 using static XiaWorld.GameDefine;
-using Log = XiaWorld.WLog;
 
 public class BossViewHelperBase : NpcViewHelperBase
 {
