@@ -78,7 +78,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(UnityPlayer.SceneNameAt(sceneBuildIndex), mode);
 
-        internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
+        internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => UnityPlayer.RaiseSafely(sceneLoaded, scene, mode);
 
         internal static void ClearEvents()
         {

@@ -520,12 +520,29 @@ namespace UnityEngine
                 TickRoutines(Phase.EndOfFrame);
                 ResourcesLoads.Tick();
                 RunSceneLoads();
-                AfterFrame?.Invoke();
+                RaiseSafely(AfterFrame);
                 RunDestroyQueue();
             }
             finally
             {
                 s_InFrame = false;
+            }
+        }
+
+        /// <summary>Calls each handler; an exception is logged, as Unity does with the game's callbacks.</summary>
+        internal static void RaiseSafely(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (Delegate d in handlers.GetInvocationList())
+            {
+                try
+                {
+                    d.DynamicInvoke(args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
             }
         }
 
@@ -574,6 +591,7 @@ namespace UnityEngine
             QuitRequested = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
+            Screen.SetResolution(1920, 1080, false);
             PlayerPrefs.Forget();
             ResourcesLoads.Clear();
             Resources.ClearCache();
