@@ -21,6 +21,8 @@ namespace FairyGUI
         public bool autoResizeItem;
         public bool foldInvisibleItems;
         public bool scrollItemToViewOnClick = true;
+        /// <summary>False keeps the scroll position when items change.</summary>
+        public bool needChangeScrollPos = true;
         public ListSelectionMode selectionMode = ListSelectionMode.Single;
         public ListItemRenderer itemRenderer;
         public ListItemProvider itemProvider;

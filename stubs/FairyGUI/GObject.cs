@@ -3,6 +3,8 @@ using System;
 
 namespace FairyGUI
 {
+    public delegate string TooltipTextDelegate(GObject obj, object data);
+
     public class GObject : EventDispatcher
     {
         static uint _gInstanceCounter;
@@ -153,6 +155,24 @@ namespace FairyGUI
                 _sortingOrder = value < 0 ? 0 : value;
                 parent?.ChildSortingOrderChanged(this);
             }
+        }
+
+        /// <summary>Text for the tooltip made when it is shown, from fn(this, data).</summary>
+        public void SetTooltip(TooltipTextDelegate fn) { SetTooltip(fn, null); }
+
+        public void SetTooltip(TooltipTextDelegate fn, object data)
+        {
+            tooltipFunc = fn;
+            tooltipData = data;
+        }
+
+        public TooltipTextDelegate tooltipFunc { get; private set; }
+        public object tooltipData { get; private set; }
+
+        /// <summary>The tooltip as it would show now.</summary>
+        public string GetTooltipText()
+        {
+            return tooltipFunc != null ? tooltipFunc(this, tooltipData) : _tooltips;
         }
 
         public string tooltips

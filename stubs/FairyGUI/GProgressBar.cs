@@ -49,6 +49,8 @@ namespace FairyGUI
         public ProgressTitleType titleType;
         public bool reverse;
         public bool wholeNumbers;
+        /// <summary>Whole numbers only, as wholeNumbers.</summary>
+        public bool IntMode { get { return wholeNumbers; } set { wholeNumbers = value; } }
         public bool changeOnClick = true;
         public bool canDrag = true;
 
