@@ -3,6 +3,7 @@
 // between Lua values and the C# types the game asks for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using KeraLua;
@@ -36,6 +37,21 @@ namespace XLua
                 "  if type(r) == 'function' then return r, name end\n" +
                 "  return r\n" +
                 "end)\n", "xlua_init");
+            // NLua matches a Lua table or function only to its own types and a number to no enum;
+            // methods taking LuaTable, LuaFunction or an enum are called through Dispatch instead.
+            L.RegisterFunction("__xlua_needs", this, typeof(LuaEnv).GetMethod(nameof(NeedsDispatch), BindingFlags.NonPublic | BindingFlags.Instance));
+            L.RegisterFunction("__xlua_dispatch", this, typeof(LuaEnv).GetMethod(nameof(Dispatch), BindingFlags.NonPublic | BindingFlags.Instance));
+            L.DoString(
+                "local needs, dispatch, pack = __xlua_needs, __xlua_dispatch, table.pack\n" +
+                "__xlua_needs, __xlua_dispatch = nil, nil\n" +
+                "local reg = debug.getregistry()\n" +
+                "local index = reg.luaNet_indexfunction\n" +
+                "reg.luaNet_indexfunction = function(obj, name)\n" +
+                "  if type(name) == 'string' and needs(obj, name) then\n" +
+                "    return function(self, ...) return dispatch(self, name, pack(...)) end\n" +
+                "  end\n" +
+                "  return index(obj, name)\n" +
+                "end\n", "xlua_init");
             global = (NLua.LuaTable)L.DoString("return _G", "xlua_init")[0];
             Global = (LuaTable)LuaConvert.Wrap(this, global);
         }
@@ -116,6 +132,88 @@ namespace XLua
                 return L.LoadString(bytes, "@" + path);
             }
             return "\n\tno custom loader found '" + name + "'";
+        }
+
+        private readonly Dictionary<(Type, string), bool> needsDispatch = new Dictionary<(Type, string), bool>();
+
+        /// <summary>Whether obj has a public method of that name taking a LuaTable, a LuaFunction or an enum.</summary>
+        internal bool NeedsDispatch(object obj, string name)
+        {
+            if (obj == null)
+            {
+                return false;
+            }
+            Type type = obj.GetType();
+            bool needs;
+            if (!needsDispatch.TryGetValue((type, name), out needs))
+            {
+                needs = false;
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
+                {
+                    if (method.Name == name && !method.IsGenericMethodDefinition && method.GetParameters().Any(p => NeedsConversion(p.ParameterType)))
+                    {
+                        needs = true;
+                    }
+                }
+                needsDispatch[(type, name)] = needs;
+            }
+            return needs;
+        }
+
+        private static bool NeedsConversion(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            return type == typeof(LuaTable) || type == typeof(LuaFunction) || type.IsEnum;
+        }
+
+        /// <summary>
+        /// Calls target's method of that name with the Lua arguments (packed by table.pack), on the
+        /// first overload whose parameters they convert to.
+        /// </summary>
+        internal object Dispatch(object target, string name, NLua.LuaTable packed)
+        {
+            int count = Convert.ToInt32(packed["n"]);
+            object[] raw = new object[count];
+            for (int i = 0; i < count; i++)
+            {
+                raw[i] = LuaConvert.Wrap(this, packed[(object)(long)(i + 1)]);
+            }
+            packed.Dispose();
+            foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == name && !m.IsGenericMethodDefinition).OrderBy(m => m.GetParameters().Length))
+            {
+                ParameterInfo[] parameters = method.GetParameters();
+                if (count > parameters.Length)
+                {
+                    continue;
+                }
+                object[] args = new object[parameters.Length];
+                bool ok = true;
+                for (int i = 0; i < parameters.Length && ok; i++)
+                {
+                    if (i >= count)
+                    {
+                        ok = parameters[i].IsOptional;
+                        args[i] = parameters[i].DefaultValue;
+                    }
+                    else
+                    {
+                        ok = LuaConvert.TryToCs(this, raw[i], parameters[i].ParameterType, out args[i]);
+                    }
+                }
+                if (!ok)
+                {
+                    continue;
+                }
+                try
+                {
+                    return method.Invoke(target, args);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                }
+            }
+            throw new ArgumentException("Invalid arguments to method: " + target.GetType().Name + "." + name);
         }
     }
 }
