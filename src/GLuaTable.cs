@@ -73,15 +73,22 @@ public class GLuaTable
     }
 
     /// <summary>
-    /// Lets go of the Lua table; the helper calls nothing afterwards.
+    /// Tells the Lua side (its OnDestory), then lets go of the Lua table; the helper calls nothing
+    /// afterwards.
     /// </summary>
     public void Destory()
     {
+        OnDestory();
         if (luaTable != null)
         {
             luaTable.Dispose();
             luaTable = null;
         }
+    }
+
+    protected virtual void OnDestory()
+    {
+        CallFunctionNoRs("OnDestory");
     }
 
     /// <summary>
