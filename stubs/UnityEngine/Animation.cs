@@ -59,6 +59,8 @@ namespace UnityEngine
 
         public int GetClipCount() => m_States.Count;
 
+        public AnimationClip GetClip(string name) => this[name]?.clip;
+
         public void AddClip(AnimationClip clip, string newName)
         {
             RemoveClip(newName);
@@ -110,6 +112,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
         private int m_State;
+        private readonly Dictionary<int, float> m_LayerWeights = new Dictionary<int, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
@@ -146,6 +149,8 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration) => m_State = StringToHash(stateName);
         public void CrossFade(string stateName, float transitionDuration, int layer) => m_State = StringToHash(stateName);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_Hash = m_State, m_Time = 0f };
+        public void SetLayerWeight(int layerIndex, float weight) => m_LayerWeights[layerIndex] = weight;
+        public float GetLayerWeight(int layerIndex) => m_LayerWeights.TryGetValue(layerIndex, out float w) ? w : (layerIndex == 0 ? 1f : 0f);
         public void Update(float deltaTime) { }
         public void Rebind() { }
     }

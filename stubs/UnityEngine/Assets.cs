@@ -40,6 +40,7 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; }
+        public Vector2 texelSize => new Vector2(1f / width, 1f / height);
     }
 
     /// <summary>A picture held as pixels in memory; nothing is drawn.</summary>
@@ -125,6 +126,51 @@ namespace UnityEngine
             base.height = Math.Max(1, height);
             m_Pixels = new Color[base.width * base.height];
             return true;
+        }
+
+        /// <summary>
+        /// Packs the textures into this one, left to right in rows no wider than this texture, copying their
+        /// pixels; answers each one's place in 0..1 coordinates (a zero rect for a missing texture).
+        /// </summary>
+        public Rect[] PackTextures(Texture2D[] textures, int padding) => PackTextures(textures, padding, 2048);
+
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
+        {
+            int rowWidth = Math.Max(width, 1);
+            int x = 0, y = 0, rowHeight = 0, usedWidth = 1;
+            Vector2Int[] places = new Vector2Int[textures.Length];
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D t = textures[i];
+                if (t == null) continue;
+                if (x > 0 && x + t.width > rowWidth)
+                {
+                    x = 0;
+                    y += rowHeight + padding;
+                    rowHeight = 0;
+                }
+                places[i] = new Vector2Int(x, y);
+                x += t.width + padding;
+                usedWidth = Math.Max(usedWidth, x - padding);
+                rowHeight = Math.Max(rowHeight, t.height);
+            }
+            int w = Math.Max(usedWidth, 1), h = Math.Max(y + rowHeight, 1);
+            Resize(w, h);
+            Rect[] rects = new Rect[textures.Length];
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D t = textures[i];
+                if (t == null) continue;
+                SetPixels(places[i].x, places[i].y, t.width, t.height, t.GetPixels());
+                rects[i] = new Rect((float)places[i].x / w, (float)places[i].y / h, (float)t.width / w, (float)t.height / h);
+            }
+            return rects;
+        }
+
+        private struct Vector2Int
+        {
+            public readonly int x, y;
+            public Vector2Int(int x, int y) { this.x = x; this.y = y; }
         }
 
         public void Apply() { }
@@ -285,6 +331,7 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
+        public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
         public int subMeshCount { get; set; } = 1;
         public int vertexCount => vertices.Length;
         public Bounds bounds { get; set; }
@@ -317,18 +364,35 @@ namespace UnityEngine
             List<Vector3> vs = new List<Vector3>();
             List<int> ts = new List<int>();
             List<Vector2> uvs = new List<Vector2>();
+            List<BoneWeight> bws = new List<BoneWeight>();
+            HashSet<Mesh> done = new HashSet<Mesh>();
             foreach (CombineInstance ci in combine)
             {
-                if (ci.mesh == null) continue;
+                // Each submesh of a mesh shares its vertices: they are taken once per mesh.
+                if (ci.mesh == null || !done.Add(ci.mesh)) continue;
                 int start = vs.Count;
                 vs.AddRange(ci.mesh.vertices);
                 uvs.AddRange(ci.mesh.uv);
+                bws.AddRange(ci.mesh.boneWeights);
                 foreach (int t in ci.mesh.triangles) ts.Add(start + t);
             }
             vertices = vs.ToArray();
             triangles = ts.ToArray();
             uv = uvs.ToArray();
+            boneWeights = bws.ToArray();
         }
+    }
+
+    public struct BoneWeight
+    {
+        public int boneIndex0 { get; set; }
+        public int boneIndex1 { get; set; }
+        public int boneIndex2 { get; set; }
+        public int boneIndex3 { get; set; }
+        public float weight0 { get; set; }
+        public float weight1 { get; set; }
+        public float weight2 { get; set; }
+        public float weight3 { get; set; }
     }
 
     public struct CombineInstance

@@ -116,6 +116,8 @@ namespace UnityEngine
         public int cursorIndex { get; set; }
         public int selectIndex { get; set; }
 
+        public void OnFocus() => SelectAll();
+
         public void SelectAll()
         {
             selectIndex = 0;
