@@ -177,9 +177,17 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        /// <summary>Reads pixels from the active RenderTexture: blank here, since nothing is drawn.</summary>
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        /// <summary>Copies pixels from the active RenderTexture (what Graphics.Blit put there).</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            RenderTexture rt = RenderTexture.active;
+            if (rt == null) return;
+            for (int j = 0; j < (int)source.height; j++)
+                for (int i = 0; i < (int)source.width; i++)
+                    SetPixel(destX + i, destY + j, rt.Sample((int)source.x + i, (int)source.y + j));
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
 
         /// <summary>Keeps the encoded bytes as they are (nothing decodes images here) and answers true.</summary>
         public bool LoadImage(byte[] data)
@@ -209,7 +217,28 @@ namespace UnityEngine
     {
         private static RenderTexture s_Active;
 
-        public RenderTexture(int width, int height, int depth) { base.width = width; base.height = height; this.depth = depth; }
+        private Color[] m_Pixels;
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            base.width = Math.Max(1, width);
+            base.height = Math.Max(1, height);
+            this.depth = depth;
+            m_Pixels = new Color[base.width * base.height];
+        }
+
+        internal Color Sample(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+
+        /// <summary>Fills this texture from another, scaled by nearest pixel (Graphics.Blit).</summary>
+        internal void CopyFrom(Texture source)
+        {
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    int sx = x * source.width / width, sy = y * source.height / height;
+                    m_Pixels[y * width + x] = source is Texture2D t ? t.GetPixel(sx, sy) : source is RenderTexture r ? r.Sample(sx, sy) : Color.clear;
+                }
+        }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
 
         public int depth { get; set; }

@@ -278,8 +278,13 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        /// <summary>Copies the source's pixels, scaled, into dest (no shader runs here).</summary>
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            if (source != null && dest != null) dest.CopyFrom(source);
+        }
+
+        public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest);
         public static void CopyTexture(Texture src, Texture dst) { }
         public static void CopyTexture(Texture src, int srcElement, int srcMip, Texture dst, int dstElement, int dstMip) { }
         public static void CopyTexture(Texture src, int srcElement, int srcMip, int srcX, int srcY, int srcWidth, int srcHeight, Texture dst, int dstElement, int dstMip, int dstX, int dstY) { }
