@@ -1,12 +1,10 @@
 using DG.Tweening;
-using PathologicalGames;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using XiaWorld;
 using XLua;
-using AssetLoader;
 using Debug = UnityEngine.Debug;
 using XiaWorld.Fight;
 using UnityEngine.Events;

@@ -4,12 +4,9 @@ using UnityEngine;
 using XiaWorld;
 using FairyGUI;
 using UnityEngine.SceneManagement;
-using ToGameInjector;
 using ToGameModInjector;
-using TinyJSON;
 using System.IO;
 using System;
-using Cinemachine;
 
 public class GameMain : MonoBehaviour
 {

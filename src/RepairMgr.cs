@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using XiaWorld.SaveLoad;
 using XiaWorld;
-using KBEngine;
 /// <summary>
 /// 修复器管理器
 /// </summary>

@@ -1,4 +1,3 @@
-using SJ;
 using System;
 using System.Collections;
 using System.Collections.Generic;

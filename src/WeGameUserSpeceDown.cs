@@ -62,7 +62,7 @@ public partial class WeGameUserSpeceDown
                                                 BrowserCloseResult);
         RailCallBackHelper.Instance.RegisterCallback(RAILEventID.kSpaceWorkVoteSpaceWorkEvent,
                                                 GetVoteBack);
-        RailCallBackHelper.Instance.RegisterCallback(RAILEventID.kSpaceWorkSetSpaceWorkSubscribedEvent,
+        RailCallBackHelper.Instance.RegisterCallback(RAILEventID.kSpaceWorkQuerySpaceWorksResult,
                                                 QuerySpaceWorksResult);
     }
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FSM;
-using MOBA;
 using XiaWorld.SaveLoad;
-using TaoTie;
 using UnityEngine;
 using XiaWorld;
 

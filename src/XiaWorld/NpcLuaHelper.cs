@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Life.AI;
 using UnityEngine;
 using XiaWorld;
 using XiaWorld.Fight;

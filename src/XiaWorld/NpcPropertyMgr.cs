@@ -1,14 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Frame;
 using UnityEngine;
 using UnityEngine.UI;
 using XiaWorld;
 using System.Linq;
-using GameDataEditor;
 using XLua;
-using Spine.Unity;
 using DG.Tweening;
 using Newtonsoft.Json;
 using XiaWorld.SaveLoad;

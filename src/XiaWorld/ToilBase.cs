@@ -5,7 +5,6 @@ using Algorithm;
 using Newtonsoft.Json;
 using Framework.Event;
 using XiaWorld.SaveLoad;
-using TableConfig;
 
 namespace XiaWorld
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using CampDefine;
-using CustomLitJson;
-using TableDataDefine;
 using XiaWorld.ConfigModel;
 using XiaWorld.Fight;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TableDataDefine;
 using DG.Tweening;
 using XiaWorld.ConfigModel;
 using XiaWorld.Fight;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using xk_System.Xml;
 
 namespace XiaWorld
 {

@@ -1,4 +1,3 @@
-using CXLib;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using GameCore.CSV;
 using Newtonsoft.Json;
 using DORROTIX;
 using System.Collections;
