@@ -8,9 +8,7 @@ using XLua;
 using Debug = UnityEngine.Debug;
 using XiaWorld.Fight;
 using UnityEngine.Events;
-using XiaWorld.TalentEff;
 using static XiaWorld.GameDefine;
-using Log = XiaWorld.WLog;
 
 public class BossViewHelperBase : NpcViewHelperBase
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
-using XiaWorld.GF;
-using XiaWorld.Ps;
 
 namespace XiaWorld {
     public class ActionCondition {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Algorithm;
 using Newtonsoft.Json;
-using Framework.Event;
 using XiaWorld.SaveLoad;
 
 namespace XiaWorld
@@ -25,7 +23,7 @@ namespace XiaWorld
         [JsonProperty]
         public g_emJobToilState State { get; private set; }
         [JsonProperty]
-        public string Flag { get; private set; }
+        public string Flag { get; set; }
         [JsonProperty]
         public float NpcStoryP { get; private set; }
 

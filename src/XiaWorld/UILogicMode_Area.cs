@@ -1,6 +1,5 @@
 using UnityEngine;
 using CampDefine;
-using XiaWorld.ConfigModel;
 using XiaWorld.Fight;
 
 namespace XiaWorld
