@@ -34,6 +34,8 @@ namespace DG.Tweening
             foreach (var t in active.ToArray())
             {
                 if (t.killed) { active.Remove(t); continue; }
+                // A tween whose target object was destroyed ends with it.
+                if (t.target is Object o && o == null) { t.Kill(false); continue; }
                 t.Tick(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
             }
         }
