@@ -4,7 +4,6 @@ using UnityEngine;
 using FairyGUI;
 using XiaWorld.UI.InGame;
 using XiaWorld;
-using XiaWorld.NpcRelation;
 using UnityEngine.Rendering;
 
 public class Wnd_NpcGentrate : Window
