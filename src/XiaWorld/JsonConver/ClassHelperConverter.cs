@@ -39,7 +39,7 @@ namespace XiaWorld.JsonConver
             int hc = objectType.GetHashCode();
             if (!typecheck.TryGetValue(hc, out hash))
             {
-                hash = objectType.IsAssignableToGenericType(typeof(SLClassDataAddion<>));
+                hash = GameUlt.IsAssignableToGenericType(objectType, typeof(SLClassDataAddion<>));
                 typecheck[hc] = hash;
             }
             return hash;
