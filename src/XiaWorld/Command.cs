@@ -436,11 +436,11 @@ namespace XiaWorld
 
         /// <summary>
         /// Ends the order once. With interrupt set (a cancel) the jobs working on it are stopped and
-        /// it counts as not done. With debug set the manager drops it at once.
+        /// it counts as not done. With cleancommand set the manager drops it at once.
         /// </summary>
-        public void FinishCommand(bool interrupt = false, bool debug = false)
+        public void FinishCommand(bool interrupt = false, bool cleancommand = false)
         {
-            if (debug)
+            if (cleancommand)
             {
                 m_bDebugRemove = true;
             }
