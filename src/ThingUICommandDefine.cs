@@ -277,13 +277,13 @@ public class ThingUICommandDefine
                     BuildingHelperZhen zhen = building.Helper as BuildingHelperZhen;
                     // Any state at or past WaitNpc counts as active, so a second click closes the
                     // formation.
-                    return zhen.State >= BuildingHelperZhen.ZhenState.Open;
+                    return zhen.State >= BuildingHelperZhen.ZhenState.WaitNpc;
                 },
                 Act= delegate (Thing t, AreaBase a)
                 {
                     BuildingThing building = t as BuildingThing;
                     BuildingHelperZhen zhen = building.Helper as BuildingHelperZhen;
-                    if(zhen.State >= BuildingHelperZhen.ZhenState.Open)
+                    if(zhen.State >= BuildingHelperZhen.ZhenState.WaitNpc)
                     {
                         zhen.CloseCMD();
                     }
@@ -1930,7 +1930,7 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     Npc npc = t as Npc;
-                    if (!npc.CanDoMagic()||npc.IsVistor || npc.PropertyMgr.Practice.GongStateLevel < g_emGongStageLevel.Dan1)
+                    if (!npc.CanDoMagic()||npc.IsVistor || npc.PropertyMgr.Practice.GongStateLevel < g_emGongStageLevel.GuanFu)
                         return false;
                     return npc.IsPlayerThing && !npc.IsDeath&&npc.IsValid&& npc.Rank == g_emNpcRank.Disciple;
                 },
@@ -2399,7 +2399,7 @@ public class ThingUICommandDefine
                             // A master must be someone other than this NPC, not a god, at GuanFu
                             // or higher, not this NPC's own apprentice, and have fewer than 8
                             // apprentices.
-                            return !onpc.IsGod && onpc.PropertyMgr.Practice.GongStateLevel >= g_emGongStageLevel.Dan1 && onpc.PropertyMgr.Practice.MasterID != npc.ID && (onpc.PropertyMgr.Practice.ApprenticeList == null || onpc.PropertyMgr.Practice.ApprenticeList.Count < 8);
+                            return !onpc.IsGod && onpc.PropertyMgr.Practice.GongStateLevel >= g_emGongStageLevel.GuanFu && onpc.PropertyMgr.Practice.MasterID != npc.ID && (onpc.PropertyMgr.Practice.ApprenticeList == null || onpc.PropertyMgr.Practice.ApprenticeList.Count < 8);
                         },TFMgr.Get("请选择合适的内门弟子"));
                     }
                 },

@@ -90,7 +90,7 @@ public class Wnd_Achievement : Window
                     string text = string.Format("{0}\n{1}", achievementData.Name, achievementData.Desc);
                     // Only events strictly between ClosedDoor and Complex get a progress bar; the
                     // bar is the remaining share, e.g. count 3 of fParam 10 gives fill 0.7.
-                    if (achievementData.Event > g_emAchievementCountKind._CountBegin && achievementData.Event < g_emAchievementCountKind._CountEnd)
+                    if (achievementData.Event > g_emAchievementCountKind.ClosedDoor && achievementData.Event < g_emAchievementCountKind.Complex)
                     {
                         ui_AchievementBnt.m_jindu.fillAmount = 1f - GameWatch.Instance.Achievement.GetCount(achievementData.Event) / achievementData.fParam;
                         text += string.Format(TFMgr.Get("\n进度：{0:F0}/{1:F0}"), GameWatch.Instance.Achievement.GetCount(achievementData.Event), achievementData.fParam);

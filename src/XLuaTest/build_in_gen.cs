@@ -252,6 +252,8 @@ namespace XiaWorld
         /// test stops matching it.
         /// </summary>
         _CountEnd = 2000,
+        ClosedDoor,
+        Complex,
     }
     public enum g_emAudioGroup
     {
@@ -380,6 +382,7 @@ namespace XiaWorld
         Soul = 1003,
         Special = 1004,
         Dfood = 1005,
+        LOST,
     }
     public enum g_emDamageSource
     {
@@ -649,6 +652,7 @@ namespace XiaWorld
         Bad = 4,
         VeryBad = 5,
         Worst = 6,
+        Normal,
     }
     public enum g_emFightDriverEvent
     {
@@ -728,6 +732,7 @@ namespace XiaWorld
         Dan2 = 3,
         God = 4,
         God2 = 5,
+        GuanFu,
     }
     /// <summary>
     /// Null (0) is no direction; the four straight directions come before the diagonals.
@@ -1051,6 +1056,7 @@ namespace XiaWorld
         Coma = 4,
         Dying = 8,
         Demon = 16,
+        Good = 32,
     }
     public enum g_emNpcInteractiveKind
     {
@@ -1083,6 +1089,8 @@ namespace XiaWorld
         Puppet = 3,
         Special = 4,
         Boss = 5,
+        None,
+        YSZR,
     }
     public enum g_emNpcRank
     {
@@ -1254,6 +1262,7 @@ namespace XiaWorld
         Wither = 4,
         HarvestedDie = 5,
         FireDie = 6,
+        Tiny,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |

@@ -85,7 +85,7 @@ namespace XiaWorld
             // Re-sow when the grid is empty, holds another crop or a dead plant, or holds a
             // non-HighPlant past the Tiny stage. The cast result is only read after the null and
             // name checks pass.
-            if (t.CurThing == null || t.CurThing.def.Name != PlantName || !plant.IsAlive || (plant.def.Plant.Kind != g_emPlantKind.HighPlant && plant.PlantState > g_emPlantState.Riped))
+            if (t.CurThing == null || t.CurThing.def.Name != PlantName || !plant.IsAlive || (plant.def.Plant.Kind != g_emPlantKind.HighPlant && plant.PlantState > g_emPlantState.Tiny))
             {
                 TerrainDef td = map.Terrain.GetTerrain(t.Key);
                 ThingDef def_plant = ThingMgr.Instance.GetDef(g_emThingType.Plant, PlantName);

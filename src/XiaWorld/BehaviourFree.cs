@@ -11,10 +11,10 @@ namespace XiaWorld
 			JobBase jobBase = null;
 			// A wise player character in weather other than Clear first picks up an umbrella found
 			// within 50, if it can equip one.
-			if (npc.IsPlayerThing && npc.Race.RaceType == g_emNpcRaceType.Wisdom && npc.world.Weather.CurWeather != g_emWeatherKind.None && npc.Equip.FindTool("Item_Umbrella") == null)
+			if (npc.IsPlayerThing && npc.Race.RaceType == g_emNpcRaceType.Wisdom && npc.world.Weather.CurWeather != g_emWeatherKind.Clear && npc.Equip.FindTool("Item_Umbrella") == null)
 			{
 				ItemThing item = npc.map.Things.FindItem(npc, 50, "Item_Umbrella", 0, false, null, 0, 9999, null, false);
-				if (item != null && npc.CheckEquipCell(item) != g_emEquipType.None)
+				if (item != null && npc.CheckEquipCell(item) != default(g_emEquipType))
 				{
 					Command command = npc.AddCommand("EquipItem", new object[]
 					{

@@ -22,7 +22,7 @@ namespace XiaWorld
 				if (npc.Equip.FindTool("Item_SysPickaxe") == null)
 				{
 					ItemThing item = npc.map.Things.FindItem(npc, 9999, "Item_SysPickaxe", 0, false, null, 0, 9999, null, false);
-					if (item != null && npc.CheckEquipCell(item) != g_emEquipType.None)
+					if (item != null && npc.CheckEquipCell(item) != default(g_emEquipType))
 					{
 						Command cmd = npc.AddCommand("EquipItem", new object[]
 						{

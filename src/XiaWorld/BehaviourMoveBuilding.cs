@@ -68,7 +68,7 @@ namespace XiaWorld
 						if (npc.Equip.FindTool("Item_SysAxe") == null)
 						{
 							ItemThing item2 = npc.map.Things.FindItem(npc, 9999, "Item_SysAxe", 0, false, null, 0, 9999, null, false);
-							if (item2 != null && npc.CheckEquipCell(item2) != g_emEquipType.None)
+							if (item2 != null && npc.CheckEquipCell(item2) != default(g_emEquipType))
 							{
 								Command cmd = npc.AddCommand("EquipItem", new object[]
 								{

@@ -30,7 +30,7 @@ namespace XiaWorld
 					if (npc.Equip.FindTool("Item_SysSickle") == null)
 					{
 						ItemThing sysSickle = npc.map.Things.FindItem(npc, 9999, "Item_SysSickle", 0, false, null, 0, 9999, null, false);
-						if (sysSickle != null && npc.CheckEquipCell(sysSickle) != g_emEquipType.None)
+						if (sysSickle != null && npc.CheckEquipCell(sysSickle) != default(g_emEquipType))
 						{
 							Command cmd = npc.AddCommand("EquipItem", new object[]
 							{

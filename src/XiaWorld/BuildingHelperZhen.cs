@@ -19,7 +19,8 @@ namespace XiaWorld
             Close,  
             WaitClose,
             Open,
-            WaitOpen
+            WaitOpen,
+            WaitNpc
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace XiaWorld
 					}
 					else
 					{
-						bool flag4 = me.Race.RaceType == g_emNpcRaceType.Animal;
+						bool flag4 = me.Race.RaceType == g_emNpcRaceType.None;
 						if (flag4)
 						{
 							result = false;

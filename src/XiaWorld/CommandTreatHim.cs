@@ -36,7 +36,7 @@ namespace XiaWorld
                         continue;
                     if (damage.TreatDuration > 0)
                         continue;
-                    if (damage.def.Lable != g_emDamageLable.None)
+                    if (damage.def.Lable != g_emDamageLable.LOST)
                         continue;
 					if (damage.Part.Integrity <= 0)
 						continue;

@@ -122,7 +122,7 @@ namespace XiaWorld
                 100, null, g_emElementKind.None
                 );
             // Fixed top-grade cloud: grade 12, quality 100, Orb set to 100, and 100 ling.
-            fabao.Fabao.PS[(int)Fight.g_emFaBaoP.MoveSpeed] = 100;
+            fabao.Fabao.PS[(int)g_emBodyKind.Orb] = 100;
             fabao.AddLing(100);
             return fabao;
         }

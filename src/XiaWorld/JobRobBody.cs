@@ -50,7 +50,7 @@ namespace XiaWorld
             // alive.
             MsgMgr.Instance.ChangeMsgOwner(Worker, target);
 
-            if(target.Race.RaceType == g_emNpcRaceType.Monster)
+            if(target.Race.RaceType == g_emNpcRaceType.YSZR)
             {
                 GameWatch.Instance.Achievement.UnLockAchievement(2022);
             }

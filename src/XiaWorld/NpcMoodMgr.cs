@@ -407,7 +407,7 @@ namespace XiaWorld
                 return;
             randomtime += dt;
             // Every 60 seconds of steps a healthy character may gain a random mood.
-            if (randomtime >= 60 && Mgr.me.HealthState == g_emNpcHealthState.Normal)
+            if (randomtime >= 60 && Mgr.me.HealthState == g_emNpcHealthState.Good)
             {
                 randomtime = 0;
                 var def = NpcMgr.Instance.GetRandomMood();

@@ -263,7 +263,7 @@ namespace XiaWorld
 					// unit is used up, whether or not the power-up succeeds.
 					thingweapon.Lock.UnLockAllByOwner (Job.CMD);
                     float env=0;
-                    if (npc.AtRoom != null && npc.AtRoom.FengShui >= g_emFengshuiRank.Good)
+                    if (npc.AtRoom != null && npc.AtRoom.FengShui >= g_emFengshuiRank.Normal)
                     {
                         // Room feng shui at or above Normal adds 1% per enum step past 3, e.g.
                         // step 5 gives 0.02; lower rooms add nothing.
@@ -288,7 +288,7 @@ namespace XiaWorld
 					}
 					thingweapon.Lock.UnLockAllByOwner (Job.CMD);
                     float env = 0;
-                    if (npc.AtRoom != null && npc.AtRoom.FengShui >= g_emFengshuiRank.Good)
+                    if (npc.AtRoom != null && npc.AtRoom.FengShui >= g_emFengshuiRank.Normal)
                     {
                         env = ((int)npc.AtRoom.FengShui - 3) * 0.01f;
                     }

@@ -6,6 +6,7 @@ namespace XiaWorld
         Rain,
         Snow,
         Hail,
-        SandMist
+        SandMist,
+        Clear
     }
 }

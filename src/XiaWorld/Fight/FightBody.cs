@@ -382,7 +382,7 @@ namespace XiaWorld.Fight
                 camp = sd.TargetCamp == g_emFightSkillTargetTeam.Enemy ? g_emFightCamp.Friend : g_emFightCamp.Enemy;
             }
             centerkey = 0;
-            if (sd.Kind == g_emFightSkillKind.Script)
+            if (sd.Kind == g_emFightSkillKind.Buff)
                 return null;
             FightDefine.SelectHelper sh = FightDefine.SelectHelpers[sd.SelectType];
             List<FightBody> list = new List<FightBody>();

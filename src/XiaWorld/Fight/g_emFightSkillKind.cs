@@ -9,6 +9,7 @@ namespace XiaWorld.Fight
         Skill,
         Sheild,
         Script,
+        Buff,
         /// <summary>
         /// Count serves as a size or loop bound; add new kinds before it.
         /// </summary>
