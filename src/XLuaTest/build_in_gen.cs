@@ -1411,6 +1411,9 @@ namespace XiaWorld
         Straight = 3,
         Rect = 4,
         Ellipse = 5,
+        Self,
+        /// <summary>One thing at a time: the same mode as Single, under the name the selection code compares with.</summary>
+        One = Single,
     }
     public enum g_emSelectThingSort
     {
