@@ -174,6 +174,10 @@ namespace XiaWorld.UI.InGame
 			UIObjectFactory.SetPackageItemExtension(UI_NpcGenerateHead.URL, typeof(UI_NpcGenerateHead));
 			UIObjectFactory.SetPackageItemExtension(UI_NpcHealthPanel.URL, typeof(UI_NpcHealthPanel));
 			UIObjectFactory.SetPackageItemExtension(UI_NpcInfo.URL, typeof(UI_NpcInfo));
+			UIObjectFactory.SetPackageItemExtension(UI_NpcInfoLable.URL, typeof(UI_NpcInfoLable));
+			UIObjectFactory.SetPackageItemExtension(UI_NpcInfoListItem.URL, typeof(UI_NpcInfoListItem));
+			UIObjectFactory.SetPackageItemExtension(UI_NpcPracticePanel.URL, typeof(UI_NpcPracticePanel));
+			UIObjectFactory.SetPackageItemExtension(UI_NpcPropertyPanel.URL, typeof(UI_NpcPropertyPanel));
 			UIObjectFactory.SetPackageItemExtension(UI_OnlineContent.URL, typeof(UI_OnlineContent));
 			UIObjectFactory.SetPackageItemExtension(UI_PanelTeach.URL, typeof(UI_PanelTeach));
 			UIObjectFactory.SetPackageItemExtension(UI_Panel_HeadMsg.URL, typeof(UI_Panel_HeadMsg));
@@ -267,6 +271,17 @@ namespace XiaWorld.UI.InGame
 			UIObjectFactory.SetPackageItemExtension(UI_WindowSelectGong2.URL, typeof(UI_WindowSelectGong2));
 			UIObjectFactory.SetPackageItemExtension(UI_WindowSelectNpc.URL, typeof(UI_WindowSelectNpc));
 			UIObjectFactory.SetPackageItemExtension(UI_WindowSelectThing.URL, typeof(UI_WindowSelectThing));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowSetting.URL, typeof(UI_WindowSetting));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowShowPic.URL, typeof(UI_WindowShowPic));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowSkillTree.URL, typeof(UI_WindowSkillTree));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowUpdate.URL, typeof(UI_WindowUpdate));
+			UIObjectFactory.SetPackageItemExtension(UI_WndBnt.URL, typeof(UI_WndBnt));
+			UIObjectFactory.SetPackageItemExtension(UI_WndBnt2.URL, typeof(UI_WndBnt2));
+			UIObjectFactory.SetPackageItemExtension(UI_WndBnt_Menu.URL, typeof(UI_WndBnt_Menu));
+			UIObjectFactory.SetPackageItemExtension(UI_WndBnt_MenuBuild.URL, typeof(UI_WndBnt_MenuBuild));
+			UIObjectFactory.SetPackageItemExtension(UI_WndBnt_NpcGenerate.URL, typeof(UI_WndBnt_NpcGenerate));
+			UIObjectFactory.SetPackageItemExtension(UI_Wnd_InputNpc.URL, typeof(UI_Wnd_InputNpc));
+			UIObjectFactory.SetPackageItemExtension(UI_Wnd_Save.URL, typeof(UI_Wnd_Save));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_UpdateBig.URL, typeof(UI_bnt_UpdateBig));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_UpdateMenu.URL, typeof(UI_bnt_UpdateMenu));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_buildType.URL, typeof(UI_bnt_buildType));
@@ -284,6 +299,7 @@ namespace XiaWorld.UI.InGame
 			UIObjectFactory.SetPackageItemExtension(UI_map.URL, typeof(UI_map));
 			UIObjectFactory.SetPackageItemExtension(UI_mini_npc.URL, typeof(UI_mini_npc));
 			UIObjectFactory.SetPackageItemExtension(UI_modcreat.URL, typeof(UI_modcreat));
+			UIObjectFactory.SetPackageItemExtension(UI_npctitle_lable.URL, typeof(UI_npctitle_lable));
 			UIObjectFactory.SetPackageItemExtension(UI_panel_Gong.URL, typeof(UI_panel_Gong));
 			UIObjectFactory.SetPackageItemExtension(UI_panel_NpcInfo.URL, typeof(UI_panel_NpcInfo));
 			UIObjectFactory.SetPackageItemExtension(UI_panel_Res.URL, typeof(UI_panel_Res));
