@@ -282,6 +282,7 @@ namespace XiaWorld.UI.InGame
 			UIObjectFactory.SetPackageItemExtension(UI_WndBnt_NpcGenerate.URL, typeof(UI_WndBnt_NpcGenerate));
 			UIObjectFactory.SetPackageItemExtension(UI_Wnd_InputNpc.URL, typeof(UI_Wnd_InputNpc));
 			UIObjectFactory.SetPackageItemExtension(UI_Wnd_Save.URL, typeof(UI_Wnd_Save));
+			UIObjectFactory.SetPackageItemExtension(UI_WorldLayer.URL, typeof(UI_WorldLayer));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_UpdateBig.URL, typeof(UI_bnt_UpdateBig));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_UpdateMenu.URL, typeof(UI_bnt_UpdateMenu));
 			UIObjectFactory.SetPackageItemExtension(UI_bnt_buildType.URL, typeof(UI_bnt_buildType));
