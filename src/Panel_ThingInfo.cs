@@ -290,7 +290,7 @@ public class Panel_ThingInfo : Panel_Base
             var p = int.Parse(btn.text);
             thing.SetPriority(p);
             // Items run FixItem after a priority change.
-            if (thing.ThingType == g_emThingType.Item) ((thing as ItemThing).FixItem());
+            if (thing.ThingType == g_emThingType.Item) (thing as ItemThing).FixItem();
         });
 
         Panel.m_n28.onClick.Add(() => { Wnd_NpcInfo.Instance.ShowOrUpdate(thing as Npc, 1); });
