@@ -274,6 +274,8 @@ namespace XiaWorld.UI.InGame
 			UIObjectFactory.SetPackageItemExtension(UI_WindowSetting.URL, typeof(UI_WindowSetting));
 			UIObjectFactory.SetPackageItemExtension(UI_WindowShowPic.URL, typeof(UI_WindowShowPic));
 			UIObjectFactory.SetPackageItemExtension(UI_WindowSkillTree.URL, typeof(UI_WindowSkillTree));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowStorageArea.URL, typeof(UI_WindowStorageArea));
+			UIObjectFactory.SetPackageItemExtension(UI_WindowStorySelect.URL, typeof(UI_WindowStorySelect));
 			UIObjectFactory.SetPackageItemExtension(UI_WindowUpdate.URL, typeof(UI_WindowUpdate));
 			UIObjectFactory.SetPackageItemExtension(UI_WndBnt.URL, typeof(UI_WndBnt));
 			UIObjectFactory.SetPackageItemExtension(UI_WndBnt2.URL, typeof(UI_WndBnt2));
