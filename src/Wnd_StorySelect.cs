@@ -36,6 +36,13 @@ public class Wnd_StorySelect : Window
         return wnd;
     }
 
+    /// <summary>Points the camera at the grid key the story happens at.</summary>
+    public void SetTarget(int key)
+    {
+        if (MapCamera.Instance != null)
+            MapCamera.Instance.LookKey(key);
+    }
+
     protected override void OnInit()
     {
         UIInfo = UI_WindowStorySelect.CreateInstance();

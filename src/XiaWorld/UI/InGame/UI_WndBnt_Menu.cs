@@ -4,10 +4,12 @@ using FairyGUI.Utils;
 namespace XiaWorld.UI.InGame
 {
 	/// <summary>
-	/// Binds WndBnt_Menu, a button of the main menu bar; its tooltip is chosen by the title text.
+	/// Binds WndBnt_Menu, a button of the main menu bar; its tooltip is chosen by the title text,
+	/// and MsgIcon 1 marks a message waiting behind it.
 	/// </summary>
 	public class UI_WndBnt_Menu : GButton
 	{
+		public Controller m_MsgIcon;
 		public GTextField m_title;
 		public const string URL = "ui://0xrxw6g7ouvlz7";
 
@@ -20,6 +22,7 @@ namespace XiaWorld.UI.InGame
 		{
 			base.ConstructFromXML(xml);
 
+			m_MsgIcon = GetControllerAt(0);
 			m_title = (GTextField)GetChildAt(0);
 		}
 	}

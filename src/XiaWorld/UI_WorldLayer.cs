@@ -2,12 +2,13 @@ using FairyGUI;
 using FairyGUI.Utils;
 using UnityEngine;
 
-namespace XiaWorld.UI.InGame
+namespace XiaWorld
 {
 	/// <summary>
 	/// Binds WorldLayer, the touch layer that lies over the map under every window. It knows the
 	/// world point and the grid under the mouse, and hands clicks and drags on the map to
-	/// UILogicMgr, recording each for replays.
+	/// UILogicMgr, recording each for replays. The world's code reads it from the XiaWorld
+	/// namespace, so it is made by its URL rather than by package and name.
 	/// </summary>
 	public class UI_WorldLayer : GComponent
 	{
@@ -20,7 +21,7 @@ namespace XiaWorld.UI.InGame
 
 		public static UI_WorldLayer CreateInstance()
 		{
-			return (UI_WorldLayer)UIPackage.CreateObject("InGame", "WorldLayer");
+			return (UI_WorldLayer)UIPackage.CreateObjectFromURL(URL);
 		}
 
 		public override void ConstructFromXML(XML xml)
