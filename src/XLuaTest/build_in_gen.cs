@@ -1106,6 +1106,7 @@ namespace XiaWorld
         Normal = 2,
         Rich = 3,
         Richest = 4,
+        SmallPoor = Poor,
     }
     public enum g_emNpcSex
     {
