@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 using XiaWorld.SaveLoad;
-using TableConfig;
 
 namespace XiaWorld
 {
