@@ -262,6 +262,17 @@ namespace XiaWorld
         {
         }
 
+        /// <summary>
+        /// IsValid read as a value.
+        /// </summary>
+        public bool m_bValid
+        {
+            get
+            {
+                return IsValid();
+            }
+        }
+
         public bool IsValid()
         {
             if (m_bFinished || m_bDebugRemove)

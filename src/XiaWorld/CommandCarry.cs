@@ -3,14 +3,40 @@ using Newtonsoft.Json;
 namespace XiaWorld
 {
     /// <summary>
-    /// Carry an item stack (or part of it) to storage. The count to carry grows with AddCount when
-    /// more of the item lands on the same stack.
+    /// Carry an item stack (or part of it) away. The count to carry grows with AddCount when more
+    /// of the item lands on the same stack. Params: the count (0: the whole free stack), then
+    /// either the thing it is to be brought to (a shelf, a formation: PutCarry, ZhenCarry) or
+    /// true when the stack may just be carried out of the way instead of to storage.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class CommandCarry : CommandMulCount
     {
+        /// <summary>
+        /// The thing the item is to be brought to, 0 for storage.
+        /// </summary>
+        [JsonProperty]
+        public int TargetID;
+        [JsonProperty]
+        public bool MaybeCarryOut;
+
         public CommandCarry()
         {
+        }
+
+        protected override void OnInit(params object[] objs)
+        {
+            base.OnInit(objs);
+            if (objs.Length > 1)
+            {
+                if (objs[1] is Thing)
+                {
+                    TargetID = (objs[1] as Thing).ID;
+                }
+                else if (objs[1] is bool)
+                {
+                    MaybeCarryOut = (bool)objs[1];
+                }
+            }
         }
 
         protected override bool CouldBeFind(Npc npc)
@@ -18,6 +44,14 @@ namespace XiaWorld
             if (!base.CouldBeFind(npc) || !OwnerThing.AtG || FreeCount <= 0)
             {
                 return false;
+            }
+            if (TargetID > 0)
+            {
+                Thing target = ThingMgr.Instance.FindThingByID(TargetID);
+                if (target == null || !target.IsValid || CheckTouchPath(npc, target, g_emPathEndMode.Touch) <= 0)
+                {
+                    return false;
+                }
             }
             return CheckTouchPath(npc, OwnerThing, g_emPathEndMode.Touch) > 0;
         }

@@ -61,7 +61,7 @@ namespace XiaWorld
             {
                 // Interrupted forging still consumes one unit of the material.
                 var item = ThingMgr.Instance.FindThingByID(itemID) as ItemThing;
-                item.SubCount();
+                item.SubCount(1);
 
                 if (!MessageMgr.UseOldMessage)
                 {
@@ -186,7 +186,7 @@ namespace XiaWorld
             }
             GameWatch.Instance.Achievement.AddCount(g_emAchievementCountKind.Refining_Count, 1);
             // One unit of material is used on both success and failure.
-            item.SubCount();
+            item.SubCount(1);
         }
     }
 }
