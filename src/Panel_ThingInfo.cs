@@ -290,7 +290,7 @@ public class Panel_ThingInfo : Panel_Base
             var p = int.Parse(btn.text);
             thing.SetPriority(p);
             // Items run FixItem after a priority change.
-            if (thing.ThingType == g_emThingType.Item) ((thing as ItemThing).FixItem());
+            if (thing.ThingType == g_emThingType.Item) (thing as ItemThing).FixItem();
         });
 
         Panel.m_n28.onClick.Add(() => { Wnd_NpcInfo.Instance.ShowOrUpdate(thing as Npc, 1); });
@@ -1048,7 +1048,7 @@ public class Panel_ThingInfo : Panel_Base
                     bnt.selected = actupdate;
                     bnt.m_shift.visible = cmdbnt.Shift && shifting;
                     var desc = cmdbnt.Desc;
-                    if (cmdbnt.WorkKind != XiaWorld.g_emWorkKind.None)
+                    if (cmdbnt.WorkKind != XiaWorld.g_emBehaviourWorkKind.None)
                         desc += string.Format(TFMgr.Get("\n[color=#0000FF]所属工作:{0}[/color]"), XiaWorld.GameDefine.GetWorkName(cmdbnt.WorkKind, false));
                     if (cmdbnt.Shift)
                         desc += TFMgr.Get("\n-\n[color=#009900][按住Shift可指定多个目标][/color]");

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MOBA;
 using XiaWorld.SaveLoad;
-using TaoTie;
 using UnityEngine;
 using XiaWorld;
 
