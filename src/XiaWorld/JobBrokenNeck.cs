@@ -24,11 +24,6 @@ namespace XiaWorld
             God = objs.Length > 0 && objs[0] is bool && (bool)objs[0];
         }
 
-        protected override bool OnCheckFaildCondition()
-        {
-            return Worker.PropertyMgr.Practice.CurNeck != null;
-        }
-
         protected override List<ToilBase> GetToilList()
         {
             CommandBrokenNeck cmd = CMD as CommandBrokenNeck;

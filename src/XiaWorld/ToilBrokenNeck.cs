@@ -6,8 +6,9 @@ using XiaWorld.SaveLoad;
 namespace XiaWorld
 {
     /// <summary>
-    /// Breaking through the bottleneck the npc has touched. The neck's costs are paid on entry and
-    /// the npc is marked as breaking (no needs, no other orders) until the step ends:
+    /// Breaking through the bottleneck the npc has touched. The neck's costs are paid on entry (a
+    /// neck whose time has run out comes even unpaid) and the npc is marked as breaking (no needs,
+    /// no other orders) until the step ends:
     /// - a chance neck takes the neck's CostTime, then the break is rolled;
     /// - a gold neck gathers the golden core (gold) over CostTime at the npc's core speed on its
     ///   cell, then the break is rolled and a successful one makes the core of that value;
@@ -84,13 +85,24 @@ namespace XiaWorld
         protected override void OnEnterToil(KStateQUnit unit)
         {
             GongStageNeck neck = Practice.CurNeck;
-            if (neck == null || !Practice.TouchNeck || !Practice.CheckNeckCondition())
+            if (neck == null || !Practice.TouchNeck)
             {
                 unit.IsFinished = true;
                 m_bDid = false;
                 return;
             }
-            Practice.BrokenNeckCost();
+            // A neck whose time has run out comes whether its costs can be paid or not.
+            bool paid = Practice.CheckNeckCondition();
+            if (!paid && Practice.GetNeckCountdown() != 0f)
+            {
+                unit.IsFinished = true;
+                m_bDid = false;
+                return;
+            }
+            if (paid)
+            {
+                Practice.BrokenNeckCost();
+            }
             Began = true;
             npc.AddSpecialFlag(g_emNpcSpecailFlag.BrokenNeck);
             npc.IsBrokenNeck = true;
