@@ -71,8 +71,18 @@ namespace XiaWorld
             return list;
         }
 
+        /// <summary>
+        /// The npc counts as breaking through from the start: its neck's timer raises no second
+        /// order meanwhile, and others leave it alone.
+        /// </summary>
+        protected override void OnEnterJob(KStateQUnit unit)
+        {
+            Worker.SetSpecialFlag(g_emNpcSpecailFlag.BrokenNeck, 1);
+        }
+
         protected override void OnLeaveJob(KStateQUnit unit)
         {
+            Worker.RemoveSpecialFlag(g_emNpcSpecailFlag.BrokenNeck);
             if (CMD != null)
             {
                 CMD.FinishCommand(!Did);

@@ -7,8 +7,8 @@ namespace XiaWorld
 {
     /// <summary>
     /// Breaking through the bottleneck the npc has touched. The neck's costs are paid on entry (a
-    /// neck whose time has run out comes even unpaid) and the npc is marked as breaking (no needs,
-    /// no other orders) until the step ends:
+    /// neck whose time has run out comes even unpaid) and the npc is breaking (no needs, no other
+    /// orders) until the step ends:
     /// - a chance neck takes the neck's CostTime, then the break is rolled;
     /// - a gold neck gathers the golden core (gold) over CostTime at the npc's core speed on its
     ///   cell, then the break is rolled and a successful one makes the core of that value;
@@ -104,7 +104,6 @@ namespace XiaWorld
                 Practice.BrokenNeckCost();
             }
             Began = true;
-            npc.AddSpecialFlag(g_emNpcSpecailFlag.BrokenNeck);
             npc.IsBrokenNeck = true;
             Job.CantInterruptJob = true;
             CostTime = Mathf.Max(1f, neck.CostTime);
@@ -236,7 +235,6 @@ namespace XiaWorld
                 return;
             }
             Began = false;
-            npc.RemoveSpecialFlag(g_emNpcSpecailFlag.BrokenNeck);
             npc.IsBrokenNeck = false;
             Job.CantInterruptJob = false;
             if (!m_bDid && !npc.IsDeath && Practice.TouchNeck)
