@@ -87,10 +87,6 @@ namespace XiaWorld
                 return;
             }
             Duration = Def.Duration > 0f ? Def.Duration : DefaultDuration;
-            if (npc.InBuilding != null)
-            {
-                npc.view.Face2Pos(npc.InBuilding.ViewPos, false);
-            }
         }
 
         protected override void OnStepToil(float dt, KStateQUnit unit)
