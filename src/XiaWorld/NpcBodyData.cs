@@ -237,7 +237,7 @@ namespace XiaWorld
         /// Puts the damage on the part at Progress p (a damage of that name already there goes up by
         /// p). makemood gives the character a bad mood for it, outside fights.
         /// </summary>
-        public NpcDamage AddDamage(NpcBodyPart part, string name, float p, bool makemood, bool fight, float treat, float treatDuration)
+        public NpcDamage AddDamage(NpcBodyPart part, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f)
         {
             if (Dead || part == null || part.Removed)
             {
@@ -306,6 +306,11 @@ namespace XiaWorld
             }
             damage.Progress = Mathf.Clamp01(p);
             CheckDeath(damage.From);
+        }
+
+        public void RemoveDamage(int id)
+        {
+            RemoveDamage(GetDamage(id));
         }
 
         public void RemoveDamage(NpcDamage damage)
