@@ -298,6 +298,10 @@ namespace XiaWorld
             GetingData data = new GetingData { name = name, count = count, type = type, locktool = new LockTool(count) };
             data.locktool.Lock(OwnerID, count);
             m_lisGetingList.Add(data);
+            if (World.Instance != null && World.Instance.Warehouse != null)
+            {
+                World.Instance.Warehouse.AddBag(this);
+            }
             Command cmd = Owner != null ? Owner.AddCommand("BagBegItem", name, count, type) : null;
             data.cmdid = cmd != null ? cmd.ID : 0;
             if (have > 0)
@@ -394,6 +398,10 @@ namespace XiaWorld
         public void AfterLoad(Thing owner)
         {
             Owner = owner;
+            if (m_lisGetingList.Count > 0 && World.Instance != null && World.Instance.Warehouse != null)
+            {
+                World.Instance.Warehouse.AddBag(this);
+            }
             m_nOwnerID = owner.ID;
             m_lisItems.Clear();
             foreach (int id in m_lisItemIDs)
