@@ -1048,7 +1048,7 @@ public class Panel_ThingInfo : Panel_Base
                     bnt.selected = actupdate;
                     bnt.m_shift.visible = cmdbnt.Shift && shifting;
                     var desc = cmdbnt.Desc;
-                    if (cmdbnt.WorkKind != XiaWorld.g_emWorkKind.None)
+                    if (cmdbnt.WorkKind != XiaWorld.g_emBehaviourWorkKind.None)
                         desc += string.Format(TFMgr.Get("\n[color=#0000FF]所属工作:{0}[/color]"), XiaWorld.GameDefine.GetWorkName(cmdbnt.WorkKind, false));
                     if (cmdbnt.Shift)
                         desc += TFMgr.Get("\n-\n[color=#009900][按住Shift可指定多个目标][/color]");

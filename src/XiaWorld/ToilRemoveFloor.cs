@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using XiaWorld.UI;
-using XiaWorld.UI.Gui;
 using UnityEngine;
 using XiaWorld.SaveLoad;
 

@@ -1,5 +1,4 @@
 using XiaWorld.UI;
-using XiaWorld.UI.Gui;
 using UnityEngine;
 
 namespace XiaWorld

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using XiaWorld.UI;
-using XiaWorld.UI.Gui;
 using XiaWorld.Fight;
 using XiaWorld.SaveLoad;
 using XiaWorld.ThingStep;

@@ -1,6 +1,5 @@
 using System;
 using XiaWorld.UI;
-using XiaWorld.UI.Gui;
 using XiaWorld.SaveLoad;
 using UnityEngine;
 using Newtonsoft.Json;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using CampDefine;
-using CustomLitJson;
-using TableDataDefine;
 using XiaWorld.Fight;
 
 namespace XiaWorld
