@@ -96,7 +96,7 @@ namespace XiaWorld
         /// A fight driver event goes out as g_emEvent.FightDriverEvent with its arguments in this
         /// order: the kind, two numbers, two strings, an npc and a map key.
         /// </summary>
-        public void FightDriverEventTrigger(g_emFightDriverEvent ev, Thing t, float arg1, float arg2, string str1, string str2, Npc npc, int key = 0)
+        public void FightDriverEventTrigger(g_emFightDriverEvent ev, Thing t, float arg1, float arg2, string str1, string str2 = null, Npc npc = null, int key = 0)
         {
             EventTrigger(g_emEvent.FightDriverEvent, t, ev, arg1, arg2, str1, str2, npc, key);
         }

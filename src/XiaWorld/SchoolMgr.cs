@@ -198,7 +198,7 @@ namespace XiaWorld
             return v;
         }
 
-        public void AddSchoolData(g_emSchoolData kind, int v)
+        public void AddSchoolData(g_emSchoolData kind, int v = 1)
         {
             SchoolDatas[(int)kind] = GetSchoolData(kind) + v;
         }
