@@ -30,7 +30,7 @@ namespace XiaWorld.EventDriver
                 // of 0 gives an empty list.
                 if (mi == 1)
                 {
-                    thing = Dream.ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
+                    thing = ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
                         World.RandomRange(0, 1f));
                 }
                 else
@@ -38,7 +38,7 @@ namespace XiaWorld.EventDriver
                     lstItems = new List<Thing>();
                     for (int i = 0; i < mi; i++)
                     {
-                        lstItems.Add(Dream.ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
+                        lstItems.Add(ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
                             World.RandomRange(0, 1f)));
                     }
                 }
@@ -58,7 +58,7 @@ namespace XiaWorld.EventDriver
                 // MaxStack of 10 gives stacks of 10, 10 and 5.
                 if (count <= def.MaxStack)
                 {
-                    thing = Dream.ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, count);
+                    thing = ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, count);
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace XiaWorld.EventDriver
                     while (count > 0)
                     {
                         int i = Mathf.Min(def.MaxStack, count);
-                        lstItems.Add(Dream.ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, i));
+                        lstItems.Add(ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, i));
                         count -= i;
                     }
                 }
