@@ -765,9 +765,9 @@ public class Wnd_GameMain : Window
         int[] counts = MsgMgr.Instance.CheckNpcMsgCount(npc);
         if (counts != null)
         {
-            if (counts[(int)MsgDef.Kinds.Bad] > 0) ret++;
+            if (counts[(int)MsgMgr.MsgDef.Kinds.Bad] > 0) ret++;
             // The result works as flags: 1 means a bad message, 2 a good message, and 3 both.
-            if (counts[(int)MsgDef.Kinds.Good] > 0) ret += 2;
+            if (counts[(int)MsgMgr.MsgDef.Kinds.Good] > 0) ret += 2;
         }
         return ret;
     }
