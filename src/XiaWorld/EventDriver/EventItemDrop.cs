@@ -53,7 +53,7 @@ namespace XiaWorld.EventDriver
                 // The +1 makes fParam2 inclusive: fParam1=3 and fParam2=5 gives 3, 4 or 5.
                 int imax = (int)Mathf.Max(1f, data.fParam2) + 1;//包含
                 int count = World.RandomRange(imin, imax);
-                ThingDef def = Dream.ThingMgr.Instance.GetDef(g_emThingType.Item, id);
+                ThingDef def = ThingMgr.Instance.GetDef(g_emThingType.Item, id);
                 // Quantities over MaxStack are split into full stacks plus a remainder: 25 with a
                 // MaxStack of 10 gives stacks of 10, 10 and 5.
                 if (count <= def.MaxStack)
@@ -91,7 +91,7 @@ namespace XiaWorld.EventDriver
                 }
             }
 
-            if (Dream.MessageMgr.UseOldMessage)
+            if (MessageMgr.UseOldMessage)
             {
                 global::MsgMgr.Instance.AddMsg(g_emMsgType.EScriptPopUpItem, thing,default(global::Thing), 0,true);
             }
@@ -100,11 +100,11 @@ namespace XiaWorld.EventDriver
                 if (lstItems != null)
                 {
                     // The message gets its own copy of the list.
-                    Dream.MessageMgr.Instance.AddMessage(13, new List<Thing>(lstItems));
+                    MessageMgr.Instance.AddMessage(13, new List<Thing>(lstItems));
                 }
                 else
                 {
-                    Dream.MessageMgr.Instance.AddMessage(13, new List<Thing>(){thing});
+                    MessageMgr.Instance.AddMessage(13, new List<Thing>(){thing});
                 }
             }
 
