@@ -154,7 +154,8 @@ public class MapRender : MonoBehaviour
     void Awake()
     {
         s_instance = this;
-        Fog = gameObject.AddComponent<FogOfWar>();
+        // The fog of war lives on the map's camera.
+        Fog = MapCamera.Instance.gameObject.GetComponent<FogOfWar>();
         WeatherMaker = gameObject.AddComponent<WeatherMakerScript>();
         LineView = gameObject.AddComponent<LineView>();
         MiniMap = gameObject.AddComponent<MiniMapRender>();
