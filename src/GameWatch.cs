@@ -1208,6 +1208,7 @@ public class GameWatch : MonoBehaviour
     {
         None,
         ST,
-        WG
+        WG,
+        Normal
     }
 }

@@ -120,7 +120,7 @@ public class Panel_NpcMood : Panel_Base
 			{
 				// Duration is scaled by 600 before the elapsed KeepTime is taken off, giving the
 				// remaining time.
-				string str = $"{string.Format(TFMgr.Get("\n剩余: {0}"), GameDefine.Time2String(def.Duration * 600f - npcMood.KeepTime, show_seconds: false))}";
+				string str = $"{string.Format(TFMgr.Get("\n剩余: {0}"), GameDefine.Time2String(def.Duration * 600f - npcMood.KeepTime, justday: true))}";
 				fixedStory += str;
 				text = $"{text}{fixedStory}\n\n";
 			}

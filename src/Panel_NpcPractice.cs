@@ -146,7 +146,7 @@ public class Panel_NpcPractice : Panel_Base
 						}
 						if (gongStageNeck.NeckCountdown > 0f && !npc.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_PRACTICEDIE))
 						{
-							child.text = GameDefine.Time2String(practice.GetNeckCountdown(), show_seconds: false);
+							child.text = GameDefine.Time2String(practice.GetNeckCountdown(), justday: true);
 							// Keeps the label that OnUpdate refreshes each frame; it is reset to
 							// null at the start of every rebuild.
 							ColdDown = child;
@@ -154,7 +154,7 @@ public class Panel_NpcPractice : Panel_Base
 					}
 					else
 					{
-						((GObject)((GObject)gButton).asButton).GetTransitionAt(0).Stop();
+						((GComponent)((GObject)gButton).asButton).GetTransitionAt(0).Stop();
 					}
 				}
 			}
@@ -419,7 +419,7 @@ public class Panel_NpcPractice : Panel_Base
 			if (ColdDown != null)
 			{
 				// Ticks the bottleneck countdown every frame without a full rebuild.
-				ColdDown.text = GameDefine.Time2String(practice.GetNeckCountdown(), show_seconds: false);
+				ColdDown.text = GameDefine.Time2String(practice.GetNeckCountdown(), justday: true);
 			}
 			Panel.m_tianqian.text = $"     {npc.PropertyMgr.Practice.GetPenalty():F0}";
 			UpdataSpeed();

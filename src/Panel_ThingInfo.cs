@@ -2171,7 +2171,7 @@ public class Panel_ThingInfo : Panel_Base
     void UpdateBuff()
     {
         var npc   = (Npc) thing;
-        var buffs = npc._PropertyMgr.m_lisModifiers;
+        var buffs = npc.PropertyMgr.m_lisModifiers;
 
         var idx = -1;
 
@@ -2229,21 +2229,21 @@ public class Panel_ThingInfo : Panel_Base
                 var di = 0.9f * ch.Length + dd.x;
                 var s = Mathf.Lerp(min, max, (ch[0] * ch[1]) % 200 / 200f);
                 var v = Mathf.Lerp(min, max, (ch[0] * ch[2]) % 200 / 200f);
-                bar.m_bg.image.color =
+                bar.m_n60.image.color =
                     Color.HSVToRGB((float) ((hue + 3.1415927f / GameDefine.PI2 * di) % 1f), s, v);
                 bar.title = ch.Substring(0, 1);
                 
             }
             else
             {
-                bar.m_bg.image.color = Color.white;
+                bar.m_n60.image.color = Color.white;
                 // Armor and weapon icons take the NPC's own tint; every other custom icon resets
                 // to white, because the background image is pooled and could keep an earlier
                 // color.
                 if (bar.icon == ModifierDefine.ARMIR_ICON)
-                    bar.m_bg.image.color = npc.ArmorIconColor;
+                    bar.m_n60.image.color = npc.ArmorIconColor;
                 else if (bar.icon == ModifierDefine.WEAPON_ICON)
-                    bar.m_bg.image.color = npc.WeaponIconColor;
+                    bar.m_n60.image.color = npc.WeaponIconColor;
             }
 
             if (buff.Stack > 1)

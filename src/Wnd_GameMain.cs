@@ -125,12 +125,12 @@ public class Wnd_GameMain : Window
         BMRoots = null;
         MainMenu.AddItem(TFMgr.Get("拍照模式"), () => { Wnd_Camera.Instance.Show(); });
         MainMenu.AddItem(TFMgr.Get("问题上报"), () => { Wnd_Bug.Instance.Show(); });
-        if (World.Instance.GameMode == g_emGameMode.Story || World.Instance.GameMode == g_emGameMode.Build)
+        if (World.Instance.GameMode == g_emGameMode.Normal || World.Instance.GameMode == g_emGameMode.Build)
         {
             MainMenu.AddItem(TFMgr.Get("存档"), () => { Wnd_Save.Instance.ShowOrUpdate(); });
         }
         MainMenu.AddItem(TFMgr.Get("自定义快捷键"), () => { Wnd_InputPanel.Instance.Show(); });
-        if (World.Instance.GameMode == g_emGameMode.Story && (GameEventMgr.Instance.GetDifPack() != null))
+        if (World.Instance.GameMode == g_emGameMode.Normal && (GameEventMgr.Instance.GetDifPack() != null))
         {
             MainMenu.AddItem(TFMgr.Get("难度调整"), () => {
                 Wnd_GameDIY f = Wnd_GameDIY.ShowWnd(pack => {
@@ -380,9 +380,9 @@ public class Wnd_GameMain : Window
     }
     List<BuildModeBnt> BMBnts = new List<BuildModeBnt>()
     {
-        new BuildModeBnt(){name=TFMgr.Get("时间变化"),desc=TFMgr.Get("调整当前时间"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeTime");}},
-        new BuildModeBnt(){name=TFMgr.Get("季节变化"),desc=TFMgr.Get("更换当前季节"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeSeason");}},
-        new BuildModeBnt(){name=TFMgr.Get("天气变化"),desc=TFMgr.Get("更换天气"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeWeather");}},
+        new BuildModeBnt(){name=TFMgr.Get("时间变化"),desc=TFMgr.Get("调整当前时间"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeTime", null);}},
+        new BuildModeBnt(){name=TFMgr.Get("季节变化"),desc=TFMgr.Get("更换当前季节"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeSeason", null);}},
+        new BuildModeBnt(){name=TFMgr.Get("天气变化"),desc=TFMgr.Get("更换天气"),act=()=>{MapStoryMgr.Instance.TriggerStorySelection("BuildMode_ChangeWeather", null);}},
         new BuildModeBnt(){name=TFMgr.Get("生成物品"),desc=TFMgr.Get("生成随机原材料的物品。"),act=UpdateItemMenu},
         new BuildModeBnt(){name=TFMgr.Get("拍照模式"),desc=TFMgr.Get("拍照模式。"),act=()=>{Wnd_Camera.Instance.Show();}},
     };
@@ -765,9 +765,9 @@ public class Wnd_GameMain : Window
         int[] counts = MsgMgr.Instance.CheckNpcMsgCount(npc);
         if (counts != null)
         {
-            if (counts[(int)MsgDef.Kinds.Bad] > 0) ret++;
+            if (counts[(int)MsgMgr.MsgDef.Kinds.Bad] > 0) ret++;
             // The result works as flags: 1 means a bad message, 2 a good message, and 3 both.
-            if (counts[(int)MsgDef.Kinds.Good] > 0) ret += 2;
+            if (counts[(int)MsgMgr.MsgDef.Kinds.Good] > 0) ret += 2;
         }
         return ret;
     }
@@ -1786,7 +1786,7 @@ public class Wnd_GameMain : Window
         if (UIInfo.m_guanxing.visible)
         {
             UIInfo.m_guanxing.m_Fs.selectedIndex = (int)SchoolMgr.Instance.FengShui;
-            UIInfo.m_guanxing.tooltips = string.Format(TFMgr.Get("门派风水：{0}"), GameDefine.SchoolFengshuiTxts[SchoolMgr.Instance.FengShui]);
+            UIInfo.m_guanxing.tooltips = string.Format(TFMgr.Get("门派风水：{0}"), GameDefine.SchoolFengshuiTxts[(g_emFengshuiRank)SchoolMgr.Instance.FengShui]);
         }
 
         // The NPC list and clock refresh at most every 0.05 real seconds, and only when the world
@@ -1867,7 +1867,7 @@ public class Wnd_GameMain : Window
             if (GameWatch.Instance.Mode == g_emGameMode.Build)
             {
                 UIInfo.m_ElementShow.m_n101.visible = true;
-                UIInfo.m_ElementShow.m_n101.text = string.Format(TFMgr.Get("灵气:{0}"), GameUlt.GetPlusFlagString(map.GetLing(k)));
+                UIInfo.m_ElementShow.m_n101.text = string.Format(TFMgr.Get("灵气:{0}"), GameUlt.GetPlusFlagString(map.GetLing(k), 50f, 5f));
             }
         }
     }
@@ -1943,9 +1943,9 @@ public class Wnd_GameMain : Window
             MsgPool.Remove(k);
         }
         UI_MessageItem add = UIInfo.m_msg.AddItemFromPool() as UI_MessageItem;
-        string msg = data.GetDesc(sekey: true);
+        string msg = data.GetDesc(descMax: true);
 
-        add.tooltips = data.GetDesc(sekey: true);
+        add.tooltips = data.GetDesc(descMax: true);
         add.data = data;
         add.m_n6.text = msg;
         add.data2 = 30f;

@@ -686,7 +686,7 @@ public class Wnd_MainMenu : Window
                 ItemThing fab = t as ItemThing;
                 // Treasure score: god count dominates, then rate, then attack power. For example 2
                 // gods, rate 5 and attack 30000 give 200000 + 500 + 3 = 200503.
-                var fv = fab.Fabao.GodCount * 100000f + fab.tempdata.Rate * 100f + fab.Fabao.GetProperty(Fight.g_emFaBaoP.AttackPower) / 10000f;
+                var fv = fab.Fabao.GodCount * 100000f + fab.tempdata.Rate * 100f + fab.Fabao.GetProperty(XiaWorld.Fight.g_emFaBaoP.AttackPower) / 10000f;
                 if(fv > FBvalue)
                 {
                     FBvalue = fv;

@@ -398,7 +398,7 @@ public class Wnd_NpcGentrate : Window
         Hide();
     }
 
-    public void __clickOK( EventContext context)
+    public void __clickOK( EventContext context = null)
     {
         // Debug shortcut that skips both confirmation dialogs.
         if (WorldDebugValue.QuickEnter)

@@ -2535,5 +2535,15 @@ namespace XiaWorld {
             return type == g_emEquipType.AtkFabao || ((int)type > 80 && (int)type < 86);
         }
         #endregion
+
+        /// <summary>Two pi, a full turn in radians.</summary>
+        public const float PI2 = 6.2831855f;
+
+        /// <summary>
+        /// Shades for buff icons that have no art of their own (Panel_ThingInfo.UpdateBuff): entry 9
+        /// is the base hue, entries 11 and 13 the lowest and highest saturation and value; the
+        /// other entries are not read.
+        /// </summary>
+        public static readonly float[] sRandomColor = { 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0.55f, 0f, 0.45f, 0f, 0.85f };
     }
 }

@@ -4510,5 +4510,22 @@ namespace XiaWorld
             }
             return false;
         }
+
+        /// <summary>
+        /// Tint of the buff icon that stands for the worn clothes (Panel_ThingInfo): the clothes'
+        /// colour as the model wears it; white without clothes or when they keep their own art.
+        /// </summary>
+        public Color ArmorIconColor
+        {
+            get { return Equip?.GetEquip(g_emEquipType.Clothes)?.GetEquptColor() ?? Color.white; }
+        }
+
+        /// <summary>
+        /// Tint of the buff icon that stands for the held weapon, as ArmorIconColor for clothes.
+        /// </summary>
+        public Color WeaponIconColor
+        {
+            get { return Equip?.GetEquip(g_emEquipType.Weapon)?.GetEquptColor() ?? Color.white; }
+        }
     }
 }

@@ -68,7 +68,8 @@ namespace FairyGUI
                 _callbacks.Add(callback);
         }
 
-        public void Add(EventCallback0 callback)
+        /// <summary>Adds a callback without context (EventListenerExtensions.Add calls it).</summary>
+        internal void AddCallback0(EventCallback0 callback)
         {
             if (callback != null && !_callbacks.Contains(callback))
                 _callbacks.Add(callback);
@@ -86,7 +87,7 @@ namespace FairyGUI
         public void Set(EventCallback0 callback)
         {
             _callbacks.Clear();
-            Add(callback);
+            AddCallback0(callback);
         }
 
         public void Clear() { _callbacks.Clear(); }
@@ -161,5 +162,15 @@ namespace FairyGUI
                 return false;
             return listener.Call(data);
         }
+    }
+
+    /// <summary>
+    /// Add of a callback without context. An anonymous `delegate { ... }` fits both callback forms;
+    /// as an extension this form is only taken when the one with context does not fit, so such a
+    /// delegate is added with context instead of being ambiguous.
+    /// </summary>
+    public static class EventListenerExtensions
+    {
+        public static void Add(this EventListener listener, EventCallback0 callback) { listener.AddCallback0(callback); }
     }
 }

@@ -92,5 +92,8 @@ namespace FairyGUI
         public float totalDuration { get { return 0; } }
 
         public void Dispose() { Stop(false, false); }
+
+        /// <summary>Plays times times (-1: on until Stop).</summary>
+        public void Play(int times) { Play(times, 0, null); }
     }
 }
