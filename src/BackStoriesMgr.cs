@@ -224,7 +224,7 @@ public class BackStoriesMgr
         {
             if (_SelectData.Count == 0)
             {
-                Wnd_Message.Show(TFMgr.Get("未选择需要删除的内容"), style: 1);
+                Wnd_Message.Show(TFMgr.Get("未选择需要删除的内容"), bnt: 1);
                 return;
             }
             foreach (var item in _SelectData)
@@ -267,7 +267,7 @@ public class BackStoriesMgr
             _currBackStoryData = null;
             ClearBackStory();
         }
-        Wnd_Message.Show(string.Format(TFMgr.Get("删除成功")), style: 1);
+        Wnd_Message.Show(string.Format(TFMgr.Get("删除成功")), bnt: 1);
         RefreshStoryList();
     }
 
@@ -451,7 +451,7 @@ public class BackStoriesMgr
         // life.
         if (NpcMgr.Instance.GetStory(_currBackStoryData.ID).ID != -1 && !_noModifyTip)
         {
-            Wnd_Message msg = Wnd_Message.Show(TFMgr.Get("注意：修改已存在背景故事的分类可能会导致引用轮回者相应背景丢失。"), style: 2, OnBack: (rs) => { if(rs=="1") { _noModifyTip = true; } });
+            Wnd_Message msg = Wnd_Message.Show(TFMgr.Get("注意：修改已存在背景故事的分类可能会导致引用轮回者相应背景丢失。"), bnt: 2, act: (rs) => { if(rs=="1") { _noModifyTip = true; } });
             msg.UIInfo.m_n30.title= TFMgr.Get("不再提醒");
             msg.UIInfo.m_n31.title = TFMgr.Get("好的");
         }
@@ -689,7 +689,7 @@ public class BackStoriesMgr
     {
         var sender = context.sender as GObject;
         UI_StoriesSkillSliderH level = sender.data as UI_StoriesSkillSliderH;
-        Wnd_Message umsg = Wnd_Message.Show("", style: 2, OnBack: (s) =>
+        Wnd_Message umsg = Wnd_Message.Show("", bnt: 2, act: (s) =>
         {
             if (string.IsNullOrEmpty(s))
             {
@@ -811,7 +811,7 @@ public class BackStoriesMgr
         {
             if (_SelectData.Count == 0) 
             {
-                Wnd_Message.Show(TFMgr.Get("请选择需要保存的内容"), style: 1);
+                Wnd_Message.Show(TFMgr.Get("请选择需要保存的内容"), bnt: 1);
                 yield break; 
             } 
         }
@@ -822,7 +822,7 @@ public class BackStoriesMgr
             {
                 if (string.IsNullOrEmpty(item.Name))
                 {
-                    Wnd_Message.Show(TFMgr.Get("有需要保存的内容还没有名字"), style: 1);
+                    Wnd_Message.Show(TFMgr.Get("有需要保存的内容还没有名字"), bnt: 1);
                     yield break;
                 }
             }
@@ -848,7 +848,7 @@ public class BackStoriesMgr
             }
             if (string.IsNullOrEmpty(_currBackStoryData.Name))
             {
-                Wnd_Message.Show(TFMgr.Get("需要保存的内容还没有名字"), style: 1);
+                Wnd_Message.Show(TFMgr.Get("需要保存的内容还没有名字"), bnt: 1);
                 yield break;
             }
             if (_noSaveData.ContainsKey(_currBackStoryData.ID))
@@ -858,7 +858,7 @@ public class BackStoriesMgr
             }
         }
 
-        Wnd_Message.Show(string.Format(TFMgr.Get("保存成功")), style: 1);
+        Wnd_Message.Show(string.Format(TFMgr.Get("保存成功")), bnt: 1);
         ReincarnationMgr.Instance.CreatEnd();
         RefreshStoryList();
 
@@ -878,7 +878,7 @@ public class BackStoriesMgr
 
         if (savebackdata != null)
         {
-            Wnd_Message msd = Wnd_Message.Show(string.Format(TFMgr.Get("背景故事 {0} 数据写入中..."), savebackdata.Name), style: 0);
+            Wnd_Message msd = Wnd_Message.Show(string.Format(TFMgr.Get("背景故事 {0} 数据写入中..."), savebackdata.Name), bnt: 0);
             // Line one holds the column keys and line two the localized headers. The data row
             // follows, and its last column, IsCreat, is 1 for the save folder and 2 for the given
             // path.

@@ -35,7 +35,7 @@ public class FabaoHelper : MonoBehaviour
             return;
         }
         // No tether for bosses, for non-Normal modes, or when aiming at a cloud-type weapon.
-        if(fabao.OwnerNpc.Race.RaceType == g_emNpcRaceType.Boss || fabao.Mode!= FabaoMode.Normal || 
+        if(fabao.OwnerNpc.Race.RaceType == g_emNpcRaceType.Boss || fabao.Mode!= g_emFaBaoMode.None || 
             (fabao.Target!=null && fabao.Target.FB_Type == g_emFaBaoTargetType.FaBao && (fabao.Target as FabaoBase).IsJieCloud))
         {
             HandLine.enabled = false;

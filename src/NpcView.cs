@@ -2446,7 +2446,7 @@ public class NpcView : ThingViewBase
         {
             var weather = npc.world.Weather;
             //下雨 或者 (女性 或者 男性和女性动作)且天亮
-            if ((weather.CurWeather != g_emWeatherKind.Sunny && weather.CurWeatherWeight > 0.2f) || ((npc.Sex == g_emNpcSex.Female || npc.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_OPPOSITESEXANI_M)) && npc.world.Weather.GetLight() > 120))
+            if ((weather.CurWeather != g_emWeatherKind.None && weather.CurWeatherWeight > 0.2f) || ((npc.Sex == g_emNpcSex.Female || npc.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_OPPOSITESEXANI_M)) && npc.world.Weather.GetLight() > 120))
             {
                 if (sanobj == null)
                 {

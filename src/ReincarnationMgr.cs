@@ -703,7 +703,7 @@ public class ReincarnationMgr
 			NpcBackstoryData storyData = _currNpcData.PropertyMgr.BackStory[i];
 			// Backstories limited to the other sex are cleared. Index 0..2 maps to BackStory1..3,
 			// and 0 means none.
-			if ((storyData != null) && (storyData.Sex != g_emNpcSex.All) && (storyData.Sex != _currReincarnateData.Sex)) {
+			if ((storyData != null) && (storyData.Sex != g_emNpcSex.None) && (storyData.Sex != _currReincarnateData.Sex)) {
 				if (i == 0) {
 					_currReincarnateData.BackStory1 = 0;
 				}

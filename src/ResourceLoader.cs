@@ -148,6 +148,14 @@ public class ResourceLoader : MonoBehaviour
         return NewGameObject(path, Vector3.zero, Quaternion.identity, ex);
     }
 
+    /// <summary>
+    /// Spawns at POSITION, unrotated.
+    /// </summary>
+    public GameObject NewGameObject(string path, Vector3 position)
+    {
+        return NewGameObject(path, position, Quaternion.identity);
+    }
+
     public bool CheckPath(string path)
     {
         return Load(path) != null;

@@ -346,7 +346,7 @@ public class SteamWorkShopDown
 				{
                     problist.Path = pchFolder;
                 }
-                problist.Tags = DataTools_l.ArrayToList<string>(DataTools_l.GetStringForSymbols(steamUGCDetails.m_rgchTags, new char[] { ',' }));
+                problist.Tags = DataTools_l.ArrayToList(DataTools_l.GetStringForSymbols(steamUGCDetails.m_rgchTags, new char[] { ',' }));
                 ulong subNum = 0;
                 SteamUGC.GetQueryUGCStatistic(param.m_handle, i, EItemStatistic.k_EItemStatistic_NumSubscriptions, out subNum);
                 problist.SubNum = subNum;

@@ -44,7 +44,7 @@ public class ThingViewBase:MonoBehaviour{
         if (thing.ThingType == g_emThingType.Npc
             || thing.ThingType == g_emThingType.Item
             ||(thing.ThingType == g_emThingType.Building &&
-                ((thing as BuildingThing).BuildingState < g_emBuildingState.Normal || (thing.def.Building.Produces != null && thing.def.Building.Produces.Count > 0 || thing.def.Building.ProduceKind != g_emProduceKind.None)))) {
+                ((thing as BuildingThing).BuildingState < g_emBuildingState.Working || (thing.def.Building.Produces != null && thing.def.Building.Produces.Count > 0 || thing.def.Building.ProduceKind != g_emProduceKind.None)))) {
             // PickUp is what removes this HUD, so Init on a view that already holds one replaces
             // the reference without removing the old HUD.
             hud = Wnd_GameMain.Instance.CreateThingHUD(thing);

@@ -108,7 +108,7 @@ public class Wnd_Achievement : Window
         this.UIInfo.m_n32.RemoveChildrenToPool();
         // Walks every count kind from God_Count up to, but not including, Simple; kinds without an
         // entry in CountDesc are skipped.
-        for (g_emAchievementCountKind kind = g_emAchievementCountKind.God_Count; kind < g_emAchievementCountKind.Simple; kind++)
+        for (g_emAchievementCountKind kind = g_emAchievementCountKind.God_Count; kind < g_emAchievementCountKind._CountEnd; kind++)
         {
             if (this.CountDesc.ContainsKey(kind))
             {

@@ -154,7 +154,7 @@ public class Wnd_BossFouseWindow : Window
             }
             else
             {
-                if (npc.HealthState != g_emNpcHealthState.None)
+                if (npc.HealthState != g_emNpcHealthState.Normal)
                 {
                     string state = string.Empty;
                     if (npc.IsSleeping)

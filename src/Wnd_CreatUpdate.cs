@@ -58,7 +58,7 @@ public class Wnd_CreatUpdate : Window
             // onto the mod data only once the player agrees.
             if (currModData != null)
             {
-                Wnd_Message.Show(TFMgr.Get("确定更新模组内容吗？"), Wnd_Message.Type.YesNo, (r) =>
+                Wnd_Message.Show(TFMgr.Get("确定更新模组内容吗？"), Wnd_Message.WindowTypes.Confirm, (r) =>
                 {
                     if (r == "1")
                     {

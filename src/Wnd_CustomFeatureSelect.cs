@@ -104,7 +104,7 @@ public class Wnd_CustomFeatureSelect : Window
             {
                 continue;
             }
-            if (nfd.Value.SexNeed != NpcSex && nfd.Value.SexNeed != g_emNpcSex.Both)
+            if (nfd.Value.SexNeed != NpcSex && nfd.Value.SexNeed != g_emNpcSex.None)
             {
                 continue;
             }

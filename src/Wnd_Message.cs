@@ -273,4 +273,19 @@ public class Wnd_Message : Window
 			act(null);
 		}
 	}
+
+	/// <summary>
+	/// The button layouts that Show's bnt picks, by name.
+	/// </summary>
+	public static class WindowTypes
+	{
+		/// <summary>No buttons: a progress note that its caller closes.</summary>
+		public const int NoWnd = 0;
+
+		/// <summary>One button to acknowledge.</summary>
+		public const int Notice = 1;
+
+		/// <summary>Yes and no; yes answers "1".</summary>
+		public const int Confirm = 2;
+	}
 }

@@ -74,7 +74,7 @@ public class Wnd_NpcGentrate : Window
         NpcsMaxSkillScore.Clear();
         // Walks every skill type from Fight to Drug, so this relies on those enum values being
         // contiguous and in that order. With no NPCs every maximum stays 0.
-        for (g_emNpcSkillType i = g_emNpcSkillType.Fight; i <= g_emNpcSkillType.Drug; ++i)
+        for (g_emNpcSkillType i = g_emNpcSkillType.Fight; i < g_emNpcSkillType._Count; ++i)
         {
             float mxm = 0;
             foreach (Npc npc in Mechine.npcs)

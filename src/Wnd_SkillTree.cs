@@ -116,7 +116,7 @@ public class Wnd_SkillTree : Window
         }
         int used = 0;
         //更新装备的秘籍
-        for (g_emEquipType e = g_emEquipType.Tool1; e < g_emEquipType.EquipCount; e++)
+        for (g_emEquipType e = g_emEquipType.Tool1; e < g_emEquipType._ToolEnd; e++)
         {
             ItemThing thing = npc.GetEquip(e);
             if (thing == null)
@@ -326,7 +326,7 @@ public class Wnd_SkillTree : Window
         foreach (UI_SkillTreeRow lf in UIInfo.m_tree.GetChildren())
         {
             lf.m_n144.foldInvisibleItems = false;
-            lf.grayed = npc.PropertyMgr.Practice.GongStateLevel <= curlv;
+            lf.grayed = (int)npc.PropertyMgr.Practice.GongStateLevel <= curlv;
 
             foreach (UI_BntSkillTree lq in lf.m_n144.GetChildren())
             {
@@ -360,7 +360,7 @@ public class Wnd_SkillTree : Window
                             break;
                     }
                 }
-                UI_SkillTreeRow lv1 = UIInfo.m_tree.GetChildAt(node.Level - 1) as UI_SkillTreeRow;
+                UI_SkillTreeRow lv1 = UIInfo.m_tree.GetChildAt((int)node.Level - 1) as UI_SkillTreeRow;
                 UI_BntSkillTree item = lv1.m_n144.GetChildAt(node.Index) as UI_BntSkillTree;
 
                 if (node.Layers != null)

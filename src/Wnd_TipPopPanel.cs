@@ -851,7 +851,7 @@ public class Wnd_TipPopPanel : Window
 					float basevalue = data.GetBaseValue((g_emFaBaoP)kv.Key);
 					// The damage-rate property is judged reversed, so a value above its base
 					// counts as a weakening.
-					state += string.Format(FightDefine.TxtFabaoP[(g_emFaBaoP)kv.Key] + " ({1})\n", value, GetFabaoValueDesc(value, basevalue, kv.Key == (int)g_emFaBaoP.DmageRate));
+					state += string.Format(FightDefine.TxtFabaoP[(g_emFaBaoP)kv.Key] + " ({1})\n", value, GetFabaoValueDesc(value, basevalue, kv.Key == (int)g_emFaBaoP.AttackRate));
 				}
 				else
 				{

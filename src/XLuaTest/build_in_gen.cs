@@ -317,6 +317,8 @@ namespace XiaWorld
         Flesh = 3,
         Meridian = 4,
         Any = 5,
+        /// <summary>No part (Wnd_TipPopPanel leaves it out of a drug's parts).</summary>
+        None,
     }
     internal enum emSkillState
     {

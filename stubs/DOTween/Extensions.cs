@@ -25,6 +25,15 @@ namespace DG.Tweening
         public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
         public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
         public static void Complete(this Tween t) { t.Kill(true); }
+
+        /// <summary>Rewinds and plays from the start (a killed tween stays dead); with INCLUDEDELAY the delay runs again.</summary>
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || t.killed) return;
+            t.Rewind();
+            t.delayElapsed = includeDelay ? 0f : t.delay;
+            t.playing = true;
+        }
     }
 
     public static class ShortcutExtensions

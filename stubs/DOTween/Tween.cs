@@ -130,6 +130,14 @@ namespace DG.Tweening
             public WaitForTween(Tween tween) { this.tween = tween; }
             public override bool keepWaiting { get { return !tween.killed && !tween.complete; } }
         }
+
+        /// <summary>Back to the start: not complete, no time run, what it drives at its start value.</summary>
+        internal virtual void Rewind()
+        {
+            complete = false;
+            elapsed = 0f;
+            if (started) Apply(0f, 0);
+        }
     }
 
     /// <summary>A tween from a start value (read when it starts) to an end value.</summary>
@@ -218,6 +226,16 @@ namespace DG.Tweening
                 if (cb.Key > lastLoopTime && cb.Key <= time) cb.Value?.Invoke();
             }
             lastLoopTime = time;
+        }
+
+        internal override void Rewind()
+        {
+            // Later children first, so where two drive the same value the earliest start holds.
+            for (int i = items.Count - 1; i >= 0; i--) items[i].Value.Rewind();
+            lastLoopTime = -1f;
+            lastLoop = 0;
+            complete = false;
+            elapsed = 0f;
         }
     }
 }

@@ -230,6 +230,9 @@ namespace FairyGUI
         {
             gOwner = owner;
         }
+
+        /// <summary>Whether Tab leaves the field for the next one; the game turns it off for names.</summary>
+        public bool ValidateJumpTab = true;
     }
 
     /// <summary>The drawn object behind a GObject; only its owner is kept.</summary>

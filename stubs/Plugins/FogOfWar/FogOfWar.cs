@@ -203,6 +203,27 @@ namespace FoW
                 }
             }
         }
+
+        /// <summary>
+        /// Ends at once the light that UNIT gives: the cells within its radius stay explored but
+        /// are no longer lit by it (units still seeing them light them again on their update).
+        /// </summary>
+        public void CleanLightSharp(FogOfWarUnit unit)
+        {
+            if (unit == null || unit.transform == null) return;
+            WorldToCell(unit.transform.position, out int cx, out int cy);
+            int r = (int)Math.Ceiling(unit.radius);
+            for (int y = cy - r; y <= cy + r; y++)
+            {
+                for (int x = cx - r; x <= cx + r; x++)
+                {
+                    int i = Index(x, y);
+                    float dx = x - cx, dy = y - cy;
+                    if (i >= 0 && dx * dx + dy * dy <= unit.radius * unit.radius)
+                        lastSeen[i] = float.NegativeInfinity;
+                }
+            }
+        }
     }
 
     public class FogOfWarUnit : MonoBehaviour

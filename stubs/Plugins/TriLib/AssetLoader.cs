@@ -8,7 +8,8 @@ namespace TriLib
 {
     public delegate void ObjectLoadedHandle(GameObject loadedGameObject);
 
-    public class AssetLoaderOptions
+    /// <summary>Load settings; a Unity object, so code tests one as a bool for being there.</summary>
+    public class AssetLoaderOptions : UnityEngine.Object
     {
         public bool UseLegacyAnimations;
         public bool ApplyDiffuseTexture;
