@@ -6,7 +6,7 @@ using System.Threading;
 /// </summary>
 public static class DataTools_l
 {
-    public static string[] GetStringForSymbols(string longString, char[] SymbolsChars)
+    public static string[] GetStringForSymbols(string longString, params char[] SymbolsChars)
     {
         if (string.IsNullOrEmpty(longString))
         {

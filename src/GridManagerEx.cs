@@ -18,4 +18,10 @@ public class GridManagerEx<T> : GridManager<T>
         }
         return rs;
     }
+
+    /// <summary>The data of the cell at (x, y); the default when none is held there.</summary>
+    public T GetGridData(int x, int y)
+    {
+        return GetGridData(GridMgr.Inst.P2Key(x, y));
+    }
 }

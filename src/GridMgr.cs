@@ -99,10 +99,10 @@ public class GridMgr
         return key >= 0 && key < GridCount;
     }
 
-    /// <summary>The key of (x, y), -1 outside the map.</summary>
-    public int P2Key(int x, int y)
+    /// <summary>The key of (x, y), -1 outside the map (unless check is false).</summary>
+    public int P2Key(int x, int y, bool check = true)
     {
-        if (x < 0 || y < 0 || x >= Size || y >= Size)
+        if (check && (x < 0 || y < 0 || x >= Size || y >= Size))
         {
             return -1;
         }

@@ -342,6 +342,7 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
+        None,
     }
     public enum g_emColliderKind
     {
@@ -934,6 +935,7 @@ namespace XiaWorld
         Huo = 10,
         Tu = 11,
         Chaos = 12,
+        KTD,
     }
     public enum g_emMapProperty
     {
@@ -1091,6 +1093,7 @@ namespace XiaWorld
         Boss = 5,
         None,
         YSZR,
+        NpcHuman2,
     }
     public enum g_emNpcRank
     {
@@ -1263,6 +1266,7 @@ namespace XiaWorld
         HarvestedDie = 5,
         FireDie = 6,
         Tiny,
+        Seed_4th,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |

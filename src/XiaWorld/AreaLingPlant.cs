@@ -250,7 +250,7 @@ namespace XiaWorld
                     // Each relation's weight is multiplied by the practice LogicStage.
                     int times = npc.PropertyMgr.Practice.LogicStage;//修行身附近影响加剧
                     // NPCs or plants without an element add nothing.
-                    if (gongEk == g_emElementKind.Invalid || ek == g_emElementKind.Invalid)
+                    if (gongEk == g_emElementKind.None || ek == g_emElementKind.None)
                     {
                         continue;
                     }

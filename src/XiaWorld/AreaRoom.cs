@@ -251,7 +251,7 @@ namespace XiaWorld
 				if (thing.ThingType == g_emThingType.Building)
 				{
 					BuildingThing buildingThing2 = (BuildingThing)thing;
-					if (buildingThing2.BuildingState < g_emBuildingState.Finished)
+					if (buildingThing2.BuildingState < g_emBuildingState.Working)
 					{
 						return;
 					}
@@ -335,7 +335,7 @@ namespace XiaWorld
 			if (thing.ThingType == g_emThingType.Building)
 			{
 				BuildingThing buildingThing2 = (BuildingThing)thing;
-				if (buildingThing2.BuildingState < g_emBuildingState.Finished)
+				if (buildingThing2.BuildingState < g_emBuildingState.Working)
 				{
 					return;
 				}
@@ -418,7 +418,7 @@ namespace XiaWorld
 				if (thing.ThingType == g_emThingType.Building)
 				{
 					BuildingThing buildingThing = thing as BuildingThing;
-					if (buildingThing.BuildingState < g_emBuildingState.Finished)
+					if (buildingThing.BuildingState < g_emBuildingState.Working)
 					{
 						continue;
 					}
@@ -515,7 +515,7 @@ namespace XiaWorld
 						BuildingThing buildingThing = thing as BuildingThing;
 						// Buildings in the Build state still count toward the score, while other
 						// unfinished states are skipped.
-						if (buildingThing.BuildingState < g_emBuildingState.Finished && buildingThing.BuildingState != g_emBuildingState.Build)
+						if (buildingThing.BuildingState < g_emBuildingState.Working && buildingThing.BuildingState != g_emBuildingState.Building)
 						{
 							continue;
 						}
@@ -658,7 +658,7 @@ namespace XiaWorld
                 AreaRoom r2 = AreaMgr.Instance.CheckArea(k2, "Room") as AreaRoom;
                 if (r1 != null && r1 != this)
                 {
-                    if(r1.FengShui == g_emFengshuiRank.Zero)
+                    if(r1.FengShui == g_emFengshuiRank.None)
                     {
                         r1 = null;
                     }
@@ -666,7 +666,7 @@ namespace XiaWorld
 
                 if(r2 != null && r2 != this)
                 {
-                    if(r2.FengShui == g_emFengshuiRank.Zero)
+                    if(r2.FengShui == g_emFengshuiRank.None)
                     {
                         r2 = null;
                     }
@@ -807,7 +807,7 @@ namespace XiaWorld
 
             // Items add AddV when active and subtract it when not. Effects and modifiers fire only
             // on a state change, checked against FengshuiActiveState (-1, 0 or 1).
-            if (FengShui != g_emFengshuiRank.Zero)
+            if (FengShui != g_emFengshuiRank.None)
 			{
 				float num7 = 0f;
 				foreach (ItemThing itemThing in LastFengshuiItem)
@@ -864,7 +864,7 @@ namespace XiaWorld
             DragonHoleSub = num8;
             if (FengShui != fength)
 			{
-                if(FengShui == g_emFengshuiRank.Zero)
+                if(FengShui == g_emFengshuiRank.None)
                 {
                     SchoolMgr.Instance.RemoveUnitFengshui(ID);
                 }

@@ -38,7 +38,7 @@ namespace XiaWorld
                 }
                 // MakeItem requests match only this behaviour's work kind, Carry, or an unset work
                 // kind. A typed bag matches only its own beg type.
-                return (begCommand.BegType != emBegType.MakeItem || BehaviourWorkKind == g_emBehaviourWorkKind.Carry || begCommand.Workkind == g_emBehaviourWorkKind.Non || begCommand.Workkind == BehaviourWorkKind) && (m_BagType == emBegType.Common || begCommand.BegType == m_BagType);
+                return (begCommand.BegType != emBegType.MakeItem || BehaviourWorkKind == g_emBehaviourWorkKind.Carry || begCommand.Workkind == g_emBehaviourWorkKind.None || begCommand.Workkind == BehaviourWorkKind) && (m_BagType == emBegType.Common || begCommand.BegType == m_BagType);
             }, (Command c) => (c.OwnerThing is BuildingThing ownerBuilding && ownerBuilding.BuildingState == g_emBuildingState.WaitingMats) ? (-20) : 0, false, false, true, false);
             if (commandBagBegItem == null)
             {

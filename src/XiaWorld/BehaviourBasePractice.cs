@@ -72,7 +72,7 @@ namespace XiaWorld
                             case 2:
                                 {
                                     FunBase funBase;
-                                    jobBase = npc.Fun.GetFun(out funBase, playCommand: false);
+                                    jobBase = npc.Fun.GetFun(out funBase);
                                     JobLookAtSky jobLookAtSky = jobBase as JobLookAtSky;
                                     if (jobLookAtSky != null)
                                     {

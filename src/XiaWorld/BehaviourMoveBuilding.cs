@@ -34,7 +34,7 @@ namespace XiaWorld
 						// A live plant with Lock.FreeCount equal to 1 blocks the spot and has to
 						// be cut first.
 						PlantThing plant = npc.map.Things.GetThingAtGrid(keys[i], g_emThingType.Plant) as PlantThing;
-						if (plant != null && plant.Lock.FreeCount == 1 && plant.PlantState != g_emPlantState.Dead)
+						if (plant != null && plant.Lock.FreeCount == 1 && plant.IsAlive)
 						{
 							if (plants == null)
 							{
@@ -44,7 +44,7 @@ namespace XiaWorld
 						}
 						else if (!bt.IsVirtualBuilding)
 						{
-							ItemThing item = npc.map.Things.GetItemAtGrid(keys[i], true);
+							ItemThing item = npc.map.Things.GetItemAtGrid(keys[i]);
 							if (item != null)
 							{
 								// A blocking item that no one can take out stops the whole move

@@ -142,7 +142,7 @@ namespace XiaWorld
                 // it expired and it is checked again every step.
                 if (tickSec - startp.LastProductTime <= startp.durProduct) continue; //没到产蛋时间
 
-                if (p.Sex != g_emNpcSex.Undefine && p.Sex != npc.Sex) continue; //性别检查
+                if (p.Sex != g_emNpcSex.None && p.Sex != npc.Sex) continue; //性别检查
 
                 startp.LastProductTime = tickSec;
                 startp.durProduct = RandScaleTime(p.ProductTime);
@@ -225,7 +225,7 @@ namespace XiaWorld
                 RaceDefName = npc.RaceDefName,
                 PregnentTime = npc.npcPregnant.durPregnant
             });
-            iter.SetNoStackFlag();
+            iter.SetNoStackFlag(0);
             var c = CommandMgr.Instance.AddCommand("BirthMe", iter, npc.ID, npc.RaceDefName);
             c.DisCheckAct = true;
         }
@@ -249,7 +249,7 @@ namespace XiaWorld
                 RaceDefName = race,
                 PregnentTime = raceDef.racePregnant.PregnantTime
             });
-            iter.SetNoStackFlag();
+            iter.SetNoStackFlag(0);
             var c = CommandMgr.Instance.AddCommand("BirthMe", iter, 0, race);
             c.DisCheckAct = true;
         }
@@ -278,7 +278,7 @@ namespace XiaWorld
 
             // Element power is checked only when the condition names an element, and then only as
             // a lower bound.
-            if (c.ElementKind != g_emElementKind.undefined && map.GetElementPower(key, c.ElementKind) < c.ElementPower)
+            if (c.ElementKind != g_emElementKind.None && map.GetElementPower(key, c.ElementKind) < c.ElementPower)
                 return false;
             return true;
         }

@@ -210,7 +210,7 @@ namespace XiaWorld
                 {
                     if (zp == null) continue;
                     if (zp.Npc == null) continue;
-                    if (zp.Npc.HealthState != g_emNpcHealthState.Common) continue;
+                    if (zp.Npc.HealthState != g_emNpcHealthState.Normal) continue;
                     if (!zp.BindThing.IsSelectAble) continue;
                     if (zp.BindThing.IsDeath) continue;
                     if (!zp.BindThing.IsValid) continue;

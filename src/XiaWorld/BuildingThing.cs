@@ -226,11 +226,11 @@ namespace XiaWorld
                 // The states from Rebuild up to, but not including, Destroied count as built, a
                 // rule that repeats through this file. Loading a built building replays
                 // BuildFinish to restore terrain, roof and room links.
-                if (BuildingState >= g_emBuildingState.Rebuild && BuildingState < g_emBuildingState.Destroied)
+                if (BuildingState >= g_emBuildingState.Working && BuildingState < g_emBuildingState.Destroied)
                 {
                     BuildFinish();
                 }
-                else if (BuildingState >= g_emBuildingState.WaitDrop)
+                else if (BuildingState >= g_emBuildingState.WaitingMats)
                 {
                     View.CreateBuildAni();
                 }
@@ -856,7 +856,7 @@ namespace XiaWorld
             // A refund is given only for a finished building whose def sets a positive
             // RemovePriceFactor. Each cost is rounded up, so 10 stuff with a factor of 0.25
             // returns 3.
-            if (BuildingState >= g_emBuildingState.Rebuild && BuildingState < g_emBuildingState.Destroied && def.Building.RemovePriceFactor > 0)
+            if (BuildingState >= g_emBuildingState.Working && BuildingState < g_emBuildingState.Destroied && def.Building.RemovePriceFactor > 0)
             {
                 var memake = def.Building.BeMade;
                 if (StuffDef != null)
@@ -996,7 +996,7 @@ namespace XiaWorld
 
             // Undoes the built-state side effects of BuildFinish: room checks, the life area,
             // roofs on this cell, and the feng shui entry when outside a room.
-            if (BuildingState >= g_emBuildingState.Rebuild && BuildingState < g_emBuildingState.Destroied)
+            if (BuildingState >= g_emBuildingState.Working && BuildingState < g_emBuildingState.Destroied)
             {
                 if (def.Building.CanMakeRoom > 0)
                 {
@@ -1050,7 +1050,7 @@ namespace XiaWorld
             RemoveWorkSpace();
             // Counts match AddNewBuilding in BuildFinish, so only built or moved buildings are
             // removed from the warehouse tally.
-            if ((BuildingState >= g_emBuildingState.Rebuild && BuildingState < g_emBuildingState.Destroied) || BuildingState == g_emBuildingState.None)
+            if ((BuildingState >= g_emBuildingState.Working && BuildingState < g_emBuildingState.Destroied) || BuildingState == g_emBuildingState.None)
             {
                 world.Warehouse.RemoveBuilding(def);
             }
@@ -1067,7 +1067,7 @@ namespace XiaWorld
             {
                 return def.Building.DontRemoveVirtual > 0;
             }
-            return (BuildingState >= g_emBuildingState.Rebuild && BuildingState < g_emBuildingState.Destroied) || BuildingState == g_emBuildingState.WaitMove;
+            return (BuildingState >= g_emBuildingState.Working && BuildingState < g_emBuildingState.Destroied) || BuildingState == g_emBuildingState.WaitMove;
         }
 
         public bool CanWork()

@@ -22,7 +22,7 @@ namespace XiaWorld
 			}
 			else
 			{
-				bool flag2 = npc.HealthState != HealthState.Normal;
+				bool flag2 = npc.HealthState != g_emNpcHealthState.Normal;
 				if (flag2)
 				{
 					result = false;

@@ -22,7 +22,7 @@ namespace XiaWorld
             {
                 var plant = space.CurThing as PlantThing;
 
-                if (plant.PlantState <= g_emPlantState.HAVEFRUIT)  //已经有同种植物在生长了
+                if (plant.PlantState <= g_emPlantState.Riped)  //已经有同种植物在生长了
                     return false;
             }
 

@@ -49,7 +49,7 @@ namespace XiaWorld
                 else if (needlvl < 4)
                 {
 					var tt = SchoolMgr.Instance.GetTimePlanning();
-					if( tt != g_emTimePlanning.Sleep && tt != g_emTimePlanning.Free)  //除了睡觉和自由之后其他时间完全不睡
+					if( tt != g_emTimePlanning.Sleep && tt != g_emTimePlanning.None)  //除了睡觉和自由之后其他时间完全不睡
 						return false;
                 }
 

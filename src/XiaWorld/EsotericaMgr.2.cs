@@ -271,7 +271,7 @@ namespace XiaWorld
             // Only elements after hunyuan are compared with the disciple's gong element. For
             // example, Value 10 becomes 20 when Born, 5 when Contrary, and 10 when Same or
             // unrelated.
-            if (esoterica.Element > g_emElementKind.hunyuan)
+            if (esoterica.Element > g_emElementKind.None)
             {
                 // This reads Practice.Gong without a null check, so the disciple must have a gong
                 // here.

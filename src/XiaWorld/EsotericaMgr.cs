@@ -181,14 +181,14 @@ namespace XiaWorld
             t = 0;
             // This early return already covers the undefined and same-element cases, so within
             // this method t stays 0 for them.
-            if (gongElement == g_emElementKind.undefined ||
-                Element == g_emElementKind.undefined ||
+            if (gongElement == g_emElementKind.None ||
+                Element == g_emElementKind.None ||
                 gongElement == Element)
                 return Difficulty;
             int diff = Difficulty;
-            if (Element == g_emElementKind.undefined) //心法无属性
+            if (Element == g_emElementKind.None) //心法无属性
             {
-                if (gongElement == g_emElementKind.undefined)
+                if (gongElement == g_emElementKind.None)
                     t = 0; //无
                 else
                 {
@@ -197,7 +197,7 @@ namespace XiaWorld
                     t = 3;
                 } //归元
             }
-            else if (gongElement == g_emElementKind.undefined || gongElement == Element) //功法无属性,或者是同根同源
+            else if (gongElement == g_emElementKind.None || gongElement == Element) //功法无属性,或者是同根同源
             {
                 t = 0; //无克制属性
             }

@@ -144,6 +144,19 @@ namespace XiaWorld
 		/// Always advances at least once, then skips any id already used as a key in SaveT, so a
 		/// fresh id never matches a recorded hardcore save time.
 		/// </summary>
+		/// <summary>
+		/// The key of the signed-in account, which ties saves and user data to it: the Rail ID
+		/// under WeGame, the Steam ID otherwise; empty when the store is not running.
+		/// </summary>
+		public string GetUserKey()
+		{
+			if (GameWatch.Instance != null && GameWatch.Instance.gmod == GameWatch.GMode.WG)
+			{
+				return RailManager.Initialized ? rail.rail_api.RailFactory().RailPlayer().GetRailID().id_.ToString() : string.Empty;
+			}
+			return SteamManager.Initialized ? Steamworks.SteamUser.GetSteamID().m_SteamID.ToString() : string.Empty;
+		}
+
 		public int GetSaveID()
 		{
 			this.SaveID++;

@@ -1031,7 +1031,7 @@ namespace XiaWorld
             RotData _rot = def.Item.Rot;
             if (_rot != null)
             {
-                RotStartDay = _rot.DaysToRotStart * GameDefine.TickNumOfDay;
+                RotStartDay = _rot.DaysToRotStart * GameDefine.DAY_SECOND;
             }
             if (WorldMgr.Instance != null)
                 if (!WorldMgr.Instance.IsLoading && !load)

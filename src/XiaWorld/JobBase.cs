@@ -556,7 +556,7 @@ namespace XiaWorld
         {
             if(GameDefine.BehaviourLinkSkill.ContainsKey(BehaviourWorkKind)) {
                 var nskill = GameDefine.BehaviourLinkSkill[BehaviourWorkKind];
-                var love = Worker.PropertyMgr.SkillData.GetSkillLove((int)nskill);
+                var love = Worker.PropertyMgr.SkillData.GetSkillLove(nskill);
                 if(love != 0) {
                     float mult = 1;
                     if(love == 1) {
@@ -566,13 +566,13 @@ namespace XiaWorld
                         mult = 3;
                         Worker.AddMood("FavoriteWork", jobdef.DisplayName);
                     }
-                    var tired = Worker.Fun.GetTired((int)nskill);
+                    var tired = Worker.Fun.GetTired(nskill.ToString());
 
                     Worker.Needs.AddNeedValue(g_emNeedType.Fun,
                         0.16f * mult * (1 - 0.1f * tired));
 
 
-                    Worker.Fun.AddTired((int)nskill, 0.075f);
+                    Worker.Fun.AddTired(nskill.ToString(), 0.075f);
                     
                 }
             }

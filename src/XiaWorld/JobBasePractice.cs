@@ -32,7 +32,7 @@ namespace XiaWorld
             {
                 // Plan-driven practice goes on only during rest or practice time.
                 g_emTimePlanning planning = SchoolMgr.Instance.GetTimePlanning();
-                if (planning != g_emTimePlanning.Rest && planning != g_emTimePlanning.Practice && !freepractice)
+                if (planning != g_emTimePlanning.Sleep && planning != g_emTimePlanning.Practice && !freepractice)
                 {
                     return false;
                 }

@@ -38,7 +38,7 @@ namespace XiaWorld
         {
             List<ToilBase> tlist = new List<ToilBase>();
             FunBase fb = Worker.Fun.GetFunBase(FunID > 0 ? FunID : (int)CMD.WorkParam1);
-            if(Worker.HealthState == g_emNpcHealthState.Health)
+            if(Worker.HealthState == g_emNpcHealthState.Normal)
             {
                 // Only a healthy worker walks first. It goes to a random tile of the activity
                 // scope that it may stay on, that is within 20 tiles (squared distance 400) and

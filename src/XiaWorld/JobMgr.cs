@@ -75,7 +75,7 @@ namespace XiaWorld {
         }
 
         
-        public JobBase CreateJob(string name, Command cmd, params object[] param)
+        public JobBase CreateJob(string name, Command cmd = null, params object[] param)
         {
 
             // An unknown name throws here, outside the try, so it reaches the caller.

@@ -524,7 +524,7 @@ namespace XiaWorld
                 }
 
                 // A character who is not healthy may only run Need behaviours.
-                if (Npc.HealthState != g_emNpcHealthState.Health && bh.BehaviourKind != g_emBehaviourKind.Need)
+                if (Npc.HealthState != g_emNpcHealthState.Normal && bh.BehaviourKind != g_emBehaviourKind.Need)
                 {
                     continue;
                 }

@@ -884,7 +884,7 @@ namespace XiaWorld
             // null for reference types.
             if (m_mapManager.TryGetValue(typeof(T).ToString(), out mod))
             {
-                return (T)mod;
+                return (T)(object)mod;
             }
             return default(T);
         }

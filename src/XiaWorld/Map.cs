@@ -1601,7 +1601,7 @@ namespace XiaWorld
                 // Help type 11 only rolls rich labels from 4 upward.
                 ThingMgr.Instance.EquptNpc(npc, glevel, (g_emNpcRichLable)World.RandomRange(helptype == 11?4: 0, 5));
 
-                npc.ChangeRank(g_emNpcRank.Joiner, true, ignorepower: true);
+                npc.ChangeRank(g_emNpcRank.Joiner, true);
                 int walkabkey = GetWalkableAround(orikey, 5);
 
                 // NPCs are only placed when a walkable cell near the edge point exists.
@@ -1660,7 +1660,7 @@ namespace XiaWorld
                 {
                     orikey = GetRandomSideKey((g_emThingDir)World.RandomRange(1, 5));
                 }
-                v.ChangeRank(g_emNpcRank.Joiner, true, ignorepower: true);
+                v.ChangeRank(g_emNpcRank.Joiner, true);
                 // The rich label upper bound grows with level / 2, clamped to 0–5.
                 ThingMgr.Instance.EquptNpc(v, 0, (g_emNpcRichLable)World.RandomRange(0,Mathf.Clamp(level / 2, 0, 5)),false);
 
@@ -1891,7 +1891,7 @@ namespace XiaWorld
                         }
                     }
 
-                    npc.SetPostion(key, false, true, ignorebuilding: true);
+                    npc.SetPostion(key, false, true);
                     if(staytime>0)
                     {
                         npc.AddModifier("SysGodMonsterModifier", 1f, false).Duration = staytime;
@@ -2082,7 +2082,7 @@ namespace XiaWorld
         float[] GetPowerTemp = new float[7];
         public float GetElementPower(int key, g_emElementKind kind)
         {
-            if (kind == g_emElementKind.Normal)
+            if (kind == g_emElementKind.None)
             {
                 // Normal-kind power is always 1.
                 return 1f;
@@ -2508,7 +2508,7 @@ namespace XiaWorld
             {
                 item.NeedClick = true;
             }
-            item.SetPostion(rkey, false, true, ignorebuilding: true);
+            item.SetPostion(rkey, false, true);
             if (beFound)
             {
                 item.FoundMe(); 
@@ -2532,7 +2532,7 @@ namespace XiaWorld
                 npc.AddSpecialFlag(g_emNpcSpecailFlag.FLAG_NOENTERSKILL);
             }
             npc.Face2Pos(GridMgr.Inst.GetGrid(key, g_emGridDir.Down));
-            npc.ChangeRank(g_emNpcRank.Disciple, true, ignorepower: true);
+            npc.ChangeRank(g_emNpcRank.Disciple, true);
             npc.TargetMode = 2;
             npc.AddLing(npc.MaxLing);
             npc.FightWith(null,false,false);

@@ -1173,7 +1173,7 @@ namespace XiaWorld
             return t;
         }
 
-        public Npc AddNpc(string race, int key, Map map, g_emFightCamp camp) {
+        public Npc AddNpc(string race, int key, Map map, g_emFightCamp camp = g_emFightCamp.None) {
             if (map == null) {
                 map = World.Instance.map;
             }

@@ -9,6 +9,7 @@ namespace XiaWorld
         Up,
         Right,
         Down,
-        Left
+        Left,
+        All
     }
 }

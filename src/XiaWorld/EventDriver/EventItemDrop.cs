@@ -30,7 +30,7 @@ namespace XiaWorld.EventDriver
                 // of 0 gives an empty list.
                 if (mi == 1)
                 {
-                    thing = Dream.ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
+                    thing = ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
                         World.RandomRange(0, 1f));
                 }
                 else
@@ -38,7 +38,7 @@ namespace XiaWorld.EventDriver
                     lstItems = new List<Thing>();
                     for (int i = 0; i < mi; i++)
                     {
-                        lstItems.Add(Dream.ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
+                        lstItems.Add(ItemRandomMachine.RandomItem(lable, (int) data.fParam1, (int) data.fParam2,
                             World.RandomRange(0, 1f)));
                     }
                 }
@@ -53,12 +53,12 @@ namespace XiaWorld.EventDriver
                 // The +1 makes fParam2 inclusive: fParam1=3 and fParam2=5 gives 3, 4 or 5.
                 int imax = (int)Mathf.Max(1f, data.fParam2) + 1;//包含
                 int count = World.RandomRange(imin, imax);
-                ThingDef def = Dream.ThingMgr.Instance.GetDef(g_emThingType.Item, id);
+                ThingDef def = ThingMgr.Instance.GetDef(g_emThingType.Item, id);
                 // Quantities over MaxStack are split into full stacks plus a remainder: 25 with a
                 // MaxStack of 10 gives stacks of 10, 10 and 5.
                 if (count <= def.MaxStack)
                 {
-                    thing = Dream.ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, count);
+                    thing = ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, count);
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace XiaWorld.EventDriver
                     while (count > 0)
                     {
                         int i = Mathf.Min(def.MaxStack, count);
-                        lstItems.Add(Dream.ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, i));
+                        lstItems.Add(ItemRandomMachine.RandomItem(id, null, 0, 12, -1f, i));
                         count -= i;
                     }
                 }
@@ -91,20 +91,20 @@ namespace XiaWorld.EventDriver
                 }
             }
 
-            if (Dream.MessageMgr.UseOldMessage)
+            if (MessageMgr.UseOldMessage)
             {
-                global::MsgMgr.Instance.AddMsg(g_emMsgType.EScriptPopUpItem, thing,default(global::Thing), 0,true);
+                MsgMgr.Instance.AddMsg(g_emMsgType.EScriptPopUpItem, thing,null, 0,true);
             }
             else
             {
                 if (lstItems != null)
                 {
                     // The message gets its own copy of the list.
-                    Dream.MessageMgr.Instance.AddMessage(13, new List<Thing>(lstItems));
+                    MessageMgr.Instance.AddMessage(13, new List<Thing>(lstItems));
                 }
                 else
                 {
-                    Dream.MessageMgr.Instance.AddMessage(13, new List<Thing>(){thing});
+                    MessageMgr.Instance.AddMessage(13, new List<Thing>(){thing});
                 }
             }
 

@@ -34,7 +34,7 @@ namespace XiaWorld.EventDriver
                 // with a glow texture are candidates.
                 if (thing != null && thing.AtG && !thing.IsHide && (int) thing.PlantState < 5 && !thing.GlowPlant && !string.IsNullOrEmpty(thing.def.Plant.GlowTexPath))
                 {//没发光能变异且能变异的植物
-                    if (thing.def.Plant.Kind == global::g_emPlantKind.HighPlant)
+                    if (thing.def.Plant.Kind == g_emPlantKind.HighPlant)
                     {//装作变异的树
                         if (count1 > 0 && World.RandomRate(0.1F))
                         {
@@ -46,7 +46,7 @@ namespace XiaWorld.EventDriver
                             }
                         }
                     }
-                    if (thing.def.Plant.Kind == global::g_emPlantKind.LowPlant)
+                    if (thing.def.Plant.Kind == g_emPlantKind.LowPlant)
                     {//装作变异的花
                         if (count2 > 0 && World.RandomRate(0.1F))
                         {

@@ -14,7 +14,7 @@ namespace XiaWorld.EventDriver
                 return false;
             }
             
-            List<global::Npc> lstNpcs = null;
+            List<Npc> lstNpcs = null;
             // fParam2 of 1 affects all active NPCs; any other value affects only the player's.
             if (data.fParam2 == 1f)
             {

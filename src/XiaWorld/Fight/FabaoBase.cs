@@ -352,7 +352,7 @@ namespace XiaWorld.Fight
                 {
                     foreach (var fb in bs)
                     {
-                        if (fb == null || (fb.BodyType == g_emFightBodyType.Npc && (fb.Npc.HealthState != g_emNpcHealthState.Alive || fb.Npc.CheckSpecialFlag(g_emNpcSpecailFlag.FLAG_FIGHTHIDE) > 0)) || fb.BindThing.IsDeath || !fb.BindThing.IsValid || ((IFaBaoTarget)fb).FB_LockCount > 2 || fb.BindThing.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_CANTSCAN))
+                        if (fb == null || (fb.BodyType == g_emFightBodyType.Npc && (fb.Npc.HealthState != g_emNpcHealthState.Normal || fb.Npc.CheckSpecialFlag(g_emNpcSpecailFlag.FLAG_FIGHTHIDE) > 0)) || fb.BindThing.IsDeath || !fb.BindThing.IsValid || ((IFaBaoTarget)fb).FB_LockCount > 2 || fb.BindThing.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_CANTSCAN))
                             continue;
                         if (fb.BodyType == g_emFightBodyType.Npc)
                         {
@@ -665,8 +665,8 @@ namespace XiaWorld.Fight
                                 {
                                     if (pt.def.Plant.Kind == g_emPlantKind.HighPlant && pt.View != null)
                                         pt.View.CutEnd();
-                                    pt.DoHarvest();
-                                    pt.DoDrop();
+                                    pt.DoHarvest(null);
+                                    pt.DoDrop(null);
                                     if (pt.def.Plant.Kind == g_emPlantKind.HighPlant)
                                     {
                                         pt.CutRemove();

@@ -1306,7 +1306,7 @@ namespace XiaWorld.Fight
                         continue;
                     }
                     BuildingThing b = t.BindThing as BuildingThing;
-                    if (b.BuildingState < g_emBuildingState.Complete || b.BuildingState == g_emBuildingState.Destroied)
+                    if (b.BuildingState < g_emBuildingState.Working || b.BuildingState == g_emBuildingState.Destroied)
                     {
                         continue;
                     }
