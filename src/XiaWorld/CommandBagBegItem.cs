@@ -33,7 +33,7 @@ namespace XiaWorld
         {
             getdata = objs.Length > 0 ? objs[0] : null;
             BegType = objs.Length > 1 && objs[1] is ThingsBag.emBegType ? (ThingsBag.emBegType)objs[1] : ThingsBag.emBegType.None;
-            Workkind = objs.Length > 2 && objs[2] is g_emBehaviourWorkKind ? (g_emBehaviourWorkKind)objs[2] : g_emBehaviourWorkKind.Non;
+            Workkind = objs.Length > 2 && objs[2] is g_emBehaviourWorkKind ? (g_emBehaviourWorkKind)objs[2] : g_emBehaviourWorkKind.None;
         }
 
         protected override bool CouldBeFind(Npc npc)

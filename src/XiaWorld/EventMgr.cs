@@ -63,7 +63,7 @@ namespace XiaWorld
         /// Handlers run in the order they registered. A handler that throws is logged and the rest
         /// still run; a handler may register or remove handlers while the event runs.
         /// </summary>
-        public void EventTrigger(g_emEvent e, Thing t, params object[] objs)
+        public void EventTrigger(g_emEvent e, Thing t = null, params object[] objs)
         {
             EventHandler handlers;
             if (!m_mapHandlers.TryGetValue(e, out handlers) || handlers == null)

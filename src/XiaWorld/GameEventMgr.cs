@@ -254,7 +254,7 @@ namespace XiaWorld
 							}), new object[0]);
 						}
 					}
-				}, "*.txt", null);
+				}, null);
 				// The language table only overrides text. Name and Desc fall back to the current
 				// value, and an empty sParam keeps the original.
 				KTabObject ktabObject = ModsMgr.Instance.OpenTableLanguage("Settings/World/EventList.txt", Encoding.UTF8);

@@ -89,7 +89,7 @@ namespace XiaWorld
             {
                 // About 30% of idle starts turn the NPC to a random point around the map centre;
                 // size divided by 1.5 to 3, so a size of 300 gives 100 to 200.
-                Worker.Face2Pos(GridMgr.Inst.P2Key(Worker.map.Size / World.RandomRange(1.5f, 3f), Worker.map.Size / World.RandomRange(1.5f, 3f)));
+                Worker.Face2Pos(GridMgr.Inst.P2Key((int)(Worker.map.Size / World.RandomRange(1.5f, 3f)), (int)(Worker.map.Size / World.RandomRange(1.5f, 3f))));
             }
             base.OnToilBegin(toil);
         }

@@ -413,7 +413,7 @@ namespace XiaWorld
 
         private void InitMessageAttribute()
         {
-            ModsMgr.Instance.LoadTable("Settings/Ui/NpcUIEvent", new Action<KTabObject, string, string>(LoadMessageAttributeTable), "*.txt", null);
+            ModsMgr.Instance.LoadTable("Settings/Ui/NpcUIEvent", new Action<KTabObject, string, string>(LoadMessageAttributeTable), null);
         }
 
         private void LoadMessageAttributeTable(KTabObject tab, string flag, string filepath)

@@ -8,6 +8,16 @@ namespace XiaWorld
     {
         public static MsgMgr Instance { get; private set; }
 
+        /// <summary>
+        /// Ids of notices (rows of Settings/Ui/NpcUIEvent.txt) that the code names through MsgKey;
+        /// clear of the literal ids the code passes (1 to 57) and of g_emMsgType's (60 to 65).
+        /// </summary>
+        public static class MsgKey
+        {
+            /// <summary>An npc has turned demon.</summary>
+            public const int HM_DemonTips = 70;
+        }
+
         public override bool PauseUpdate { get { return true; } }
 
         private Dictionary<int, MsgDef> mapMsgDefs = new Dictionary<int, MsgDef>();

@@ -19,14 +19,14 @@ namespace XiaWorld.EventDriver
             // draws its own id, though all share the same side.
             if (idcount == 1)
             {
-                World.Instance.map.AddEnemyAtSide(aryIds[0], dir, 0, global::g_emNpcRichLable.Normal, 60, 300, count);
+                World.Instance.map.AddEnemyAtSide(aryIds[0], dir, 0, g_emNpcRichLable.Normal, 60, 300, count);
             }
             else
             {
                 for (int i = 0; i < count; i++)
                 {
                     string id = aryIds[World.RandomRange(0, idcount)];
-                    World.Instance.map.AddEnemyAtSide(id, dir, 0, global::g_emNpcRichLable.Normal, 60, 300, 1);
+                    World.Instance.map.AddEnemyAtSide(id, dir, 0, g_emNpcRichLable.Normal, 60, 300, 1);
                 }
             }
 

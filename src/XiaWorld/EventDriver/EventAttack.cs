@@ -16,7 +16,7 @@ namespace XiaWorld.EventDriver
             // zero or less falls back to 100.
             bool b = World.Instance.map.AddEnemyAtSide(string.IsNullOrEmpty(data.sParam2) ? "Human" : data.sParam2, 
                 (g_emThingDir) World.RandomRange(1, 5),
-                level, (global::g_emNpcRichLable) System.Enum.Parse(typeof(global::g_emNpcRichLable), data.sParam1),
+                level, (g_emNpcRichLable) System.Enum.Parse(typeof(g_emNpcRichLable), data.sParam1),
                 60f, (data.fParam2 > 0 ? data.fParam2 : 100),
                 0, save!=null?save.param1:0);
             // The entry help popup shows only when enemies were actually added.

@@ -1051,7 +1051,7 @@ namespace XiaWorld.Fight
                         if (AttackWait <= 0)
                         {
                             AutoNext = true;
-                            Npc.FightWith();
+                            Npc.FightWith(null);
                         }
                     }
                 }
