@@ -1109,6 +1109,7 @@ namespace XiaWorld
         Normal = 2,
         Rich = 3,
         Richest = 4,
+        SmallPoor = Poor,
     }
     public enum g_emNpcSex
     {
