@@ -342,7 +342,10 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
-        None,
+        /// <summary>
+        /// Standing without having been built (placed whole): counts as built, past Working.
+        /// </summary>
+        None = 9,
     }
     public enum g_emColliderKind
     {
@@ -935,7 +938,7 @@ namespace XiaWorld
         Huo = 10,
         Tu = 11,
         Chaos = 12,
-        KTD,
+        KTD = 13,
     }
     public enum g_emMapProperty
     {
@@ -1093,7 +1096,7 @@ namespace XiaWorld
         Boss = 5,
         None,
         YSZR,
-        NpcHuman2,
+        NpcHuman2 = 8,
     }
     public enum g_emNpcRank
     {
@@ -1267,7 +1270,7 @@ namespace XiaWorld
         HarvestedDie = 5,
         FireDie = 6,
         Tiny,
-        Seed_4th,
+        Seed_4th = 8,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |

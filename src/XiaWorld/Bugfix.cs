@@ -463,7 +463,7 @@ namespace XiaWorld
                 KLog.Err("GetEffect " + id);
                 id = 1;
             }
-            var obj = ResourceLoader.Inst.NewGameObject(norot ? "EffectNoRot":"Effect", pos.HasValue ? pos.Value : Vector3.zero, Quaternion.identity);
+            var obj = ResourceLoader.Inst.NewGameObject(norot ? "EffectNoRot":"Effect", pos.HasValue ? pos.Value : Vector3.zero);
             var eh = obj.GetComponent<EffectHelper>();
             var def = m_mapEffectDefs[id];
             eh.Init(def.Path, true, autodestory);
@@ -495,7 +495,7 @@ namespace XiaWorld
 
         public GameObject GetEffect(string path, Vector3? pos = null, float autodestory = 0, bool norot = false)
         {
-            var obj = ResourceLoader.Inst.NewGameObject(norot ? "EffectNoRot" : "Effect", pos.HasValue ? pos.Value : Vector3.zero, Quaternion.identity);
+            var obj = ResourceLoader.Inst.NewGameObject(norot ? "EffectNoRot" : "Effect", pos.HasValue ? pos.Value : Vector3.zero);
             var eh = obj.GetComponent<EffectHelper>();
             eh.Init(path);
             // Here the pool handles the timed recycle, unlike the ID overload, which passes the

@@ -10,6 +10,6 @@ namespace XiaWorld
         Right,
         Down,
         Left,
-        All
+        All = 5
     }
 }
