@@ -63,7 +63,7 @@ namespace XiaWorld
         /// Handlers run in the order they registered. A handler that throws is logged and the rest
         /// still run; a handler may register or remove handlers while the event runs.
         /// </summary>
-        public void EventTrigger(g_emEvent e, Thing t, params object[] objs)
+        public void EventTrigger(g_emEvent e, Thing t = null, params object[] objs)
         {
             EventHandler handlers;
             if (!m_mapHandlers.TryGetValue(e, out handlers) || handlers == null)
@@ -96,7 +96,7 @@ namespace XiaWorld
         /// A fight driver event goes out as g_emEvent.FightDriverEvent with its arguments in this
         /// order: the kind, two numbers, two strings, an npc and a map key.
         /// </summary>
-        public void FightDriverEventTrigger(g_emFightDriverEvent ev, Thing t, float arg1, float arg2, string str1, string str2, Npc npc, int key = 0)
+        public void FightDriverEventTrigger(g_emFightDriverEvent ev, Thing t, float arg1, float arg2, string str1, string str2 = null, Npc npc = null, int key = 0)
         {
             EventTrigger(g_emEvent.FightDriverEvent, t, ev, arg1, arg2, str1, str2, npc, key);
         }

@@ -211,7 +211,7 @@ namespace XiaWorld
         /// it is null or holds one of the sentinel values in IsNullValue; such a field takes the
         /// parent's value.
         /// </summary>
-        public static T InheritClass<T>(T child, T parent, FieldInfo[] fs = null)
+        public static T InheritClass<T>(this T child, T parent, FieldInfo[] fs = null)
         {
             var type = typeof(T);
             if (fs == null)

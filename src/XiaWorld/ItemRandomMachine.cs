@@ -41,7 +41,7 @@ namespace XiaWorld
         /// Falls back to a random spell name when none is given. The quality passed is a random
         /// value in 0.1 to 0.4.
         /// </summary>
-        public static ItemThing RandomFu(string name)
+        public static ItemThing RandomFu(string name = null)
         {
             if (string.IsNullOrEmpty(name))
             {

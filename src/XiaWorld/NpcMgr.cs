@@ -247,6 +247,19 @@ namespace XiaWorld
             return prefix + suffix;
         }
 
+        /// <summary>
+        /// The kinds of title suffix RandomTitle picks from; Max is the count, so a random kind is
+        /// drawn in [0, Max).
+        /// </summary>
+        public enum TitleType
+        {
+            Skill = 0,
+            GongStage = 1,
+            Sex = 2,
+            Normal = 3,
+            Max = 4,
+        }
+
         public string RandomTitle(Npc npc, int tp = -1)
         {
             string prefix = string.Empty;

@@ -956,12 +956,12 @@ namespace XiaWorld
         {
             m_mapPropertyExDatas_Int.Remove(name);
         }
-        public void ModifierProperty(string name, float addv, float addp, float basev = 0, float basep = 0)
+        public void ModifierProperty(string name, float addv, float addp = 0, float basev = 0, float basep = 0)
         {
             ModifierProperty(name.GetHashCode(), addv, addp, basev, basep);
         }
 
-        public void ModifierProperty(int name, float addv, float addp, float basev = 0, float basep = 0)
+        public void ModifierProperty(int name, float addv, float addp = 0, float basev = 0, float basep = 0)
         {
             if (!m_mapPropertyExDatas_Int.TryGetValue(name, out var data))
             {

@@ -378,9 +378,9 @@ namespace XiaWorld
             if (rank != null) {
                 if (rank == g_emPrestigeRank.None) {
                     kind = 1;
-                } else if (rank >= g_emPrestigeRank.GreatenRed) {
+                } else if (rank >= g_emPrestigeRank.Rank11) {
                     kind = 2;
-                } else if (rank <= g_emPrestigeRank.VergeBlack) {
+                } else if (rank <= g_emPrestigeRank.Rank21) {
                     kind = 3;
                 }
             }
@@ -999,7 +999,7 @@ namespace XiaWorld
             float weaponrate = 1.0f;
             // Poor NPCs get a weapon half of the time, and everyone else always does unless
             // justneed is set.
-            if (lable <= g_emNpcRichLable.SmallPoor) {
+            if (lable <= g_emNpcRichLable.Poor) {
                 weaponrate = 0.5f;
             }
             if (!justneed && World.RandomRate(weaponrate)) {
@@ -1008,10 +1008,10 @@ namespace XiaWorld
             if (!justneed && World.RandomRate(0.001f)) {
                 npc.EquipItem(ItemRandomMachine.RandomItem(g_emItemLable.TreasureFabao, min, max, World.RandomRange(makerichdata[0], makerichdata[1]), g_emSeason.None, null));
             }
-            if (!justneed && lable > g_emNpcRichLable.SmallPoor && World.RandomRate(0.1f)) {
+            if (!justneed && lable > g_emNpcRichLable.Poor && World.RandomRate(0.1f)) {
                 npc.EquipItem(ItemRandomMachine.RandomItem(g_emItemLable.Tool, 0, 5, 0, g_emSeason.None, null));
             }
-            if (vip || !justneed && lable > g_emNpcRichLable.SmallPoor && World.RandomRate(0.01f)) {
+            if (vip || !justneed && lable > g_emNpcRichLable.Poor && World.RandomRate(0.01f)) {
                 npc.EquipItem(ItemRandomMachine.RandomFu());
             }
             if (!justneed && glevel > 0) {
@@ -1039,7 +1039,7 @@ namespace XiaWorld
                     }
                 }
                 
-                if (npc.PropertyMgr.Practice.GoldLevel <= 0 && npc.PropertyMgr.Practice.GongStateLevel >= g_emGongStageLevel.Nascent) {
+                if (npc.PropertyMgr.Practice.GoldLevel <= 0 && npc.PropertyMgr.Practice.GongStateLevel >= g_emGongStageLevel.Dan2) {
                     int goldcount = World.RandomRange(1000, 20000);
                     // Each extra gold roll repeats with probability min(0.9, vip ? 0.8 : 0.4 +
                     // goldadd). With goldadd 0.2 this is 0.6, so it averages 1.5 extra rolls. The
@@ -1050,7 +1050,7 @@ namespace XiaWorld
                     npc.PropertyMgr.Practice.MakeGold(goldcount);
                     npc.PropertyMgr.Practice.AccumulativeLing = npc.PropertyMgr.Practice.GetMaxAccumulativeLing();
                 }
-                if (npc.PropertyMgr.Practice.GongStateLevel < g_emGongStageLevel.Nascent) {
+                if (npc.PropertyMgr.Practice.GongStateLevel < g_emGongStageLevel.Dan2) {
                     npc.PropertyMgr.Practice.AccumulativeLing = World.RandomRange(0.1f, 1) * npc.PropertyMgr.Practice.GetMaxAccumulativeLing();
                 }
                 npc.AddLing((npc.MaxLing * World.RandomRange(0.75f, 1) * GameEventMgr.Instance.GetCurDriver().FightDifficultCoefficient));
@@ -1070,7 +1070,7 @@ namespace XiaWorld
         }
 
         public Npc CallNpc (string race, g_emNpcRichLable lable, int glevel, int morelearn = 0, float goldadd = 0f, int school = 0) {
-            Npc npc = NpcRandomMechine.RandomNpc(race, colSchool: school);
+            Npc npc = NpcRandomMechine.RandomNpc(race, school: school);
             EquptNpc(npc, glevel, lable, false, false, morelearn, goldadd);
             return npc;
         }
@@ -1180,7 +1180,7 @@ namespace XiaWorld
             var racedef = NpcMgr.Instance.GetRaceDef(race);
             Npc npc = AddEmptyNpcThing(racedef.Template);
             npc.InitNpc(racedef, true);
-            npc.PropertyMgr.RandomAgeSexAndName(need_reset: true);
+            npc.PropertyMgr.RandomAgeSexAndName(randomname: true);
             return NpcMgr.Instance.AddNpc(npc, key, map, camp);
         }
 
@@ -1205,7 +1205,7 @@ namespace XiaWorld
         public Npc AddPuppet(int rate, int key, ItemThing oitem = null) {
             Npc puppet = Instance.AddNpc("Puppet", 0, World.Instance.map, g_emFightCamp.Player);
             if (oitem != null) {
-                puppet.InheritDataFromMade(oitem.StuffDef != null ? oitem.StuffDef : oitem.def);
+                puppet.InheritDataFromMade(oitem.StuffDef != null ? oitem.StuffDef : oitem.def, 1, 0f);
                 // Rate 0 means the puppet takes its rate from the source item.
                 if (rate == 0) {
                     rate = oitem.Rate;

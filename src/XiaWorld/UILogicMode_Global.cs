@@ -305,7 +305,7 @@ namespace XiaWorld
                     return;
                 }
 
-                MainManager.Instance.DoSave();
+                MainManager.Instance.DoSave(GameConst.QuickSave);
             }
 
             // In teach mode keys below this point (speed, windows, commands) are ignored.

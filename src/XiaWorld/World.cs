@@ -468,7 +468,7 @@ namespace XiaWorld
                 var item = ItemRandomMachine.RandomItem("Item_StarEssence", null, 0, 12);
                 for (int i = 0; i < 5; i++)
                 {
-                    var puppet = ThingMgr.Instance.AddPuppet(puppetId: 12, item: item, key: map.RandomBronGrid());
+                    var puppet = ThingMgr.Instance.AddPuppet(rate: 12, oitem: item, key: map.RandomBronGrid());
                     puppet.PropertyMgr.ModifierProperty("MoveSpeed", 50);
                     puppet.SetName(TFMgr.Get("太虚傀儡"));
 
@@ -493,7 +493,7 @@ namespace XiaWorld
 
                     if (!string.IsNullOrEmpty(old.FBName))
                     {
-                        fabao = ItemRandomMachine.RandomFabao(g_emItemLable.FightFabao, old.FBRate, old.FBRate, old.FBQ, old.FBOName, old.FBOStuff, enhance: true);
+                        fabao = ItemRandomMachine.RandomFabao(g_emItemLable.FightFabao, old.FBRate, old.FBRate, old.FBQ, old.FBOName, old.FBOStuff, keeprate: true);
 
                         if (fabao != null)
                         {
@@ -646,7 +646,7 @@ namespace XiaWorld
                     list.Add(item);
                 }
             }
-            NpcMgr.Instance.AddNpc(newnpc, key: list.Count > 0 ? list[RandomRange(0, list.Count)] : map.RandomBronGrid(), world: Instance.map, camp: g_emFightCamp.Friend);
+            NpcMgr.Instance.AddNpc(newnpc, key: list.Count > 0 ? list[RandomRange(0, list.Count)] : map.RandomBronGrid(), map: Instance.map, camp: g_emFightCamp.Friend);
             ThingMgr.Instance.EquptNpc(newnpc, 10, g_emNpcRichLable.Richest, false, true);
 
             var fbitem = newnpc.Equip.GetEquip(g_emEquipType.AtkFabao);
@@ -907,7 +907,7 @@ namespace XiaWorld
                 var rdata = NpcMgr.Instance.RandomReincarnateData(true);
                 if (rdata != null)
                 {
-                    npc = NpcRandomMechine.RandomNpc("Human", rdata.Sex, 0, null, rdata.LastName, rdata.FristName, isReincarnate: true);
+                    npc = NpcRandomMechine.RandomNpc("Human", rdata.Sex, 0, null, rdata.LastName, rdata.FristName, reincarnate: rdata);
                 }
             }
 
@@ -923,7 +923,7 @@ namespace XiaWorld
             npc.ChangeRank(g_emNpcRank.Worker, true);
             npc.AddModifier("Character_Initialization");
             npc.AddMood("BaseExpect1");
-            NpcMgr.Instance.AddNpc(npc, key: map.RandomBronGrid(), world: map, camp: g_emFightCamp.Player);
+            NpcMgr.Instance.AddNpc(npc, key: map.RandomBronGrid(), map: map, camp: g_emFightCamp.Player);
             if (WorldMgr.Instance.curWorld.map.Biomedef.BeginItem2 != null)
             {
                 foreach (var item in WorldMgr.Instance.curWorld.map.Biomedef.BeginItem2)

@@ -361,7 +361,7 @@ namespace XiaWorld
 				(target as Npc).WantSee.Caster = null;
 				(target as Npc).WantSee = null;
 			}
-			SchoolMgr.Instance.AddSchoolData (g_emSchoolData.Magic);
+			SchoolMgr.Instance.AddSchoolData (g_emSchoolData.Magic, 1);
 			m_bDid = true;
 			switch (Job.CMD.def.Param) {
 			case 2:
