@@ -96,4 +96,21 @@ public class MapTouchCache
             open.Push(k);
         }
     }
+
+    /// <summary>
+    /// The region number of the cell (0 when it is not walkable or off the map): two cells with
+    /// the same number reach each other.
+    /// </summary>
+    public int GetFlagNodeKey(int key)
+    {
+        if (key < 0 || key >= m_nSize * m_nSize)
+        {
+            return 0;
+        }
+        if (m_bDirty)
+        {
+            Build();
+        }
+        return m_arrRegion[key];
+    }
 }

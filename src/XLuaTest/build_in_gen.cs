@@ -323,6 +323,10 @@ namespace XiaWorld
         Sing = 0,
         Cast = 1,
         CastEnd = 2,
+        /// <summary>
+        /// Not begun: the cast does nothing until the singing begins.
+        /// </summary>
+        None = -1,
     }
     public enum g_emBuildingPermission
     {
@@ -342,6 +346,18 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
+        /// <summary>
+        /// Below every state: a building in any state is past Invalid (the magic target test) and
+        /// past TooLittle (a roof's building below).
+        /// </summary>
+        Invalid = -1,
+        TooLittle = -1,
+        /// <summary>
+        /// Marks of a plan the player confirmed or cancelled before any building began; a
+        /// dismantle order removes such a plan outright.
+        /// </summary>
+        Confirm = -2,
+        Cancel = -3,
     }
     public enum g_emColliderKind
     {
@@ -462,6 +478,11 @@ namespace XiaWorld
         Tool8 = 1009,
         Tool9 = 1010,
         Tool10 = 1011,
+        /// <summary>
+        /// One past the last slot (Tool10): a loop over every slot stops here.
+        /// </summary>
+        Cnt = 1012,
+        Count = Cnt,
     }
     public enum g_emEsotericaType
     {
@@ -964,6 +985,10 @@ namespace XiaWorld
     {
         Normal = 0,
         New = 1,
+        /// <summary>
+        /// A buff: without IsAdditional a person holds one of each def.
+        /// </summary>
+        Buff = 2,
     }
     public enum g_emMouseOnMap
     {
@@ -1098,6 +1123,11 @@ namespace XiaWorld
         Worker = 1,
         Disciple = 2,
         Joiner = 3,
+        /// <summary>
+        /// No rank given (a story event's default): the same value as Normal, which unset fields
+        /// hold, read as "any rank".
+        /// </summary>
+        None = 0,
     }
     public enum g_emNpcRichLable
     {

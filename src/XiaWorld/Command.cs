@@ -52,7 +52,7 @@ namespace XiaWorld
         /// Who has taken the order; one worker by default, CommandMulCount widens it.
         /// </summary>
         [JsonProperty]
-        protected LockTool m_cLock;
+        public LockTool m_cLock;
         /// <summary>
         /// IDs of the npcs whose job is running on this order.
         /// </summary>

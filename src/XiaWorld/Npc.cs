@@ -1214,7 +1214,7 @@ namespace XiaWorld
         {
             g_emEquipType empty = g_emEquipType.None;
             // Tools stack into a slot holding the same def, otherwise go to the first empty slot.
-            for (g_emEquipType cell = g_emEquipType.Tool1; cell < g_emEquipType.ToolMax; cell++)
+            for (g_emEquipType cell = g_emEquipType.Tool1; cell < g_emEquipType._ToolEnd; cell++)
             {
                 ItemThing equiped = Equip.GetEquip(cell);
                 if (equiped != null && equiped.def == item.def && item.def.Item.Lable == g_emItemLable.Tool)
@@ -1231,7 +1231,7 @@ namespace XiaWorld
 
         private g_emEquipType GetFuEquipCell(ItemThing item)
         {
-            for (g_emEquipType cell = g_emEquipType.Fu1; cell < g_emEquipType.FuMax; cell++)
+            for (g_emEquipType cell = g_emEquipType.Fu1; cell < g_emEquipType._FuEnd; cell++)
             {
                 if (Equip.GetEquip(cell) == null)
                 {

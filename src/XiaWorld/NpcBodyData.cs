@@ -237,7 +237,7 @@ namespace XiaWorld
         /// Puts the damage on the part at Progress p (a damage of that name already there goes up by
         /// p). makemood gives the character a bad mood for it, outside fights.
         /// </summary>
-        public NpcDamage AddDamage(NpcBodyPart part, string name, float p, bool makemood, bool fight, float treat, float treatDuration)
+        public NpcDamage AddDamage(NpcBodyPart part, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f)
         {
             if (Dead || part == null || part.Removed)
             {
@@ -320,6 +320,12 @@ namespace XiaWorld
                 DamageParts.Remove(damage.Part);
             }
             Changed();
+        }
+
+        /// <summary>Removes the damage with that ID (nothing when there is none).</summary>
+        public void RemoveDamage(int id)
+        {
+            RemoveDamage(GetDamage(id));
         }
 
         public void RemoveAllDamange()

@@ -11,6 +11,20 @@ namespace XiaWorld
 	/// </summary>
 	public class NpcEquipData
 	{
+		/// <summary>
+		/// What an EquipUpdate event reports as its last argument: 1 when an item is put in a slot
+		/// (the number EquipItem passes), the B kinds when its effects start or stop, CloseEquip
+		/// when the effects of an unequipped item are gone.
+		/// </summary>
+		public enum EquipUpdateType
+		{
+			None = 0,
+			Equip = 1,
+			AddEquipB = 2,
+			CloseEquipB = 3,
+			CloseEquip = 4,
+		}
+
 		public Npc me;
 		Dictionary<int, ItemThing> m_mapEquips = new Dictionary<int, ItemThing>();
 		/// <summary>
@@ -130,7 +144,7 @@ namespace XiaWorld
 			{
 				// Older saves have no active list, so every filled talisman slot becomes active,
 				// with no cap of 3 as in ActiveItemThing.
-				for (g_emEquipType i = g_emEquipType.Fu1; (int)i < (int)g_emEquipType.FuCnt; i++)
+				for (g_emEquipType i = g_emEquipType.Fu1; (int)i < (int)g_emEquipType._FuEnd; i++)
 				{
 					ItemThing item = null;
 					if (m_mapEquips.TryGetValue((int)i, out item))
@@ -176,7 +190,7 @@ namespace XiaWorld
 
 		public ItemThing FindTool(string name)
 		{
-			for (var type = g_emEquipType.Tool1; (int)type < (int)g_emEquipType.ToolCnt; type++)
+			for (var type = g_emEquipType.Tool1; (int)type < (int)g_emEquipType._ToolEnd; type++)
 			{
 				var item = GetEquip(type);
 				if (item != null && item.def.Name == name)
@@ -309,8 +323,8 @@ namespace XiaWorld
 		/// </summary>
 		public bool ActiveItemThing(ItemThing item, g_emEquipType type, bool normal = false)
 		{
-			if ((int)type > (int)g_emEquipType.Fu0 &&
-				 (int)type < (int)g_emEquipType.FuCnt)
+			if ((int)type > (int)g_emEquipType._FuBegin &&
+				 (int)type < (int)g_emEquipType._FuEnd)
 			{
 				if (_FuThingActiveList.Count >= 3)
 				{
@@ -679,8 +693,8 @@ namespace XiaWorld
 		/// </summary>
 		public void CloseItemthing(ItemThing item, g_emEquipType type)
 		{
-			if ((int)type > (int)g_emEquipType.Fu0 &&
-				(int)type < (int)g_emEquipType.FuCnt)
+			if ((int)type > (int)g_emEquipType._FuBegin &&
+				(int)type < (int)g_emEquipType._FuEnd)
 			{
 				if (!CheackFuThingActive((int)type))
 				{

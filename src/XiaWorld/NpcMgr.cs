@@ -733,11 +733,11 @@ namespace XiaWorld
                                 // in-game creations, which have IsCreat 1.
                                 data.IsCreat = data.IsCreat == 0 ? 2 : data.IsCreat;
                             }
-                            for (int i = (int)g_emNpcBasePropertyType.Age; i <= (int)g_emNpcBasePropertyType.Int; i++)
+                            for (int i = (int)g_emNpcBasePropertyType.Perception; i <= (int)g_emNpcBasePropertyType.Luck; i++)
                             {
                                 data.BaseProperty[i] = tab.GetValue<int>(row, ((g_emNpcBasePropertyType)i).ToString());
                             }
-                            for (int i = (int)g_emNpcSkillType.Knowledge; i <= (int)g_emNpcSkillType.Life; i++)
+                            for (int i = (int)g_emNpcSkillType.Fight; i <= (int)g_emNpcSkillType.Barrier; i++)
                             {
                                 string skill = tab.GetValue<string>(row, ((g_emNpcSkillType)i).ToString());
                                 if (string.IsNullOrEmpty(skill))
@@ -1905,7 +1905,7 @@ namespace XiaWorld
         /// </summary>
         public Npc AddNpcTest(int key, Map map)
         {
-            Npc npc = this.thingmgr.AddEmptyNpcThing();
+            Npc npc = this.thingmgr.AddEmptyNpcThing(GetRaceDef("Human").Template);
             // The test NPC is always Human and is not given a camp.
             npc.SetPostion(key, false, true);
 
@@ -1965,7 +1965,7 @@ namespace XiaWorld
                 {
                     continue;
                 }
-                for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.OutFire; kind < g_emBehaviourWorkKind.Max; kind++)
+                for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.OutFire; kind < g_emBehaviourWorkKind.Count; kind++)
                 {
                     if (kind == g_emBehaviourWorkKind.Xiulian || kind == g_emBehaviourWorkKind.Rest)
                     {
@@ -1985,7 +1985,7 @@ namespace XiaWorld
                 }
             }
             String tipstr = string.Empty;
-            for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.OutFire; kind < g_emBehaviourWorkKind.Max; kind++)
+            for (g_emBehaviourWorkKind kind = g_emBehaviourWorkKind.OutFire; kind < g_emBehaviourWorkKind.Count; kind++)
             {
                 // Cleaning is checked above but never reported as short of hands.
                 if (kind == g_emBehaviourWorkKind.Xiulian || kind == g_emBehaviourWorkKind.Rest || kind == g_emBehaviourWorkKind.Clean)
@@ -2131,10 +2131,10 @@ namespace XiaWorld
         public void CreateEliteEnemysAtSide(string race, g_emThingDir dir, Map map, int followerCount, int powerLevel = -1, int powerdiff = 0, float scale = -1, string extraDrop = null)
         {
             GException.G_Assert(map != null);
-            if (dir == g_emThingDir.Dir_None)
+            if (dir == g_emThingDir.None)
             {
-                // A random side from Left to Down, inclusive, is used when no direction is given.
-                dir = (g_emThingDir)World.RandomRange((int)g_emThingDir.Dir_Left, (int)g_emThingDir.Dir_Down + 1);
+                // A random side from Up to Left, inclusive, is used when no direction is given.
+                dir = (g_emThingDir)World.RandomRange((int)g_emThingDir.Up, (int)g_emThingDir.Left + 1);
             }
             int key = map.GetRandomSideKey(dir);
             // Side spawns always show the arrival message.

@@ -1455,7 +1455,7 @@ namespace XiaWorld
                         // The warning fires once, on the frame the countdown crosses 600.
                         if (countdown <= 600 && old_t >= 600 && !MessageMgr.UseOldMessage)
                         {
-                            MessageMgr.Instance.AddMessage(36, me);
+                            MessageMgr.Instance.AddMessage(36, new List<Thing> { me });
                         }
                         if (countdown <= 0)
                         {
@@ -1477,7 +1477,7 @@ namespace XiaWorld
                                     }
                                     else
                                     {
-                                        MessageMgr.Instance.AddMessage(37, me);
+                                        MessageMgr.Instance.AddMessage(37, new List<Thing> { me });
                                     }
 
                                     EventMgr.Instance.EventTrigger(g_emEvent.NpcPracticeChange, me);
@@ -1786,7 +1786,7 @@ namespace XiaWorld
                 }
                 else
                 {
-                    MessageMgr.Instance.AddMessage(40, me, master.GetName());
+                    MessageMgr.Instance.AddMessage(40, new List<Thing> { me }, master.GetName());
                 }
             }
         }
@@ -1929,10 +1929,10 @@ namespace XiaWorld
             me.TargetMode = 2;
 
             EventMgr.Instance.EventTrigger(g_emEvent.NpcPracticeChange, me);
-            MessageMgr.Instance.RemoveMessage(28, me);
-            MessageMgr.Instance.RemoveMessage(29, me);
-            MessageMgr.Instance.RemoveMessage(30, me);
-            MessageMgr.Instance.RemoveMessage(31, me);
+            MessageMgr.Instance.RemoveMessage(28, new List<Thing> { me });
+            MessageMgr.Instance.RemoveMessage(29, new List<Thing> { me });
+            MessageMgr.Instance.RemoveMessage(30, new List<Thing> { me });
+            MessageMgr.Instance.RemoveMessage(31, new List<Thing> { me });
         }
 
         public void ChangeGong(string name)
@@ -2249,7 +2249,7 @@ namespace XiaWorld
             }
             else
             {
-                MessageMgr.Instance.AddMessage(43, me, null, 0);
+                MessageMgr.Instance.AddMessage(43, new List<Thing> { me }, null, 0);
             }
 
             if (MessageMgr.UseOldMessage)
@@ -2258,7 +2258,7 @@ namespace XiaWorld
             }
             else
             {
-                MessageMgr.Instance.RemoveMessage(35, me);
+                MessageMgr.Instance.RemoveMessage(35, new List<Thing> { me });
             }
 
             EventMgr.Instance.EventTrigger(g_emEvent.NpcPracticeChange, me);
@@ -2625,7 +2625,7 @@ namespace XiaWorld
             }
             else
             {
-                MessageMgr.Instance.AddMessage(43, me, null, 1);
+                MessageMgr.Instance.AddMessage(43, new List<Thing> { me }, null, 1);
             }
 
             EventMgr.Instance.EventTrigger(g_emEvent.NpcPracticeChange, me, true);
@@ -2660,7 +2660,7 @@ namespace XiaWorld
                 }
                 else
                 {
-                    MessageMgr.Instance.AddMessage(34, me);
+                    MessageMgr.Instance.AddMessage(34, new List<Thing> { me });
                 }
             }
             float p = ZhuJiValue / 25000f;
@@ -2730,7 +2730,7 @@ namespace XiaWorld
                         }
                         else
                         {
-                            MessageMgr.Instance.AddMessage(35, me);
+                            MessageMgr.Instance.AddMessage(35, new List<Thing> { me });
                         }
 
                         UILogicMgr.Instance.ShowMiniHelp(30, true);

@@ -41,7 +41,7 @@ namespace XiaWorld
                     EventMgr.Instance.EventTrigger(g_emEvent.FristMeet, npcs[i], npcs[j]);
                 }
             }
-            Wnd_NpcGentrate.Instance.Show(frist);
+            Wnd_NpcGentrate.Instance.ShowOrUpdate(frist);
 
             Wnd_NpcGentrate.Instance.InitData(this);
         }
@@ -671,7 +671,7 @@ namespace XiaWorld
 
 
                 List<g_emNpcSkillType> validlist = new List<g_emNpcSkillType>();
-                for (g_emNpcSkillType elet = g_emNpcSkillType.Manual; elet <= g_emNpcSkillType.MusicTao; elet++)
+                for (g_emNpcSkillType elet = g_emNpcSkillType.Manual; elet <= g_emNpcSkillType.Barrier; elet++)
                 {
                     var skill = skillData.GetSkill(elet);
                     if (skill == null || skill.Ban)
@@ -710,7 +710,7 @@ namespace XiaWorld
 
 
                 //法宝设定几率有武器/防具
-                for (g_emNpcSkillType elet = g_emNpcSkillType.Fabao; elet <= g_emNpcSkillType.Singing; elet++)
+                for (g_emNpcSkillType elet = g_emNpcSkillType.Fabao; elet <= g_emNpcSkillType.Barrier; elet++)
                 {
                     if (World.RandomRate(0.3f))
                     {
@@ -792,7 +792,7 @@ namespace XiaWorld
 
                 //最简技能补0
 
-                for (var i = g_emNpcSkillType.Fabao; i < g_emNpcSkillType.MAX; i++)
+                for (var i = g_emNpcSkillType.Fabao; i < g_emNpcSkillType._Count; i++)
                 {
                     skillData.AddSkillBaseLevel(i, 0);
                 }

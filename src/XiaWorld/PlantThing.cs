@@ -743,7 +743,7 @@ namespace XiaWorld
             if (Wither)
             {
                 // A plant in state None is not processed further.
-                if (PlantState == g_emPlantState.None)
+                if (PlantState == g_emPlantState.Hide)
                     return;
                 UpdateWitherReason(ref growOffset);
                 if (def.Plant.WitherAble > 0)
@@ -798,7 +798,7 @@ namespace XiaWorld
 
         private void DoReproduce()
         {
-            var situation = map.Terrain.RandomTerrain(Key, null, false, 1, def.Plant.ReproduceRadius);
+            var situation = map.Terrain.RandomTerrain(Key, null, false, 1, this.def.Plant.ReproduceRadius);
             if (!GridMgr.Inst.KeyVaild(situation))
                 return;
             TerrainDef def = map.Terrain.GetTerrain(situation);
@@ -913,7 +913,7 @@ namespace XiaWorld
             if (View == null)
                 return;
             needUpdateTex = false;
-            if (PlantState == g_emPlantState.None)
+            if (PlantState == g_emPlantState.Hide)
             {
                 View.ChangeMainSpr(null);
                 lasttex = null;

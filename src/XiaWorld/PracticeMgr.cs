@@ -374,7 +374,7 @@ namespace XiaWorld
             {
                 ot = ItemSpellNames[level];
             }
-            var t = ItemRandomMachine.RandomItem(ot, null, 0, (int)ObjUsedType.UITooltipGen, -1, 1);
+            var t = ItemRandomMachine.RandomItem(ot, null, 0, 12, -1, 1);
 
             t.Rate = rate > 0 ? rate : t.Rate;
             if (string.IsNullOrEmpty(name))

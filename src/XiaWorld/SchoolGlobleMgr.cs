@@ -196,7 +196,7 @@ namespace XiaWorld
                             KLog.Err(string.Concat(new object[] { filepath, "\nROW:", num9, "\n", ex.ToString() }), new object[0]);
                         }
                     }
-                }, "*.txt", null);
+                });
 
                 KTabObject ktabObject2 = ModsMgr.Instance.OpenTableLanguage("Settings/World/Schools.txt", null);
                 if (ktabObject2 != null)

@@ -82,7 +82,7 @@ namespace XiaWorld
         {
             if (m_SpNpcInfo == null)
                 m_SpNpcInfo = new List<SpNpcInfo>();
-            g_emNpcSex Sex = World.RandomRate(0.5f) ? g_emNpcSex.Male : g_emNpcSex.FeMale;
+            g_emNpcSex Sex = World.RandomRate(0.5f) ? g_emNpcSex.Male : g_emNpcSex.Female;
             string PName = NpcMgr.Instance.GetRandomPrefixName("Human", Sex);
             string SName = NpcMgr.Instance.GetRandomSuffixName("Human", Sex);
             SpNpcInfo info = new SpNpcInfo()

@@ -40,11 +40,11 @@ namespace XiaWorld
             if (kind == g_emElementKind.None)
                 return;
 
-            g_emMapEffectKind mapkind = g_emMapEffectKind.None;
+            g_emMapEffectKind mapkind = default(g_emMapEffectKind);
             // Element kinds map onto consecutive map-effect kinds starting at ElementGold, so kind
             // 1 gives ElementGold and kind 3 gives ElementGold+2. The order of both enums must
             // stay aligned.
-            mapkind = (g_emMapEffectKind)((int)(g_emMapEffectKind.ElementGold) + (int)kind - 1);
+            mapkind = (g_emMapEffectKind)((int)(g_emMapEffectKind.Jin) + (int)kind - 1);
 
             if (!remove)
                 map.Effect.AddEffect(key, mapkind, (value));
@@ -62,9 +62,9 @@ namespace XiaWorld
                 // removal skips the same entries, so adding and removing stay symmetric.
                 if (element.Kind == g_emElementKind.None || element.Power == 0)
                     continue;
-                g_emMapEffectKind mapkind = g_emMapEffectKind.None;
+                g_emMapEffectKind mapkind = default(g_emMapEffectKind);
                 // Same offset rule as SetElement: element kind N maps to ElementGold + N - 1.
-                mapkind = (g_emMapEffectKind)((int)(g_emMapEffectKind.ElementGold) + (int)element.Kind - 1);
+                mapkind = (g_emMapEffectKind)((int)(g_emMapEffectKind.Jin) + (int)element.Kind - 1);
 
                 if (!remove)
                     map.Effect.AddEffect(key, mapkind, element.Power);

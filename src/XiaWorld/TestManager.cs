@@ -210,7 +210,7 @@ namespace XiaWorld
                     float[] eleValues = new float[7];
                     map.GetElement(key, ref eleValues);
                     var eleTable = map.GetElementProportion(key);
-                    for (g_emElementKind i = g_emElementKind.None; i <= g_emElementKind.Land; i++)
+                    for (g_emElementKind i = g_emElementKind.None; i <= g_emElementKind.Chaos; i++)
                     {
                         var eleRate = map.GetElementPower(key, i);
                         // Each line shows the element name, its proportion %, its power %, and its
@@ -218,7 +218,7 @@ namespace XiaWorld
                         eleStr += string.Format("{0}:{1:N2}% {2:N2}% {3}\n",
                             i, eleTable[(int)i] * 100, eleRate * 100, eleValues[(int)i]);
                     }
-                    GUILayout.Label($"地表:{map.Terrain.GetTerrain(key).Name}\n肥沃:{map.Fertility.GetFertilty(key)} 灵气:{map.Ling.GetLingValue(key)} LA:{map.Effect.GetEffect(key, g_emMapEffectKind.LingAddion)}\n五行:{eleStr}");
+                    GUILayout.Label($"地表:{map.Terrain.GetTerrain(key).Name}\n肥沃:{map.GetFertility(key)} 灵气:{map.Ling.GetLing(key)} LA:{map.Effect.GetEffect(key, g_emMapEffectKind.LingAddion)}\n五行:{eleStr}");
 
                     AreaRoom r = AreaMgr.Instance.CheckArea(key, "Room") as AreaRoom;
                     if (r != null)

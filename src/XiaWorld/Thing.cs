@@ -661,7 +661,7 @@ namespace XiaWorld
 			return this.m_lisObstacles;
 		}
 
-		public void SubCount(int sub)
+		public void SubCount(int sub = 1)
 		{
 			this.ChangeCount(this.Count - sub, false);
 		}
@@ -1447,7 +1447,7 @@ namespace XiaWorld
 
 		public int GetWalkAbleTouchGrid(int okey, bool nobase = false, bool onlycheck = false, bool fogfind = true)
 		{
-			return this.GetWalkAbleTouchGrid(okey, nobase ? g_emPathEndMode.TouchNoBase : g_emPathEndMode.Touch, onlycheck, fogfind);
+			return this.GetWalkAbleTouchGrid(okey, nobase ? g_emPathEndMode.TouchOnly : g_emPathEndMode.Touch, onlycheck, fogfind);
 		}
 
 		public int GetWalkAbleTouchGrid(Thing thing, g_emPathEndMode mode, bool onlycheck = false, bool fogfind = true)
@@ -1495,7 +1495,7 @@ namespace XiaWorld
 
 		public int GetWalkAbleTouchGrid(Thing thing, bool nobase = false, bool onlycheck = false, bool fogfind = true)
 		{
-			return this.GetWalkAbleTouchGrid(thing, nobase ? g_emPathEndMode.TouchNoBase : g_emPathEndMode.Touch, onlycheck, fogfind);
+			return this.GetWalkAbleTouchGrid(thing, nobase ? g_emPathEndMode.TouchOnly : g_emPathEndMode.Touch, onlycheck, fogfind);
 		}
 
 		public ThingStepBase AddStep(ThingStepBase thingStep, params object[] objs)

@@ -300,7 +300,7 @@ namespace XiaWorld
 
             // The art data is chosen once before the drop, so every item in a multi-item drop gets
             // the same data.
-            var items = thing.map.DropItems(name, stuff, count);
+            var items = thing.map.DropItems(name, stuff, count, thing.Key);
             if (items == null) return;
 
             string txt = string.Empty;
@@ -379,7 +379,7 @@ namespace XiaWorld
         public void DropFabao(int kind, string oitemname, string osutff = null, string name = null, string desc = null, float q = 0, int rate = 0, int godcount = 0)
         {
             // A kind of 0 gives a weapon. Any other value gives clothing.
-            var item = ItemRandomMachine.RandomFabao((kind == 0 ? g_emItemLable.sengle_weapon : g_emItemLable.only_clothing), 0, 12, q, oitemname, osutff, rate);
+            var item = ItemRandomMachine.RandomFabao((kind == 0 ? g_emItemLable.FightFabao : g_emItemLable.TreasureFabao), 0, 12, q, oitemname, osutff, rate);
             if (item == null) return;
             if (!string.IsNullOrEmpty(name)) item.SetName(name);
             if (!string.IsNullOrEmpty(desc)) item.SetDesc(desc);

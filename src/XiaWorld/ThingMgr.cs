@@ -684,7 +684,7 @@ namespace XiaWorld
             if (buildings != null) {
                 foreach (BuildingThing building in buildings) {
                     // Only buildings on the ground or still in the Plan state are saved.
-                    if (building.AtG || building.BuildingState == g_emBuildingState.Plan) {
+                    if (building.AtG || building.BuildingState == g_emBuildingState.WaitMats) {
                         tdata.Things.Add(building);
                     }
                 }
@@ -766,7 +766,7 @@ namespace XiaWorld
                     }
                     // && binds tighter than ||. AfterLoad runs for valid grounded things with a
                     // key, for planned buildings, and for every NPC and item.
-                    if (t.IsValid && t.Key != 0 && t.AtG || t.ThingType == g_emThingType.Building && (t as BuildingThing).BuildingState == g_emBuildingState.Plan || t.ThingType == g_emThingType.Npc || t.ThingType == g_emThingType.Item) {
+                    if (t.IsValid && t.Key != 0 && t.AtG || t.ThingType == g_emThingType.Building && (t as BuildingThing).BuildingState == g_emBuildingState.WaitMats || t.ThingType == g_emThingType.Npc || t.ThingType == g_emThingType.Item) {
                         t.AfterLoad();
                     }
                 }

@@ -1074,7 +1074,7 @@ namespace XiaWorld
                     continue;
                 }
 
-                if (build.Permission != g_emBuildingPermission.None && npc != null)
+                if (build.Permission != g_emBuildingPermission.All && npc != null)
                 {
                     switch (build.Permission)
                     {

@@ -174,7 +174,7 @@ namespace XiaWorld
                 }
                 target.WantSee = null;
             }
-            SchoolMgr.Instance.AddSchoolData(g_emSchoolData.Magic);
+            SchoolMgr.Instance.AddSchoolData(g_emSchoolData.Magic, 1);
             if (m_bDid && magic != null && npc.IsPlayerThing && !npc.IsVistor)
             {
                 GameWatch.Instance.Achievement.CheckAchievement(g_emAchievementCountKind.UseMagic, 0, magic.Name);

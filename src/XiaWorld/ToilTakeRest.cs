@@ -99,7 +99,7 @@ namespace XiaWorld
         }
         private void OnSleepBeDisturbed(Thing t, object[] objs)
         {
-            if (t != npc || npc.HealthState != g_emNpcHealthState.Health)
+            if (t != npc || npc.HealthState != g_emNpcHealthState.Normal)
                 return;
             npc.AddMood("Sleep3", string.Empty);
             isDisturbed = true ;
@@ -113,7 +113,7 @@ namespace XiaWorld
             // sleeping while HealthValue is below 0.7.
             if(treat)
             {
-                if(npc.HealthState != g_emNpcHealthState.Health)
+                if(npc.HealthState != g_emNpcHealthState.Normal)
                 {
                     Job.CantInterruptJob = true;
                     keeptreat = true;

@@ -10,7 +10,7 @@ namespace XiaWorld
     /// </summary>
     public class UILogicMode_Area : UILogicMode_SelectThingsBase
     {
-        g_emUICommandType cmdtype = g_emUICommandType.Check;        
+        g_emUICommandType cmdtype = default(g_emUICommandType);        
         Map map;
 
         int BeginKey;

@@ -129,7 +129,7 @@ namespace XiaWorld
                     def.GetTexPath(-1),
                     StuffDef,
                     def.Name, 
-                    realy: true,isfunc:false,
+                    fix: true,room:false,
                     (g_emThingDir)(def.Building.Orientation == null ? 0 : def.Building.GetViewDir(dir)));
 
                 preView.Spr.transform.localScale = Vector3.one * def.TexScale;
@@ -203,7 +203,7 @@ namespace XiaWorld
                     def.GetTexPath(-1),
                     StuffDef,
                     def.Name,
-                    realy: true, isfunc: false,
+                    fix: true, room: false,
                     (g_emThingDir)(def.Building.Orientation == null ? 0 : def.Building.GetViewDir(dir)));
 
                 preView.Spr.transform.localScale = Vector3.one * def.TexScale;
@@ -595,7 +595,7 @@ namespace XiaWorld
                             {
                                 //工作空间可以放低阻挡的建筑
                                 if ((_bp.def.ColliderKind == g_emColliderKind.Slow
-                                        || _bp.def.ColliderKind == g_emColliderKind.NoCollider
+                                        || _bp.def.ColliderKind == g_emColliderKind.None
                                         || _bp.GetObstacleKeys() == null
                                         || _bp.GetObstacleKeys().Count == 0))
                                 {

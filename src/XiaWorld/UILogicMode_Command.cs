@@ -480,7 +480,7 @@ namespace XiaWorld
                     if (t.def.Plant.Kind == g_emPlantKind.Object)
                         return false;
                     PlantThing plantThing = t as PlantThing;
-                    if (plantThing.PlantState == g_emPlantState.None)
+                    if (plantThing.PlantState == g_emPlantState.Hide)
                         return false;
                     if (plantThing.bLingPlant && this.IsDraging == true)
                         return false;
@@ -499,7 +499,7 @@ namespace XiaWorld
                         !t.def.Harvest.CheckHarvestTag(g_emHarvestTag.StandCollection))
                         return false;
                     PlantThing plantThing2 = t as PlantThing;
-                    if (plantThing2.GetHarvestValue() == 0f || plantThing2.PlantState == g_emPlantState.None)
+                    if (plantThing2.GetHarvestValue() == 0f || plantThing2.PlantState == g_emPlantState.Hide)
                         return false;
                     break;
                 }

@@ -103,7 +103,7 @@ namespace XiaWorld
             // This range check depends on the enum order: every type declared from JiaJue up to,
             // but not including, XuanMaZhuJieGuo takes a command name. Objs[3] and objs[4] must be
             // supplied together, because the code reads both whenever Length > 3.
-            if (Type >= g_emIndividualCommandType.JiaJue && Type < g_emIndividualCommandType.XuanMaZhuJieGuo)
+            if (Type >= g_emIndividualCommandType._MAGICBEGIN && Type < g_emIndividualCommandType._MAGIC_END)
             {
                 szParam = (string)objs[2];
                 if (objs.Length > 3)
@@ -757,7 +757,7 @@ namespace XiaWorld
                         // their order in the enum. Each gets floor(max(roll − current, 0) × 0.7),
                         // capped at 4. Example: a roll of 9 against a current value of 3 gives
                         // floor(6 × 0.7) = 4.
-                        for (g_emNpcBasePropertyType prop = g_emNpcBasePropertyType.Perception; prop <= g_emNpcBasePropertyType.Courage; prop++)
+                        for (g_emNpcBasePropertyType prop = g_emNpcBasePropertyType.Perception; prop <= g_emNpcBasePropertyType.Luck; prop++)
                         {
                             int tips = Mathf.FloorToInt(Mathf.Max(World.RandomRange(6, 10) - n.PropertyMgr.BaseData.GetValue(prop), 0) * 0.7f);
                             tips = Mathf.Min(4, tips);
@@ -1108,7 +1108,7 @@ namespace XiaWorld
                         BindThing.RemoveCommand("RefiningFabao");
                         // Assumes the RefiningFabao labels follow ReviveMedicine in enum order, so
                         // param1 acts as an offset from it.
-                        BindThing.AddCommand("RefiningFabao", (g_emItemLable)((int)(g_emItemLable.ReviveMedicine + param1)), t);
+                        BindThing.AddCommand("RefiningFabao", (g_emItemLable)((int)(g_emItemLable.FightFabao + param1)), t);
                     }
                     break;
                 case g_emIndividualCommandType.PaintCharm:

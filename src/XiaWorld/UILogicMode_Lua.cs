@@ -59,7 +59,7 @@ namespace XiaWorld
 			base.OnModeStep(key, dt);
 			if (SelectObj == null)
 			{
-				SelectObj = Instantiate(Resources.Load("SelectObj")) as GameObject;
+				SelectObj = UnityEngine.Object.Instantiate(Resources.Load("SelectObj")) as GameObject;
 			}
 			if (Stage.isTouchOnUI)
 				return;

@@ -103,7 +103,7 @@ namespace XiaWorld
 			MapRender.Instance.LineView.SetLineBegin(999, self);
 			if (SelectObj == null)
 			{
-				SelectObj = Instantiate(Resources.Load("SelectObj")) as GameObject;
+				SelectObj = UnityEngine.Object.Instantiate(Resources.Load("SelectObj")) as GameObject;
 			}
 			SelectObj.SetActive(false);
 			bool canset = false;
@@ -359,8 +359,8 @@ namespace XiaWorld
 			MagicClass.Set("bind", bind);
 			MagicClass.Set("magic", magic);
 			bool canset = MagicClass.TargetCheck(key, t);
-			MagicClass.Set("bind", null);
-			MagicClass.Set("magic", null);
+			MagicClass.Set<object>("bind", null);
+			MagicClass.Set<object>("magic", null);
 			return canset;
 		}
 

@@ -140,11 +140,11 @@ public class UILogicMode_Select : UILogicModeBase
 	{
 		bool keyValid = GridMgr.Inst.KeyVaild(k);
 		bool upInDark = false;
-		bool inDark = World.Instance.map.IsInDark(k, hide: true);
+		bool inDark = World.Instance.map.IsInDark(k, checkvaild: true);
 		int upKey = GridMgr.Inst.GetGrid(k, g_emGridDir.Up, canIterate: false);
 		if (GridMgr.Inst.KeyVaild(upKey))
 		{
-			upInDark = World.Instance.map.IsInDark(upKey, hide: true);
+			upInDark = World.Instance.map.IsInDark(upKey, checkvaild: true);
 		}
 		List<Thing> lastSelected = new List<Thing>();
 		lastSelected.AddRange(SelectThings);
@@ -214,14 +214,14 @@ public class UILogicMode_Select : UILogicModeBase
 						}
 						else
 						{
-							clicked.Selected(value: false);
+							clicked.Selected(false);
 							SelectThings.Remove(clicked);
 						}
 						foreach (Thing selectThing in SelectThings)
 						{
 							if (selectThing != null)
 							{
-								selectThing.Selected(value: true);
+								selectThing.Selected(true);
 							}
 						}
 						Wnd_GameMain.Instance.ShowThings(SelectThings);
@@ -434,7 +434,7 @@ public class UILogicMode_Select : UILogicModeBase
 					ClearSelect();
 					cleared = true;
 				}
-				npc.Selected(value: true);
+				npc.Selected(true);
 				SelectThings.Add(npc);
 			}
 		}
@@ -454,7 +454,7 @@ public class UILogicMode_Select : UILogicModeBase
 			}
 			else
 			{
-				npc.Selected(value: false);
+				npc.Selected(false);
 				SelectThings.Remove(npc);
 			}
 			foreach (Thing selectThing in SelectThings)
@@ -462,8 +462,8 @@ public class UILogicMode_Select : UILogicModeBase
 				if (selectThing != null)
 				{
 					// Deselecting before reselecting makes each member refresh its selected state.
-					selectThing.Selected(value: false);
-					selectThing.Selected(value: true);
+					selectThing.Selected(false);
+					selectThing.Selected(true);
 				}
 			}
 			Wnd_GameMain.Instance.ShowThings(SelectThings);
@@ -509,7 +509,7 @@ public class UILogicMode_Select : UILogicModeBase
 		{
 			if (selectThing != null)
 			{
-				selectThing.Selected(value: false);
+				selectThing.Selected(false);
 			}
 		}
 		SelectThings.Clear();
@@ -600,7 +600,7 @@ public class UILogicMode_Select : UILogicModeBase
 						ClearSelect();
 						cleared = true;
 					}
-					npc.Selected(value: true);
+					npc.Selected(true);
 					SelectThings.Add(npc);
 				}
 			}
@@ -615,7 +615,7 @@ public class UILogicMode_Select : UILogicModeBase
 	{
 		if (SelectThings != null)
 		{
-			t.Selected(value: false);
+			t.Selected(false);
 			SelectThings.Remove(t);
 		}
 		if (SelectThings.Count > 0)
@@ -629,7 +629,7 @@ public class UILogicMode_Select : UILogicModeBase
 		}
 		else
 		{
-			Wnd_GameMain.Instance.ShowThings();
+			Wnd_GameMain.Instance.ShowThings(null);
 		}
 	}
 }

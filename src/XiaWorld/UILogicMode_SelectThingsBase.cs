@@ -140,9 +140,9 @@ public abstract class UILogicMode_SelectThingsBase : UILogicModeBase
 			int grid = GridMgr.Inst.GetGrid(key, g_emGridDir.Up, canIterate: false);
 			if (GridMgr.Inst.KeyVaild(grid))
 			{
-				upInDark = bpf.IsInDark(grid, hide: true);
+				upInDark = bpf.IsInDark(grid, checkvaild: true);
 			}
-			if (bpf.IsInDark(key, hide: true) && upInDark)
+			if (bpf.IsInDark(key, checkvaild: true) && upInDark)
 			{
 				return false;
 			}

@@ -1076,7 +1076,7 @@ namespace XiaWorld
             }
             if (!string.IsNullOrEmpty(def.Mod))
             {
-                ResourceLoader.Inst.NewGameObjectAsync(def.Mod);
+                ResourceLoader.Inst.NewGameObjectAsync(def.Mod, null);
             }
             UpdateShow();
 

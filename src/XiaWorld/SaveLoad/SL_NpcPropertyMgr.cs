@@ -24,7 +24,7 @@ namespace XiaWorld.SaveLoad
         public List<int> Modifier = new List<int>();
 
         [JsonProperty]
-        public NpcBodyData BodyData;
+        public SL_NpcBodyData BodyData;
 
         [JsonProperty]
         public SL_NpcMoodData MoodData;
