@@ -94,7 +94,7 @@ namespace XiaWorld.Modifier
         {
         }
 
-        public XiaWorld.Modifier.ModifierDef def
+        public XiaWorld.ModifierDef def
         {
             get;
             private set;
@@ -302,7 +302,7 @@ namespace XiaWorld.Modifier
         /// <summary>
         /// Resets the modifier to a valid single stack. AddTimes is filled later by Enter.
         /// </summary>
-        public void Init(XiaWorld.Modifier.ModifierDef _def)
+        public void Init(XiaWorld.ModifierDef _def)
         {
             IsVaild = true;
             Stack = 1;
@@ -1135,8 +1135,8 @@ namespace XiaWorld.Modifier
             ApplyView = true;
             if (def.MaterialDatas != null)
             {
-                XiaWorld.NpcView view = Mgr.me.view;
-                foreach (XiaWorld.Modifier.MaterialData mdat in def.MaterialDatas)
+                NpcView view = Mgr.me.view;
+                foreach (XiaWorld.MaterialData mdat in def.MaterialDatas)
                 {
                     if (string.IsNullOrEmpty(mdat.Color))
                     {
@@ -1154,8 +1154,8 @@ namespace XiaWorld.Modifier
             }
             if (def.EffectBind != null)
             {
-                XiaWorld.NpcView view = Mgr.me.view;
-                foreach (XiaWorld.Modifier.EffectBind ebin in def.EffectBind)
+                NpcView view = Mgr.me.view;
+                foreach (XiaWorld.EffectBind ebin in def.EffectBind)
                 {
                     // Effects bind to "Root" when no bone is given.
                     GameObject go = view.BindMod(ebin.Path, (string.IsNullOrEmpty(ebin.Bip) ? "Root" : ebin.Bip), true, true, null, false);
