@@ -325,6 +325,10 @@ namespace XiaWorld
         Sing = 0,
         Cast = 1,
         CastEnd = 2,
+        /// <summary>
+        /// Not begun: the cast does nothing until the singing begins.
+        /// </summary>
+        None = -1,
     }
     public enum g_emBuildingPermission
     {
@@ -345,9 +349,23 @@ namespace XiaWorld
         Stoped = 7,
         Destroied = 8,
         /// <summary>
+<<<<<<< HEAD
         /// Standing without having been built (placed whole): counts as built, past Working.
         /// </summary>
         None = 9,
+=======
+        /// Below every state: a building in any state is past Invalid (the magic target test) and
+        /// past TooLittle (a roof's building below).
+        /// </summary>
+        Invalid = -1,
+        TooLittle = -1,
+        /// <summary>
+        /// Marks of a plan the player confirmed or cancelled before any building began; a
+        /// dismantle order removes such a plan outright.
+        /// </summary>
+        Confirm = -2,
+        Cancel = -3,
+>>>>>>> h/p2b
     }
     public enum g_emColliderKind
     {
@@ -468,6 +486,11 @@ namespace XiaWorld
         Tool8 = 1009,
         Tool9 = 1010,
         Tool10 = 1011,
+        /// <summary>
+        /// One past the last slot (Tool10): a loop over every slot stops here.
+        /// </summary>
+        Cnt = 1012,
+        Count = Cnt,
     }
     public enum g_emEsotericaType
     {
@@ -971,6 +994,10 @@ namespace XiaWorld
     {
         Normal = 0,
         New = 1,
+        /// <summary>
+        /// A buff: without IsAdditional a person holds one of each def.
+        /// </summary>
+        Buff = 2,
     }
     public enum g_emMouseOnMap
     {
@@ -1106,6 +1133,11 @@ namespace XiaWorld
         Worker = 1,
         Disciple = 2,
         Joiner = 3,
+        /// <summary>
+        /// No rank given (a story event's default): the same value as Normal, which unset fields
+        /// hold, read as "any rank".
+        /// </summary>
+        None = 0,
     }
     public enum g_emNpcRichLable
     {
