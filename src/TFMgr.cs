@@ -143,6 +143,7 @@ public class TFMgr {
         var ui = ModsMgr.Instance.GetFileExist($"Language/{l}/UIText.xml");
         var path = GFileUtil.LocateFile("language.txt");
         StreamWriter sw = new StreamWriter(path);
+        sw.NewLine = "\r\n";
         sw.WriteLine(l);
         sw.WriteLine(dic);
         sw.WriteLine(ui);

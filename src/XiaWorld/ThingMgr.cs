@@ -947,10 +947,11 @@ namespace XiaWorld
                 KLog.Err("cant find def:" + name);
                 return def;
             }
-            if (!defs.TryGetValue(name, out def)) {
+            if (!defs.TryGetValue(name, out ThingDef found)) {
                 KLog.Err("cant find def:" + name);
                 return def;
             }
+            def = found;
             // Inheritance is resolved lazily on first lookup by recursing through Parent. Defs
             // without a Parent inherit from ThingDef._Base.
             if (!def._Init) {
