@@ -56,12 +56,36 @@ public static class GFileUtil
         {
             return user;
         }
-        string data = Path.Combine(DataFolder, rel);
-        if (File.Exists(data) || Directory.Exists(data))
+        string data = FindIgnoringCase(DataFolder, rel);
+        if (data != null)
         {
             return data;
         }
         return user;
+    }
+
+    /// <summary>
+    /// The game was made on a file system that ignores case ("Settings/NPC" finds "Settings/Npc"),
+    /// so a name is matched folder by folder without regard to case; null when nothing fits.
+    /// </summary>
+    static string FindIgnoringCase(string root, string rel)
+    {
+        string path = root;
+        foreach (string part in rel.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            string next = Path.Combine(path, part);
+            if (!File.Exists(next) && !Directory.Exists(next))
+            {
+                next = Directory.Exists(path) ? Array.Find(Directory.GetFileSystemEntries(path),
+                    e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;
+                if (next == null)
+                {
+                    return null;
+                }
+            }
+            path = next;
+        }
+        return path;
     }
 
     static bool IsRooted(string path)
