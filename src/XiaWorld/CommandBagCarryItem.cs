@@ -3,14 +3,17 @@ using Newtonsoft.Json;
 namespace XiaWorld
 {
     /// <summary>
-    /// Marks on a shelf the item that is to be put on it; the order points at the item until the
-    /// item is in the shelf's bag or gone. Removing it cancels the placing.
+    /// Shows on a thing (a shelf) the item that its bag has asked for; the order points at the item
+    /// until the item is in the bag, gone, or the request is over. Removing it cancels the request.
+    /// Params: the item, the ID of the request's order.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class CommandBagCarryItem : Command
     {
         [JsonProperty]
         public int ItemID;
+        [JsonProperty]
+        public int BegID;
 
         public CommandBagCarryItem()
         {
@@ -44,6 +47,7 @@ namespace XiaWorld
         {
             Thing t = objs.Length > 0 ? objs[0] as Thing : null;
             ItemID = t != null ? t.ID : 0;
+            BegID = objs.Length > 1 && objs[1] is int ? (int)objs[1] : 0;
         }
 
         protected override bool CheckRemoveAble()
@@ -53,11 +57,24 @@ namespace XiaWorld
             {
                 return true;
             }
-            return OwnerThing.Bag != null && OwnerThing.Bag.ItemInBag(item);
+            if (OwnerThing.Bag != null && OwnerThing.Bag.ItemInBag(item))
+            {
+                return true;
+            }
+            Command beg = BegID > 0 ? CommandMgr.Instance.FindCommandByID(BegID) : null;
+            return BegID > 0 && (beg == null || !beg.IsValid());
+        }
+
+        protected override void OnFinished(bool did)
+        {
+            if (!did && BegID > 0 && OwnerThing != null && OwnerThing.Bag != null)
+            {
+                OwnerThing.Bag.RemoveBeg(ThingsBag.emBegType.None, BegID);
+            }
         }
 
         /// <summary>
-        /// Nobody takes this order: the carrying is done through the bag's requests.
+        /// Nobody takes this order: the item is brought by its own carry order.
         /// </summary>
         protected override bool CouldBeFind(Npc npc)
         {

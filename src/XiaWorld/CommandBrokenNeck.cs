@@ -70,7 +70,8 @@ namespace XiaWorld
 			foreach(var cost in neck.ItemCost)
             {
 				int i;
-				ItemThing f = npc.Bag.FindItem(cost.name,1,out i, false, cost.tag, cost.minlevel, cost.maxlevel);
+				var inbag = npc.Bag.FindItem(cost.name,1,out i, false, cost.tag, cost.minlevel, cost.maxlevel);
+				ItemThing f = inbag != null && inbag.Count > 0 ? inbag[0] : null;
 				if (f == null)
 				{
 					//决定在岛上搜索一个

@@ -1,19 +1,23 @@
+using UnityEngine;
 using Newtonsoft.Json;
 using XiaWorld.SaveLoad;
 
 namespace XiaWorld
 {
     /// <summary>
-    /// Works at a producing building (a stove, a forge, a loom...) on the entry its produce list
-    /// is making: each second the worker's efficiency goes into the entry, the building's produce
-    /// machine counts the work and makes the thing when the entry's work is done, and the step
-    /// ends with it. The building is saved by ID.
+    /// Makes the first task of a producing building (a stove, a forge, a loom...): the work is the
+    /// item's WorkToMake times the task's count, done at the worker's efficiency. When it is done
+    /// the task's materials are taken from the building's bag, the things made are dropped at the
+    /// building to be carried off, and the task leaves the queue (the building then asks for the
+    /// next one's materials). The building is saved by ID, the work done with the step.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class ToilMakeItem : ToilBase
     {
         [JsonProperty]
         private int BuildingID;
+        [JsonProperty]
+        private float WorkDone;
 
         private BuildingThing building;
         private string ani;
@@ -23,8 +27,7 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The kind of making is the building's own (its produce machine knows it); the order
-        /// names it to pick the workers.
+        /// The kind of making is the building's own; the order names it to pick the workers.
         /// </summary>
         public ToilMakeItem(BuildingThing b, g_emProduceKind kind)
         {
@@ -57,32 +60,52 @@ namespace XiaWorld
             building = ThingMgr.Instance.FindThingByID(BuildingID) as BuildingThing;
         }
 
-        private bool HaveWork()
+        private BuildingProduce.BuildingProduceData Task
         {
-            return building != null && building.IsValid && building.ProduceMachine != null && building.ProduceMachine.m_lisProduceList.Count > 0;
+            get
+            {
+                if (building == null || !building.IsValid || building.ProduceMachine == null || building.ProduceMachine.m_lisProduceList.Count == 0)
+                {
+                    return null;
+                }
+                return building.ProduceMachine.m_lisProduceList[0];
+            }
+        }
+
+        /// <summary>
+        /// The work the task takes: at least 1 for each thing made.
+        /// </summary>
+        private static float WorkNeed(BuildingProduce.BuildingProduceData task)
+        {
+            ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
+            float work = made != null ? made.WorkToMake : 0f;
+            return Mathf.Max(1f, work) * Mathf.Max(1, task.Count);
         }
 
         protected override void OnEnterToil(KStateQUnit unit)
         {
-            if (!HaveWork())
+            if (Task == null)
             {
                 unit.IsFinished = true;
                 m_bDid = false;
                 return;
             }
+            WorkDone = 0f;
         }
 
         protected override void OnStepToil(float dt, KStateQUnit unit)
         {
-            if (!HaveWork())
+            BuildingProduce.BuildingProduceData task = Task;
+            if (task == null)
             {
                 unit.IsFinished = true;
                 m_bDid = false;
                 return;
             }
-            float p = building.ProduceMachine.DoWork(npc, dt * npc.GetWorkEfficiency(Job));
-            SetProgress(p);
-            if (p >= 1f)
+            WorkDone += dt * npc.GetWorkEfficiency(Job);
+            float need = WorkNeed(task);
+            SetProgress(WorkDone / need);
+            if (WorkDone >= need)
             {
                 unit.IsFinished = true;
                 m_bDid = true;
@@ -92,13 +115,24 @@ namespace XiaWorld
         protected override void OnLeaveToil(KStateQUnit unit)
         {
             ani = null;
+            BuildingProduce.BuildingProduceData task = Task;
+            if (m_bDid && task != null)
+            {
+                ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
+                if (made != null && made.CostItems != null)
+                {
+                    foreach (ItemCostData cost in made.CostItems)
+                    {
+                        building.Bag.CostItem(cost.name, cost.count * task.Count, cost.tag, cost.minlevel, cost.maxlevel);
+                    }
+                }
+                building.map.DropOriginalItems(task.thingDef.Name, task.Count, building.Key, true, true);
+                building.ProduceMachine.m_lisProduceList.Remove(task);
+                Job.DoLoveJob();
+            }
             if (building != null && building.View != null)
             {
                 building.View.OnWorkFinished(m_bDid);
-            }
-            if (m_bDid)
-            {
-                Job.DoLoveJob();
             }
         }
 
@@ -109,11 +143,8 @@ namespace XiaWorld
 
         public override string GetDesc()
         {
-            if (building != null && building.ProduceMachine != null && building.ProduceMachine.m_lisProduceList.Count > 0)
-            {
-                return string.Format(TFMgr.Get("制作:{0}"), building.ProduceMachine.m_lisProduceList[0].name);
-            }
-            return TFMgr.Get("制作");
+            BuildingProduce.BuildingProduceData task = Task;
+            return task != null ? string.Format(TFMgr.Get("制作:{0}"), task.name) : TFMgr.Get("制作");
         }
     }
 }
