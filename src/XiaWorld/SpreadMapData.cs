@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using XiaWorld.SaveLoad;
 
 namespace XiaWorld
@@ -8,7 +9,7 @@ namespace XiaWorld
     /// there is none. Each second a fire grows on what burns there (up to MaxPower) and may catch
     /// the four grids round it that hold something that burns; with nothing to burn, or in the
     /// rain, it dies down. Every change raises g_emEvent.SpreadChange (kind, key, power). Saved in
-    /// the map's record (SL_Map.Spread).
+    /// the map's record (SL_Map.Spread, power by kind and grid).
     /// </summary>
     public class SpreadMapData
     {
@@ -135,7 +136,20 @@ namespace XiaWorld
 
         public void GetSaveData(SL_Map data)
         {
-            data.Spread = new Dictionary<int, int>(m_aryPower[(int)g_emSpreadKind.Fire]);
+            data.Spread = new Dictionary<g_emSpreadKind, Dictionary<int, float>>();
+            for (int kind = 1; kind < m_aryPower.Length; kind++)
+            {
+                if (m_aryPower[kind].Count == 0)
+                {
+                    continue;
+                }
+                Dictionary<int, float> grids = new Dictionary<int, float>();
+                foreach (KeyValuePair<int, int> pair in m_aryPower[kind])
+                {
+                    grids[pair.Key] = pair.Value;
+                }
+                data.Spread[(g_emSpreadKind)kind] = grids;
+            }
         }
 
         public void LoadSaveData(SL_Map data)
@@ -144,11 +158,19 @@ namespace XiaWorld
             {
                 return;
             }
-            foreach (KeyValuePair<int, int> pair in data.Spread)
+            foreach (KeyValuePair<g_emSpreadKind, Dictionary<int, float>> kind in data.Spread)
             {
-                if (pair.Value > 0)
+                if (kind.Key <= g_emSpreadKind.None || kind.Key >= g_emSpreadKind.Count || kind.Value == null)
                 {
-                    m_aryPower[(int)g_emSpreadKind.Fire][pair.Key] = pair.Value;
+                    continue;
+                }
+                foreach (KeyValuePair<int, float> pair in kind.Value)
+                {
+                    int power = Mathf.RoundToInt(pair.Value);
+                    if (power > 0)
+                    {
+                        m_aryPower[(int)kind.Key][pair.Key] = power;
+                    }
                 }
             }
         }
