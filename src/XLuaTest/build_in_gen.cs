@@ -254,6 +254,7 @@ namespace XiaWorld
         _CountEnd = 2000,
         ClosedDoor,
         Complex,
+        Simple,
     }
     public enum g_emAudioGroup
     {
@@ -300,6 +301,10 @@ namespace XiaWorld
         /// need 17 slots.
         /// </summary>
         Count = 17,
+        /// <summary>The bound of the work kinds: Count under the name the loops use.</summary>
+        Max = Count,
+        /// <summary>No work kind: None under another name.</summary>
+        Non = None,
     }
     public enum g_emBiomePlaceType
     {
@@ -317,12 +322,14 @@ namespace XiaWorld
         Flesh = 3,
         Meridian = 4,
         Any = 5,
+        None,
     }
     internal enum emSkillState
     {
         Sing = 0,
         Cast = 1,
         CastEnd = 2,
+        None,
     }
     public enum g_emBuildingPermission
     {
@@ -330,6 +337,7 @@ namespace XiaWorld
         JustRoom = 1,
         Worker = 2,
         Disciple = 3,
+        None,
     }
     public enum g_emBuildingState
     {
@@ -342,6 +350,25 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
+        /// <summary>
+        /// Names the code compares with: Rebuild, Finished, Complete, Normal and TooLittle are the first built
+        /// state (Working), so "built" is Working up to Destroied; Build is Building; NeedBuild and WaitDrop are
+        /// the first construction state (WaitMats); Invalid lies below every state. None, Plan, Cancel and
+        /// Confirm are states of their own.
+        /// </summary>
+        Rebuild = Working,
+        Finished = Working,
+        Complete = Working,
+        Normal = Working,
+        TooLittle = Working,
+        Build = Building,
+        NeedBuild = WaitMats,
+        WaitDrop = WaitMats,
+        Invalid = -1,
+        None = 9,
+        Plan = 10,
+        Cancel = 11,
+        Confirm = 12,
     }
     public enum g_emColliderKind
     {
@@ -350,6 +377,8 @@ namespace XiaWorld
         Across = 2,
         ThrowOver = 3,
         NoPass = 4,
+        /// <summary>No collider: None under another name.</summary>
+        NoCollider = None,
     }
     public enum g_emCommandKind
     {
@@ -403,6 +432,13 @@ namespace XiaWorld
         Huo = 4,
         Tu = 5,
         Chaos = 6,
+        /// <summary>No element, under the names the code uses for it.</summary>
+        undefined = None,
+        Invalid = None,
+        Normal = None,
+        /// <summary>Earth (Tu) and chaos (Chaos) under their other names.</summary>
+        Land = Tu,
+        hunyuan = Chaos,
     }
     public enum g_emElementRelation
     {
@@ -462,6 +498,18 @@ namespace XiaWorld
         Tool8 = 1009,
         Tool9 = 1010,
         Tool10 = 1011,
+        /// <summary>
+        /// Bounds under the names the loops use: Fu0/FuCnt/FuMax are the fu markers; ToolCnt/ToolMax,
+        /// Count/EquipCount and Cnt reach past the last tool cell (Tool10), so every cell is visited.
+        /// </summary>
+        Fu0 = _FuBegin,
+        FuCnt = _FuEnd,
+        FuMax = _FuEnd,
+        ToolCnt = Tool10 + 1,
+        ToolMax = Tool10 + 1,
+        Count = Tool10 + 1,
+        EquipCount = Tool10 + 1,
+        Cnt = Tool10 + 1,
     }
     public enum g_emEsotericaType
     {
@@ -653,6 +701,7 @@ namespace XiaWorld
         VeryBad = 5,
         Worst = 6,
         Normal,
+        Zero,
     }
     public enum g_emFightDriverEvent
     {
@@ -705,6 +754,7 @@ namespace XiaWorld
         Challenge = 2,
         Build = 3,
         Custom = 4,
+        Story,
     }
     public enum g_emGongBottleNeckType
     {
@@ -733,6 +783,7 @@ namespace XiaWorld
         God = 4,
         God2 = 5,
         GuanFu,
+        Nascent,
     }
     /// <summary>
     /// Null (0) is no direction; the four straight directions come before the diagonals.
@@ -831,6 +882,8 @@ namespace XiaWorld
         SoulCrystalLingPowerUp = 1020,
         RebornSelf = 1021,
         _MAGIC_END = 1022,
+        JiaJue,
+        XuanMaZhuJieGuo,
     }
     public enum g_emItemKind
     {
@@ -875,6 +928,9 @@ namespace XiaWorld
         Garbage = 29,
         SoulCrystal = 30,
         Other = 100,
+        ReviveMedicine,
+        sengle_weapon,
+        only_clothing,
     }
     public enum g_emJobCondition
     {
@@ -934,6 +990,10 @@ namespace XiaWorld
         Huo = 10,
         Tu = 11,
         Chaos = 12,
+        /// <summary>The metal (gold) element effect: Jin under another name; the other elements follow it.</summary>
+        ElementGold = Jin,
+        KTD = 13,
+        None = 14,
     }
     public enum g_emMapProperty
     {
@@ -964,6 +1024,7 @@ namespace XiaWorld
     {
         Normal = 0,
         New = 1,
+        Buff,
     }
     public enum g_emMouseOnMap
     {
@@ -1020,6 +1081,10 @@ namespace XiaWorld
         /// unused.
         /// </summary>
         Count = 12,
+        /// <summary>Intelligence under its short name.</summary>
+        Int = Intelligence,
+        Age = 13,
+        Courage = 14,
     }
     public enum g_emNpcBodyType
     {
@@ -1057,6 +1122,11 @@ namespace XiaWorld
         Dying = 8,
         Demon = 16,
         Good = 32,
+        /// <summary>Healthy (no bad state): Normal under the names the code uses.</summary>
+        Health = Normal,
+        Common = Normal,
+        Alive = Normal,
+        None = Normal,
     }
     public enum g_emNpcInteractiveKind
     {
@@ -1091,6 +1161,7 @@ namespace XiaWorld
         Boss = 5,
         None,
         YSZR,
+        NpcHuman2,
     }
     public enum g_emNpcRank
     {
@@ -1098,6 +1169,7 @@ namespace XiaWorld
         Worker = 1,
         Disciple = 2,
         Joiner = 3,
+        None,
     }
     public enum g_emNpcRichLable
     {
@@ -1112,6 +1184,11 @@ namespace XiaWorld
         None = 0,
         Male = 1,
         Female = 2,
+        /// <summary>Female under its other spelling; All, Both and Undefine ask for no sex, as None does.</summary>
+        FeMale = Female,
+        All = None,
+        Both = None,
+        Undefine = None,
     }
     public enum g_emNpcSkillType
     {
@@ -1136,6 +1213,13 @@ namespace XiaWorld
         /// for None.
         /// </summary>
         _Count = 16,
+        /// <summary>The bound of the skills: _Count under the name the loops use.</summary>
+        MAX = _Count,
+        Drug = 17,
+        Knowledge = 18,
+        Life = 19,
+        MusicTao = 20,
+        Singing = 21,
     }
     public enum g_emNpcSpecailFlag
     {
@@ -1244,6 +1328,7 @@ namespace XiaWorld
         TouchOnly = 3,
         AroundTouchOnly = 4,
         Immediately = 5,
+        TouchNoBase,
     }
     public enum g_emPlantKind
     {
@@ -1263,6 +1348,10 @@ namespace XiaWorld
         HarvestedDie = 5,
         FireDie = 6,
         Tiny,
+        None,
+        Dead,
+        HAVEFRUIT,
+        Seed_4th,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |
@@ -1315,6 +1404,9 @@ namespace XiaWorld
         Rank21 = -2,
         Rank22 = -3,
         Rank23 = -4,
+        /// <summary>Ranks the code compares with, outside the rank scale (given values, as the scale counts down).</summary>
+        GreatenRed = 5,
+        VergeBlack = -5,
     }
     public enum g_emProduceKind
     {

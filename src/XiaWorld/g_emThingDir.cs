@@ -9,6 +9,11 @@ namespace XiaWorld
         Up,
         Right,
         Down,
-        Left
+        Left,
+        All,
+        /// <summary>The facings under their other names.</summary>
+        Dir_None = None,
+        Dir_Left = Left,
+        Dir_Down = Down
     }
 }

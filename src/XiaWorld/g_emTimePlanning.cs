@@ -6,6 +6,9 @@ namespace XiaWorld
         Sleep,
         Eat,
         Practice,
+        Rest,
+        Free,
+        Event,
         /// <summary>
         /// Count serves as a size or loop bound; add new entries before it.
         /// </summary>

@@ -31,6 +31,7 @@ namespace XiaWorld
         ClearMine,
         ClearFloor,
         AreaBreeding,
-        RemoveAreaBreeding
+        RemoveAreaBreeding,
+        Check
     }
 }

@@ -7,6 +7,7 @@ namespace XiaWorld
         Snow,
         Hail,
         SandMist,
-        Clear
+        Clear,
+        Sunny
     }
 }

@@ -23,5 +23,18 @@ namespace XiaWorld.Fight
         _FightFabaoEnd,
         MoveSpeed,
         _FlyFabaoEnd,
+        MaxRotAngle,
+        AccRange,
+        MaxSpeed,
+        AccTime,
+        GroupRadius,
+        Height,
+        Weight,
+        GDHurt,
+        JFSpeed,
+        HeightMaxA,
+        HeightV0,
+        VHeight,
+        DmageRate,
     }
 }

@@ -6,6 +6,7 @@ namespace XiaWorld.Fight
         Missile,
         Single,
         Aoe,
-        Link
+        Link,
+        Buff
     }
 }
