@@ -322,6 +322,7 @@ namespace XiaWorld
         Flesh = 3,
         Meridian = 4,
         Any = 5,
+        /// <summary>No part (Wnd_TipPopPanel leaves it out of a drug's parts).</summary>
         None,
     }
     internal enum emSkillState
@@ -365,6 +366,9 @@ namespace XiaWorld
         NeedBuild = WaitMats,
         WaitDrop = WaitMats,
         Invalid = -1,
+        /// <summary>
+        /// Standing without having been built (placed whole): counts as built, past Working.
+        /// </summary>
         None = 9,
         Plan = 10,
         Cancel = 11,
@@ -1161,7 +1165,7 @@ namespace XiaWorld
         Boss = 5,
         None,
         YSZR,
-        NpcHuman2,
+        NpcHuman2 = 8,
     }
     public enum g_emNpcRank
     {
@@ -1178,6 +1182,7 @@ namespace XiaWorld
         Normal = 2,
         Rich = 3,
         Richest = 4,
+        SmallPoor = Poor,
     }
     public enum g_emNpcSex
     {
@@ -1348,10 +1353,10 @@ namespace XiaWorld
         HarvestedDie = 5,
         FireDie = 6,
         Tiny,
-        None,
-        Dead,
-        HAVEFRUIT,
-        Seed_4th,
+        Seed_4th = 8,
+        None = 9,
+        Dead = 10,
+        HAVEFRUIT = 11,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |

@@ -10,7 +10,7 @@ namespace XiaWorld
         Right,
         Down,
         Left,
-        All,
+        All = 5,
         /// <summary>The facings under their other names.</summary>
         Dir_None = None,
         Dir_Left = Left,

@@ -93,7 +93,7 @@ namespace XiaWorld.EventDriver
 
             if (MessageMgr.UseOldMessage)
             {
-                global::MsgMgr.Instance.AddMsg(g_emMsgType.EScriptPopUpItem, thing,default(global::Thing), 0,true);
+                MsgMgr.Instance.AddMsg(g_emMsgType.EScriptPopUpItem, thing,null, 0,true);
             }
             else
             {
