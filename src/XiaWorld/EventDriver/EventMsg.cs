@@ -8,11 +8,7 @@ namespace XiaWorld.EventDriver
         public override bool Enter(GameEventMgr.EventData data, GameEventMgr.EventSaveData save)
         {
             // The popup text is the event name, a line break, then its description.
-<<<<<<< HEAD
-            Wnd_Message.Show($"{data.Name}\n{data.Desc}",(int)Wnd_Message.MessageType.Left,null,false,TFMgr.Get("信鸽信息"));
-=======
             Wnd_Message.Show($"{data.Name}\n{data.Desc}",(int)Wnd_Message.WindowTypes.Notice,null,false,TFMgr.Get("信鸽信息"));
->>>>>>> h/p2a
             return true;
         }
     }
