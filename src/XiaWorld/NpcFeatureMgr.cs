@@ -44,7 +44,7 @@ namespace XiaWorld
 							}
 							m_lisNormalFeatures.Remove(def.Name);
 						}
-						if (def.Type == HfType.Normal)
+						if (def.Type == g_emFeatureType.Normal)
 						{
 							m_lisNormalFeatures.Add(def.Name);	
 						}

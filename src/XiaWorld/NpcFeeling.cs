@@ -690,7 +690,7 @@ namespace XiaWorld
                 me.PropertyMgr.MoodData.RemoveMoodByGroup("ClosedRoom");
             }
 
-            if (me.world.Weather.CurWeather != Weather.WeatherType.Sun
+            if (me.world.Weather.CurWeather != g_emWeatherKind.Sun
                 && me.world.Weather.CurWeatherWeight > 0.2f
                 && me.AtRoom == null
                 && me.Rank != g_emNpcRank.Disciple

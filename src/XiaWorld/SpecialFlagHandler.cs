@@ -13,7 +13,7 @@ namespace XiaWorld
     public static class SpecialFlagHandler
     {
         static Dictionary<int, IHandleFlag> dicHandler = new Dictionary<int, IHandleFlag> {
-                                                        { (int)ThingType.Npc,  new NpcFlag() },
+                                                        { (int)g_emThingType.Npc,  new NpcFlag() },
                                                     };
         public static void HandleFlag(Thing thing, g_emNpcSpecailFlag eFlag, int value, int oldvalue)
         {

@@ -8,6 +8,7 @@ namespace XiaWorld
         Hail,
         SandMist,
         Clear,
-        Sunny
+        Sunny,
+        Sun
     }
 }
