@@ -21,8 +21,9 @@ namespace XiaWorld
             public ThingDef thingDef;
             [JsonProperty]
             public string name;
+            /// <summary>How many to make (a recipe may give a fraction; at least one is made).</summary>
             [JsonProperty]
-            public int Count = 1;
+            public float Count = 1;
             [JsonProperty]
             public int Maker;
             [JsonProperty]
@@ -121,7 +122,7 @@ namespace XiaWorld
             {
                 foreach (ItemCostData cost in made.CostItems)
                 {
-                    Building.Bag.AddBegItem(cost.name, cost.count * task.Count, ThingsBag.emBegType.MakeItem);
+                    Building.Bag.AddBegItem(cost.name, Mathf.CeilToInt(cost.count * Mathf.Max(1f, task.Count)), ThingsBag.emBegType.MakeItem);
                 }
             }
         }
@@ -153,7 +154,7 @@ namespace XiaWorld
         {
             ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
             float work = made != null && made.WorkToMake > 0f ? made.WorkToMake : 1f;
-            return work * Mathf.Max(1, task.Count);
+            return work * Mathf.Max(1f, task.Count);
         }
 
         /// <summary>
@@ -179,10 +180,10 @@ namespace XiaWorld
             {
                 foreach (ItemCostData cost in made.CostItems)
                 {
-                    Building.Bag.CostItem(cost.name, cost.count * task.Count, cost.tag, cost.minlevel, cost.maxlevel);
+                    Building.Bag.CostItem(cost.name, Mathf.CeilToInt(cost.count * Mathf.Max(1f, task.Count)), cost.tag, cost.minlevel, cost.maxlevel);
                 }
             }
-            ItemThing item = ThingMgr.Instance.AddItemThing(0, task.thingDef.Name, Building.map, Mathf.Max(1, task.Count));
+            ItemThing item = ThingMgr.Instance.AddItemThing(0, task.thingDef.Name, Building.map, Mathf.Max(1, Mathf.RoundToInt(task.Count)));
             if (item != null)
             {
                 item.Author = task.Maker > 0 ? (ThingMgr.Instance.FindThingByID(task.Maker) is Npc maker ? maker.GetName() : null) : (npc != null ? npc.GetName() : null);

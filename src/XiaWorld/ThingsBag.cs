@@ -178,13 +178,13 @@ namespace XiaWorld
         /// Stacks of the item that hold count in all (freeOnly: counting only what is not
         /// reserved); found is how many there are. Null when there are fewer than count.
         /// </summary>
-        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly = false, string tag = null, int min = 0, int max = 9999)
+        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly = false)
         {
             List<ItemThing> items = new List<ItemThing>();
             found = 0;
             foreach (ItemThing item in m_lisItems)
             {
-                if (!Match(item, name, tag, min, max))
+                if (!Match(item, name, null, 0, 9999))
                 {
                     continue;
                 }
@@ -200,6 +200,24 @@ namespace XiaWorld
                 found += n;
             }
             return found >= count ? items : null;
+        }
+
+        /// <summary>
+        /// The first stack of the item (with the tag between min and max) holding count (freeOnly:
+        /// not reserved), and its place in the bag; null (index -1) when there is none.
+        /// </summary>
+        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min, int max)
+        {
+            for (index = 0; index < m_lisItems.Count; index++)
+            {
+                ItemThing item = m_lisItems[index];
+                if (Match(item, name, tag, min, max) && (freeOnly ? item.FreeCount : item.Count) >= count)
+                {
+                    return item;
+                }
+            }
+            index = -1;
+            return null;
         }
 
         /// <summary>The first item with the tag (with sort: the one with the highest tag level) that con accepts.</summary>
@@ -257,12 +275,20 @@ namespace XiaWorld
             return count;
         }
 
-        /// <summary>Uses up count of the item; returns false (using nothing) when the bag has fewer.</summary>
+        /// <summary>Uses up count of the item (with the tag between min and max); returns false (using nothing) when the bag has fewer.</summary>
         public bool CostItem(string name, int count, string tag = null, int min = 0, int max = 9999)
         {
-            int found;
-            List<ItemThing> items = FindItem(name, count, out found, false, tag, min, max);
-            if (items == null)
+            List<ItemThing> items = new List<ItemThing>();
+            int found = 0;
+            foreach (ItemThing item in m_lisItems)
+            {
+                if (found < count && Match(item, name, tag, min, max) && item.Count > 0)
+                {
+                    items.Add(item);
+                    found += item.Count;
+                }
+            }
+            if (found < count)
             {
                 return false;
             }

@@ -27,6 +27,12 @@ namespace XiaWorld.Magic
             base.Set<MagicDef>("def", def);
         }
 
+        /// <summary>Sets a value on the Lua table (null clears it).</summary>
+        public void Set(string key, object value)
+        {
+            base.Set<object>(key, value);
+        }
+
         /// <summary>Whether the grid key (and the thing on it) can take the magic.</summary>
         public bool TargetCheck(int key, Thing t)
         {
