@@ -254,7 +254,6 @@ namespace XiaWorld
         _CountEnd = 2000,
         ClosedDoor,
         Complex,
-        Simple,
     }
     public enum g_emAudioGroup
     {
@@ -301,10 +300,6 @@ namespace XiaWorld
         /// need 17 slots.
         /// </summary>
         Count = 17,
-        /// <summary>The bound of the work kinds: Count under the name the loops use.</summary>
-        Max = Count,
-        /// <summary>No work kind: None under another name.</summary>
-        Non = None,
     }
     public enum g_emBiomePlaceType
     {
@@ -330,7 +325,10 @@ namespace XiaWorld
         Sing = 0,
         Cast = 1,
         CastEnd = 2,
-        None,
+        /// <summary>
+        /// Not begun: the cast does nothing until the singing begins.
+        /// </summary>
+        None = -1,
     }
     public enum g_emBuildingPermission
     {
@@ -338,7 +336,6 @@ namespace XiaWorld
         JustRoom = 1,
         Worker = 2,
         Disciple = 3,
-        None,
     }
     public enum g_emBuildingState
     {
@@ -352,27 +349,22 @@ namespace XiaWorld
         Stoped = 7,
         Destroied = 8,
         /// <summary>
-        /// Names the code compares with: Rebuild, Finished, Complete, Normal and TooLittle are the first built
-        /// state (Working), so "built" is Working up to Destroied; Build is Building; NeedBuild and WaitDrop are
-        /// the first construction state (WaitMats); Invalid lies below every state. None, Plan, Cancel and
-        /// Confirm are states of their own.
-        /// </summary>
-        Rebuild = Working,
-        Finished = Working,
-        Complete = Working,
-        Normal = Working,
-        TooLittle = Working,
-        Build = Building,
-        NeedBuild = WaitMats,
-        WaitDrop = WaitMats,
-        Invalid = -1,
-        /// <summary>
         /// Standing without having been built (placed whole): counts as built, past Working.
         /// </summary>
         None = 9,
-        Plan = 10,
-        Cancel = 11,
-        Confirm = 12,
+        /// Below every state: a building in any state is past Invalid (the magic target test) and
+        /// past TooLittle (a roof's building below).
+        /// </summary>
+        Invalid = -1,
+        TooLittle = -1,
+        /// <summary>
+        /// Marks of a plan the player confirmed or cancelled before any building began; a
+        /// dismantle order removes such a plan outright.
+        /// </summary>
+        Confirm = -2,
+        Cancel = -3,
+        /// <summary>The first state that still needs building (WaitMats): up to Working a building is unfinished.</summary>
+        NeedBuild = WaitMats,
     }
     public enum g_emColliderKind
     {
@@ -381,8 +373,6 @@ namespace XiaWorld
         Across = 2,
         ThrowOver = 3,
         NoPass = 4,
-        /// <summary>No collider: None under another name.</summary>
-        NoCollider = None,
     }
     public enum g_emCommandKind
     {
@@ -436,13 +426,6 @@ namespace XiaWorld
         Huo = 4,
         Tu = 5,
         Chaos = 6,
-        /// <summary>No element, under the names the code uses for it.</summary>
-        undefined = None,
-        Invalid = None,
-        Normal = None,
-        /// <summary>Earth (Tu) and chaos (Chaos) under their other names.</summary>
-        Land = Tu,
-        hunyuan = Chaos,
     }
     public enum g_emElementRelation
     {
@@ -503,17 +486,10 @@ namespace XiaWorld
         Tool9 = 1010,
         Tool10 = 1011,
         /// <summary>
-        /// Bounds under the names the loops use: Fu0/FuCnt/FuMax are the fu markers; ToolCnt/ToolMax,
-        /// Count/EquipCount and Cnt reach past the last tool cell (Tool10), so every cell is visited.
+        /// One past the last slot (Tool10): a loop over every slot stops here.
         /// </summary>
-        Fu0 = _FuBegin,
-        FuCnt = _FuEnd,
-        FuMax = _FuEnd,
-        ToolCnt = Tool10 + 1,
-        ToolMax = Tool10 + 1,
-        Count = Tool10 + 1,
-        EquipCount = Tool10 + 1,
-        Cnt = Tool10 + 1,
+        Cnt = 1012,
+        Count = Cnt,
     }
     public enum g_emEsotericaType
     {
@@ -705,7 +681,6 @@ namespace XiaWorld
         VeryBad = 5,
         Worst = 6,
         Normal,
-        Zero,
     }
     public enum g_emFightDriverEvent
     {
@@ -758,7 +733,6 @@ namespace XiaWorld
         Challenge = 2,
         Build = 3,
         Custom = 4,
-        Story,
     }
     public enum g_emGongBottleNeckType
     {
@@ -787,7 +761,6 @@ namespace XiaWorld
         God = 4,
         God2 = 5,
         GuanFu,
-        Nascent,
     }
     /// <summary>
     /// Null (0) is no direction; the four straight directions come before the diagonals.
@@ -886,8 +859,6 @@ namespace XiaWorld
         SoulCrystalLingPowerUp = 1020,
         RebornSelf = 1021,
         _MAGIC_END = 1022,
-        JiaJue,
-        XuanMaZhuJieGuo,
     }
     public enum g_emItemKind
     {
@@ -932,9 +903,6 @@ namespace XiaWorld
         Garbage = 29,
         SoulCrystal = 30,
         Other = 100,
-        ReviveMedicine,
-        sengle_weapon,
-        only_clothing,
     }
     public enum g_emJobCondition
     {
@@ -994,10 +962,7 @@ namespace XiaWorld
         Huo = 10,
         Tu = 11,
         Chaos = 12,
-        /// <summary>The metal (gold) element effect: Jin under another name; the other elements follow it.</summary>
-        ElementGold = Jin,
         KTD = 13,
-        None = 14,
     }
     public enum g_emMapProperty
     {
@@ -1028,7 +993,10 @@ namespace XiaWorld
     {
         Normal = 0,
         New = 1,
-        Buff,
+        /// <summary>
+        /// A buff: without IsAdditional a person holds one of each def.
+        /// </summary>
+        Buff = 2,
     }
     public enum g_emMouseOnMap
     {
@@ -1085,10 +1053,6 @@ namespace XiaWorld
         /// unused.
         /// </summary>
         Count = 12,
-        /// <summary>Intelligence under its short name.</summary>
-        Int = Intelligence,
-        Age = 13,
-        Courage = 14,
     }
     public enum g_emNpcBodyType
     {
@@ -1126,11 +1090,6 @@ namespace XiaWorld
         Dying = 8,
         Demon = 16,
         Good = 32,
-        /// <summary>Healthy (no bad state): Normal under the names the code uses.</summary>
-        Health = Normal,
-        Common = Normal,
-        Alive = Normal,
-        None = Normal,
     }
     public enum g_emNpcInteractiveKind
     {
@@ -1173,7 +1132,11 @@ namespace XiaWorld
         Worker = 1,
         Disciple = 2,
         Joiner = 3,
-        None,
+        /// <summary>
+        /// No rank given (a story event's default): the same value as Normal, which unset fields
+        /// hold, read as "any rank".
+        /// </summary>
+        None = 0,
     }
     public enum g_emNpcRichLable
     {
@@ -1189,11 +1152,6 @@ namespace XiaWorld
         None = 0,
         Male = 1,
         Female = 2,
-        /// <summary>Female under its other spelling; All, Both and Undefine ask for no sex, as None does.</summary>
-        FeMale = Female,
-        All = None,
-        Both = None,
-        Undefine = None,
     }
     public enum g_emNpcSkillType
     {
@@ -1218,13 +1176,8 @@ namespace XiaWorld
         /// for None.
         /// </summary>
         _Count = 16,
-        /// <summary>The bound of the skills: _Count under the name the loops use.</summary>
-        MAX = _Count,
-        Drug = 17,
-        Knowledge = 18,
-        Life = 19,
-        MusicTao = 20,
-        Singing = 21,
+        /// <summary>The last skill, as the bound of a loop from Fight that covers every skill.</summary>
+        Drug = _Count - 1,
     }
     public enum g_emNpcSpecailFlag
     {
@@ -1333,7 +1286,6 @@ namespace XiaWorld
         TouchOnly = 3,
         AroundTouchOnly = 4,
         Immediately = 5,
-        TouchNoBase,
     }
     public enum g_emPlantKind
     {
@@ -1354,9 +1306,6 @@ namespace XiaWorld
         FireDie = 6,
         Tiny,
         Seed_4th = 8,
-        None = 9,
-        Dead = 10,
-        HAVEFRUIT = 11,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |
@@ -1409,9 +1358,6 @@ namespace XiaWorld
         Rank21 = -2,
         Rank22 = -3,
         Rank23 = -4,
-        /// <summary>Ranks the code compares with, outside the rank scale (given values, as the scale counts down).</summary>
-        GreatenRed = 5,
-        VergeBlack = -5,
     }
     public enum g_emProduceKind
     {

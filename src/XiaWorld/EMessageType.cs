@@ -1,11 +1,11 @@
 namespace XiaWorld
 {
     /// <summary>
-    /// Ids of MessageMgr messages that the code names under this name (more of them are in
-    /// g_emMessage); clear of the ids passed as literals and of g_emMessage's.
+    /// MessageMgr message ids for notices about things, plain ints like g_emMessageType.
     /// </summary>
     public static class EMessageType
     {
-        public const int ThingAttacked = 69;
+        /// <summary>A player's thing (not a person) is under attack; the same id as MESSAGE.MSG_FIGHTBODY_ATTACKED.</summary>
+        public const int ThingAttacked = 72;
     }
 }

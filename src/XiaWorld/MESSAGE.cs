@@ -1,11 +1,12 @@
 namespace XiaWorld
 {
     /// <summary>
-    /// Ids of MsgMgr alerts (Settings/Ui/NpcUIEvent.txt rows) that the code names; clear of the
-    /// ids it passes as literals (1 to 57).
+    /// Message ids of the old message system (MsgMgr.AddMsg), used while MessageMgr.UseOldMessage
+    /// is set.
     /// </summary>
     public static class MESSAGE
     {
-        public const int MSG_FIGHTBODY_ATTACKED = 60;
+        /// <summary>A player's thing is under attack; the same notice as EMessageType.ThingAttacked.</summary>
+        public const int MSG_FIGHTBODY_ATTACKED = 72;
     }
 }

@@ -1,11 +1,12 @@
 namespace XiaWorld
 {
     /// <summary>
-    /// Ids of MessageMgr messages that the code names under this name; clear of the ids passed as
-    /// literals, of g_emMessage's and of EMessageType's.
+    /// MessageMgr message ids named by the modifiers. A notice keeps the id it has in the old
+    /// message system (MsgMgr), as MessageShowKind does.
     /// </summary>
     public static class MsgId
     {
-        public const int SpiritOver = 70;
+        /// <summary>A spirit's time is over and it leaves (old message 55).</summary>
+        public const int SpiritOver = 55;
     }
 }

@@ -10,10 +10,6 @@ namespace XiaWorld
         Right,
         Down,
         Left,
-        All = 5,
-        /// <summary>The facings under their other names.</summary>
-        Dir_None = None,
-        Dir_Left = Left,
-        Dir_Down = Down
+        All = 5
     }
 }

@@ -31,7 +31,6 @@ namespace XiaWorld
         ClearMine,
         ClearFloor,
         AreaBreeding,
-        RemoveAreaBreeding,
-        Check
+        RemoveAreaBreeding
     }
 }

@@ -8,7 +8,6 @@ namespace XiaWorld
         Hail,
         SandMist,
         Clear,
-        Sunny,
         Sun
     }
 }

@@ -35,6 +35,5 @@ namespace XiaWorld.Fight
         HeightMaxA,
         HeightV0,
         VHeight,
-        DmageRate,
     }
 }
