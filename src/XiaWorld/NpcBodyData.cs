@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using UnityEngine;
 using XiaWorld.SaveLoad;
 
@@ -10,32 +9,10 @@ namespace XiaWorld
     /// it has lost, and whether it lives. A damage grows or heals by its Progress (0..1) at its
     /// TreatValue per second; it heals away at 0 (or becomes its Previous damage) and turns into its
     /// Next damage at 1. A part's Integrity is what its damages leave of it; a deadly part at 0
-    /// kills. It is its own save record (SL_NpcPropertyMgr.BodyData): the lost parts by name, each
-    /// damage with its part, the elixirs still working, and whether it is dead.
+    /// kills.
     /// </summary>
-    [JsonObject(MemberSerialization.OptIn)]
     public class NpcBodyData
     {
-        /// <summary>A damage as saved.</summary>
-        public class SaveDamage
-        {
-            public int ID;
-            public string Part;
-            public string Name;
-            public float Progress;
-            public string From;
-            public float Treat;
-            public float TreatDuration;
-        }
-
-        /// <summary>An elixir's treatment as saved.</summary>
-        public class SaveElixir
-        {
-            public g_emDamageLable Lable;
-            public float Value;
-            public float Duration;
-        }
-
         public class NpcBodyPart
         {
             public BodyPartDef def;
@@ -128,24 +105,11 @@ namespace XiaWorld
         /// <summary>The parts the body has lost.</summary>
         public List<NpcBodyPart> RemovedParts = new List<NpcBodyPart>();
 
-        [JsonProperty]
         public bool Dead { get; private set; }
 
-        [JsonProperty]
         string m_sBodyName;
-        [JsonProperty]
         int m_nMaxID;
-        [JsonProperty]
-        List<string> m_lisSaveRemoved;
-        [JsonProperty]
-        List<SaveDamage> m_lisSaveDamages;
-        [JsonProperty]
-        List<SaveElixir> m_lisSaveElixirs;
         Dictionary<g_emDamageLable, ElixirTreat> m_mapElixir = new Dictionary<g_emDamageLable, ElixirTreat>();
-
-        public NpcBodyData()
-        {
-        }
 
         public NpcBodyData(NpcPropertyMgr mgr, string bodyName)
         {
@@ -361,12 +325,6 @@ namespace XiaWorld
                 DamageParts.Remove(damage.Part);
             }
             Changed();
-        }
-
-        /// <summary>Removes the damage with that ID (nothing when there is none).</summary>
-        public void RemoveDamage(int id)
-        {
-            RemoveDamage(GetDamage(id));
         }
 
         public void RemoveAllDamange()
@@ -609,20 +567,20 @@ namespace XiaWorld
             d.Progress = p;
         }
 
-        /// <summary>Fills the save lists and puts this body in the record.</summary>
         public void GetSaveData(SL_NpcPropertyMgr data)
         {
-            m_lisSaveRemoved = new List<string>();
+            SL_NpcBodyData sl = new SL_NpcBodyData();
+            sl.Dead = Dead;
+            sl.MaxID = m_nMaxID;
             foreach (NpcBodyPart part in RemovedParts)
             {
-                m_lisSaveRemoved.Add(part.def.Name);
+                sl.RemovedParts.Add(part.def.Name);
             }
-            m_lisSaveDamages = new List<SaveDamage>();
             foreach (NpcBodyPart part in Parts)
             {
                 foreach (NpcDamage d in part.Damages)
                 {
-                    m_lisSaveDamages.Add(new SaveDamage
+                    sl.Damages.Add(new SL_NpcBodyData.Damage
                     {
                         ID = d.ID,
                         Part = part.def.Name,
@@ -634,69 +592,54 @@ namespace XiaWorld
                     });
                 }
             }
-            m_lisSaveElixirs = new List<SaveElixir>();
             foreach (KeyValuePair<g_emDamageLable, ElixirTreat> pair in m_mapElixir)
             {
                 if (pair.Value.Duration > 0f)
                 {
-                    m_lisSaveElixirs.Add(new SaveElixir { Lable = pair.Key, Value = pair.Value.Value, Duration = pair.Value.Duration });
+                    sl.Elixirs.Add(new SL_NpcBodyData.Elixir { Lable = pair.Key, Value = pair.Value.Value, Duration = pair.Value.Duration });
                 }
             }
-            data.BodyData = this;
+            data.BodyData = sl;
         }
 
-        /// <summary>Takes the saved body from the record: builds the parts again, then the lost parts, damages and elixirs.</summary>
         public void AfterLoad(SL_NpcPropertyMgr data)
         {
-            NpcBodyData saved = data != null ? data.BodyData : null;
-            if (saved == null)
+            SL_NpcBodyData sl = data != null ? data.BodyData : null;
+            if (sl == null)
             {
                 return;
             }
-            if (!string.IsNullOrEmpty(saved.m_sBodyName))
-            {
-                m_sBodyName = saved.m_sBodyName;
-            }
             Build();
             m_mapElixir.Clear();
-            if (saved.m_lisSaveRemoved != null)
+            foreach (string name in sl.RemovedParts)
             {
-                foreach (string name in saved.m_lisSaveRemoved)
+                NpcBodyPart part = GetPart(name);
+                bool deadly = false;
+                if (part != null)
                 {
-                    NpcBodyPart part = GetPart(name);
-                    bool deadly = false;
-                    if (part != null)
-                    {
-                        Remove(part, ref deadly);
-                    }
+                    Remove(part, ref deadly);
                 }
             }
-            if (saved.m_lisSaveDamages != null)
+            foreach (SL_NpcBodyData.Damage d in sl.Damages)
             {
-                foreach (SaveDamage d in saved.m_lisSaveDamages)
+                NpcBodyPart part = GetPart(d.Part);
+                NpcDamageDef def = NpcMgr.Instance.GetDamageDef(d.Name);
+                if (part == null || def == null)
                 {
-                    NpcBodyPart part = GetPart(d.Part);
-                    NpcDamageDef def = NpcMgr.Instance.GetDamageDef(d.Name);
-                    if (part == null || def == null)
-                    {
-                        continue;
-                    }
-                    part.Damages.Add(new NpcDamage { ID = d.ID, def = def, Part = part, Progress = d.Progress, From = d.From, Treat = d.Treat, TreatDuration = d.TreatDuration });
-                    if (!part.Removed && !DamageParts.Contains(part))
-                    {
-                        DamageParts.Add(part);
-                    }
+                    continue;
+                }
+                part.Damages.Add(new NpcDamage { ID = d.ID, def = def, Part = part, Progress = d.Progress, From = d.From, Treat = d.Treat, TreatDuration = d.TreatDuration });
+                if (!part.Removed && !DamageParts.Contains(part))
+                {
+                    DamageParts.Add(part);
                 }
             }
-            if (saved.m_lisSaveElixirs != null)
+            foreach (SL_NpcBodyData.Elixir e in sl.Elixirs)
             {
-                foreach (SaveElixir e in saved.m_lisSaveElixirs)
-                {
-                    m_mapElixir[e.Lable] = new ElixirTreat { Value = e.Value, Duration = e.Duration };
-                }
+                m_mapElixir[e.Lable] = new ElixirTreat { Value = e.Value, Duration = e.Duration };
             }
-            m_nMaxID = saved.m_nMaxID;
-            Dead = saved.Dead;
+            m_nMaxID = sl.MaxID;
+            Dead = sl.Dead;
         }
     }
 }
