@@ -363,6 +363,8 @@ namespace XiaWorld
         /// </summary>
         Confirm = -2,
         Cancel = -3,
+        /// <summary>The first state that still needs building (WaitMats): up to Working a building is unfinished.</summary>
+        NeedBuild = WaitMats,
     }
     public enum g_emColliderKind
     {
@@ -1174,6 +1176,8 @@ namespace XiaWorld
         /// for None.
         /// </summary>
         _Count = 16,
+        /// <summary>The last skill, as the bound of a loop from Fight that covers every skill.</summary>
+        Drug = _Count - 1,
     }
     public enum g_emNpcSpecailFlag
     {
