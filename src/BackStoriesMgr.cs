@@ -714,7 +714,7 @@ public class BackStoriesMgr
             }
 
             level.onChanged.Call();
-        }, isBackDefault: false, title: TFMgr.Get("输入数值"), interactions: 1, stringInput: (level.value - level.max / 2).ToString());
+        }, modal: false, title: TFMgr.Get("输入数值"), mode: 1, txt: (level.value - level.max / 2).ToString());
         //限制输入位数
         umsg.SetInputRestrict("-|[0-9]");
     }

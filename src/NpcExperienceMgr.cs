@@ -202,7 +202,7 @@ public class NpcExperienceMgr
 				{
 					count = ThingMgr.Instance.GetDef(g_emThingType.Item, name).MaxStack;
 				}
-				World.Instance.map.DropItems(name, item.Stuff, count, World.Instance.map.BornCenter, true, true, quality: item.Quality);
+				World.Instance.map.DropItems(name, item.Stuff, count, World.Instance.map.BornCenter, true, true, addq: item.Quality);
 			}
 		}
 		if (def.Gongs != null)
@@ -216,7 +216,7 @@ public class NpcExperienceMgr
 		{
 			foreach (var name in def.Esoterics)
 			{
-				var esoteric=ThingMgr.Instance.AddSysEsotericaItem(name:name, map: World.Instance.map);
+				var esoteric=ThingMgr.Instance.AddSysEsotericaItem(key: 0, id: name, map: World.Instance.map);
 				if (esoteric != null)
 				{
 					World.Instance.map.DropItem(esoteric, World.Instance.map.BornCenter, true);

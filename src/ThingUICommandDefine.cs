@@ -454,7 +454,7 @@ public class ThingUICommandDefine
                         // The gift is named after the ancestor body, with that name put before the
                         // item's own name.
                         item.SetName(body.GetName() + item.GetName());
-                        FlyLineRender.Fly(building.Pos, item.ViewPos);
+                        FlyLineRender.Fly(building.Pos, item.ViewPos, 0.2f);
                     }
                 }
             },

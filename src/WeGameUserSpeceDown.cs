@@ -305,7 +305,7 @@ public partial class WeGameUserSpeceDown
     /// Only one pending subscribe callback is kept. A second call before the result arrives
     /// replaces the first action.
     /// </summary>
-    public bool SubscribeMod(List<SpaceWorkID> ids,bool sub,Action<bool, List<SpaceWorkID>> action)
+    public bool SubscribeMod(List<SpaceWorkID> ids,bool sub,Action<bool, List<SpaceWorkID>> action = null)
     {
         subback = action;
         RailCallBackHelper.Instance.RegisterCallback(RAILEventID.kSpaceWorkSetSpaceWorkSubscribedEvent,

@@ -220,11 +220,11 @@ public class Wnd_BossFouseWindow : Window
     private void UpdateBuff()
     {
         Npc npc = _thing as Npc;
-        List<Modifier.ModifierBase> modifiers = npc.PropertyMgr.m_lisModifiers;
+        List<XiaWorld.Modifier.ModifierBase> modifiers = npc.PropertyMgr.m_lisModifiers;
         int index = -1;
         for (int i = 0; i < modifiers.Count; i++)
         {
-            Modifier.ModifierBase buff = modifiers[i];
+            XiaWorld.Modifier.ModifierBase buff = modifiers[i];
             if (buff.IsVaild && (buff.def.Display > 0 || GameMain.Instance.ShowAllBuff))
             {
                 index++;

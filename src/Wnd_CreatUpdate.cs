@@ -27,7 +27,7 @@ public class Wnd_CreatUpdate : Window
     protected override void OnInit()
     {
         base.OnInit();
-        CreatUpdate = (this.contentPane = UIPackage.CreateObject("InGame", "CreatUpdate") as UI_CreatUpdate);
+        CreatUpdate = (UI_CreatUpdate)(this.contentPane = UIPackage.CreateObject("InGame", "CreatUpdate") as UI_CreatUpdate);
         CreatUpdate.m_cancel.onClick.Add(this.Close);
         CreatUpdate.m_up.onClick.Add(this.Up);
         CreatUpdate.m_changePreview.onClick.Add(this.SetPreview);

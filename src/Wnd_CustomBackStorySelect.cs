@@ -19,7 +19,7 @@ public class Wnd_CustomBackStorySelect : Window
     protected override void OnInit()
     {
         base.OnInit();
-        CusBackStorySelect = (this.contentPane = UIPackage.CreateObject("InGame", "CusBackStorySelect") as UI_CusBackStorySelect);
+        CusBackStorySelect = (UI_CusBackStorySelect)(this.contentPane = UIPackage.CreateObject("InGame", "CusBackStorySelect") as UI_CusBackStorySelect);
         CusBackStorySelect.m_close.onClick.Add(this.Close);
         this.Center();
         this.modal = true;

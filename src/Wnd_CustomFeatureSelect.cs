@@ -23,7 +23,7 @@ public class Wnd_CustomFeatureSelect : Window
     protected override void OnInit()
     {
         base.OnInit();
-        CusTagslist = (this.contentPane = UIPackage.CreateObject("InGame", "CusTagslist") as UI_CusTagslist);
+        CusTagslist = (UI_CusTagslist)(this.contentPane = UIPackage.CreateObject("InGame", "CusTagslist") as UI_CusTagslist);
         CusTagslist.m_close.onClick.Add(this.Close);
         this.Center();
         this.modal = true;

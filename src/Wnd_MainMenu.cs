@@ -616,13 +616,13 @@ public class Wnd_MainMenu : Window
 
         // Yields a frame so the loading message is drawn before the blocking load.
         yield return new WaitForFixedUpdate();
-        SaveLoad.SL_OLDGAME data = null;
+        XiaWorld.SaveLoad.SL_OLDGAME data = null;
         // OldLoad stays raised only while the old save is read, and is cleared on success and
         // failure alike.
         GameWatch.Instance.OldLoad = true;
         try
         {
-            data = SaveMgr.Load<SaveLoad.SL_OLDGAME>(path, true, 100);
+            data = SaveMgr.Load<XiaWorld.SaveLoad.SL_OLDGAME>(path, true, 100);
             GameWatch.Instance.OldLoad = false;
         }
         catch(Exception)

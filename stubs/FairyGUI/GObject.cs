@@ -287,5 +287,32 @@ namespace FairyGUI
         {
             return GetType().Name + "(" + name + ")";
         }
+
+        TimerCallback _moveTween;
+
+        /// <summary>Moves in a straight line to END over DURATION seconds of the timers; a new move replaces a running one.</summary>
+        public void TweenMove(UnityEngine.Vector2 end, float duration)
+        {
+            if (_moveTween != null)
+                Timers.inst.Remove(_moveTween);
+            float sx = _x, sy = _y, start = Timers.time;
+            TimerCallback step = null;
+            step = _ =>
+            {
+                float p = duration <= 0 ? 1 : Math.Min(1, (Timers.time - start) / duration);
+                SetXY(sx + (end.x - sx) * p, sy + (end.y - sy) * p);
+                if (p >= 1)
+                {
+                    Timers.inst.Remove(step);
+                    if (_moveTween == step)
+                        _moveTween = null;
+                }
+            };
+            _moveTween = step;
+            if (duration <= 0)
+                step(null);
+            else
+                Timers.inst.AddUpdate(step);
+        }
     }
 }

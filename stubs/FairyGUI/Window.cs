@@ -191,5 +191,12 @@ namespace FairyGUI
                 HideImmediately();
             base.Dispose();
         }
+
+        /// <summary>Puts the window in the top right corner of the root.</summary>
+        public void RightTop()
+        {
+            GComponent r = parent ?? GRoot.inst;
+            SetXY((int)(r.width - width), 0);
+        }
     }
 }
