@@ -24,11 +24,6 @@ namespace XiaWorld
             God = objs.Length > 0 && objs[0] is bool && (bool)objs[0];
         }
 
-        protected override bool OnCheckFaildCondition()
-        {
-            return Worker.PropertyMgr.Practice.CurNeck != null;
-        }
-
         protected override List<ToilBase> GetToilList()
         {
             CommandBrokenNeck cmd = CMD as CommandBrokenNeck;
@@ -76,8 +71,18 @@ namespace XiaWorld
             return list;
         }
 
+        /// <summary>
+        /// The npc counts as breaking through from the start: its neck's timer raises no second
+        /// order meanwhile, and others leave it alone.
+        /// </summary>
+        protected override void OnEnterJob(KStateQUnit unit)
+        {
+            Worker.SetSpecialFlag(g_emNpcSpecailFlag.BrokenNeck, 1);
+        }
+
         protected override void OnLeaveJob(KStateQUnit unit)
         {
+            Worker.RemoveSpecialFlag(g_emNpcSpecailFlag.BrokenNeck);
             if (CMD != null)
             {
                 CMD.FinishCommand(!Did);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CampDefine;
 using XiaWorld.Fight;
 
 namespace XiaWorld
