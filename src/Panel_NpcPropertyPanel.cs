@@ -85,7 +85,7 @@ public class Panel_NpcPropertyPanel : Panel_Base
         GList list = Panel.m_skills;
         list.RemoveChildrenToPool();
         // Fight to Drug are the skills a new npc is judged by, as the new-game page counts them.
-        for (g_emNpcSkillType i = g_emNpcSkillType.Fight; i <= g_emNpcSkillType.Drug; ++i)
+        for (g_emNpcSkillType i = g_emNpcSkillType.Fight; i < g_emNpcSkillType._Count; ++i)
         {
             float v = npc.PropertyMgr.SkillData.GetSkillEvaluate(i).x;
             bool best = MaxSkillScore.TryGetValue(i, out float max) && max > 0f && v >= max;

@@ -1500,7 +1500,7 @@ public class ReincarnationMgr
 		_ModView.transform.localScale = Vector3.one * _currNpcData.Scale;
 
 		_ModView.npc = _currNpcData;
-		_ModView.SetLayer();
+		_ModView.SetLayer(0);
 		_ModView.needUpdateMod = true;
 	}
 	

@@ -102,6 +102,7 @@ namespace XiaWorld
             Display = 0,
             _Init = true,
             NoFog = 0,
+            Icon = ModifierDefine.DEFAULT_ICON,
         };
 
 
@@ -252,6 +253,12 @@ namespace XiaWorld
             }
             return ret;
         }
+
+        /// <summary>
+        /// The buff bar's icon for the modifier (Panel_ThingInfo); the default one is tinted from
+        /// the modifier's name.
+        /// </summary>
+        public string Icon;
     }
 
     [XmlRoot("ModifierDefs")]
