@@ -143,9 +143,9 @@ public class ThingUICommandDefine
                 IsVaild = delegate (Thing t, AreaBase a)
                 {
                     BuildingThing building = t as BuildingThing;
-                    // Cancelling is possible from NeedBuild up to, but not including, Working,
+                    // Cancelling is possible from WaitMats (a new building's first state) up to, but not including, Working,
                     // which covers buildings still in construction.
-                    return building.BuildingState >= g_emBuildingState.NeedBuild && building.BuildingState < g_emBuildingState.Working;
+                    return building.BuildingState >= g_emBuildingState.WaitMats && building.BuildingState < g_emBuildingState.Working;
                 },
                 Act= delegate (Thing t, AreaBase a)
                 {

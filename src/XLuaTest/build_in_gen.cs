@@ -344,6 +344,8 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
+        /// <summary>No state set (the building never went through its construction states).</summary>
+        None,
     }
     public enum g_emColliderKind
     {
