@@ -582,23 +582,5 @@ namespace XiaWorld
 
 			public bool local;
 		}
-
-		/// <summary>
-		/// The key of the player's account on the store the game was launched from (the Steam id,
-		/// or the WeGame id), which ties saves and user data to the account; empty when no store
-		/// is running.
-		/// </summary>
-		public string GetUserKey()
-		{
-			if (GameWatch.Instance != null && GameWatch.Instance.gmod == GameWatch.GMode.ST && SteamManager.Initialized)
-			{
-				return Steamworks.SteamUser.GetSteamID().m_SteamID.ToString();
-			}
-			if (GameWatch.Instance != null && GameWatch.Instance.gmod == GameWatch.GMode.WG && RailManager.Initialized)
-			{
-				return rail.rail_api.RailFactory().RailPlayer().GetRailID().id_.ToString();
-			}
-			return string.Empty;
-		}
 	}
 }
