@@ -349,11 +349,10 @@ namespace XiaWorld
         Stoped = 7,
         Destroied = 8,
         /// <summary>
-<<<<<<< HEAD
         /// Standing without having been built (placed whole): counts as built, past Working.
         /// </summary>
         None = 9,
-=======
+        /// <summary>
         /// Below every state: a building in any state is past Invalid (the magic target test) and
         /// past TooLittle (a roof's building below).
         /// </summary>
@@ -365,7 +364,6 @@ namespace XiaWorld
         /// </summary>
         Confirm = -2,
         Cancel = -3,
->>>>>>> h/p2b
     }
     public enum g_emColliderKind
     {
