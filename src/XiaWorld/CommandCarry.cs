@@ -56,13 +56,6 @@ namespace XiaWorld
             return CheckTouchPath(npc, OwnerThing, g_emPathEndMode.Touch) > 0;
         }
 
-        /// <summary>
-        /// Set when the stack is to be carried off the spot it lies on rather than to a storage:
-        /// BehaviourCarry then gives the JobCarryOut job instead of JobCarry.
-        /// </summary>
-        [JsonProperty]
-        public bool MaybeCarryOut;
-
         public void AddCount(int count)
         {
             TotalCount += count;

@@ -529,15 +529,6 @@ namespace XiaWorld
             {
             }
 
-            /// <summary>
-            /// The two counts a character keeps (CheckNpcMsgCount): Kind below 1 counts as good,
-            /// Kind 1 or more as bad.
-            /// </summary>
-            public enum Kinds
-            {
-                Good = 0,
-                Bad = 1,
-            }
         }
 
         public class MsgData
