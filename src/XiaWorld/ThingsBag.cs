@@ -178,7 +178,12 @@ namespace XiaWorld
         /// Stacks of the item that hold count in all (freeOnly: counting only what is not
         /// reserved); found is how many there are. Null when there are fewer than count.
         /// </summary>
-        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly = false, string tag = null, int min = 0, int max = 9999)
+        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly = false)
+        {
+            return FindStacks(name, count, out found, freeOnly, null, 0, 9999);
+        }
+
+        List<ItemThing> FindStacks(string name, int count, out int found, bool freeOnly, string tag, int min, int max)
         {
             List<ItemThing> items = new List<ItemThing>();
             found = 0;
@@ -200,6 +205,25 @@ namespace XiaWorld
                 found += n;
             }
             return found >= count ? items : null;
+        }
+
+        /// <summary>
+        /// The first stack of the item (and, when tag is given, with the tag at a level from min to
+        /// max) that holds count (freeOnly: counting only what is not reserved); index is its
+        /// place in the bag. Null and -1 when there is none.
+        /// </summary>
+        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min = 0, int max = 9999)
+        {
+            for (index = 0; index < m_lisItems.Count; index++)
+            {
+                ItemThing item = m_lisItems[index];
+                if (Match(item, name, tag, min, max) && (freeOnly ? item.FreeCount : item.Count) >= count)
+                {
+                    return item;
+                }
+            }
+            index = -1;
+            return null;
         }
 
         /// <summary>The first item with the tag (with sort: the one with the highest tag level) that con accepts.</summary>
@@ -261,7 +285,7 @@ namespace XiaWorld
         public bool CostItem(string name, int count, string tag = null, int min = 0, int max = 9999)
         {
             int found;
-            List<ItemThing> items = FindItem(name, count, out found, false, tag, min, max);
+            List<ItemThing> items = FindStacks(name, count, out found, false, tag, min, max);
             if (items == null)
             {
                 return false;

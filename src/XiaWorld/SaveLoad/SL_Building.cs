@@ -21,5 +21,9 @@ namespace XiaWorld.SaveLoad
 
         [JsonProperty]
         public float fP1;
+
+        /// <summary>The production queue of a workshop (BuildingProduce).</summary>
+        [JsonProperty]
+        public List<BuildingProduce.BuildingProduceData> ProduceList;
     }
 }
