@@ -352,6 +352,7 @@ namespace XiaWorld
         /// Standing without having been built (placed whole): counts as built, past Working.
         /// </summary>
         None = 9,
+        /// <summary>
         /// Below every state: a building in any state is past Invalid (the magic target test) and
         /// past TooLittle (a roof's building below).
         /// </summary>

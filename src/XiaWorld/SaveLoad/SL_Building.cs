@@ -22,7 +22,7 @@ namespace XiaWorld.SaveLoad
         [JsonProperty]
         public float fP1;
 
-        /// <summary>The production queue of a workshop (BuildingProduce), first task first.</summary>
+        /// <summary>The production queue of a workshop (BuildingProduce).</summary>
         [JsonProperty]
         public List<BuildingProduce.BuildingProduceData> ProduceList;
     }
