@@ -317,6 +317,8 @@ namespace XiaWorld
         Flesh = 3,
         Meridian = 4,
         Any = 5,
+        /// <summary>No part (Wnd_TipPopPanel leaves it out of a drug's parts).</summary>
+        None,
     }
     internal enum emSkillState
     {
@@ -346,6 +348,10 @@ namespace XiaWorld
         Working = 6,
         Stoped = 7,
         Destroied = 8,
+        /// <summary>
+        /// Standing without having been built (placed whole): counts as built, past Working.
+        /// </summary>
+        None = 9,
         /// <summary>
         /// Below every state: a building in any state is past Invalid (the magic target test) and
         /// past TooLittle (a roof's building below).
@@ -955,6 +961,7 @@ namespace XiaWorld
         Huo = 10,
         Tu = 11,
         Chaos = 12,
+        KTD = 13,
     }
     public enum g_emMapProperty
     {
@@ -1116,6 +1123,7 @@ namespace XiaWorld
         Boss = 5,
         None,
         YSZR,
+        NpcHuman2 = 8,
     }
     public enum g_emNpcRank
     {
@@ -1136,6 +1144,7 @@ namespace XiaWorld
         Normal = 2,
         Rich = 3,
         Richest = 4,
+        SmallPoor = Poor,
     }
     public enum g_emNpcSex
     {
@@ -1293,6 +1302,7 @@ namespace XiaWorld
         HarvestedDie = 5,
         FireDie = 6,
         Tiny,
+        Seed_4th = 8,
     }
     /// <summary>
     /// Bits start at 2 like the other flag enums; several reasons can hold at once, e.g. Temp |

@@ -308,6 +308,11 @@ namespace XiaWorld
             CheckDeath(damage.From);
         }
 
+        public void RemoveDamage(int id)
+        {
+            RemoveDamage(GetDamage(id));
+        }
+
         public void RemoveDamage(NpcDamage damage)
         {
             if (damage == null || damage.Part == null)
