@@ -29,6 +29,9 @@ namespace XiaWorld
             /// <summary>Whether its materials have been asked for.</summary>
             [JsonProperty]
             public bool Begged;
+            /// <summary>The work put into it so far.</summary>
+            [JsonProperty]
+            public float Work;
 
             public BuildingProduceData Clone()
             {
@@ -153,6 +156,39 @@ namespace XiaWorld
             }
             Building.RemoveCommand("MakeItem", true);
             Step(0f);
+        }
+
+        /// <summary>
+        /// A worker puts work into the first task. Once the work reaches the item's WorkToMake
+        /// (for each one of the count), its materials are taken from the building's bag, the items
+        /// are made at the building and the task leaves the queue. Returns the task's progress,
+        /// 0 to 1 (1 when it is done or there is none).
+        /// </summary>
+        public float DoWork(Npc npc, float work)
+        {
+            if (m_lisProduceList.Count == 0)
+            {
+                return 1f;
+            }
+            BuildingProduceData task = m_lisProduceList[0];
+            ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
+            float need = (made != null && made.WorkToMake > 0f ? made.WorkToMake : 1f) * System.Math.Max(1, task.Count);
+            task.Work += work;
+            if (task.Work < need)
+            {
+                return task.Work / need;
+            }
+            if (made != null && made.CostItems != null)
+            {
+                foreach (ItemCostData cost in made.CostItems)
+                {
+                    Building.Bag.CostItem(cost.name, cost.count * task.Count);
+                }
+            }
+            ThingMgr.Instance.AddItemThing(Building.Key, task.thingDef.Name, Building.map, System.Math.Max(1, task.Count));
+            m_lisProduceList.RemoveAt(0);
+            StartFirst();
+            return 1f;
         }
 
         public void OnGetSaveData(SL_Building data)

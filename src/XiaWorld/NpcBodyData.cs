@@ -327,12 +327,6 @@ namespace XiaWorld
             Changed();
         }
 
-        /// <summary>Removes the damage with that ID (nothing when there is none).</summary>
-        public void RemoveDamage(int id)
-        {
-            RemoveDamage(GetDamage(id));
-        }
-
         public void RemoveAllDamange()
         {
             foreach (NpcBodyPart part in Parts)

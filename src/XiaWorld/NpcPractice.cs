@@ -1637,7 +1637,7 @@ namespace XiaWorld
                 foreach (ItemCostData data in neck.ItemCost)
                 {
                     int index;
-                    ItemThing item = me.Bag.FindItem(data.name, 1, out index, false, data.tag, data.minlevel, data.maxlevel);
+                    var item = me.Bag.FindItem(data.name, 1, out index, false, data.tag, data.minlevel, data.maxlevel);
                     if (item != null)
                         continue;
                     List<ItemThing> its = me.map.Things.FindItems(me, 9999, data.count, data.name, 0, data.tag, data.minlevel, data.maxlevel);

@@ -135,7 +135,22 @@ namespace XiaWorld
 
         public void GetSaveData(SL_Map data)
         {
-            data.Spread = new Dictionary<int, int>(m_aryPower[(int)g_emSpreadKind.Fire]);
+            data.Spread = new Dictionary<g_emSpreadKind, Dictionary<int, float>>();
+            for (int i = 0; i < m_aryPower.Length; i++)
+            {
+                Dictionary<int, float> cells = new Dictionary<int, float>();
+                foreach (KeyValuePair<int, int> pair in m_aryPower[i])
+                {
+                    if (pair.Value > 0)
+                    {
+                        cells[pair.Key] = pair.Value;
+                    }
+                }
+                if (cells.Count > 0)
+                {
+                    data.Spread[(g_emSpreadKind)i] = cells;
+                }
+            }
         }
 
         public void LoadSaveData(SL_Map data)
@@ -144,11 +159,18 @@ namespace XiaWorld
             {
                 return;
             }
-            foreach (KeyValuePair<int, int> pair in data.Spread)
+            foreach (KeyValuePair<g_emSpreadKind, Dictionary<int, float>> kind in data.Spread)
             {
-                if (pair.Value > 0)
+                if ((int)kind.Key < 0 || (int)kind.Key >= m_aryPower.Length || kind.Value == null)
                 {
-                    m_aryPower[(int)g_emSpreadKind.Fire][pair.Key] = pair.Value;
+                    continue;
+                }
+                foreach (KeyValuePair<int, float> pair in kind.Value)
+                {
+                    if (pair.Value > 0)
+                    {
+                        m_aryPower[(int)kind.Key][pair.Key] = (int)pair.Value;
+                    }
                 }
             }
         }

@@ -1097,7 +1097,7 @@ namespace XiaWorld
                         BuildingProduce.BuildingProduceData data = new BuildingProduce.BuildingProduceData();
                         data.thingDef = ThingMgr.Instance.GetDef(g_emThingType.Item, def.ItemName);
                         data.name = data.thingDef.ThingName;
-                        data.Count = def.Count;
+                        data.Count = (int)def.Count;
                         data.Maker = BindThing.ID;
                         data.Param = szParam;
                         ((BuildingThing)t).ProduceMachine.AddProduce(data);
