@@ -21,5 +21,11 @@ namespace XiaWorld.SaveLoad
 
         [JsonProperty]
         public float fP1;
+
+        /// <summary>
+        /// The production queue of a workshop (BuildingProduce), the first task being made.
+        /// </summary>
+        [JsonProperty]
+        public List<BuildingProduce.BuildingProduceData> ProduceList;
     }
 }
