@@ -32,9 +32,5 @@ namespace XiaWorld
 
         [XmlAttribute]
         public int UnLockLevel;
-
-        /// <summary>What the event does, shown in the custom difficulty's tooltips (Wnd_GameDIY).</summary>
-        [XmlAttribute]
-        public string Desc;
     }
 }

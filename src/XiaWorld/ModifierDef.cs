@@ -256,12 +256,6 @@ namespace XiaWorld
             }
             return ret;
         }
-
-        /// <summary>
-        /// The buff bar's icon for the modifier (Panel_ThingInfo); the default one is tinted from
-        /// the modifier's name.
-        /// </summary>
-        public string Icon;
     }
 
     [XmlRoot("ModifierDefs")]

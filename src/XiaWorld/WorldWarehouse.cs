@@ -59,19 +59,6 @@ namespace XiaWorld
             }
         }
 
-        /// <summary>The world whose stock this is; a copied world points its warehouse at itself.</summary>
-        public World World
-        {
-            get { return m_cWorld; }
-            set { m_cWorld = value; }
-        }
-
-        /// <summary>How much food (items labelled Food) is in stock.</summary>
-        public int FoodCount
-        {
-            get { return GetItemLableCount(g_emItemLable.Food); }
-        }
-
         public void AddItem(ItemThing item)
         {
             if (item != null)
