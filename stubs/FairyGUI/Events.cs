@@ -8,7 +8,7 @@ namespace FairyGUI
     public delegate void EventCallback1(EventContext context);
 
     /// <summary>What the pointer or keyboard did when an event fired.</summary>
-    public class InputEvent
+    public partial class InputEvent
     {
         public float x;
         public float y;

@@ -4,7 +4,7 @@ using System;
 
 namespace FairyGUI
 {
-    public class GLabel : GComponent
+    public partial class GLabel : GComponent
     {
         protected string _title = string.Empty;
         protected string _icon;
@@ -64,7 +64,7 @@ namespace FairyGUI
         }
     }
 
-    public class GButton : GComponent
+    public partial class GButton : GComponent
     {
         public const string UP = "up";
         public const string DOWN = "down";

@@ -5,7 +5,7 @@ namespace FairyGUI
 {
     public delegate string TooltipTextDelegate(GObject obj, object data);
 
-    public class GObject : EventDispatcher
+    public partial class GObject : EventDispatcher
     {
         static uint _gInstanceCounter;
 

@@ -40,7 +40,7 @@ namespace FairyGUI
         }
     }
 
-    public class GSlider : GComponent
+    public partial class GSlider : GComponent
     {
         double _min;
         double _max = 100;
@@ -69,7 +69,7 @@ namespace FairyGUI
         /// <summary>A value as the user drags it: clamped, rounded for whole numbers, then onChanged.</summary>
         internal void UserSetValue(double v)
         {
-            v = Clamp(v);
+            v = Math.Max(MoveRange.x, Math.Min(MoveRange.y, Clamp(v)));
             if (wholeNumbers)
                 v = Math.Round(v);
             if (v == _value)

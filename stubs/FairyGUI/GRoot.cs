@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace FairyGUI
 {
-    public class GRoot : GComponent
+    public partial class GRoot : GComponent
     {
         static GRoot _inst;
         public static GRoot inst

@@ -4,7 +4,7 @@ using System;
 
 namespace FairyGUI
 {
-    public class GImage : GObject
+    public partial class GImage : GObject
     {
         public FlipType flip;
         public FillMethod fillMethod;
@@ -13,7 +13,7 @@ namespace FairyGUI
         public float fillAmount = 1;
     }
 
-    public class GGraph : GObject
+    public partial class GGraph : GObject
     {
         public object nativeObject { get; private set; }
 
@@ -35,9 +35,9 @@ namespace FairyGUI
         public void EnsureBoundsCorrect() { }
     }
 
-    public class GLoader : GObject
+    public partial class GLoader : GObject
     {
-        string _url;
+        protected string _url;
 
         public AlignType align;
         public VertAlignType verticalAlign;
@@ -75,6 +75,7 @@ namespace FairyGUI
         protected virtual void LoadContent()
         {
             component = null;
+            _texture = null;
             if (string.IsNullOrEmpty(_url))
                 return;
             if (_url.StartsWith(UIPackage.URL_PREFIX, StringComparison.Ordinal))
@@ -86,10 +87,10 @@ namespace FairyGUI
         /// <summary>Loads what is not in a package (a file or a custom scheme); subclasses do it.</summary>
         protected virtual void LoadExternal() { }
 
-        protected virtual void FreeExternal(object texture) { }
+        protected virtual void FreeExternal(NTexture texture) { }
 
-        protected void onExternalLoadSuccess(object texture) { }
-        protected void onExternalLoadFailed() { }
+        protected void onExternalLoadSuccess(NTexture texture) { _texture = texture; }
+        protected void onExternalLoadFailed() { _texture = null; }
     }
 
     public enum FlipType { None, Horizontal, Vertical, Both }

@@ -6,7 +6,7 @@ using FairyGUI.Utils;
 
 namespace FairyGUI
 {
-    public class TextFormat
+    public partial class TextFormat
     {
         public int size = 12;
         public string font;
@@ -19,7 +19,7 @@ namespace FairyGUI
         public AlignType align;
     }
 
-    public class GTextField : GObject
+    public partial class GTextField : GObject
     {
         protected string _text = string.Empty;
         Dictionary<string, string> _templateVars;

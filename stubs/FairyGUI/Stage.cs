@@ -3,7 +3,7 @@ using System;
 
 namespace FairyGUI
 {
-    public class Stage : EventDispatcher
+    public partial class Stage : EventDispatcher
     {
         static Stage _inst;
         public static Stage inst

@@ -24,7 +24,11 @@ namespace FairyGUI
             get
             {
                 if (_inst == null)
+                {
                     _inst = new Timers();
+                    // The frame loop ticks the timers once a frame, by real (unscaled) time.
+                    UnityEngine.UnityPlayer.AfterFrame += () => _inst.Update(UnityEngine.Time.unscaledDeltaTime);
+                }
                 return _inst;
             }
         }
