@@ -77,28 +77,30 @@ namespace FairyGUI
             get { return parent != null && parent.GetChildIndex(this) == parent.numChildren - 1; }
         }
 
-        public void Show()
+        /// <summary>Shows the window: OnInit the first time, then DoShowAnimation, whose default calls OnShown(objs).</summary>
+        public void Show(params object[] objs)
         {
+            _showArgs = objs ?? new object[0];
+            bool wasShowing = isShowing;
             GRoot.inst.ShowWindow(this);
             if (!_inited)
                 Init();
-            else
+            else if (!wasShowing)
                 DoShowAnimation();
         }
 
         public void ShowOn(GRoot r)
         {
-            Show();
+            Show(_showArgs);
         }
 
-        /// <summary>Shows the window if it is not shown (OnInit the first time, then OnShown), then OnShowUpdate with the arguments.</summary>
+        /// <summary>Shows the window if it is not shown (OnShown, and through it OnShowUpdate), else only OnShowUpdate with the arguments.</summary>
         public void ShowOrUpdate(params object[] objs)
         {
-            _showArgs = objs ?? new object[0];
             if (!isShowing)
-                Show();
-            if (isShowing)
-                OnShowUpdate(_showArgs);
+                Show(objs);
+            else
+                OnShowUpdate(objs ?? new object[0]);
         }
 
         public void Hide()
@@ -117,7 +119,7 @@ namespace FairyGUI
             if (isTop)
                 Hide();
             else
-                Show();
+                Show(_showArgs);
         }
 
         public void BringToFront()
@@ -170,7 +172,11 @@ namespace FairyGUI
         }
 
         protected virtual void OnInit() { }
-        protected virtual void OnShown(params object[] objs) { }
+        /// <summary>The window is shown; by default it updates its content with the show arguments.</summary>
+        protected virtual void OnShown(params object[] objs)
+        {
+            OnShowUpdate(objs ?? new object[0]);
+        }
         protected virtual void OnShowUpdate(params object[] objs) { }
         protected virtual void OnHide() { }
         protected virtual void OnUpdate() { }
