@@ -31,7 +31,7 @@ public class GMyLoader : GLoader
         }
     }
 
-    protected override void FreeExternal(object texture)
+    protected override void FreeExternal(NTexture texture)
     {
         filePath = null;
     }

@@ -71,7 +71,7 @@ namespace XiaWorld
             {
 				int i;
 				var inbag = npc.Bag.FindItem(cost.name,1,out i, false, cost.tag, cost.minlevel, cost.maxlevel);
-				ItemThing f = inbag != null && inbag.Count > 0 ? inbag[0] : null;
+				ItemThing f = inbag != null && inbag.Count > 0 ? inbag : null;
 				if (f == null)
 				{
 					//决定在岛上搜索一个

@@ -123,10 +123,10 @@ namespace XiaWorld
                 {
                     foreach (ItemCostData cost in made.CostItems)
                     {
-                        building.Bag.CostItem(cost.name, cost.count * task.Count, cost.tag, cost.minlevel, cost.maxlevel);
+                        building.Bag.CostItem(cost.name, Mathf.RoundToInt(cost.count * task.Count), cost.tag, cost.minlevel, cost.maxlevel);
                     }
                 }
-                building.map.DropOriginalItems(task.thingDef.Name, task.Count, building.Key, true, true);
+                building.map.DropOriginalItems(task.thingDef.Name, Mathf.RoundToInt(task.Count), building.Key, true, true);
                 building.ProduceMachine.m_lisProduceList.Remove(task);
                 Job.DoLoveJob();
             }
