@@ -70,8 +70,7 @@ namespace XiaWorld
 			foreach(var cost in neck.ItemCost)
             {
 				int i;
-				var inbag = npc.Bag.FindItem(cost.name,1,out i, false, cost.tag, cost.minlevel, cost.maxlevel);
-				ItemThing f = inbag != null && inbag.Count > 0 ? inbag : null;
+				ItemThing f = npc.Bag.FindItem(cost.name,1,out i, false, cost.tag, cost.minlevel, cost.maxlevel);
 				if (f == null)
 				{
 					//决定在岛上搜索一个
