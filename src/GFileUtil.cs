@@ -61,6 +61,8 @@ public static class GFileUtil
         {
             return data;
         }
+        // A file about to be written: its folder is made, as the install folder always had it.
+        Directory.CreateDirectory(Path.GetDirectoryName(user));
         return user;
     }
 

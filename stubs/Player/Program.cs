@@ -49,12 +49,10 @@ namespace Player
                     // The end of input quits as the game's own quit does.
                     QuitAsTheGameDoes();
                 }
-                else if (line != null)
-                {
-                    Run(line.Trim());
-                }
                 UnityPlayer.Frame();
                 frames++;
+                if (line != null && !UnityPlayer.QuitRequested)
+                    Run(line.Trim());
             }
             return 0;
         }
@@ -67,8 +65,7 @@ namespace Player
                 Type watch = Game.GetType("GameWatch");
                 if (watch.GetProperty("Instance").GetValue(null) == null)
                     new GameObject("GameWatch").AddComponent(watch);
-                if (!UnityPlayer.QuitRequested)
-                    Game.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
+                new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
             UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
             UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
@@ -122,6 +119,16 @@ namespace Player
                     Console.WriteLine("unknown command: " + parts[0]);
                     break;
             }
+        }
+    }
+
+    /// <summary>The main menu scene's own object: opens the menu window once the scene has loaded.</summary>
+    public class MainMenuOpener : MonoBehaviour
+    {
+        private void Start()
+        {
+            if (!UnityPlayer.QuitRequested)
+                typeof(XiaWorld.ListFix).Assembly.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
         }
     }
 }
