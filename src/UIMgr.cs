@@ -9,6 +9,15 @@ public static class UIMgr
 {
     static readonly Dictionary<string, GObject> s_mapOpened = new Dictionary<string, GObject>();
 
+    /// <summary>
+    /// Views whose binder lives outside the UI packages' namespaces, so they are made by their URL:
+    /// the touch layer over the map.
+    /// </summary>
+    static readonly Dictionary<string, string> s_mapURLs = new Dictionary<string, string>
+    {
+        { "worldlayer/worldlayer", XiaWorld.UI_WorldLayer.URL },
+    };
+
     static string Key(string pkg, string res)
     {
         return pkg + "/" + res;
@@ -22,7 +31,8 @@ public static class UIMgr
         {
             return obj;
         }
-        obj = UIPackage.CreateObject(pkg, res);
+        string url;
+        obj = s_mapURLs.TryGetValue(key, out url) ? UIPackage.CreateObjectFromURL(url) : UIPackage.CreateObject(pkg, res);
         if (obj == null)
         {
             KLog.Warn("UIMgr: no view {0}", key);

@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -80,7 +80,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, mouse X Y (screen pixels from the bottom left), wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -106,6 +106,13 @@ namespace Player
                         UnityPlayer.PressKey(key);
                     else
                         Console.WriteLine("no such key: " + arg);
+                    break;
+                case "mouse":
+                    string[] xy = line.Split(' ');
+                    if (xy.Length == 3 && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        UnityPlayer.MousePosition = new Vector3(x, y, 0f);
+                    else
+                        Console.WriteLine("mouse wants X Y: " + line);
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);

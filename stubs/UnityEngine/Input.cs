@@ -1,4 +1,4 @@
-// Stands in for Unity: UnityEngine.Input, answering from the keys UnityPlayer.PressKey pressed; the mouse stays idle.
+// Stands in for Unity: UnityEngine.Input, answering from the keys UnityPlayer.PressKey pressed; the mouse stands where UnityPlayer.MousePosition puts it.
 using System;
 
 namespace UnityEngine
@@ -19,7 +19,7 @@ namespace UnityEngine
         public static bool anyKey => UnityPlayer.s_Held.Count > 0;
         public static bool anyKeyDown => UnityPlayer.s_Down.Count > 0;
         public static string inputString => "";
-        public static Vector3 mousePosition => Vector3.zero;
+        public static Vector3 mousePosition => UnityPlayer.MousePosition;
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static bool mousePresent => true;
         public static int touchCount => 0;

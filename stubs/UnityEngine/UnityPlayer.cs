@@ -331,6 +331,9 @@ namespace UnityEngine
         /// <summary>The key goes down for the next frame (and up the frame after).</summary>
         public static void PressKey(KeyCode key) => s_Pending.Add(key);
 
+        /// <summary>Where the mouse is, in screen pixels from the bottom left (Input.mousePosition answers it).</summary>
+        public static Vector3 MousePosition { get; set; }
+
         // ---- scenes
 
         private sealed class SceneInfo
@@ -588,6 +591,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Held.Clear();
             s_Up.Clear();
+            MousePosition = Vector3.zero;
             QuitRequested = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
