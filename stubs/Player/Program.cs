@@ -18,6 +18,7 @@ namespace Player
         public static int Main(string[] args)
         {
             RegisterScenes();
+            Prefabs.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
             bool terminal = !Console.IsInputRedirected;
             var lines = new BlockingCollection<string>();
@@ -62,12 +63,20 @@ namespace Player
         {
             UnityPlayer.RegisterScene("MainMenu", () =>
             {
-                Type watch = Game.GetType("GameWatch");
-                if (watch.GetProperty("Instance").GetValue(null) == null)
-                    new GameObject("GameWatch").AddComponent(watch);
+                // GameWatch.Instance makes the game's lasting object; the loader of its art and sounds lives on it.
+                var watch = (Component)Game.GetType("GameWatch").GetProperty("Instance").GetValue(null);
+                if (watch.GetComponent<ResourceLoader>() == null)
+                    watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
-            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            UnityPlayer.RegisterScene("GameWorld", () =>
+            {
+                // The map's touch layer lies under every window; nothing in the game's code makes it.
+                Type layer = Game.GetType("XiaWorld.UI_WorldLayer");
+                if (layer.GetProperty("Instance").GetValue(null) == null)
+                    GRoot.inst.AddChildAt((GObject)layer.GetMethod("CreateInstance").Invoke(null, null), 0);
+                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+            });
             UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
         }
 
