@@ -174,6 +174,43 @@ namespace XiaWorld
             get { return !Dead && HealthValue <= 0.1f; }
         }
 
+        /// <summary>
+        /// What the body gives of a health function: for pain, the pain of every damage (each
+        /// def's Pain by how far it has gone); for the others, the product over the parts that
+        /// serve it of what the part's state leaves (a lost part gives none of its share).
+        /// </summary>
+        public float GetFunction(g_emHealthFunction kind)
+        {
+            if (kind == g_emHealthFunction.Pain)
+            {
+                float pain = 0f;
+                foreach (NpcBodyPart part in DamageParts)
+                {
+                    foreach (NpcDamage d in part.Damages)
+                    {
+                        pain += d.def.Pain * d.Progress;
+                    }
+                }
+                return pain;
+            }
+            float v = 1f;
+            foreach (NpcBodyPart part in Parts)
+            {
+                if (part.def.Function == null)
+                {
+                    continue;
+                }
+                foreach (HealthFunctionData f in part.def.Function)
+                {
+                    if (f.Kind == kind)
+                    {
+                        v *= 1f - Mathf.Clamp01(f.Value) * (1f - part.Integrity);
+                    }
+                }
+            }
+            return Mathf.Clamp01(v);
+        }
+
         public NpcBodyPart GetPart(string name)
         {
             foreach (NpcBodyPart part in Parts)
