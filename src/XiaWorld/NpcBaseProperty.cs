@@ -1,76 +1,98 @@
-using System.Collections.Generic;
-using System.Text;
-using Newtonsoft.Json;
-using UnityEngine;
-
 namespace XiaWorld
 {
+    using System.Text;
+    using Newtonsoft.Json;
+    using UnityEngine;
+
     /// <summary>
-    /// A character's base properties (g_emNpcBasePropertyType): the five bases (perception,
-    /// physique, charisma, intelligence, luck) and the body functions (pain, consciousness,
-    /// meridians, movement, operation, feeling). Each has a base value and additions (a flat part
-    /// and a percent part) from backstories, esoterica and modifiers; a body function is further
-    /// limited by the state of the body parts that serve it (NpcBodyData). Saved with the
-    /// character.
+    /// A character's base properties, one slot per g_emNpcBasePropertyType: the five attributes
+    /// (0 to 4, around 0 to 10) and the health functions (6 to 11). Each slot has a base value
+    /// (from the race, reset for the functions on every Init), an addition (backstories,
+    /// modifiers, pills; taken off again by adding the negative) and an addition over the floor,
+    /// the way NpcSkillData keeps Addv and Addv2. Only members marked [JsonProperty] are saved,
+    /// so Init must be called after loading.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class NpcBaseProperty
     {
         [JsonProperty]
-        Dictionary<int, float> m_mapBase = new Dictionary<int, float>();
-        [JsonProperty]
-        Dictionary<int, float> m_mapAddV = new Dictionary<int, float>();
-        [JsonProperty]
-        Dictionary<int, float> m_mapAddP = new Dictionary<int, float>();
+        private float[] m_arrBase = new float[(int)g_emNpcBasePropertyType.Count];
 
-        Npc me;
+        [JsonProperty]
+        private float[] m_arrAddion = new float[(int)g_emNpcBasePropertyType.Count];
 
+        [JsonProperty]
+        private float[] m_arrAddionOver = new float[(int)g_emNpcBasePropertyType.Count];
+
+        public Npc me { get; private set; }
+
+        public NpcBaseProperty()
+        {
+        }
+
+        /// <summary>Binds the owner; arrays from an older save with fewer slots are widened.</summary>
         public void Init(Npc npc)
         {
             me = npc;
+            m_arrBase = Widen(m_arrBase);
+            m_arrAddion = Widen(m_arrAddion);
+            m_arrAddionOver = Widen(m_arrAddionOver);
+        }
+
+        private static float[] Widen(float[] values)
+        {
+            int count = (int)g_emNpcBasePropertyType.Count;
+            if (values != null && values.Length >= count)
+            {
+                return values;
+            }
+            float[] ret = new float[count];
+            if (values != null)
+            {
+                values.CopyTo(ret, 0);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Base plus addition, not below 0, plus the addition over. With desc, the parts are
+        /// written into it.
+        /// </summary>
+        public float GetValue(g_emNpcBasePropertyType type, StringBuilder desc = null)
+        {
+            int i = (int)type;
+            if (i < 0 || i >= m_arrBase.Length)
+            {
+                return 0;
+            }
+            float value = Mathf.Max(0, m_arrBase[i] + m_arrAddion[i]) + m_arrAddionOver[i];
+            if (desc != null)
+            {
+                desc.AppendFormat(TFMgr.Get("{0}: 基础{1:F1} 加成{2:F1} 额外{3:F1}\n"), GameDefine.GetBasePropertyName(type), m_arrBase[i], m_arrAddion[i], m_arrAddionOver[i]);
+            }
+            return value;
         }
 
         public void SetBaseValue(g_emNpcBasePropertyType type, float value)
         {
-            m_mapBase[(int)type] = value;
+            int i = (int)type;
+            if (i < 0 || i >= m_arrBase.Length)
+            {
+                return;
+            }
+            m_arrBase[i] = value;
         }
 
-        /// <summary>Adds v to the flat part and p to the percent part of the property.</summary>
-        public void AddAddion(g_emNpcBasePropertyType type, float v, float p = 0f)
+        /// <summary>Adds v to the addition and over to the part counted past the floor of 0.</summary>
+        public void AddAddion(g_emNpcBasePropertyType type, float v, float over = 0)
         {
-            float old;
-            m_mapAddV.TryGetValue((int)type, out old);
-            m_mapAddV[(int)type] = old + v;
-            m_mapAddP.TryGetValue((int)type, out old);
-            m_mapAddP[(int)type] = old + p;
-        }
-
-        /// <summary>
-        /// (base + flat) × (1 + percent); a body function is then taken down by the body's damages
-        /// (pain added to). desc, when given, gets the parts of the value.
-        /// </summary>
-        public float GetValue(g_emNpcBasePropertyType type, StringBuilder desc = null)
-        {
-            float b, v, p;
-            m_mapBase.TryGetValue((int)type, out b);
-            m_mapAddV.TryGetValue((int)type, out v);
-            m_mapAddP.TryGetValue((int)type, out p);
-            float value = (b + v) * (1f + p);
-            if (desc != null)
+            int i = (int)type;
+            if (i < 0 || i >= m_arrAddion.Length)
             {
-                desc.AppendFormat("{0}: {1:F2} + {2:F2} ({3:P0})\n", type, b, v, p);
+                return;
             }
-            if (type > g_emNpcBasePropertyType._FUNCTIONBEGIN && type < g_emNpcBasePropertyType.Count && me != null && me.PropertyMgr != null && me.PropertyMgr.BodyData != null)
-            {
-                g_emHealthFunction kind = (g_emHealthFunction)((int)type - (int)g_emNpcBasePropertyType._FUNCTIONBEGIN);
-                float body = me.PropertyMgr.BodyData.GetFunction(kind);
-                value = kind == g_emHealthFunction.Pain ? value + body : value * body;
-                if (desc != null)
-                {
-                    desc.AppendFormat("{0}: {1:F2}\n", TFMgr.Get("身体"), body);
-                }
-            }
-            return Mathf.Max(0f, value);
+            m_arrAddion[i] += v;
+            m_arrAddionOver[i] += over;
         }
     }
 }

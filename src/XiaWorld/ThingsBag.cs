@@ -180,11 +180,16 @@ namespace XiaWorld
         /// </summary>
         public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly = false)
         {
+            return FindStacks(name, count, out found, freeOnly, null, 0, 9999);
+        }
+
+        List<ItemThing> FindStacks(string name, int count, out int found, bool freeOnly, string tag, int min, int max)
+        {
             List<ItemThing> items = new List<ItemThing>();
             found = 0;
             foreach (ItemThing item in m_lisItems)
             {
-                if (!Match(item, name, null, 0, 9999))
+                if (!Match(item, name, tag, min, max))
                 {
                     continue;
                 }
@@ -203,10 +208,11 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The first stack of the item (with the tag between min and max) holding count (freeOnly:
-        /// not reserved), and its place in the bag; null (index -1) when there is none.
+        /// The first stack of the item (and, when tag is given, with the tag at a level from min to
+        /// max) that holds count (freeOnly: counting only what is not reserved); index is its
+        /// place in the bag. Null and -1 when there is none.
         /// </summary>
-        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min, int max)
+        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min = 0, int max = 9999)
         {
             for (index = 0; index < m_lisItems.Count; index++)
             {
@@ -275,20 +281,12 @@ namespace XiaWorld
             return count;
         }
 
-        /// <summary>Uses up count of the item (with the tag between min and max); returns false (using nothing) when the bag has fewer.</summary>
+        /// <summary>Uses up count of the item; returns false (using nothing) when the bag has fewer.</summary>
         public bool CostItem(string name, int count, string tag = null, int min = 0, int max = 9999)
         {
-            List<ItemThing> items = new List<ItemThing>();
-            int found = 0;
-            foreach (ItemThing item in m_lisItems)
-            {
-                if (found < count && Match(item, name, tag, min, max) && item.Count > 0)
-                {
-                    items.Add(item);
-                    found += item.Count;
-                }
-            }
-            if (found < count)
+            int found;
+            List<ItemThing> items = FindStacks(name, count, out found, false, tag, min, max);
+            if (items == null)
             {
                 return false;
             }
