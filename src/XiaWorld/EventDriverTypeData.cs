@@ -16,9 +16,6 @@ namespace XiaWorld
         public string DisplayName;
 
         [XmlAttribute]
-        public string Desc;
-
-        [XmlAttribute]
         public float Weight;
 
         [XmlAttribute]

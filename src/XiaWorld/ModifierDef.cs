@@ -133,9 +133,6 @@ namespace XiaWorld
 
         public string LuaClassName;
 
-        /// <summary>The buff bar's icon (ModifierDefine names the special ones).</summary>
-        public string Icon;
-
         public string DisplayName;
 
         public string Desc;

@@ -504,6 +504,16 @@ namespace XiaWorld
 
         public class MsgDef
         {
+            /// <summary>
+            /// Where an alert counts for its character (MsgMgr.CheckNpcMsgCount): Kind 0 is a good
+            /// (orange) alert, Kind 1 and up a bad (red) one.
+            /// </summary>
+            public enum Kinds
+            {
+                Good = 0,
+                Bad = 1,
+            }
+
             public int ID;
             public string Title;
             public string Desc;

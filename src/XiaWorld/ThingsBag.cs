@@ -208,22 +208,13 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The first stack of the item (and, when tag is given, with the tag at a level from min to
-        /// max) that holds count (freeOnly: counting only what is not reserved); index is its
-        /// place in the bag. Null and -1 when there is none.
+        /// Stacks of the item (and, when tag is given, with the tag at a level from min to max) that
+        /// hold count in all (freeOnly: counting only what is not reserved); found is how many
+        /// there are. Null when there are fewer than count.
         /// </summary>
-        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min = 0, int max = 9999)
+        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly, string tag, int min = 0, int max = 9999)
         {
-            for (index = 0; index < m_lisItems.Count; index++)
-            {
-                ItemThing item = m_lisItems[index];
-                if (Match(item, name, tag, min, max) && (freeOnly ? item.FreeCount : item.Count) >= count)
-                {
-                    return item;
-                }
-            }
-            index = -1;
-            return null;
+            return FindStacks(name, count, out found, freeOnly, tag, min, max);
         }
 
         /// <summary>The first item with the tag (with sort: the one with the highest tag level) that con accepts.</summary>

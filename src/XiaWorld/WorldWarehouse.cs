@@ -22,8 +22,7 @@ namespace XiaWorld
             public int need;
         }
 
-        /// <summary>The world whose stock this is.</summary>
-        public World World { get; set; }
+        World m_cWorld;
         HashSet<ItemThing> m_setItems = new HashSet<ItemThing>();
         HashSet<ThingsBag> m_setBags = new HashSet<ThingsBag>();
 
@@ -39,24 +38,7 @@ namespace XiaWorld
 
         public WorldWarehouse(World world)
         {
-            World = world;
-        }
-
-        /// <summary>How many items of food there are.</summary>
-        public int FoodCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (ItemThing item in m_setItems)
-                {
-                    if (Live(item) && item.def.Item != null && item.def.Item.Food != null)
-                    {
-                        n += item.Count;
-                    }
-                }
-                return n;
-            }
+            m_cWorld = world;
         }
 
         /// <summary>The world whose stock this is; a copied world points its warehouse at itself.</summary>
