@@ -16,6 +16,9 @@ namespace XiaWorld
         public string DisplayName;
 
         [XmlAttribute]
+        public string Desc;
+
+        [XmlAttribute]
         public float Weight;
 
         [XmlAttribute]

@@ -133,6 +133,9 @@ namespace XiaWorld
 
         public string LuaClassName;
 
+        /// <summary>The buff bar's icon (ModifierDefine names the special ones).</summary>
+        public string Icon;
+
         public string DisplayName;
 
         public string Desc;

@@ -22,7 +22,8 @@ namespace XiaWorld
             public int need;
         }
 
-        World m_cWorld;
+        /// <summary>The world whose stock this is.</summary>
+        public World World { get; set; }
         HashSet<ItemThing> m_setItems = new HashSet<ItemThing>();
         HashSet<ThingsBag> m_setBags = new HashSet<ThingsBag>();
 
@@ -38,7 +39,24 @@ namespace XiaWorld
 
         public WorldWarehouse(World world)
         {
-            m_cWorld = world;
+            World = world;
+        }
+
+        /// <summary>How many items of food there are.</summary>
+        public int FoodCount
+        {
+            get
+            {
+                int n = 0;
+                foreach (ItemThing item in m_setItems)
+                {
+                    if (Live(item) && item.def.Item != null && item.def.Item.Food != null)
+                    {
+                        n += item.Count;
+                    }
+                }
+                return n;
+            }
         }
 
         public void AddItem(ItemThing item)
