@@ -21,8 +21,9 @@ namespace XiaWorld
             public ThingDef thingDef;
             [JsonProperty]
             public string name;
+            /// <summary>How many to make (a recipe may give a fraction; at least one is made).</summary>
             [JsonProperty]
-            public int Count = 1;
+            public float Count = 1;
             [JsonProperty]
             public int Maker;
             [JsonProperty]
@@ -30,6 +31,9 @@ namespace XiaWorld
             /// <summary>Whether its materials have been asked for.</summary>
             [JsonProperty]
             public bool Begged;
+            /// <summary>The work done on it so far.</summary>
+            [JsonProperty]
+            public float Work;
 
             public BuildingProduceData Clone()
             {
@@ -118,7 +122,7 @@ namespace XiaWorld
             {
                 foreach (ItemCostData cost in made.CostItems)
                 {
-                    Building.Bag.AddBegItem(cost.name, cost.count * Mathf.Max(1, task.Count), ThingsBag.emBegType.MakeItem);
+                    Building.Bag.AddBegItem(cost.name, Mathf.CeilToInt(cost.count * Mathf.Max(1f, task.Count)), ThingsBag.emBegType.MakeItem);
                 }
             }
         }
@@ -143,6 +147,52 @@ namespace XiaWorld
             {
                 Building.AddCommand("MakeItem", Building.def.Building.ProduceKind);
             }
+        }
+
+        /// <summary>The work a task needs: its item's WorkToMake for each one made (at least 1).</summary>
+        static float WorkNeed(BuildingProduceData task)
+        {
+            ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
+            float work = made != null && made.WorkToMake > 0f ? made.WorkToMake : 1f;
+            return work * Mathf.Max(1f, task.Count);
+        }
+
+        /// <summary>
+        /// The worker puts work into the first task; returns how far it is (0..1). At 1 its
+        /// materials are used up, the items come out at the building (the orderer, or the worker,
+        /// as their maker) and the next task starts.
+        /// </summary>
+        public float DoWork(Npc npc, float work)
+        {
+            if (m_lisProduceList.Count == 0)
+            {
+                return 1f;
+            }
+            BuildingProduceData task = m_lisProduceList[0];
+            task.Work += work;
+            float p = Mathf.Clamp01(task.Work / WorkNeed(task));
+            if (p < 1f)
+            {
+                return p;
+            }
+            ThingBeMadeData made = task.thingDef.Item != null ? task.thingDef.Item.BeMade : null;
+            if (made != null && made.CostItems != null)
+            {
+                foreach (ItemCostData cost in made.CostItems)
+                {
+                    Building.Bag.CostItem(cost.name, Mathf.CeilToInt(cost.count * Mathf.Max(1f, task.Count)), cost.tag, cost.minlevel, cost.maxlevel);
+                }
+            }
+            ItemThing item = ThingMgr.Instance.AddItemThing(0, task.thingDef.Name, Building.map, Mathf.Max(1, Mathf.RoundToInt(task.Count)));
+            if (item != null)
+            {
+                item.Author = task.Maker > 0 ? (ThingMgr.Instance.FindThingByID(task.Maker) is Npc maker ? maker.GetName() : null) : (npc != null ? npc.GetName() : null);
+                Building.map.DropItem(item, Building.Key);
+            }
+            m_lisProduceList.RemoveAt(0);
+            Building.RemoveCommand("MakeItem", true);
+            StartFirst();
+            return 1f;
         }
 
         /// <summary>After the building moved, the order is given again at its new place.</summary>

@@ -208,13 +208,22 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// Stacks of the item (and, when tag is given, with the tag at a level from min to max) that
-        /// hold count in all (freeOnly: counting only what is not reserved); found is how many
-        /// there are. Null when there are fewer than count.
+        /// The first stack of the item (and, when tag is given, with the tag at a level from min to
+        /// max) that holds count (freeOnly: counting only what is not reserved); index is its
+        /// place in the bag. Null and -1 when there is none.
         /// </summary>
-        public List<ItemThing> FindItem(string name, int count, out int found, bool freeOnly, string tag, int min = 0, int max = 9999)
+        public ItemThing FindItem(string name, int count, out int index, bool freeOnly, string tag, int min = 0, int max = 9999)
         {
-            return FindStacks(name, count, out found, freeOnly, tag, min, max);
+            for (index = 0; index < m_lisItems.Count; index++)
+            {
+                ItemThing item = m_lisItems[index];
+                if (Match(item, name, tag, min, max) && (freeOnly ? item.FreeCount : item.Count) >= count)
+                {
+                    return item;
+                }
+            }
+            index = -1;
+            return null;
         }
 
         /// <summary>The first item with the tag (with sort: the one with the highest tag level) that con accepts.</summary>
