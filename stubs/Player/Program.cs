@@ -69,14 +69,8 @@ namespace Player
                     watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
-            UnityPlayer.RegisterScene("GameWorld", () =>
-            {
-                // The map's touch layer lies under every window; nothing in the game's code makes it.
-                Type layer = Game.GetType("XiaWorld.UI_WorldLayer");
-                if (layer.GetProperty("Instance").GetValue(null) == null)
-                    GRoot.inst.AddChildAt((GObject)layer.GetMethod("CreateInstance").Invoke(null, null), 0);
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-            });
+            // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
+            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
             UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
         }
 

@@ -331,8 +331,17 @@ namespace UnityEngine
         /// <summary>The key goes down for the next frame (and up the frame after).</summary>
         public static void PressKey(KeyCode key) => s_Pending.Add(key);
 
-        /// <summary>Where the mouse is, in screen pixels from the bottom left (Input.mousePosition answers it).</summary>
-        public static Vector3 MousePosition { get; set; }
+        private static Vector3? s_Mouse;
+
+        /// <summary>
+        /// Where the mouse is, in screen pixels from the bottom left (Input.mousePosition answers it);
+        /// the centre of the screen until it is moved.
+        /// </summary>
+        public static Vector3 MousePosition
+        {
+            get => s_Mouse ?? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            set => s_Mouse = value;
+        }
 
         // ---- scenes
 
@@ -591,7 +600,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Held.Clear();
             s_Up.Clear();
-            MousePosition = Vector3.zero;
+            s_Mouse = null;
             QuitRequested = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
