@@ -23,6 +23,42 @@ namespace Player
                 view.ViewCamera = Child(go, "Camera").gameObject.AddComponent<Camera>();
                 return go;
             });
+            // The map's views of items and plants make their own sprites when they wake.
+            UnityPlayer.RegisterResource("Item/ItemTemplate", path => Holding<ItemView>(path));
+            UnityPlayer.RegisterResource("Item/ItemFabaoTemplate", path => Holding<ItemView>(path));
+            UnityPlayer.RegisterResource("Plant/PlantTemplate", path => Holding<PlantView>(path));
+            UnityPlayer.RegisterResource("Building/BuildingTemplate", path =>
+            {
+                var go = Holding<BuildingView>(path);
+                BuildingView view = go.GetComponent<BuildingView>();
+                view.Spr = Child(go, "Spr").gameObject.AddComponent<SpriteRenderer>();
+                view.Door = Child(go, "Door").gameObject.AddComponent<SpriteRenderer>();
+                return go;
+            });
+            // A thing's icon over its view: a sprite on a child of the root.
+            foreach (string icon in new[] { "ItemIcon", "NpcIcon", "BuildingIcon" })
+            {
+                UnityPlayer.RegisterResource(icon, path =>
+                {
+                    var go = new GameObject(path);
+                    Child(go, "Icon").gameObject.AddComponent<SpriteRenderer>();
+                    return go;
+                });
+            }
+            // The stage a person is shown on in the windows: the window adds the view, the camera films it.
+            UnityPlayer.RegisterResource("NpcShow", path =>
+            {
+                var go = new GameObject(path);
+                Child(go, "Camera").gameObject.AddComponent<Camera>();
+                return go;
+            });
+        }
+
+        private static GameObject Holding<T>(string path) where T : Component
+        {
+            var go = new GameObject(path);
+            go.AddComponent<T>();
+            return go;
         }
 
         private static Transform Child(GameObject parent, string name)
