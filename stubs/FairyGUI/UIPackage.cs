@@ -107,6 +107,10 @@ namespace FairyGUI
                 throw new InvalidOperationException("UI item nests itself: " + t.Name);
             var obj = (GObject)Activator.CreateInstance(t);
             obj.resourceURL = url;
+            // A package gives each button its mode; without package files, an item named a checkbox
+            // is a check button (a click turns it on and off).
+            if (obj is GButton button && t.Name.IndexOf("checkbox", StringComparison.OrdinalIgnoreCase) >= 0)
+                button.mode = ButtonMode.Check;
             if (obj is GComponent com)
             {
                 foreach (FieldInfo f in BinderFields(t))

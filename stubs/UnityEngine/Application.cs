@@ -53,7 +53,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Asks to quit: OnApplicationQuit runs on every behaviour; unless one cancels, UnityPlayer.QuitRequested is set.</summary>
+        /// <summary>Asks to quit: when the frame is over OnApplicationQuit runs on every behaviour; unless one cancels, UnityPlayer.QuitRequested is set.</summary>
         public static void Quit() => UnityPlayer.Quit();
         public static void Quit(int exitCode) => UnityPlayer.Quit();
 

@@ -65,7 +65,7 @@ namespace UnityEngine
             return Path.Combine(Directory.GetCurrentDirectory(), "Data");
         }
 
-        /// <summary>Set by Application.Quit when no OnApplicationQuit cancelled it.</summary>
+        /// <summary>Set at the end of the frame in which Application.Quit was asked, when no OnApplicationQuit cancelled it.</summary>
         public static bool QuitRequested { get; set; }
 
         /// <summary>Raised at the end of every frame (FairyGUI timers and tweens hook in here).</summary>
@@ -480,6 +480,8 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
+            RunPendingQuit();
+            if (QuitRequested) return;
             s_InFrame = true;
             try
             {
@@ -555,9 +557,19 @@ namespace UnityEngine
         // ---- quitting
 
         private static bool s_QuitCancelled;
+        private static bool s_QuitPending;
 
-        internal static void Quit()
+        /// <summary>Application.Quit: the quit happens when the current frame is over.</summary>
+        internal static void Quit() => s_QuitPending = true;
+
+        /// <summary>
+        /// At the end of the frame in which Quit was asked: OnApplicationQuit on every behaviour;
+        /// unless one cancels, QuitRequested is set and every object is ended (OnDisable, OnDestroy).
+        /// </summary>
+        private static void RunPendingQuit()
         {
+            if (!s_QuitPending) return;
+            s_QuitPending = false;
             s_QuitCancelled = false;
             foreach (MonoBehaviour mb in Live<MonoBehaviour>())
                 if (!mb.m_Destroyed) Call(mb, "OnApplicationQuit");
@@ -566,6 +578,8 @@ namespace UnityEngine
             {
                 QuitRequested = true;
                 PlayerPrefs.Save();
+                foreach (GameObject go in LiveGameObjects())
+                    if (go.transform.parent == null && !go.m_Destroyed) DestroyGameObject(go, true);
             }
         }
 
@@ -589,6 +603,7 @@ namespace UnityEngine
             s_Held.Clear();
             s_Up.Clear();
             QuitRequested = false;
+            s_QuitPending = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
             Screen.SetResolution(1920, 1080, false);

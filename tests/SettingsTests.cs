@@ -1,0 +1,61 @@
+using Xunit;
+
+/// <summary>Job 2 (settings kept across starts) and job 12 (the quit confirmation, settings saved on the way out).</summary>
+public class SettingsTests
+{
+    [Fact]
+    public void SettingsAndLanguageChosenInTheMenuAreKeptOnTheNextStart()
+    {
+        using (var run = new PlayerRun())
+        {
+            run.Run("-st",
+                "click Wnd_MainMenu/n12",
+                "type Wnd_Setting/music 80",
+                "type Wnd_Setting/uiscale 70",
+                "type Wnd_Setting/save 30",
+                "click Wnd_Setting/n118",
+                "click Wnd_Setting/frame/n5",
+                "type Wnd_MainMenu/LagSelect en");
+            Assert.Equal(0, run.ExitCode);
+
+            run.Run("-st", "click Wnd_MainMenu/n12", "show");
+            string shown = run.Output;
+            Assert.Contains("Wnd_Setting/music UI_SliderH value=80/100", shown);
+            Assert.Contains("Wnd_Setting/uiscale UI_SliderH value=70/100", shown);
+            Assert.Contains("Wnd_Setting/save UI_SliderH value=30/100", shown);
+            Assert.Contains("Wnd_Setting/n118 UI_Checkbox selected", shown);
+            Assert.Contains("Wnd_MainMenu/LagSelect UI_FlagSelect \"en\" value=en", shown);
+            // The autosave label comes from the English dictionary now.
+            Assert.Contains("Wnd_Setting/n111 GTextField \"30 min\"", shown);
+        }
+    }
+
+    [Fact]
+    public void QuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
+    {
+        using (var run = new PlayerRun())
+        {
+            run.Run("-st",
+                "click Wnd_MainMenu/n12",
+                "type Wnd_Setting/voice 20",
+                "quit",
+                "show",
+                "click Wnd_Message/n31",
+                "show",
+                "quit",
+                "click Wnd_Message/n30",
+                "show");
+            Assert.Equal(0, run.ExitCode);
+            string[] screens = run.Output.Split("--\n");
+            // Two screens: the question, then the game still running after "no"; nothing after "yes".
+            Assert.Equal(3, screens.Length);
+            Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[0]);
+            Assert.DoesNotContain("Wnd_Message [", screens[1]);
+            Assert.Contains("Wnd_Setting [", screens[1]);
+            Assert.Equal("", screens[2].Trim());
+
+            run.Run("-st", "click Wnd_MainMenu/n12", "show");
+            Assert.Contains("Wnd_Setting/voice UI_SliderH value=20/100", run.Output);
+        }
+    }
+}
