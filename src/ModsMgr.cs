@@ -152,16 +152,7 @@ public class ModsMgr
         AllMods.Clear();
         m_lisActive.Clear();
 
-        m_cBase = new ModData();
-        m_cBase.Name = BaseName;
-        m_cBase.DisplayName = BaseName;
-        m_cBase.Path = GFileUtil.DataFolder;
-        m_cBase.Local = true;
-        m_cBase.IsInstall = true;
-        m_cBase.IsValid = true;
-        m_cBase.IsActive = true;
-        m_cBase.Enable = true;
-        m_cBase.Sort = -1;
+        m_cBase = NewBase();
         AllMods[m_cBase.Modhash] = m_cBase;
 
         string local = GFileUtil.LocateFile("Mods");
@@ -231,6 +222,21 @@ public class ModsMgr
         KLog.Log(KLogLevel.Default, "Mods found:{0} active:{1}", AllMods.Count - 1, m_lisActive.Count - 1);
     }
 
+    static ModData NewBase()
+    {
+        ModData data = new ModData();
+        data.Name = BaseName;
+        data.DisplayName = BaseName;
+        data.Path = GFileUtil.DataFolder;
+        data.Local = true;
+        data.IsInstall = true;
+        data.IsValid = true;
+        data.IsActive = true;
+        data.Enable = true;
+        data.Sort = -1;
+        return data;
+    }
+
     void AddMod(string dir, bool local, string id)
     {
         ModData mod = null;
@@ -290,14 +296,21 @@ public class ModsMgr
         return string.Equals(a.Replace('\\', '/').TrimEnd('/'), b.Replace('\\', '/').TrimEnd('/'), StringComparison.Ordinal);
     }
 
-    /// <summary>The base and the active mods, in reading order.</summary>
+    /// <summary>
+    /// The base and the active mods, in reading order. Before Init (GameWatch reads its font
+    /// before the user data that says which mods are active) only the base is read.
+    /// </summary>
     List<ModData> Active
     {
         get
         {
             if (!inited)
             {
-                Init();
+                if (m_cBase == null)
+                {
+                    m_cBase = NewBase();
+                }
+                return new List<ModData> { m_cBase };
             }
             return m_lisActive;
         }
