@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>Job 9: the mods (ModsMgr, the mod list of Wnd_WorkShopUIManager); job 10: the custom editor.</summary>
+public class ModsTests
+{
+    static string[] Screens(string output)
+    {
+        return output.Split("--\n", StringSplitOptions.None);
+    }
+
+    static void MakeMod(string userFolder, string folder, string displayName)
+    {
+        string mod = Path.Combine(userFolder, "Mods", folder);
+        Directory.CreateDirectory(mod);
+        File.WriteAllText(Path.Combine(mod, "Info.json"), "{\"Name\":\"" + folder + "\",\"DisplayName\":\"" + displayName + "\",\"Author\":\"me\",\"Desc\":\"A mod for the test\",\"Version\":1.0}");
+    }
+
+    [Fact]
+    public void AModInTheModsFolderIsListedAndItsActivationIsKeptAcrossStarts()
+    {
+        using (var run = new PlayerRun())
+        {
+            MakeMod(run.UserFolder, "TestMod", "Test Mod");
+            run.Run("-st", "click Wnd_MainMenu/n46", "show", "click Wnd_WorkShopUIManager/n85/0/n1", "click Wnd_WorkShopUIManager/back", "wait 1");
+            Assert.Contains("Wnd_WorkShopUIManager/n85/0/n4 UI_ModBtn \"Test Mod\"", run.Output);
+            Assert.Contains("Wnd_WorkShopUIManager/n85/0/n1 UI_ModCheckbox\n", run.Output);
+
+            run.Run("-st", "click Wnd_MainMenu/n46", "show");
+            Assert.Contains("Wnd_WorkShopUIManager/n85/0/n1 UI_ModCheckbox selected\n", run.Output);
+        }
+    }
+
+    [Fact]
+    public void TheCustomEditorOpensFromTheMenuAndItsQuitReturnsToTheMenu()
+    {
+        using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/CustomEditor", "click Wnd_OnlineContentUI/make", "wait 1", "show",
+            "click Wnd_CustomEditorMgr/Quit", "wait 1", "show"))
+        {
+            string[] screens = Screens(run.Output);
+            Assert.Contains("Wnd_CustomEditorMgr/Quit UI_CustomEditorFunction", screens[0]);
+            Assert.DoesNotContain("Wnd_MainMenu [", screens[0]);
+            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[1]);
+            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[1]);
+            Assert.DoesNotContain("UI_WorldLayer", screens[1]);
+        }
+    }
+}
