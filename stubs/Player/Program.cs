@@ -69,15 +69,13 @@ namespace Player
                     watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
-            UnityPlayer.RegisterScene("GameWorld", () =>
-            {
-                // The map's touch layer lies under every window; nothing in the game's code makes it.
-                Type layer = Game.GetType("XiaWorld.UI_WorldLayer");
-                if (layer.GetProperty("Instance").GetValue(null) == null)
-                    GRoot.inst.AddChildAt((GObject)layer.GetMethod("CreateInstance").Invoke(null, null), 0);
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-            });
-            UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            // The map's touch layer lies under every window; nothing in the game's code makes it.
+            foreach (string world in new[] { "GameWorld", "CustomEditor" })
+                UnityPlayer.RegisterScene(world, () =>
+                {
+                    new GameObject("WorldLayer").AddComponent<WorldLayerPanel>();
+                    new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+                });
         }
 
         private static void QuitAsTheGameDoes()
@@ -138,6 +136,23 @@ namespace Player
         {
             if (!UnityPlayer.QuitRequested)
                 typeof(XiaWorld.ListFix).Assembly.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
+        }
+    }
+
+    /// <summary>A scene's panel holding the map's touch layer under every window; it goes with its scene.</summary>
+    public class WorldLayerPanel : MonoBehaviour
+    {
+        private GObject layer;
+
+        private void Awake()
+        {
+            layer = (GObject)typeof(XiaWorld.ListFix).Assembly.GetType("XiaWorld.UI_WorldLayer").GetMethod("CreateInstance").Invoke(null, null);
+            GRoot.inst.AddChildAt(layer, 0);
+        }
+
+        private void OnDestroy()
+        {
+            layer.Dispose();
         }
     }
 }
