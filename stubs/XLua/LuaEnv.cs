@@ -52,6 +52,16 @@ namespace XLua
                 "  end\n" +
                 "  return index(obj, name)\n" +
                 "end\n", "xlua_init");
+            // A player has no standard output: print writes its line to the Unity log.
+            L.RegisterFunction("__xlua_log", null, typeof(UnityEngine.Debug).GetMethod(nameof(UnityEngine.Debug.Log), new[] { typeof(object) }));
+            L.DoString(
+                "local log, tostring, select, concat = __xlua_log, tostring, select, table.concat\n" +
+                "__xlua_log = nil\n" +
+                "function print(...)\n" +
+                "  local t = {}\n" +
+                "  for i = 1, select('#', ...) do t[i] = tostring((select(i, ...))) end\n" +
+                "  log(concat(t, '\\t'))\n" +
+                "end\n", "xlua_init");
             global = (NLua.LuaTable)L.DoString("return _G", "xlua_init")[0];
             Global = (LuaTable)LuaConvert.Wrap(this, global);
         }
