@@ -482,9 +482,14 @@ namespace XiaWorld
         public override IEnumerator Load(SL_GAME data)
         {
             SchoolMgr s = data.School;
+            // Reading the save made that copy, and making it took the Instance; the manager in the
+            // list takes its data and the Instance back.
+            Instance = this;
             if (s != null)
             {
-                JsonConvert.PopulateObject(JsonConvert.SerializeObject(s), this);
+                JsonSerializerSettings set = new JsonSerializerSettings();
+                set.ObjectCreationHandling = ObjectCreationHandling.Replace;
+                JsonConvert.PopulateObject(JsonConvert.SerializeObject(s), this, set);
             }
             yield break;
         }
