@@ -104,7 +104,9 @@ namespace XiaWorld
             {
                 foreach (var mod in ModsMgr.Instance.AllMods.Values)
                 {
-                    if (mod.IsActive)
+                    // The game's own data counts as a mod that is always active; the load lists
+                    // compare only the others (CheckMods), and FindMod finds only those.
+                    if (mod.IsActive && ModsMgr.Instance.FindMod(mod.Name) == mod)
                     {
                         head.Ms.Add(mod.Name);
                     }
