@@ -120,9 +120,54 @@ namespace FairyGUI
                     else if (typeof(GObject).IsAssignableFrom(ft))
                         com.AddChild(MakeChild(ft, childName, depth));
                 }
-                com.ConstructFromXML(XML.Create("component"));
+                XML desc = Description(t);
+                Apply(com, desc);
+                com.ConstructFromXML(desc ?? XML.Create("component"));
             }
             return obj;
+        }
+
+        static readonly Dictionary<string, Dictionary<string, XML>> _descriptions = new Dictionary<string, Dictionary<string, XML>>();
+
+        /// <summary>
+        /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
+        /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
+        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt;, as the package's
+        /// own component XML has them. Null for an item it doesn't describe.
+        /// </summary>
+        static XML Description(Type t)
+        {
+            string pkg = t.Namespace == null ? string.Empty : t.Namespace.Substring(t.Namespace.LastIndexOf('.') + 1);
+            string item = t.Name.StartsWith("UI_", StringComparison.Ordinal) ? t.Name.Substring(3) : t.Name;
+            if (!_descriptions.TryGetValue(pkg, out Dictionary<string, XML> items))
+            {
+                items = new Dictionary<string, XML>();
+                string file = System.IO.Path.Combine(UnityEngine.UnityPlayer.DataFolder, "Resources", "UI", pkg + "_fui.xml");
+                if (System.IO.File.Exists(file))
+                {
+                    foreach (XML c in new XML(System.IO.File.ReadAllText(file)).Elements("component"))
+                        items[c.GetAttribute("name", string.Empty)] = c;
+                }
+                _descriptions[pkg] = items;
+            }
+            return items.TryGetValue(item, out XML desc) ? desc : null;
+        }
+
+        static void Apply(GComponent com, XML desc)
+        {
+            if (desc == null)
+                return;
+            XML button = desc.GetNode("Button");
+            if (button != null && com is GButton b && Enum.TryParse(button.GetAttribute("mode", "Common"), out ButtonMode mode))
+                b.mode = mode;
+            XML display = desc.GetNode("displayList");
+            if (display == null)
+                return;
+            foreach (XML e in display.Elements("list"))
+            {
+                if (com.GetChild(e.GetAttribute("name", string.Empty)) is GList list && e.HasAttribute("defaultItem"))
+                    list.defaultItem = e.GetAttribute("defaultItem");
+            }
         }
 
         static GObject MakeChild(Type ft, string childName, int depth)
