@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -79,13 +79,9 @@ namespace Player
                     watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
-            // The map's touch layer lies under every window; nothing in the game's code makes it.
-            foreach (string world in new[] { "GameWorld", "CustomEditor" })
-                UnityPlayer.RegisterScene(world, () =>
-                {
-                    new GameObject("WorldLayer").AddComponent<WorldLayerPanel>();
-                    new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-                });
+            // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
+            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
         }
 
         private static void QuitAsTheGameDoes()
@@ -97,7 +93,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -128,6 +124,13 @@ namespace Player
                             Console.WriteLine("no such key: " + name);
                     }
                     break;
+                case "mouse":
+                    string[] xy = line.Split(' ');
+                    if (xy.Length == 3 && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        UnityPlayer.MousePosition = new Vector3(x, y, 0f);
+                    else
+                        Console.WriteLine("mouse wants X Y: " + line);
+                    break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
                     for (int i = 1; i < frames && !UnityPlayer.QuitRequested; i++)
@@ -150,23 +153,6 @@ namespace Player
         {
             if (!UnityPlayer.QuitRequested)
                 typeof(XiaWorld.ListFix).Assembly.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
-        }
-    }
-
-    /// <summary>A scene's panel holding the map's touch layer under every window; it goes with its scene.</summary>
-    public class WorldLayerPanel : MonoBehaviour
-    {
-        private GObject layer;
-
-        private void Awake()
-        {
-            layer = (GObject)typeof(XiaWorld.ListFix).Assembly.GetType("XiaWorld.UI_WorldLayer").GetMethod("CreateInstance").Invoke(null, null);
-            GRoot.inst.AddChildAt(layer, 0);
-        }
-
-        private void OnDestroy()
-        {
-            layer.Dispose();
         }
     }
 }

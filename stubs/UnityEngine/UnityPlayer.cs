@@ -331,6 +331,18 @@ namespace UnityEngine
         /// <summary>The key goes down for the next frame (and up the frame after).</summary>
         public static void PressKey(KeyCode key) => s_Pending.Add(key);
 
+        private static Vector3? s_Mouse;
+
+        /// <summary>
+        /// Where the mouse is, in screen pixels from the bottom left (Input.mousePosition answers it);
+        /// the centre of the screen until it is moved.
+        /// </summary>
+        public static Vector3 MousePosition
+        {
+            get => s_Mouse ?? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            set => s_Mouse = value;
+        }
+
         // ---- scenes
 
         private sealed class SceneInfo
@@ -602,6 +614,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Held.Clear();
             s_Up.Clear();
+            s_Mouse = null;
             QuitRequested = false;
             s_QuitPending = false;
             SceneManager.ClearEvents();
