@@ -67,7 +67,6 @@ public class Panel_ResTree : Panel_Base
 
         p.m_n76.foldInvisibleItems = true;
 
-        p.m_n76.defaultItem = UI_ResTreeNode.URL;
         Restree = new TreeViewRes(p.m_n76);
         Restree.treeNodeRender = RenderTreeNode;
         Restree.OnAfterExpanded += OnAfterExpanded;

@@ -56,15 +56,7 @@ public class Panel_ThingInfo : Panel_Base
     {
         Panel = p;
         // The five need bars the panel's package lays out in its list.
-        Panel.m_npcjineng.defaultItem = UI_SkillProgressBar.URL;
         Panel.m_npcjineng.numItems = 5;
-        // The lists' own items, as the package names them.
-        Panel.m_n131.defaultItem = UI_Bnt_NpcHead.URL;
-        Panel.m_cmdbnts.defaultItem = UI_ThingCMDButton.URL;
-        Panel.m_magicbnts.defaultItem = UI_ThingMagicButton.URL;
-        Panel.m_fabaoLingList.defaultItem = UI_FabaoSlider.URL;
-        Panel.m_bossparts.defaultItem = UI_BossPartProgressBar.URL;
-        Panel.m_buffs.defaultItem = UI_bufficon.URL;
         ProduceList = new Panel_BuildingProduceList (Panel.m_Producelist);
         
         // A non-opaque list does not catch clicks on its empty area, so the map beneath stays

@@ -188,13 +188,6 @@ public class Wnd_GameMain : Window
         UIInfo.m_MainList.m_ListType.itemRenderer = RenderShowListType;
         UIInfo.m_MainList.m_ListType.onClickItem.Add(__clickSelectType);
         UIInfo.m_MainList.m_ListType.opaque = false;
-        UIInfo.m_cmds.defaultItem = UI_cmd_icon.URL;
-        UIInfo.m_task.defaultItem = UI_TaskItem.URL;
-        UIInfo.m_weathers.defaultItem = UI_Com_Weather.URL;
-        UIInfo.m_msg.defaultItem = MessageMgr.UseOldMessage ? UI_Button_GlobleMsg.URL : UI_MessageItem.URL;
-        UIInfo.m_MainList.m_List.defaultItem = UI_bnt_building.URL;
-        UIInfo.m_MainList.m_StuffList.defaultItem = UI_Bnt_Stuff.URL;
-        UIInfo.m_ResNeed.m_n77.defaultItem = UI_bnt_resneed.URL;
         UIInfo.m_MainList.m_List.onClickItem.Add(__clickSelectList);
         UIInfo.m_MainList.m_List.opaque = false;
         UIInfo.m_ResNeed.opaque = false;

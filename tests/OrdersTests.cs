@@ -1,0 +1,25 @@
+using System.IO;
+using Xunit;
+
+/// <summary>Job 5: orders on the game screen, the map's touch layer and a disciple's commands.</summary>
+public class OrdersTests
+{
+    [Fact]
+    public void TheScreenOffersOrdersAndADiscipleTakesAMoveOrderOnTheMap()
+    {
+        using (var run = new PlayerRun())
+        {
+            // The beginner's start is open once the tutorial has been seen.
+            Directory.CreateDirectory(run.UserFolder);
+            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
+                "click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
+                "mouse 1500 540", "click UI_WorldLayer", "show");
+            Assert.Contains("UI_WorldLayer [UI_WorldLayer]", run.Output);
+            Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", run.Output);
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"跟随\"", run.Output);
+            Assert.DoesNotContain("no such object", run.Output);
+            Assert.Equal(0, run.ExitCode);
+        }
+    }
+}
