@@ -50,7 +50,6 @@ public class Wnd_NpcGentrate : Window
     {
         UIInfo = UI_NpcGenerate.CreateInstance();
         base.contentPane = UIInfo;
-        UIInfo.m_n67.defaultItem = UI_WndBnt_NpcGenerate.URL;
         UIInfo.m_n67.onClickItem.Add(__clickSelectIndex);
         UIInfo.m_entergame.onClick.Add(__clickOK);
         UIInfo.m_back.onClick.Add(() =>

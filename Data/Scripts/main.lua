@@ -252,3 +252,18 @@ end
 function GameUlt.GetYunYangDuration(name, plus)
 	return (3 + plus // 2) * 600
 end
+
+-- The lair's monster (modifier MakeMapYaoShou): the ids of the lair's boxes it watches.
+local MakeMapYaoShou = GameMain:GetMod("_ModifierScript"):CreateClass("MakeMapYaoShou")
+function MakeMapYaoShou:ListenRemove(ids)
+	self.Boxes = ids
+end
+function MakeMapYaoShou:GetSaveData()
+	return table.concat(self.Boxes or {}, ",")
+end
+function MakeMapYaoShou:LoadData(modifier, npc, txt)
+	self.Boxes = {}
+	for id in string.gmatch(txt or "", "%d+") do
+		table.insert(self.Boxes, tonumber(id))
+	end
+end

@@ -1,5 +1,7 @@
 // Stands in for FairyGUI: UIPackage. With no package files, an item is the binder class registered
 // for it; creating it builds the binder's controllers, transitions and children from its fields.
+// What a package file would add and the code relies on, a list's default item, comes from
+// Data/UI/ListItems.txt.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -118,11 +120,48 @@ namespace FairyGUI
                     else if (typeof(Transition).IsAssignableFrom(ft))
                         com.AddTransition(new Transition { name = childName });
                     else if (typeof(GObject).IsAssignableFrom(ft))
-                        com.AddChild(MakeChild(ft, childName, depth));
+                    {
+                        GObject child = MakeChild(ft, childName, depth);
+                        if (child is GList list && list.defaultItem == null)
+                            list.defaultItem = DefaultItem(t.Name, childName);
+                        com.AddChild(child);
+                    }
                 }
                 com.ConstructFromXML(XML.Create("component"));
             }
             return obj;
+        }
+
+        static Dictionary<string, string> _listItems;
+
+        /// <summary>
+        /// The default item of a list child, from Data/UI/ListItems.txt: lines of "component class,
+        /// list name, item class" split by tabs (the item's URL is its binder's); null when not listed.
+        /// </summary>
+        static string DefaultItem(string component, string list)
+        {
+            if (_listItems == null)
+            {
+                _listItems = new Dictionary<string, string>();
+                string file = System.IO.Path.Combine(UnityEngine.UnityPlayer.DataFolder ?? string.Empty, "UI", "ListItems.txt");
+                if (System.IO.File.Exists(file))
+                {
+                    foreach (string line in System.IO.File.ReadAllLines(file))
+                    {
+                        string[] cells = line.Split('\t');
+                        if (cells.Length >= 3 && !line.StartsWith("#", StringComparison.Ordinal))
+                            _listItems[cells[0] + "/" + cells[1]] = cells[2].Trim();
+                    }
+                }
+            }
+            if (!_listItems.TryGetValue(component + "/" + list, out string item))
+                return null;
+            foreach (KeyValuePair<Type, string> kv in _urlsByType)
+            {
+                if (kv.Key.Name == item)
+                    return kv.Value;
+            }
+            return null;
         }
 
         static GObject MakeChild(Type ft, string childName, int depth)
