@@ -1,7 +1,5 @@
 // Stands in for FairyGUI: UIPackage. With no package files, an item is the binder class registered
 // for it; creating it builds the binder's controllers, transitions and children from its fields.
-// What a package file would add and the code relies on, a list's default item, comes from
-// Data/UI/ListItems.txt.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -109,6 +107,10 @@ namespace FairyGUI
                 throw new InvalidOperationException("UI item nests itself: " + t.Name);
             var obj = (GObject)Activator.CreateInstance(t);
             obj.resourceURL = url;
+            // A package gives each button its mode; without package files, an item named a checkbox
+            // is a check button (a click turns it on and off).
+            if (obj is GButton button && t.Name.IndexOf("checkbox", StringComparison.OrdinalIgnoreCase) >= 0)
+                button.mode = ButtonMode.Check;
             if (obj is GComponent com)
             {
                 foreach (FieldInfo f in BinderFields(t))
@@ -120,48 +122,56 @@ namespace FairyGUI
                     else if (typeof(Transition).IsAssignableFrom(ft))
                         com.AddTransition(new Transition { name = childName });
                     else if (typeof(GObject).IsAssignableFrom(ft))
-                    {
-                        GObject child = MakeChild(ft, childName, depth);
-                        if (child is GList list && list.defaultItem == null)
-                            list.defaultItem = DefaultItem(t.Name, childName);
-                        com.AddChild(child);
-                    }
+                        com.AddChild(MakeChild(ft, childName, depth));
                 }
-                com.ConstructFromXML(XML.Create("component"));
+                XML desc = Description(t);
+                Apply(com, desc);
+                com.ConstructFromXML(desc ?? XML.Create("component"));
             }
             return obj;
         }
 
-        static Dictionary<string, string> _listItems;
+        static readonly Dictionary<string, Dictionary<string, XML>> _descriptions = new Dictionary<string, Dictionary<string, XML>>();
 
         /// <summary>
-        /// The default item of a list child, from Data/UI/ListItems.txt: lines of "component class,
-        /// list name, item class" split by tabs (the item's URL is its binder's); null when not listed.
+        /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
+        /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
+        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt;, as the package's
+        /// own component XML has them. Null for an item it doesn't describe.
         /// </summary>
-        static string DefaultItem(string component, string list)
+        static XML Description(Type t)
         {
-            if (_listItems == null)
+            string pkg = t.Namespace == null ? string.Empty : t.Namespace.Substring(t.Namespace.LastIndexOf('.') + 1);
+            string item = t.Name.StartsWith("UI_", StringComparison.Ordinal) ? t.Name.Substring(3) : t.Name;
+            if (!_descriptions.TryGetValue(pkg, out Dictionary<string, XML> items))
             {
-                _listItems = new Dictionary<string, string>();
-                string file = System.IO.Path.Combine(UnityEngine.UnityPlayer.DataFolder ?? string.Empty, "UI", "ListItems.txt");
+                items = new Dictionary<string, XML>();
+                string file = System.IO.Path.Combine(UnityEngine.UnityPlayer.DataFolder, "Resources", "UI", pkg + "_fui.xml");
                 if (System.IO.File.Exists(file))
                 {
-                    foreach (string line in System.IO.File.ReadAllLines(file))
-                    {
-                        string[] cells = line.Split('\t');
-                        if (cells.Length >= 3 && !line.StartsWith("#", StringComparison.Ordinal))
-                            _listItems[cells[0] + "/" + cells[1]] = cells[2].Trim();
-                    }
+                    foreach (XML c in new XML(System.IO.File.ReadAllText(file)).Elements("component"))
+                        items[c.GetAttribute("name", string.Empty)] = c;
                 }
+                _descriptions[pkg] = items;
             }
-            if (!_listItems.TryGetValue(component + "/" + list, out string item))
-                return null;
-            foreach (KeyValuePair<Type, string> kv in _urlsByType)
+            return items.TryGetValue(item, out XML desc) ? desc : null;
+        }
+
+        static void Apply(GComponent com, XML desc)
+        {
+            if (desc == null)
+                return;
+            XML button = desc.GetNode("Button");
+            if (button != null && com is GButton b && Enum.TryParse(button.GetAttribute("mode", "Common"), out ButtonMode mode))
+                b.mode = mode;
+            XML display = desc.GetNode("displayList");
+            if (display == null)
+                return;
+            foreach (XML e in display.Elements("list"))
             {
-                if (kv.Key.Name == item)
-                    return kv.Value;
+                if (com.GetChild(e.GetAttribute("name", string.Empty)) is GList list && e.HasAttribute("defaultItem"))
+                    list.defaultItem = e.GetAttribute("defaultItem");
             }
-            return null;
         }
 
         static GObject MakeChild(Type ft, string childName, int depth)

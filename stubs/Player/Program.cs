@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -53,7 +53,17 @@ namespace Player
                 UnityPlayer.Frame();
                 frames++;
                 if (line != null && !UnityPlayer.QuitRequested)
-                    Run(line.Trim());
+                {
+                    // As in Unity, an exception from an input handler is logged and the player goes on.
+                    try
+                    {
+                        Run(line.Trim());
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
+                    }
+                }
             }
             return 0;
         }
@@ -69,14 +79,8 @@ namespace Player
                     watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
-            UnityPlayer.RegisterScene("GameWorld", () =>
-            {
-                // The map's touch layer lies under every window; nothing in the game's code makes it.
-                Type layer = Game.GetType("XiaWorld.UI_WorldLayer");
-                if (layer.GetProperty("Instance").GetValue(null) == null)
-                    GRoot.inst.AddChildAt((GObject)layer.GetMethod("CreateInstance").Invoke(null, null), 0);
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-            });
+            // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
+            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
             UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
         }
 
@@ -89,7 +93,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -111,10 +115,21 @@ namespace Player
                         Console.WriteLine("no such object: " + arg);
                     break;
                 case "key":
-                    if (Enum.TryParse(arg, true, out KeyCode key))
-                        UnityPlayer.PressKey(key);
+                    // KEY+KEY presses the keys together (held down in the same frame).
+                    foreach (string name in arg.Split('+'))
+                    {
+                        if (Enum.TryParse(name, true, out KeyCode key))
+                            UnityPlayer.PressKey(key);
+                        else
+                            Console.WriteLine("no such key: " + name);
+                    }
+                    break;
+                case "mouse":
+                    string[] xy = line.Split(' ');
+                    if (xy.Length == 3 && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        UnityPlayer.MousePosition = new Vector3(x, y, 0f);
                     else
-                        Console.WriteLine("no such key: " + arg);
+                        Console.WriteLine("mouse wants X Y: " + line);
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
