@@ -10,11 +10,12 @@ public class ModsTests
         return output.Split("--\n", StringSplitOptions.None);
     }
 
-    static void MakeMod(string userFolder, string folder, string displayName)
+    static string MakeMod(string userFolder, string folder, string displayName)
     {
         string mod = Path.Combine(userFolder, "Mods", folder);
         Directory.CreateDirectory(mod);
-        File.WriteAllText(Path.Combine(mod, "Info.json"), "{\"Name\":\"" + folder + "\",\"DisplayName\":\"" + displayName + "\",\"Author\":\"me\",\"Desc\":\"A mod for the test\",\"Version\":1.0}");
+        File.WriteAllText(Path.Combine(mod, "Info.json"), "{\"Name\":\"" + folder + "\",\"DisplayName\":\"" + displayName + "\",\"Author\":\"me\",\"Desc\":\"A mod for the test\",\"Version\":1.0,\"Tags\":[\"Function\"]}");
+        return mod;
     }
 
     [Fact]
@@ -44,6 +45,26 @@ public class ModsTests
             Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[1]);
             Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[1]);
             Assert.DoesNotContain("UI_WorldLayer", screens[1]);
+        }
+    }
+
+    [Fact]
+    public void AModSharedFromTheModListIsFoundInTheWorkshopAndSubscribingBringsItIntoTheModList()
+    {
+        using (var run = new PlayerRun())
+        {
+            string mod = MakeMod(run.UserFolder, "Shared", "Shared");
+            File.WriteAllBytes(Path.Combine(mod, "Preview.png"), new byte[] { 137, 80, 78, 71 });
+            run.Run("-st", "click Wnd_MainMenu/n46", "click Wnd_WorkShopUIManager/modUp", "click Wnd_WorkShopEdit/n136", "wait 3", "show");
+            Assert.Contains("上传成功", run.Output);
+
+            // Only the workshop's copy is left to find.
+            Directory.Delete(mod, true);
+            run.Run("-st", "click Wnd_MainMenu/n47", "wait 1", "show", "click Wnd_OnlineContentUI/modlist/0/sub", "wait 2",
+                "click Wnd_OnlineContentUI/confirm", "wait 1", "click Wnd_MainMenu/n46", "wait 1", "show");
+            string[] screens = Screens(run.Output);
+            Assert.Contains("Wnd_OnlineContentUI/modlist/0/n101 UI_CreatModBtn \"Shared\"", screens[0]);
+            Assert.Contains("Wnd_WorkShopUIManager/n85/0/n4 UI_ModBtn \"Shared\"", screens[1]);
         }
     }
 }

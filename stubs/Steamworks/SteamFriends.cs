@@ -1,5 +1,5 @@
-// Stands in for Steamworks.NET's SteamFriends, SteamUser, SteamUtils and SteamUserStats: a local,
-// offline user on this machine; no overlay to open; achievements kept in the user folder.
+// Stands in for Steamworks.NET's SteamFriends, SteamUser, SteamUtils and SteamUserStats: a local
+// user on this machine, signed in to the local workshop; no overlay to open; achievements kept in the user folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,10 +14,10 @@ namespace Steamworks
             return Environment.UserName;
         }
 
-        /// <summary>Offline: the stand-in reaches no servers.</summary>
+        /// <summary>Online: the local user is signed in, and the workshop it reaches is the local one.</summary>
         public static EPersonaState GetPersonaState()
         {
-            return EPersonaState.k_EPersonaStateOffline;
+            return EPersonaState.k_EPersonaStateOnline;
         }
 
         /// <summary>Only the local user is known on this machine; others answer "[unknown]".</summary>
