@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -18,6 +18,7 @@ namespace Player
         public static int Main(string[] args)
         {
             RegisterScenes();
+            Prefabs.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
             bool terminal = !Console.IsInputRedirected;
             var lines = new BlockingCollection<string>();
@@ -52,7 +53,17 @@ namespace Player
                 UnityPlayer.Frame();
                 frames++;
                 if (line != null && !UnityPlayer.QuitRequested)
-                    Run(line.Trim());
+                {
+                    // As in Unity, an exception from an input handler is logged and the player goes on.
+                    try
+                    {
+                        Run(line.Trim());
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
+                    }
+                }
             }
             return 0;
         }
@@ -62,17 +73,15 @@ namespace Player
         {
             UnityPlayer.RegisterScene("MainMenu", () =>
             {
-                Type watch = Game.GetType("GameWatch");
-                if (watch.GetProperty("Instance").GetValue(null) == null)
-                    new GameObject("GameWatch").AddComponent(watch);
+                // GameWatch.Instance makes the game's lasting object; the loader of its art and sounds lives on it.
+                var watch = (Component)Game.GetType("GameWatch").GetProperty("Instance").GetValue(null);
+                if (watch.GetComponent<ResourceLoader>() == null)
+                    watch.gameObject.AddComponent<ResourceLoader>();
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
+            // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
             UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
-            UnityPlayer.RegisterScene("CustomEditor", () =>
-            {
-                new GameObject("WorldLayer").AddComponent<WorldLayerPanel>();
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-            });
+            UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
         }
 
         private static void QuitAsTheGameDoes()
@@ -84,7 +93,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -106,10 +115,21 @@ namespace Player
                         Console.WriteLine("no such object: " + arg);
                     break;
                 case "key":
-                    if (Enum.TryParse(arg, true, out KeyCode key))
-                        UnityPlayer.PressKey(key);
+                    // KEY+KEY presses the keys together (held down in the same frame).
+                    foreach (string name in arg.Split('+'))
+                    {
+                        if (Enum.TryParse(name, true, out KeyCode key))
+                            UnityPlayer.PressKey(key);
+                        else
+                            Console.WriteLine("no such key: " + name);
+                    }
+                    break;
+                case "mouse":
+                    string[] xy = line.Split(' ');
+                    if (xy.Length == 3 && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                        UnityPlayer.MousePosition = new Vector3(x, y, 0f);
                     else
-                        Console.WriteLine("no such key: " + arg);
+                        Console.WriteLine("mouse wants X Y: " + line);
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
@@ -133,23 +153,6 @@ namespace Player
         {
             if (!UnityPlayer.QuitRequested)
                 typeof(XiaWorld.ListFix).Assembly.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
-        }
-    }
-
-    /// <summary>A scene's panel holding the map's touch layer under every window; it goes with its scene.</summary>
-    public class WorldLayerPanel : MonoBehaviour
-    {
-        private GObject layer;
-
-        private void Awake()
-        {
-            layer = (GObject)typeof(XiaWorld.ListFix).Assembly.GetType("XiaWorld.UI_WorldLayer").GetMethod("CreateInstance").Invoke(null, null);
-            GRoot.inst.AddChildAt(layer, 0);
-        }
-
-        private void OnDestroy()
-        {
-            layer.Dispose();
         }
     }
 }

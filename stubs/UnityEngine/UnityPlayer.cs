@@ -65,7 +65,7 @@ namespace UnityEngine
             return Path.Combine(Directory.GetCurrentDirectory(), "Data");
         }
 
-        /// <summary>Set by Application.Quit when no OnApplicationQuit cancelled it.</summary>
+        /// <summary>Set at the end of the frame in which Application.Quit was asked, when no OnApplicationQuit cancelled it.</summary>
         public static bool QuitRequested { get; set; }
 
         /// <summary>Raised at the end of every frame (FairyGUI timers and tweens hook in here).</summary>
@@ -331,6 +331,18 @@ namespace UnityEngine
         /// <summary>The key goes down for the next frame (and up the frame after).</summary>
         public static void PressKey(KeyCode key) => s_Pending.Add(key);
 
+        private static Vector3? s_Mouse;
+
+        /// <summary>
+        /// Where the mouse is, in screen pixels from the bottom left (Input.mousePosition answers it);
+        /// the centre of the screen until it is moved.
+        /// </summary>
+        public static Vector3 MousePosition
+        {
+            get => s_Mouse ?? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            set => s_Mouse = value;
+        }
+
         // ---- scenes
 
         private sealed class SceneInfo
@@ -480,6 +492,8 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
+            RunPendingQuit();
+            if (QuitRequested) return;
             s_InFrame = true;
             try
             {
@@ -555,9 +569,19 @@ namespace UnityEngine
         // ---- quitting
 
         private static bool s_QuitCancelled;
+        private static bool s_QuitPending;
 
-        internal static void Quit()
+        /// <summary>Application.Quit: the quit happens when the current frame is over.</summary>
+        internal static void Quit() => s_QuitPending = true;
+
+        /// <summary>
+        /// At the end of the frame in which Quit was asked: OnApplicationQuit on every behaviour;
+        /// unless one cancels, QuitRequested is set and every object is ended (OnDisable, OnDestroy).
+        /// </summary>
+        private static void RunPendingQuit()
         {
+            if (!s_QuitPending) return;
+            s_QuitPending = false;
             s_QuitCancelled = false;
             foreach (MonoBehaviour mb in Live<MonoBehaviour>())
                 if (!mb.m_Destroyed) Call(mb, "OnApplicationQuit");
@@ -566,6 +590,8 @@ namespace UnityEngine
             {
                 QuitRequested = true;
                 PlayerPrefs.Save();
+                foreach (GameObject go in LiveGameObjects())
+                    if (go.transform.parent == null && !go.m_Destroyed) DestroyGameObject(go, true);
             }
         }
 
@@ -588,7 +614,9 @@ namespace UnityEngine
             s_Down.Clear();
             s_Held.Clear();
             s_Up.Clear();
+            s_Mouse = null;
             QuitRequested = false;
+            s_QuitPending = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
             Screen.SetResolution(1920, 1080, false);

@@ -1,0 +1,71 @@
+// Stands in for the Unity player's prefabs: the assets the game loads from Resources by name, each
+// a GameObject holding the components and children the game's code reads from it.
+using FoW;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Prefabs
+    {
+        public static void Register()
+        {
+            UnityPlayer.RegisterResource("Npc", path =>
+            {
+                var go = new GameObject(path);
+                NpcView view = go.AddComponent<NpcView>();
+                view.RotHandle = Child(go, "Rot");
+                view.ShadowHandle = Child(go, "Shadow");
+                view.ShieldRoot = Child(go, "Shield");
+                view.LineView = go.AddComponent<LineView>();
+                view.fogunit = go.AddComponent<FogOfWarUnit>();
+                view.col = go.AddComponent<BoxCollider2D>();
+                view.Audio = go.AddComponent<AudioSource>();
+                view.ViewCamera = Child(go, "Camera").gameObject.AddComponent<Camera>();
+                return go;
+            });
+            // The map's views of items and plants make their own sprites when they wake.
+            UnityPlayer.RegisterResource("Item/ItemTemplate", path => Holding<ItemView>(path));
+            UnityPlayer.RegisterResource("Item/ItemFabaoTemplate", path => Holding<ItemView>(path));
+            UnityPlayer.RegisterResource("Plant/PlantTemplate", path => Holding<PlantView>(path));
+            UnityPlayer.RegisterResource("Building/BuildingTemplate", path =>
+            {
+                var go = Holding<BuildingView>(path);
+                BuildingView view = go.GetComponent<BuildingView>();
+                view.Spr = Child(go, "Spr").gameObject.AddComponent<SpriteRenderer>();
+                view.Door = Child(go, "Door").gameObject.AddComponent<SpriteRenderer>();
+                return go;
+            });
+            // A thing's icon over its view: a sprite on a child of the root.
+            foreach (string icon in new[] { "ItemIcon", "NpcIcon", "BuildingIcon" })
+            {
+                UnityPlayer.RegisterResource(icon, path =>
+                {
+                    var go = new GameObject(path);
+                    Child(go, "Icon").gameObject.AddComponent<SpriteRenderer>();
+                    return go;
+                });
+            }
+            // The stage a person is shown on in the windows: the window adds the view, the camera films it.
+            UnityPlayer.RegisterResource("NpcShow", path =>
+            {
+                var go = new GameObject(path);
+                Child(go, "Camera").gameObject.AddComponent<Camera>();
+                return go;
+            });
+        }
+
+        private static GameObject Holding<T>(string path) where T : Component
+        {
+            var go = new GameObject(path);
+            go.AddComponent<T>();
+            return go;
+        }
+
+        private static Transform Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.transform;
+        }
+    }
+}
