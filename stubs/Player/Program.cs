@@ -81,7 +81,13 @@ namespace Player
             });
             // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
             UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
-            UnityPlayer.RegisterScene("CustomEditor", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            // The editor's run stops before MainManager.Run opens the touch layer, but its map modes read it:
+            // the scene holds one, which goes with the scene.
+            UnityPlayer.RegisterScene("CustomEditor", () =>
+            {
+                new GameObject("WorldLayer").AddComponent<WorldLayerPanel>();
+                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+            });
         }
 
         private static void QuitAsTheGameDoes()
@@ -153,6 +159,23 @@ namespace Player
         {
             if (!UnityPlayer.QuitRequested)
                 typeof(XiaWorld.ListFix).Assembly.GetType("Wnd_MainMenu").GetMethod("Show", BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
+        }
+    }
+
+    /// <summary>A scene's panel holding the map's touch layer under every window; it goes with its scene.</summary>
+    public class WorldLayerPanel : MonoBehaviour
+    {
+        private GObject layer;
+
+        private void Awake()
+        {
+            layer = (GObject)typeof(XiaWorld.ListFix).Assembly.GetType("XiaWorld.UI_WorldLayer").GetMethod("CreateInstance").Invoke(null, null);
+            GRoot.inst.AddChildAt(layer, 0);
+        }
+
+        private void OnDestroy()
+        {
+            layer.Dispose();
         }
     }
 }
