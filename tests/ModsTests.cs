@@ -34,17 +34,25 @@ public class ModsTests
     }
 
     [Fact]
-    public void TheCustomEditorOpensFromTheMenuAndItsQuitReturnsToTheMenu()
+    public void TheCustomEditorOpensFromTheMenuItsStoryPickerSetsTheStoryAndItsQuitReturnsToTheMenu()
     {
+        const string story = "Wnd_CustomEditorMgr/ReincarnationEditor/ReincarnationGenerate/n92/n41";
         using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/CustomEditor", "click Wnd_OnlineContentUI/make", "wait 1", "show",
+            "click Wnd_CustomEditorMgr/ReincarnationFunction", "wait 1",
+            "click " + story, "click Wnd_CustomBackStorySelect/storylist/1", "wait 1", "show",
+            "click " + story, "click Wnd_CustomBackStorySelect/storylist/5", "wait 1", "show",
             "click Wnd_CustomEditorMgr/Quit", "wait 1", "show"))
         {
             string[] screens = Screens(run.Output);
             Assert.Contains("Wnd_CustomEditorMgr/Quit UI_CustomEditorFunction", screens[0]);
             Assert.DoesNotContain("Wnd_MainMenu [", screens[0]);
-            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[1]);
-            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[1]);
-            Assert.DoesNotContain("UI_WorldLayer", screens[1]);
+            // The event stories picked in turn (the list starts with "+", the way to write a new one).
+            Assert.Contains(story + "/title GTextField \"游历\"", screens[1]);
+            Assert.Contains(story + "/title GTextField \"访友\"", screens[2]);
+            Assert.DoesNotContain("Wnd_CustomBackStorySelect", screens[2]);
+            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[3]);
+            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[3]);
+            Assert.DoesNotContain("UI_WorldLayer", screens[3]);
         }
     }
 
