@@ -40,8 +40,6 @@ namespace XiaWorld.UI.InGame
             this.m_contentArea = (FairyGUI.GGraph)this.GetChildAt(2);
             this.m_closeButton = (UI_WindowCloseButton)this.GetChildAt(3);
             this.m_function = (FairyGUI.GList)this.GetChildAt(4);
-            // The package's list setting: the reload buttons are ConsoleBtn items.
-            this.m_function.defaultItem = UI_ConsoleBtn.URL;
             this.m_n126 = (FairyGUI.GImage)this.GetChildAt(5);
             // Indices 6 to 11 must each be built as the matching custom class, or construction
             // throws.
