@@ -1,15 +1,39 @@
 using Xunit;
 
-/// <summary>Job 11: the developer tools. At the menu the console opens; typed Lua runs only in a world.</summary>
+/// <summary>Job 11: the developer tools. Ctrl+F8 opens the Lua console; typed Lua runs only in a world.</summary>
 public class DevToolsTests
 {
     [Fact]
-    public void CtrlF8OpensTheConsoleWhichRunsItsReloadAndRefusesLuaOutsideAWorld()
+    public void InAWorldTheConsoleRunsTypedLuaAndShowsWhatItPrints()
+    {
+        using (var run = new PlayerRun())
+        {
+            // The tutorial button unlocks the beginner mode, which starts a world on a fixed seed.
+            run.Run("-st", "click Wnd_MainMenu/n32", "wait 1");
+            run.Run("-st",
+                "wait 6",
+                "click Wnd_MainMenu/n64",
+                "wait 5",
+                "click Wnd_NpcGentrate/entergame",
+                "wait 3",
+                "key LeftControl+F8",
+                "type Wnd_ConsoleWindow/n119/title print('hello from lua', 1 + 2) world:ShowMsgBox('a box from lua', 'Lua')",
+                "click Wnd_ConsoleWindow/DO",
+                "show");
+            Assert.Contains("Wnd_GameMain [Wnd_GameMain]", run.Output);
+            string log = run.Output.Substring(run.Output.IndexOf("Wnd_ConsoleWindow/context/title"));
+            Assert.Contains("hello from lua\t3", log.Substring(0, log.IndexOf('\n')));
+            Assert.Contains("Wnd_Message/text GTextField \"a box from lua\"", run.Output);
+        }
+    }
+
+    [Fact]
+    public void AtTheMenuTheConsoleReloadsThingsAndRefusesLua()
     {
         using (var run = new PlayerRun().Run("-st",
             "wait 6",
             "key LeftControl+F8",
-            "type Wnd_ConsoleWindow/n119/title world:ShowMsgBox(\"hi\", \"Lua\")",
+            "type Wnd_ConsoleWindow/n119/title print('hi')",
             "click Wnd_ConsoleWindow/DO",
             "click Wnd_ConsoleWindow/function/1",
             "show",
