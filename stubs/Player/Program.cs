@@ -53,7 +53,17 @@ namespace Player
                 UnityPlayer.Frame();
                 frames++;
                 if (line != null && !UnityPlayer.QuitRequested)
-                    Run(line.Trim());
+                {
+                    // As in Unity, an exception from an input handler is logged and the player goes on.
+                    try
+                    {
+                        Run(line.Trim());
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
+                    }
+                }
             }
             return 0;
         }
@@ -89,7 +99,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME, wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -111,10 +121,14 @@ namespace Player
                         Console.WriteLine("no such object: " + arg);
                     break;
                 case "key":
-                    if (Enum.TryParse(arg, true, out KeyCode key))
-                        UnityPlayer.PressKey(key);
-                    else
-                        Console.WriteLine("no such key: " + arg);
+                    // KEY+KEY presses the keys together (held down in the same frame).
+                    foreach (string name in arg.Split('+'))
+                    {
+                        if (Enum.TryParse(name, true, out KeyCode key))
+                            UnityPlayer.PressKey(key);
+                        else
+                            Console.WriteLine("no such key: " + name);
+                    }
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
