@@ -116,8 +116,45 @@ namespace FoW
 
         public void Unfog(int x, int y)
         {
-            int i = Index(x, y);
-            if (i >= 0) Drawer.explored[i] = 1;
+            Explore(Index(x, y), y);
+        }
+
+        /// <summary>
+        /// Marks a cell explored; with bSendMessage the game hears of each newly explored cell, as
+        /// the plug-in built into the game tells it: a Fog event on the game's GlobleEvent with the
+        /// cell's key and row.
+        /// </summary>
+        private void Explore(int i, int y)
+        {
+            if (i < 0 || Drawer.explored[i] != 0)
+            {
+                if (i >= 0) Drawer.explored[i] = 1;
+                return;
+            }
+            Drawer.explored[i] = 1;
+            if (bSendMessage) SendExplored(i, y);
+        }
+
+        private static Action<int, int> s_SendExplored;
+
+        private static void SendExplored(int key, int y)
+        {
+            if (s_SendExplored == null)
+            {
+                s_SendExplored = (k, r) => { };
+                foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type events = a.GetType("GlobleEvent");
+                    Type kinds = a.GetType("g_emGlobleEventType");
+                    if (events == null || kinds == null) continue;
+                    object fog = Enum.Parse(kinds, "Fog");
+                    System.Reflection.MethodInfo post = events.GetMethod("PostEvent");
+                    System.Reflection.PropertyInfo inst = events.GetProperty("Instance");
+                    s_SendExplored = (k, r) => post.Invoke(inst.GetValue(null), new object[] { fog, new object[] { k, r } });
+                    break;
+                }
+            }
+            s_SendExplored(key, y);
         }
 
         /// <summary>Lights a cell (and explores it) until a matching UnLightfog.</summary>
@@ -126,7 +163,7 @@ namespace FoW
             int i = Index(x, y);
             if (i < 0) return;
             lightCount[i]++;
-            Drawer.explored[i] = 1;
+            Explore(i, y);
         }
 
         public void UnLightfog(int x, int y)
@@ -198,7 +235,7 @@ namespace FoW
                     if (i < 0) continue;
                     float dx = x - cx, dy = y - cy;
                     if (dx * dx + dy * dy > radius * radius) continue;
-                    Drawer.explored[i] = 1;
+                    Explore(i, y);
                     lastSeen[i] = now;
                 }
             }
