@@ -24,16 +24,19 @@ public class NewGameTests
     [Fact]
     public void BeginnerModeMakesAWorldAndItsFirstDisciplesEnterIt()
     {
-        using (var run = StartBeginnerGame("show", "click Wnd_NpcGentrate/entergame", "wait 1", "show"))
+        using (var run = StartBeginnerGame("show", "click Wnd_NpcGentrate/entergame", "wait 1", "show", "wait 9", "show"))
         {
             string[] screens = Screens(run.Output);
             Assert.Contains("Wnd_NpcGentrate [Wnd_NpcGentrate]", screens[0]);
             int offered = Regex.Matches(screens[0], @"^Wnd_NpcGentrate/n67/\d+ UI_WndBnt_NpcGenerate", RegexOptions.Multiline).Count;
             Assert.True(offered >= 3, screens[0]);
 
-            Assert.Contains("Wnd_GameMain [Wnd_GameMain]", screens[1]);
+            // The intro caption is shown for 8 seconds before the school starts.
+            Assert.Contains("Wnd_GameStartDesc [Wnd_GameStartDesc]", screens[1]);
             Assert.DoesNotContain("Wnd_NpcGentrate [", screens[1]);
-            int heads = Regex.Matches(screens[1], @"^Wnd_GameMain/lisNpcs/\d+ UI_Bnt_NpcHead", RegexOptions.Multiline).Count;
+            Assert.Contains("Wnd_GameMain [Wnd_GameMain]", screens[2]);
+            Assert.DoesNotContain("Wnd_GameStartDesc [", screens[2]);
+            int heads = Regex.Matches(screens[2], @"^Wnd_GameMain/lisNpcs/\d+ UI_Bnt_NpcHead", RegexOptions.Multiline).Count;
             Assert.Equal(offered, heads);
         }
     }
@@ -41,7 +44,7 @@ public class NewGameTests
     [Fact]
     public void TheGameClockRunsWhileThePlayerWaits()
     {
-        using (var run = StartBeginnerGame("click Wnd_NpcGentrate/entergame", "wait 1", "show", "wait 10", "show"))
+        using (var run = StartBeginnerGame("click Wnd_NpcGentrate/entergame", "wait 10", "show", "wait 10", "show"))
         {
             string[] screens = Screens(run.Output);
             var clock = new Regex("^Wnd_GameMain/n43 GTextField \"第(\\d+)天 (\\d+):(\\d+)", RegexOptions.Multiline);
