@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace XiaWorld
+{
+    /// <summary>
+    /// 闲逛: free time with nothing to do. The person strolls to a walkable cell near him and
+    /// lingers there for a few seconds.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class JobFree : JobBase
+    {
+        public JobFree()
+        {
+        }
+
+        protected override List<ToilBase> GetToilList()
+        {
+            List<ToilBase> list = new List<ToilBase>();
+            int pos = this.Worker.map.Terrain.RandomTerrain(this.Worker.Key, (TerrainDef def, int node) => true, true, 0, 5);
+            if (pos > 0)
+            {
+                list.Add(ToilGoto.GotoGrid(pos));
+            }
+            list.Add(new ToilIdle(World.RandomRange(3f, 6f), false, TFMgr.Get("闲逛")));
+            return list;
+        }
+    }
+}
