@@ -247,8 +247,8 @@ public class Wnd_WorkShopEdit : Window
 
 			if (File.Exists(oldPreview))
 			{
-				FileTools.DeleFile(obj.Path + "\\Preview.png");
-				System.IO.File.Copy(oldPreview, obj.Path + "\\Preview.png");
+				FileTools.DeleFile(obj.Path + "/Preview.png");
+				System.IO.File.Copy(oldPreview, obj.Path + "/Preview.png");
 			}
 			obj = oldWorkShopInfo;
 			obj.PreviewLoacl = string.Empty;
@@ -293,14 +293,14 @@ public class Wnd_WorkShopEdit : Window
 			var OFN_NOCHANGEDIR = 0x00000008;
 			ofn.flags = OFN_ALLOWMULTISELECT | OFN_EXPLORER | OFN_FILEMUSTEXIST | OFN_PATHMUSTEXIST | OFN_NOCHANGEDIR;
 			// Keeps a copy of the current preview so a failed upload can restore it.
-			oldPreview = GFileUtil.LocateFile("Mods") + "\\__temporary.png";
-			if (File.Exists(currWorkShopInfo.Path + "\\Preview.png"))
+			oldPreview = GFileUtil.LocateFile("Mods") + "/__temporary.png";
+			if (File.Exists(currWorkShopInfo.Path + "/Preview.png"))
 			{
 				if (File.Exists(oldPreview))
 				{
 					File.Delete(oldPreview);
 				}
-				File.Copy(currWorkShopInfo.Path + "\\Preview.png", oldPreview);
+				File.Copy(currWorkShopInfo.Path + "/Preview.png", oldPreview);
 			}
 			if (SelectDialogForWindows.GetFileName(ofn))
 			{

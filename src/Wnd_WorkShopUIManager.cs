@@ -894,16 +894,16 @@ public class Wnd_WorkShopUIManager : Window
         // A custom preview outside the mod folder replaces Preview.png. After the delete there is
         // a half-second wait before the copy. The upload code only reads Preview.png from the mod
         // folder.
-        if (uploadmod.PreviewLoacl != uploadmod.Path + "\\Preview.png" && !string.IsNullOrEmpty(uploadmod.PreviewLoacl))
+        if (uploadmod.PreviewLoacl != uploadmod.Path + "/Preview.png" && !string.IsNullOrEmpty(uploadmod.PreviewLoacl))
         {
-            if (File.Exists(uploadmod.Path + "\\Preview.png"))
+            if (File.Exists(uploadmod.Path + "/Preview.png"))
             {
-                File.Delete(uploadmod.Path + "\\Preview.png");
+                File.Delete(uploadmod.Path + "/Preview.png");
             }
             yield return new WaitForSeconds(0.5f);
             if (File.Exists(uploadmod.PreviewLoacl))
             {
-                File.Copy(uploadmod.PreviewLoacl, uploadmod.Path + "\\Preview.png");
+                File.Copy(uploadmod.PreviewLoacl, uploadmod.Path + "/Preview.png");
             }
         }
         if (GameWatch.Instance.gmod == GameWatch.GMode.ST)
@@ -1209,7 +1209,7 @@ public class Wnd_WorkShopUIManager : Window
         // values get one as well.
         backData = backData.Replace(",", ",\n");
         // The file is written as Info.json inside the mod folder and overwrites any existing one.
-        StreamWriter sw = new StreamWriter(uploadmod.Path + "\\Info.json");
+        StreamWriter sw = new StreamWriter(uploadmod.Path + "/Info.json");
         sw.Write(backData);
         sw.Close();
     }

@@ -57,7 +57,7 @@ public class ModsTests
     }
 
     [Fact]
-    public void AModSharedFromTheModListIsFoundInTheWorkshopAndSubscribingBringsItIntoTheModList()
+    public void AModSharedAgainAfterARestartUpdatesItsWorkshopItemAndSubscribingBringsItIntoTheModList()
     {
         using (var run = new PlayerRun())
         {
@@ -66,13 +66,17 @@ public class ModsTests
             run.Run("-st", "click Wnd_MainMenu/n46", "click Wnd_WorkShopUIManager/modUp", "click Wnd_WorkShopEdit/n136", "wait 3", "show");
             Assert.Contains("上传成功", run.Output);
 
-            // Only the workshop's copy is left to find.
-            Directory.Delete(mod, true);
-            run.Run("-st", "click Wnd_MainMenu/n47", "wait 1", "show", "click Wnd_OnlineContentUI/modlist/0/sub", "wait 2",
+            // The mod's Info.json keeps the workshop id, so sharing it again updates the one item.
+            run.Run("-st", "click Wnd_MainMenu/n46", "click Wnd_WorkShopUIManager/modUp", "click Wnd_WorkShopEdit/n136", "wait 3",
+                "click Wnd_Message/n27", "click Wnd_WorkShopUIManager/back", "wait 1",
+                "click Wnd_MainMenu/n47", "wait 1", "show", "click Wnd_OnlineContentUI/modlist/0/sub", "wait 2",
                 "click Wnd_OnlineContentUI/confirm", "wait 1", "click Wnd_MainMenu/n46", "wait 1", "show");
             string[] screens = Screens(run.Output);
             Assert.Contains("Wnd_OnlineContentUI/modlist/0/n101 UI_CreatModBtn \"Shared\"", screens[0]);
+            Assert.DoesNotContain("Wnd_OnlineContentUI/modlist/1 ", screens[0]);
+            // The local mod and the subscribed workshop copy.
             Assert.Contains("Wnd_WorkShopUIManager/n85/0/n4 UI_ModBtn \"Shared\"", screens[1]);
+            Assert.Contains("Wnd_WorkShopUIManager/n85/1/n4 UI_ModBtn \"Shared\"", screens[1]);
         }
     }
 }
