@@ -34,13 +34,16 @@ public class ModsTests
     }
 
     [Fact]
-    public void TheCustomEditorOpensFromTheMenuItsStoryPickerSetsTheStoryAndItsQuitReturnsToTheMenu()
+    public void TheCustomEditorOpensFromTheMenuPicksStoriesSavesAPersonAndItsQuitReturnsToTheMenu()
     {
-        const string story = "Wnd_CustomEditorMgr/ReincarnationEditor/ReincarnationGenerate/n92/n41";
+        const string generate = "Wnd_CustomEditorMgr/ReincarnationEditor/ReincarnationGenerate";
+        const string story = generate + "/n92/n41";
         using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/CustomEditor", "click Wnd_OnlineContentUI/make", "wait 1", "show",
             "click Wnd_CustomEditorMgr/ReincarnationFunction", "wait 1",
             "click " + story, "click Wnd_CustomBackStorySelect/storylist/1", "wait 1", "show",
             "click " + story, "click Wnd_CustomBackStorySelect/storylist/5", "wait 1", "show",
+            "click Wnd_CustomEditorMgr/ReincarnationEditor/editdesc", "type " + generate + "/descinput 一位来自远方的修士",
+            "click " + generate + "/descOk", "click Wnd_CustomEditorMgr/ReincarnationEditor/save", "wait 2", "show", "click Wnd_Message/n27",
             "click Wnd_CustomEditorMgr/Quit", "wait 1", "show"))
         {
             string[] screens = Screens(run.Output);
@@ -50,9 +53,11 @@ public class ModsTests
             Assert.Contains(story + "/title GTextField \"游历\"", screens[1]);
             Assert.Contains(story + "/title GTextField \"访友\"", screens[2]);
             Assert.DoesNotContain("Wnd_CustomBackStorySelect", screens[2]);
-            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[3]);
-            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[3]);
-            Assert.DoesNotContain("UI_WorldLayer", screens[3]);
+            // Described, the person is saved.
+            Assert.Contains("Wnd_Message/text GTextField \"保存成功\"", screens[3]);
+            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[4]);
+            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[4]);
+            Assert.DoesNotContain("UI_WorldLayer", screens[4]);
         }
     }
 

@@ -9,9 +9,17 @@ namespace FairyGUI
         protected string _title = string.Empty;
         protected string _icon;
 
+        /// <summary>The text of the title child where there is one (an input holds what was typed), else the one set.</summary>
         public virtual string title
         {
-            get { return _title; }
+            get
+            {
+                if (GetChild("title") is GTextField tf)
+                    return tf.text;
+                if (GetChild("title") is GLabel lb)
+                    return lb.title;
+                return _title;
+            }
             set
             {
                 _title = value ?? string.Empty;
