@@ -14,6 +14,7 @@ public class SettingsTests
                 "type Wnd_Setting/uiscale 70",
                 "type Wnd_Setting/save 30",
                 "click Wnd_Setting/n118",
+                "type Wnd_Setting/n119 5倍速",
                 "click Wnd_Setting/frame/n5",
                 "type Wnd_MainMenu/LagSelect en");
             Assert.Equal(0, run.ExitCode);
@@ -24,6 +25,7 @@ public class SettingsTests
             Assert.Contains("Wnd_Setting/uiscale UI_SliderH value=70/100", shown);
             Assert.Contains("Wnd_Setting/save UI_SliderH value=30/100", shown);
             Assert.Contains("Wnd_Setting/n118 UI_Checkbox selected", shown);
+            Assert.Contains("Wnd_Setting/n119 UI_ComboBox \"5倍速\"", shown);
             Assert.Contains("Wnd_MainMenu/LagSelect UI_FlagSelect \"en\" value=en", shown);
             // The autosave label comes from the English dictionary now.
             Assert.Contains("Wnd_Setting/n111 GTextField \"30 min\"", shown);

@@ -107,10 +107,6 @@ namespace FairyGUI
                 throw new InvalidOperationException("UI item nests itself: " + t.Name);
             var obj = (GObject)Activator.CreateInstance(t);
             obj.resourceURL = url;
-            // A package gives each button its mode; without package files, an item named a checkbox
-            // is a check button (a click turns it on and off).
-            if (obj is GButton button && t.Name.IndexOf("checkbox", StringComparison.OrdinalIgnoreCase) >= 0)
-                button.mode = ButtonMode.Check;
             if (obj is GComponent com)
             {
                 foreach (FieldInfo f in BinderFields(t))
@@ -136,7 +132,8 @@ namespace FairyGUI
         /// <summary>
         /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
         /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
-        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt;, as the package's
+        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt; (a combo box child's
+        /// items as &lt;component name="CHILD"&gt;&lt;ComboBox&gt;&lt;item title="" value=""/&gt;), as the package's
         /// own component XML has them. Null for an item it doesn't describe.
         /// </summary>
         static XML Description(Type t)
@@ -171,6 +168,22 @@ namespace FairyGUI
             {
                 if (com.GetChild(e.GetAttribute("name", string.Empty)) is GList list && e.HasAttribute("defaultItem"))
                     list.defaultItem = e.GetAttribute("defaultItem");
+            }
+            // A child combo box's items: <component name="CHILD"><ComboBox><item title="" value=""/></ComboBox></component>.
+            foreach (XML e in display.Elements("component"))
+            {
+                XML cb = e.GetNode("ComboBox");
+                if (cb == null || !(com.GetChild(e.GetAttribute("name", string.Empty)) is GComboBox combo))
+                    continue;
+                var titles = new List<string>();
+                var values = new List<string>();
+                foreach (XML item in cb.Elements("item"))
+                {
+                    titles.Add(item.GetAttribute("title", string.Empty));
+                    values.Add(item.GetAttribute("value", string.Empty));
+                }
+                combo.items = titles.ToArray();
+                combo.values = values.ToArray();
             }
         }
 
