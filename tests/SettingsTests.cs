@@ -1,6 +1,7 @@
+using System.IO;
 using Xunit;
 
-/// <summary>Job 2 (settings kept across starts) and job 12 (the quit confirmation, settings saved on the way out).</summary>
+/// <summary>Job 2 (settings kept across starts) and job 12 (back to the menu, the quit confirmation, settings saved on the way out).</summary>
 public class SettingsTests
 {
     [Fact]
@@ -33,11 +34,20 @@ public class SettingsTests
     }
 
     [Fact]
-    public void QuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
+    public void BackToTheMenuFromAWorldThenQuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
     {
         using (var run = new PlayerRun())
         {
+            // A player who has done the tutorial once: its flag unlocks the beginner start.
+            Directory.CreateDirectory(run.UserFolder);
+            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
             run.Run("-st",
+                "wait 6",
+                "click Wnd_MainMenu/n64",
+                "wait 3",
+                "show",
+                "click Wnd_NpcGentrate/back",
+                "wait 1",
                 "click Wnd_MainMenu/n12",
                 "type Wnd_Setting/voice 20",
                 "quit",
@@ -49,12 +59,15 @@ public class SettingsTests
                 "show");
             Assert.Equal(0, run.ExitCode);
             string[] screens = run.Output.Split("--\n");
-            // Two screens: the question, then the game still running after "no"; nothing after "yes".
-            Assert.Equal(3, screens.Length);
-            Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[0]);
-            Assert.DoesNotContain("Wnd_Message [", screens[1]);
-            Assert.Contains("Wnd_Setting [", screens[1]);
-            Assert.Equal("", screens[2].Trim());
+            // The world, the question, the game still running after "no"; nothing after "yes".
+            Assert.Equal(4, screens.Length);
+            Assert.Contains("Wnd_NpcGentrate [", screens[0]);
+            Assert.DoesNotContain("Wnd_NpcGentrate [", screens[1]);
+            Assert.Contains("Wnd_MainMenu [", screens[1]);
+            Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[1]);
+            Assert.DoesNotContain("Wnd_Message [", screens[2]);
+            Assert.Contains("Wnd_Setting [", screens[2]);
+            Assert.Equal("", screens[3].Trim());
 
             run.Run("-st", "click Wnd_MainMenu/n12", "show");
             Assert.Contains("Wnd_Setting/voice UI_SliderH value=20/100", run.Output);
