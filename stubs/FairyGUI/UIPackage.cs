@@ -136,7 +136,8 @@ namespace FairyGUI
         /// <summary>
         /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
         /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
-        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt;, as the package's
+        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt; (a list's own
+        /// items as &lt;item url="URL" name="NAME"/&gt; inside it), as the package's
         /// own component XML has them. Null for an item it doesn't describe.
         /// </summary>
         static XML Description(Type t)
@@ -169,8 +170,17 @@ namespace FairyGUI
                 return;
             foreach (XML e in display.Elements("list"))
             {
-                if (com.GetChild(e.GetAttribute("name", string.Empty)) is GList list && e.HasAttribute("defaultItem"))
+                if (!(com.GetChild(e.GetAttribute("name", string.Empty)) is GList list))
+                    continue;
+                if (e.HasAttribute("defaultItem"))
                     list.defaultItem = e.GetAttribute("defaultItem");
+                // The items a list holds as made in the editor: <item url="URL" name="NAME"/>.
+                foreach (XML i in e.Elements("item"))
+                {
+                    GObject item = list.AddItemFromPool(i.GetAttribute("url"));
+                    if (i.HasAttribute("name"))
+                        item.name = i.GetAttribute("name");
+                }
             }
         }
 

@@ -132,9 +132,6 @@ namespace XiaWorld.UI.InGame
 			m_MindState = (GGroup)GetChildAt(16);
 			m_n45 = (GTextField)GetChildAt(17);
 			m_n47 = (GList)GetChildAt(18);
-			// The package's list items: one button for each practice mode, in the order of g_emPracticeBehaviourKind.
-			for (int i = 0; i < 4; i++)
-				m_n47.AddItemFromPool(UI_Button_NpcData2.URL);
 			m_pra = (GGroup)GetChildAt(19);
 			m_npcjineng = (GList)GetChildAt(20);
 			m_Permission = (UI_ComboBox)GetChildAt(21);
@@ -154,9 +151,6 @@ namespace XiaWorld.UI.InGame
 			m_LingG = (GGroup)GetChildAt(35);
 			m_lvl = (GRichTextField)GetChildAt(36);
 			m_NpcInfoBnts = (GList)GetChildAt(37);
-			// The package's list items: the buttons of the npc window's pages, in the order of its pages.
-			foreach (string page in new string[] { "Info", "Mood", "Health", "Parctice", "Equpt" })
-				m_NpcInfoBnts.AddItemFromPool(UI_Button_NpcData.URL).name = page;
 			m_fabaoLingList = (GList)GetChildAt(38);
 			m_fabao = (GGroup)GetChildAt(39);
 			// The four UI_Button_Atk buttons at 40, 41, 42 and 44 are told apart only by index.

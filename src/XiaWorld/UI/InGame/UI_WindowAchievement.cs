@@ -44,13 +44,10 @@ namespace XiaWorld.UI.InGame
 			m_frame = (UI_WindowFrame)GetChildAt(0);
 			m_n34 = (GImage)GetChildAt(1);
 			m_n36 = (GList)GetChildAt(2);
-			// The package's list settings: achievements are AchievementBnt items, the counts GodCount labels.
-			m_n36.defaultItem = UI_AchievementBnt.URL;
 			m_n37 = (UI_Button)GetChildAt(3);
 			m_n38 = (UI_Button)GetChildAt(4);
 			m_n35 = (GImage)GetChildAt(5);
 			m_n32 = (GList)GetChildAt(6);
-			m_n32.defaultItem = UI_GodCount.URL;
 			m_n44 = (GImage)GetChildAt(7);
 			m_n47 = (GImage)GetChildAt(8);
 			m_n48 = (GList)GetChildAt(9);
