@@ -1,6 +1,7 @@
+using System.IO;
 using Xunit;
 
-/// <summary>Job 2 (settings kept across starts) and job 12 (the quit confirmation, settings saved on the way out).</summary>
+/// <summary>Job 2 (settings kept across starts) and job 12 (back to the menu, the quit confirmation, settings saved on the way out).</summary>
 public class SettingsTests
 {
     [Fact]
@@ -14,6 +15,7 @@ public class SettingsTests
                 "type Wnd_Setting/uiscale 70",
                 "type Wnd_Setting/save 30",
                 "click Wnd_Setting/n118",
+                "type Wnd_Setting/n119 5倍速",
                 "click Wnd_Setting/frame/n5",
                 "type Wnd_MainMenu/LagSelect en");
             Assert.Equal(0, run.ExitCode);
@@ -24,6 +26,7 @@ public class SettingsTests
             Assert.Contains("Wnd_Setting/uiscale UI_SliderH value=70/100", shown);
             Assert.Contains("Wnd_Setting/save UI_SliderH value=30/100", shown);
             Assert.Contains("Wnd_Setting/n118 UI_Checkbox selected", shown);
+            Assert.Contains("Wnd_Setting/n119 UI_ComboBox \"5倍速\"", shown);
             Assert.Contains("Wnd_MainMenu/LagSelect UI_FlagSelect \"en\" value=en", shown);
             // The autosave label comes from the English dictionary now.
             Assert.Contains("Wnd_Setting/n111 GTextField \"30 min\"", shown);
@@ -31,11 +34,20 @@ public class SettingsTests
     }
 
     [Fact]
-    public void QuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
+    public void BackToTheMenuFromAWorldThenQuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
     {
         using (var run = new PlayerRun())
         {
+            // A player who has done the tutorial once: its flag unlocks the beginner start.
+            Directory.CreateDirectory(run.UserFolder);
+            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
             run.Run("-st",
+                "wait 6",
+                "click Wnd_MainMenu/n64",
+                "wait 3",
+                "show",
+                "click Wnd_NpcGentrate/back",
+                "wait 1",
                 "click Wnd_MainMenu/n12",
                 "type Wnd_Setting/voice 20",
                 "quit",
@@ -47,12 +59,15 @@ public class SettingsTests
                 "show");
             Assert.Equal(0, run.ExitCode);
             string[] screens = run.Output.Split("--\n");
-            // Two screens: the question, then the game still running after "no"; nothing after "yes".
-            Assert.Equal(3, screens.Length);
-            Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[0]);
-            Assert.DoesNotContain("Wnd_Message [", screens[1]);
-            Assert.Contains("Wnd_Setting [", screens[1]);
-            Assert.Equal("", screens[2].Trim());
+            // The world, the question, the game still running after "no"; nothing after "yes".
+            Assert.Equal(4, screens.Length);
+            Assert.Contains("Wnd_NpcGentrate [", screens[0]);
+            Assert.DoesNotContain("Wnd_NpcGentrate [", screens[1]);
+            Assert.Contains("Wnd_MainMenu [", screens[1]);
+            Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[1]);
+            Assert.DoesNotContain("Wnd_Message [", screens[2]);
+            Assert.Contains("Wnd_Setting [", screens[2]);
+            Assert.Equal("", screens[3].Trim());
 
             run.Run("-st", "click Wnd_MainMenu/n12", "show");
             Assert.Contains("Wnd_Setting/voice UI_SliderH value=20/100", run.Output);
