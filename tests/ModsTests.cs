@@ -34,13 +34,16 @@ public class ModsTests
     }
 
     [Fact]
-    public void TheCustomEditorOpensFromTheMenuItsStoryPickerSetsTheStoryAndItsQuitReturnsToTheMenu()
+    public void TheCustomEditorOpensFromTheMenuPicksStoriesSavesAPersonAndItsQuitReturnsToTheMenu()
     {
-        const string story = "Wnd_CustomEditorMgr/ReincarnationEditor/ReincarnationGenerate/n92/n41";
+        const string generate = "Wnd_CustomEditorMgr/ReincarnationEditor/ReincarnationGenerate";
+        const string story = generate + "/n92/n41";
         using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/CustomEditor", "click Wnd_OnlineContentUI/make", "wait 1", "show",
             "click Wnd_CustomEditorMgr/ReincarnationFunction", "wait 1",
             "click " + story, "click Wnd_CustomBackStorySelect/storylist/1", "wait 1", "show",
             "click " + story, "click Wnd_CustomBackStorySelect/storylist/5", "wait 1", "show",
+            "click Wnd_CustomEditorMgr/ReincarnationEditor/editdesc", "type " + generate + "/descinput 一位来自远方的修士",
+            "click " + generate + "/descOk", "click Wnd_CustomEditorMgr/ReincarnationEditor/save", "wait 2", "show", "click Wnd_Message/n27",
             "click Wnd_CustomEditorMgr/Quit", "wait 1", "show"))
         {
             string[] screens = Screens(run.Output);
@@ -50,14 +53,16 @@ public class ModsTests
             Assert.Contains(story + "/title GTextField \"游历\"", screens[1]);
             Assert.Contains(story + "/title GTextField \"访友\"", screens[2]);
             Assert.DoesNotContain("Wnd_CustomBackStorySelect", screens[2]);
-            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[3]);
-            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[3]);
-            Assert.DoesNotContain("UI_WorldLayer", screens[3]);
+            // Described, the person is saved.
+            Assert.Contains("Wnd_Message/text GTextField \"保存成功\"", screens[3]);
+            Assert.Contains("Wnd_MainMenu [Wnd_MainMenu]", screens[4]);
+            Assert.DoesNotContain("Wnd_CustomEditorMgr", screens[4]);
+            Assert.DoesNotContain("UI_WorldLayer", screens[4]);
         }
     }
 
     [Fact]
-    public void AModSharedFromTheModListIsFoundInTheWorkshopAndSubscribingBringsItIntoTheModList()
+    public void AModSharedAgainAfterARestartUpdatesItsWorkshopItemAndSubscribingBringsItIntoTheModList()
     {
         using (var run = new PlayerRun())
         {
@@ -66,13 +71,17 @@ public class ModsTests
             run.Run("-st", "click Wnd_MainMenu/n46", "click Wnd_WorkShopUIManager/modUp", "click Wnd_WorkShopEdit/n136", "wait 3", "show");
             Assert.Contains("上传成功", run.Output);
 
-            // Only the workshop's copy is left to find.
-            Directory.Delete(mod, true);
-            run.Run("-st", "click Wnd_MainMenu/n47", "wait 1", "show", "click Wnd_OnlineContentUI/modlist/0/sub", "wait 2",
+            // The mod's Info.json keeps the workshop id, so sharing it again updates the one item.
+            run.Run("-st", "click Wnd_MainMenu/n46", "click Wnd_WorkShopUIManager/modUp", "click Wnd_WorkShopEdit/n136", "wait 3",
+                "click Wnd_Message/n27", "click Wnd_WorkShopUIManager/back", "wait 1",
+                "click Wnd_MainMenu/n47", "wait 1", "show", "click Wnd_OnlineContentUI/modlist/0/sub", "wait 2",
                 "click Wnd_OnlineContentUI/confirm", "wait 1", "click Wnd_MainMenu/n46", "wait 1", "show");
             string[] screens = Screens(run.Output);
             Assert.Contains("Wnd_OnlineContentUI/modlist/0/n101 UI_CreatModBtn \"Shared\"", screens[0]);
+            Assert.DoesNotContain("Wnd_OnlineContentUI/modlist/1 ", screens[0]);
+            // The local mod and the subscribed workshop copy.
             Assert.Contains("Wnd_WorkShopUIManager/n85/0/n4 UI_ModBtn \"Shared\"", screens[1]);
+            Assert.Contains("Wnd_WorkShopUIManager/n85/1/n4 UI_ModBtn \"Shared\"", screens[1]);
         }
     }
 }
