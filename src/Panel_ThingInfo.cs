@@ -55,8 +55,6 @@ public class Panel_ThingInfo : Panel_Base
     public Panel_ThingInfo(UI_Panel_ThingInfo p)
     {
         Panel = p;
-        // The five need bars the panel's package lays out in its list.
-        Panel.m_npcjineng.numItems = 5;
         ProduceList = new Panel_BuildingProduceList (Panel.m_Producelist);
         
         // A non-opaque list does not catch clicks on its empty area, so the map beneath stays
