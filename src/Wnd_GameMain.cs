@@ -191,7 +191,7 @@ public class Wnd_GameMain : Window
         UIInfo.m_cmds.defaultItem = UI_cmd_icon.URL;
         UIInfo.m_task.defaultItem = UI_TaskItem.URL;
         UIInfo.m_weathers.defaultItem = UI_Com_Weather.URL;
-        UIInfo.m_msg.defaultItem = MessageMgr.UseOldMessage ? UI_Button_GlobleMsg.URL : UI_MessageItem.URL;
+        UIInfo.m_msg.defaultItem = MessageMgr.UseOldMessage ? UI_Button_GlobleMsg.URL : UI_MessageComponent.URL;
         UIInfo.m_MainList.m_List.defaultItem = UI_bnt_building.URL;
         UIInfo.m_MainList.m_StuffList.defaultItem = UI_Bnt_Stuff.URL;
         UIInfo.m_ResNeed.m_n77.defaultItem = UI_bnt_resneed.URL;
