@@ -33,20 +33,52 @@ public class SettingsTests
         }
     }
 
+    /// <summary>A player who has done the tutorial once (its flag unlocks the beginner start).</summary>
+    static PlayerRun TutorialDone()
+    {
+        var run = new PlayerRun();
+        Directory.CreateDirectory(run.UserFolder);
+        File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+        return run;
+    }
+
+    /// <summary>Into a beginner world and its system menu (the game screen's last main button).</summary>
+    static readonly string[] IntoTheWorldsSystemMenu =
+    {
+        "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 8", "click Wnd_GameMain/MainMenu/4",
+    };
+
+    static string[] Then(params string[] more)
+    {
+        var all = new System.Collections.Generic.List<string>(IntoTheWorldsSystemMenu);
+        all.AddRange(more);
+        return all.ToArray();
+    }
+
+    [Fact]
+    public void AHotkeyRebindingIsKeptOnTheNextStart()
+    {
+        using (var run = TutorialDone())
+        {
+            // The system menu's "自定义快捷键"; the first action's second key becomes I.
+            run.Run("-st", Then("click PopupMenu/list/3", "click Wnd_InputPanel/n1/0/n3/0/n19", "key I", "wait 0.2", "click Wnd_InputPanel/CloseBtn"));
+            run.Run("-st", Then("click PopupMenu/list/3", "show"));
+            Assert.Contains("Wnd_InputPanel/n1/0/n3/0/n9 GTextField \"镜头上移\"", run.Output);
+            Assert.Contains("Wnd_InputPanel/n1/0/n3/0/n18/title GTextField \"W\"", run.Output);
+            Assert.Contains("Wnd_InputPanel/n1/0/n3/0/n19/title GTextField \"I\"", run.Output);
+        }
+    }
+
     [Fact]
     public void BackToTheMenuFromAWorldThenQuitAsksFirstAndConfirmingEndsTheGameWithTheSettingsSaved()
     {
-        using (var run = new PlayerRun())
+        using (var run = TutorialDone())
         {
-            // A player who has done the tutorial once: its flag unlocks the beginner start.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            run.Run("-st",
-                "wait 6",
-                "click Wnd_MainMenu/n64",
-                "wait 3",
+            // The system menu's "返回主菜单", confirmed.
+            run.Run("-st", Then(
+                "click PopupMenu/list/5",
                 "show",
-                "click Wnd_NpcGentrate/back",
+                "click Wnd_Message/n30",
                 "wait 1",
                 "click Wnd_MainMenu/n12",
                 "type Wnd_Setting/voice 20",
@@ -56,13 +88,14 @@ public class SettingsTests
                 "show",
                 "quit",
                 "click Wnd_Message/n30",
-                "show");
+                "show"));
             Assert.Equal(0, run.ExitCode);
             string[] screens = run.Output.Split("--\n");
-            // The world, the question, the game still running after "no"; nothing after "yes".
+            // The world asking about going back, the quit question, the game still running after "no"; nothing after "yes".
             Assert.Equal(4, screens.Length);
-            Assert.Contains("Wnd_NpcGentrate [", screens[0]);
-            Assert.DoesNotContain("Wnd_NpcGentrate [", screens[1]);
+            Assert.Contains("Wnd_GameMain [", screens[0]);
+            Assert.Contains("Wnd_Message/text GTextField \"返回主菜单将会丢失所有未保存的进度，确定要返回吗？\"", screens[0]);
+            Assert.DoesNotContain("Wnd_GameMain [", screens[1]);
             Assert.Contains("Wnd_MainMenu [", screens[1]);
             Assert.Contains("Wnd_Message/text GTextField \"是否确定退出游戏\"", screens[1]);
             Assert.DoesNotContain("Wnd_Message [", screens[2]);

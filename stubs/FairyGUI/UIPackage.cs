@@ -132,8 +132,9 @@ namespace FairyGUI
         /// <summary>
         /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
         /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
-        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt; (a combo box child's
-        /// items as &lt;component name="CHILD"&gt;&lt;ComboBox&gt;&lt;item title="" value=""/&gt;), as the package's
+        /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt; (a list's own
+        /// items as &lt;item url="URL" name="NAME"/&gt; inside it; a combo box child's items as
+        /// &lt;component name="CHILD"&gt;&lt;ComboBox&gt;&lt;item title="" value=""/&gt;), as the package's
         /// own component XML has them. Null for an item it doesn't describe.
         /// </summary>
         static XML Description(Type t)
@@ -166,8 +167,17 @@ namespace FairyGUI
                 return;
             foreach (XML e in display.Elements("list"))
             {
-                if (com.GetChild(e.GetAttribute("name", string.Empty)) is GList list && e.HasAttribute("defaultItem"))
+                if (!(com.GetChild(e.GetAttribute("name", string.Empty)) is GList list))
+                    continue;
+                if (e.HasAttribute("defaultItem"))
                     list.defaultItem = e.GetAttribute("defaultItem");
+                // The items a list holds as made in the editor: <item url="URL" name="NAME"/>.
+                foreach (XML i in e.Elements("item"))
+                {
+                    GObject item = list.AddItemFromPool(i.GetAttribute("url"));
+                    if (i.HasAttribute("name"))
+                        item.name = i.GetAttribute("name");
+                }
             }
             // A child combo box's items: <component name="CHILD"><ComboBox><item title="" value=""/></ComboBox></component>.
             foreach (XML e in display.Elements("component"))
