@@ -74,7 +74,8 @@ namespace XiaWorld
             m_mapModes[g_emUILogicMode.MagicCommand] = new UILogicMode_MagicCommand();
             m_mapModes[g_emUILogicMode.Lua] = new UILogicMode_Lua();
             m_GlobalMode = new UILogicMode_Global();
-            m_CurMode = null;
+            // A world starts in Select: the modes and hotkeys ask the current mode without a null check.
+            m_CurMode = m_mapModes[g_emUILogicMode.Select];
             m_LastMode = null;
             LoadMainList();
             LoadHelps();
