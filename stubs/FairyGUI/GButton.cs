@@ -11,7 +11,8 @@ namespace FairyGUI
 
         public virtual string title
         {
-            get { return _title; }
+            // The title object holds the text: what the player typed into an input title is the label's title.
+            get { return GetChild("title") is GTextField tf ? tf.text : GetChild("title") is GLabel lb ? lb.title : _title; }
             set
             {
                 _title = value ?? string.Empty;
