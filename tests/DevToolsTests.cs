@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 /// <summary>Job 11: the developer tools. Ctrl+F8 opens the Lua console; typed Lua runs only in a world.</summary>
@@ -24,6 +25,43 @@ public class DevToolsTests
             string log = run.Output.Substring(run.Output.IndexOf("Wnd_ConsoleWindow/context/title"));
             Assert.Contains("hello from lua\t3", log.Substring(0, log.IndexOf('\n')));
             Assert.Contains("Wnd_Message/text GTextField \"a box from lua\"", run.Output);
+        }
+    }
+
+    [Fact]
+    public void TheSystemMenuFilesABugReportAndTakesAScreenshotIntoTheUserFolder()
+    {
+        using (var run = new PlayerRun())
+        {
+            // A player who has done the tutorial once starts the beginner mode.
+            Directory.CreateDirectory(run.UserFolder);
+            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.Run("-st",
+                "wait 6",
+                "click Wnd_MainMenu/n64",
+                "wait 5",
+                "click Wnd_NpcGentrate/entergame",
+                "wait 3",
+                "click Wnd_GameMain/MainMenu/4",
+                "click PopupMenu/list/1",
+                "type Wnd_Bug/n98 The sky is green",
+                "type Wnd_Bug/n97 It should be blue.",
+                "type Wnd_Bug/nLIanxi me@example.org",
+                "click Wnd_Bug/n99",
+                "wait 2",
+                "click Wnd_GameMain/MainMenu/4",
+                "click PopupMenu/list/0",
+                "click Wnd_Camera/n130",
+                "wait 1",
+                "show");
+            Assert.Contains("问题已提交，感谢您的反馈！", run.Output);
+            string[] reports = Directory.GetFiles(Path.Combine(run.UserFolder, "BugReports"), "*.txt");
+            string report = File.ReadAllText(Assert.Single(reports));
+            Assert.Contains("Summary: The sky is green", report);
+            Assert.Contains("Description: It should be blue.", report);
+            Assert.Contains("Contacts: me@example.org", report);
+            Assert.Single(Directory.GetFiles(Path.Combine(run.UserFolder, "ScreenShot"), "*.jpg"));
+            Assert.Contains("截图已经保存到", run.Output);
         }
     }
 
