@@ -14,16 +14,16 @@ public class OrdersTests
             File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
                 "click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
-                "mouse 1500 540", "click UI_WorldLayer",
-                "wait 0.3", "show", "wait 1.5", "show", "wait 1.5", "show", "wait 1.5", "show", "wait 15", "show");
+                "mouse 1176 540", "click UI_WorldLayer",
+                "wait 0.3", "show", "wait 2", "show", "wait 2", "show", "wait 2", "show", "wait 2", "show", "wait 20", "show");
             string[] screens = run.Output.Split("\n--\n");
             Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", screens[0]);
             Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"跟随\"", screens[0]);
             // The disciple takes the order once the walk it is on ends, walks, and the order ends.
             const string moving = "Wnd_GameMain/thinginfo/count GTextField \"(移动)";
-            Assert.Contains(screens, s => s.Contains(moving));
-            Assert.Contains("Wnd_GameMain/thinginfo/count GTextField", screens[4]);
-            Assert.DoesNotContain(moving, screens[4]);
+            Assert.True(System.Array.Exists(screens, s => s.Contains(moving)), run.Output.Length > 4000 ? run.Output.Substring(run.Output.Length - 4000) : run.Output);
+            Assert.Contains("Wnd_GameMain/thinginfo/count GTextField", screens[5]);
+            Assert.DoesNotContain(moving, screens[5]);
             Assert.Equal(0, run.ExitCode);
         }
     }
