@@ -113,6 +113,10 @@ namespace FairyGUI
                 }
                 return false;
             }
+            // A user can't click what is hidden or disabled, nor anything inside it.
+            for (GObject o = obj; o != null; o = o.parent)
+                if (!o.visible || !o.enabled || !o.touchable)
+                    return false;
             Stage.inst.touchTarget = obj;
             try
             {

@@ -114,7 +114,7 @@ namespace Player
                     break;
                 case "click":
                     if (!UIDriver.Click(arg))
-                        Console.WriteLine("no such object: " + arg);
+                        Console.WriteLine("no such object, or hidden or disabled: " + arg);
                     break;
                 case "type":
                     if (!UIDriver.Type(arg, parts.Length > 2 ? parts[2] : ""))
