@@ -45,6 +45,36 @@ public class InspectTests
     }
 
     [Fact]
+    public void ADiscipleRaisedThroughTheConsoleShowsTheirRealmStageAndGongOnThePracticePage()
+    {
+        using (var run = InTheWorldWithTheFirstDiscipleSelected("show",
+            "key LeftControl+F8",
+            "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().PropertyMgr.Practice:Up2Disciple(\"Gong_1_Shui\", 0)",
+            "click Wnd_ConsoleWindow/DO",
+            "key LeftControl+F8",
+            "click Wnd_GameMain/thinginfo/NpcInfoBnts/3", "wait 0.5", "show",
+            "click Wnd_NpcInfo/Practice/gongname", "show"))
+        {
+            string[] screens = Screens(run.Output);
+            Assert.True(screens.Length >= 3, run.Output);
+            string head = Regex.Match(screens[0], "^Wnd_GameMain/lisNpcs/0 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
+            Assert.Contains("Wnd_GameMain/thinginfo/lvl GRichTextField \"无\"", screens[0]);
+
+            // Up2Disciple: the realm of the first stage, the stage's progress, the school's gong.
+            Assert.Contains("Wnd_GameMain/thinginfo/lvl GRichTextField \"练气期\"", screens[1]);
+            Assert.Contains("Wnd_NpcInfo/NpcInfoBnts/3 GButton \"修行\" selected", screens[1]);
+            Assert.Contains("Wnd_NpcInfo/Practice/stagename UI_Button \"练气初期\"", screens[1]);
+            Assert.Contains("Wnd_NpcInfo/Practice/nextstage UI_Button \"练气中期\"", screens[1]);
+            Assert.Contains("Wnd_NpcInfo/Practice/n126 GTextField \"0/100\"", screens[1]);
+            Assert.Contains("Wnd_NpcInfo/Practice/gongname UI_Button \"水玄诀\"", screens[1]);
+
+            // The gong's name opens the gong window on the disciple's gong.
+            Assert.Contains("Wnd_SelectGongs2/title GTextField \"" + head + "的功法\"", screens[2]);
+            Assert.Matches("Wnd_SelectGongs2/list/\\d+ UI_ThingSelectItem \"水玄诀\" selected", screens[2]);
+        }
+    }
+
+    [Fact]
     public void TheAchievementsOfTheMenuListTheShownOnesAndCountEveryOne()
     {
         using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/n36", "show"))
