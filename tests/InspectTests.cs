@@ -45,7 +45,7 @@ public class InspectTests
     }
 
     [Fact]
-    public void ADiscipleRaisedThroughTheConsoleShowsTheirRealmStageAndGongOnThePracticePage()
+    public void ADiscipleRaisedThroughTheConsoleShowsRealmStageAndGongOnThePracticePageWhichOpensGongAndSkillTree()
     {
         using (var run = InTheWorldWithTheFirstDiscipleSelected("show",
             "key LeftControl+F8",
@@ -53,7 +53,8 @@ public class InspectTests
             "click Wnd_ConsoleWindow/DO",
             "key LeftControl+F8",
             "click Wnd_GameMain/thinginfo/NpcInfoBnts/3", "wait 0.5", "show",
-            "click Wnd_NpcInfo/Practice/gongname", "show"))
+            "click Wnd_NpcInfo/Practice/gongname", "show",
+            "click Wnd_SelectGongs2/n59", "click Wnd_NpcInfo/Practice/n249", "show"))
         {
             string[] screens = Screens(run.Output);
             Assert.True(screens.Length >= 3, run.Output);
@@ -71,6 +72,11 @@ public class InspectTests
             // The gong's name opens the gong window on the disciple's gong.
             Assert.Contains("Wnd_SelectGongs2/title GTextField \"" + head + "的功法\"", screens[2]);
             Assert.Matches("Wnd_SelectGongs2/list/\\d+ UI_ThingSelectItem \"水玄诀\" selected", screens[2]);
+
+            // The practice page's button opens the disciple's skill tree with their five work skills.
+            Assert.True(screens.Length >= 4, run.Output);
+            Assert.Contains("Wnd_SkillTree/frame UI_WindowFrame \"秘籍参悟(" + head + ")\"", screens[3]);
+            Assert.Matches("Wnd_SkillTree/workskill/4 UI_BntSkillTree \"[^\"]+\\(\\d+\\)\"", screens[3]);
         }
     }
 
