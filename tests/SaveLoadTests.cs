@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using UnityEngine;
 using XiaWorld;
@@ -8,6 +10,55 @@ using Xunit;
 /// <summary>Job 8: saving a world, the main menu's load list, loading the save back into the world.</summary>
 public class SaveLoadTests
 {
+    static readonly Regex Clock = new Regex("^Wnd_GameMain/n43 GTextField \"第(\\d+)天 (\\d+):(\\d+)", RegexOptions.Multiline);
+    static readonly Regex Disciples = new Regex("^Wnd_GameMain/lisNpcs/\\d+ UI_Bnt_NpcHead \"([^\"]*)\"", RegexOptions.Multiline);
+
+    static int Minutes(string screen)
+    {
+        Match m = Clock.Match(screen);
+        Assert.True(m.Success, screen);
+        return (int.Parse(m.Groups[1].Value) * 24 + int.Parse(m.Groups[2].Value)) * 60 + int.Parse(m.Groups[3].Value);
+    }
+
+    static string[] Names(string screen)
+    {
+        return Disciples.Matches(screen).Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    /// <summary>
+    /// A new game quick-saved (Ctrl+S), the Player started again on the same user folder: the main
+    /// menu's load list has the save, and loading it brings back the world with the same disciples
+    /// at the same time of day.
+    /// </summary>
+    [Fact]
+    public void AQuickSaveIsListedAfterARestartAndLoadsBackTheSameWorld()
+    {
+        using (var run = new PlayerRun())
+        {
+            Directory.CreateDirectory(run.UserFolder);
+            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            // Ctrl+S on two frames running: the hotkey is read on the fixed step, which comes every other frame.
+            run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 10",
+                "show", "key LeftControl+S", "key LeftControl+S", "wait 2");
+            string saved = run.Output.Split("\n--\n")[0];
+            string[] names = Names(saved);
+            Assert.True(names.Length >= 3, saved);
+
+            run.Run("-st", "wait 6", "click Wnd_MainMenu/n8", "show");
+            Match row = Regex.Match(run.Output, "^Wnd_MainMenu/n22/(\\d+) UI_LoadLable \"QuickSave\"$", RegexOptions.Multiline);
+            Assert.True(row.Success, run.Output);
+
+            run.Run("-st", "wait 6", "click Wnd_MainMenu/n8", "click Wnd_MainMenu/n22/" + row.Groups[1].Value,
+                "click Wnd_MainMenu/n24", "wait 3", "show");
+            string loaded = run.Output.Split("\n--\n")[0];
+            Assert.Contains("Wnd_GameMain [Wnd_GameMain]", loaded);
+            Assert.DoesNotContain("Wnd_MainMenu [", loaded);
+            Assert.Equal(names, Names(loaded));
+            // The clock goes on from the save: 3 seconds at speed 1 are about 7 minutes of the day.
+            Assert.InRange(Minutes(loaded) - Minutes(saved), 0, 12);
+        }
+    }
+
     /// <summary>
     /// The load lists read only a save's head (GameUlt.GetFileHead) and loading reads the body after
     /// it: both must find what SaveMgr wrote.

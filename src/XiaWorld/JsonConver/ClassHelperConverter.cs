@@ -166,8 +166,12 @@ namespace XiaWorld.JsonConver
                         }
                         else if (arr[1] == "P")
                         {
+                            PropertyInfo pro = MemberInfo(objectType, arr[0], objectType.GetProperty, propertyinfo);
                             // Taken from the class that declares it, where its private setter is seen.
-                            PropertyInfo pro = MemberInfo(objectType, arr[0], (n, f) => { PropertyInfo p = objectType.GetProperty(n, f); return p == null ? null : p.DeclaringType.GetProperty(n, f); }, propertyinfo);
+                            if (pro != null && pro.DeclaringType != objectType)
+                            {
+                                pro = pro.DeclaringType.GetProperty(arr[0], flag);
+                            }
                             if (pro != null)
                             {
                                 if (pro.CanWrite)
