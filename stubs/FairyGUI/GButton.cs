@@ -9,9 +9,15 @@ namespace FairyGUI
         protected string _title = string.Empty;
         protected string _icon;
 
+        /// <summary>The title object's text, so what the user typed into an input title reads back.</summary>
         public virtual string title
         {
-            get { return _title; }
+            get
+            {
+                if (GetChild("title") is GTextField t)
+                    return t.text;
+                return _title;
+            }
             set
             {
                 _title = value ?? string.Empty;
