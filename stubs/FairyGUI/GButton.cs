@@ -9,13 +9,15 @@ namespace FairyGUI
         protected string _title = string.Empty;
         protected string _icon;
 
-        /// <summary>The title object's text, so what the user typed into an input title reads back.</summary>
+        /// <summary>The text of the title child where there is one (an input holds what was typed), else the one set.</summary>
         public virtual string title
         {
             get
             {
-                if (GetChild("title") is GTextField t)
-                    return t.text;
+                if (GetChild("title") is GTextField tf)
+                    return tf.text;
+                if (GetChild("title") is GLabel lb)
+                    return lb.title;
                 return _title;
             }
             set
