@@ -26,26 +26,28 @@ public class SaveLoadTests
     }
 
     /// <summary>
-    /// A new game quick-saved (Ctrl+S), the Player started again on the same user folder: the main
-    /// menu's load list has the save, and loading it brings back the world with the same disciples
-    /// at the same time of day.
+    /// A new game saved under a typed name through the game menu's Wnd_Save, the Player started
+    /// again on the same user folder: the main menu's load list has the save, and loading it brings
+    /// back the world with the same disciples at the same time of day.
     /// </summary>
     [Fact]
-    public void AQuickSaveIsListedAfterARestartAndLoadsBackTheSameWorld()
+    public void ASaveIsListedAfterARestartAndLoadsBackTheSameWorld()
     {
         using (var run = new PlayerRun())
         {
             Directory.CreateDirectory(run.UserFolder);
             File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            // Ctrl+S on two frames running: the hotkey is read on the fixed step, which comes every other frame.
+            // The game menu's System button, its save item, a name, save.
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 10",
-                "show", "key LeftControl+S", "key LeftControl+S", "wait 2");
+                "show", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/2", "type Wnd_Save/input 太一门",
+                "click Wnd_Save/n3", "wait 2", "show");
             string saved = run.Output.Split("\n--\n")[0];
+            Assert.Contains("Wnd_Message/text GTextField \"存档完毕！\"", run.Output);
             string[] names = Names(saved);
             Assert.True(names.Length >= 3, saved);
 
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n8", "show");
-            Match row = Regex.Match(run.Output, "^Wnd_MainMenu/n22/(\\d+) UI_LoadLable \"QuickSave\"$", RegexOptions.Multiline);
+            Match row = Regex.Match(run.Output, "^Wnd_MainMenu/n22/(\\d+) UI_LoadLable \"太一门\"$", RegexOptions.Multiline);
             Assert.True(row.Success, run.Output);
 
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n8", "click Wnd_MainMenu/n22/" + row.Groups[1].Value,
