@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+using XiaWorld.SaveLoad;
+
+namespace XiaWorld
+{
+    /// <summary>
+    /// Carries an item stack (the Carry order's owner) to a free storage cell, or to the thing the
+    /// order names (PutCarry, ZhenCarry): lock the stack, walk to it, pick it up, walk to the
+    /// cell and put it in. Each unit put away counts toward the order.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class JobCarry : JobBase
+    {
+        /// <summary>
+        /// How far (in cells) from the stack a storage cell is looked for.
+        /// </summary>
+        private const int SeachR = 10000;
+
+        [JsonProperty]
+        private int SpaceID;
+
+        private CommandCarry cs;
+
+        public JobCarry()
+        {
+        }
+
+        protected override void OnPreStart(Npc npc)
+        {
+            base.OnPreStart(npc);
+            cs = CMD as CommandCarry;
+        }
+
+        protected override void OnAfterLoad(SL_Job data)
+        {
+            base.OnAfterLoad(data);
+            cs = CMD as CommandCarry;
+        }
+
+        protected override List<ToilBase> GetToilList()
+        {
+            // The beg order (an item asked for by a bag) is carried by other means for now: no
+            // toils, so the job ends at once.
+            if (cs == null)
+            {
+                return null;
+            }
+            ItemThing it = cs.OwnerThing as ItemThing;
+            if (it == null || !it.IsValid || !it.AtG)
+            {
+                return null;
+            }
+            int c = Mathf.Min(cs.FreeCount, it.FreeCount);
+            if (c <= 0)
+            {
+                return null;
+            }
+            Thing target;
+            if (cs.TargetID > 0)
+            {
+                target = ThingMgr.Instance.FindThingByID(cs.TargetID);
+            }
+            else
+            {
+                SpaceThing space = AreaMgr.Instance.FindStorageSpace(it.Key, null, Worker, SeachR, c, it);
+                if (space == null)
+                {
+                    return null;
+                }
+                c = Mathf.Min(c, space.Lock.FreeCount);
+                target = space;
+            }
+            if (target == null || !target.IsValid || c <= 0)
+            {
+                return null;
+            }
+            SpaceID = target.ID;
+            List<ToilBase> tlist = new List<ToilBase>();
+            tlist.Add(new ToilLockThing(it, c, false));
+            tlist.Add(new ToilLockThing(target, c, false));
+            tlist.Add(ToilGoto.GotoThing(it));
+            tlist.Add(new ToilLockThing(it, c, true));
+            tlist.Add(new ToilPickUp(it, c, 1));
+            tlist.Add(ToilGoto.GotoThing(target, target is SpaceThing ? g_emPathEndMode.OnPos : g_emPathEndMode.Touch).SetFlag("Reach"));
+            tlist.Add(new ToilLockThing(target, c, true));
+            return tlist;
+        }
+
+        protected override void OnToilFinish(ToilBase toil, g_emJobToilState state)
+        {
+            base.OnToilFinish(toil, state);
+            if (state != g_emJobToilState.Succeeded || toil.Flag != "Reach")
+            {
+                return;
+            }
+            Npc worker = toil.GetActor();
+            ItemThing item = worker.PutDownItem();
+            if (item == null)
+            {
+                return;
+            }
+            int count = item.Count;
+            Thing target = ThingMgr.Instance.FindThingByID(SpaceID);
+            if (target is SpaceThing && target.IsValid)
+            {
+                (target as SpaceThing).PutInThing(item);
+            }
+            else
+            {
+                // A named thing takes the item on the ground beside it.
+                worker.map.DropItem(item, worker.Key, false, false);
+            }
+            if (cs != null)
+            {
+                cs.FinishCount(count);
+            }
+        }
+
+        public override string GetDesc()
+        {
+            ItemThing it = CMD != null ? CMD.OwnerThing as ItemThing : null;
+            return it != null ? string.Format(TFMgr.Get("搬运:{0}"), it.GetName()) : base.GetDesc();
+        }
+    }
+}
