@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, drag, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -99,7 +99,7 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), wait SECONDS, quit.</summary>
+        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), drag PATH X1 Y1 X2 Y2, wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -136,6 +136,25 @@ namespace Player
                         UnityPlayer.MousePosition = new Vector3(x, y, 0f);
                     else
                         Console.WriteLine("mouse wants X Y: " + line);
+                    break;
+                case "drag":
+                    // drag PATH X1 Y1 X2 Y2: the left button goes down at X1 Y1 on PATH, the mouse
+                    // moves to X2 Y2 over a frame, and the button comes up there.
+                    string[] d = line.Split(' ');
+                    GObject dragged = d.Length == 6 ? UIDriver.Find(d[1]) : null;
+                    if (dragged == null || !float.TryParse(d[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float x1) || !float.TryParse(d[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float y1)
+                        || !float.TryParse(d[4], NumberStyles.Float, CultureInfo.InvariantCulture, out float x2) || !float.TryParse(d[5], NumberStyles.Float, CultureInfo.InvariantCulture, out float y2))
+                    {
+                        Console.WriteLine("drag wants PATH X1 Y1 X2 Y2 on a shown object: " + line);
+                        break;
+                    }
+                    UnityPlayer.MousePosition = new Vector3(x1, y1, 0f);
+                    dragged.onDragStart.Call();
+                    UnityPlayer.Frame();
+                    UnityPlayer.MousePosition = new Vector3(x2, y2, 0f);
+                    dragged.onDragMove.Call();
+                    UnityPlayer.Frame();
+                    dragged.onDragEnd.Call();
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
