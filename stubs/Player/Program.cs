@@ -80,7 +80,12 @@ namespace Player
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
             // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
-            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            UnityPlayer.RegisterScene("GameWorld", () =>
+            {
+                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+                // The pool of the map's effects (it reads their table when it starts).
+                new GameObject("EffectPool").AddComponent(Game.GetType("XiaWorld.EffectPool"));
+            });
             // The editor's run stops before MainManager.Run opens the touch layer, but its map modes read it:
             // the scene holds one, which goes with the scene.
             UnityPlayer.RegisterScene("CustomEditor", () =>
