@@ -1,12 +1,13 @@
 /// <summary>
-/// Message ids that code raises and clears by name (MessageMgr.AddMessage/RemoveMessage); they
-/// keep the numbers of the old MsgMgr messages they replace.
+/// Message ids that code raises and clears by name (MessageMgr.AddMessage/RemoveMessage): rows of
+/// Settings/Ui/NpcUIEvent.txt of their own (the old MsgMgr numbers 38 and 39 are other messages
+/// there).
 /// </summary>
 public static class MessageShowKind
 {
     /// <summary>The cold warning of late autumn (old message 38).</summary>
-    public const int Cold = 38;
+    public const int Cold = 69;
 
     /// <summary>The heat warning of early summer (old message 39).</summary>
-    public const int Hot = 39;
+    public const int Hot = 70;
 }
