@@ -134,6 +134,29 @@ namespace FairyGUI
             return true;
         }
 
+        /// <summary>Right-clicks the object at path: its onRightClick fires, then its list's onRightClickItem.</summary>
+        public static bool RightClick(string path)
+        {
+            GObject obj = Find(path);
+            if (obj == null)
+                return false;
+            for (GObject o = obj; o != null; o = o.parent)
+                if (!o.visible || !o.enabled || !o.touchable)
+                    return false;
+            Stage.inst.touchTarget = obj;
+            try
+            {
+                obj.onRightClick.Call();
+                if (obj.parent is GList list)
+                    list.onRightClickItem.Call(obj);
+            }
+            finally
+            {
+                Stage.inst.touchTarget = null;
+            }
+            return true;
+        }
+
         /// <summary>Types text into the object at path (an input, a label holding an input, a combo box by item or value, a slider by number) and fires onChanged.</summary>
         public static bool Type(string path, string text)
         {

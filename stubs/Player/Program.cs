@@ -1,5 +1,5 @@
 // Stands in for the Unity player: builds the scenes the game loads by name, runs the frame loop and
-// takes the mouse and keyboard as commands on standard input (show, click, type, key, mouse, drag, wait, quit).
+// takes the mouse and keyboard as commands on standard input (show, click, rclick, type, key, mouse, drag, drop, wait, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -99,7 +99,10 @@ namespace Player
                 Application.Quit();
         }
 
-        /// <summary>Runs one command line: show, click PATH, type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), drag PATH X1 Y1 X2 Y2, wait SECONDS, quit.</summary>
+        /// <summary>The object a `drag ... hold` holds the left button down on, until `drop`.</summary>
+        static GObject held;
+
+        /// <summary>Runs one command line: show, click PATH, rclick PATH (the right button), type PATH TEXT, key KEYNAME[+KEYNAME], mouse X Y (screen pixels from the bottom left), drag PATH X1 Y1 X2 Y2 [hold], drop, wait SECONDS, quit.</summary>
         public static void Run(string line)
         {
             if (line.Length == 0)
@@ -114,6 +117,10 @@ namespace Player
                     break;
                 case "click":
                     if (!UIDriver.Click(arg))
+                        Console.WriteLine("no such object, or hidden or disabled: " + arg);
+                    break;
+                case "rclick":
+                    if (!UIDriver.RightClick(arg))
                         Console.WriteLine("no such object, or hidden or disabled: " + arg);
                     break;
                 case "type":
@@ -138,10 +145,10 @@ namespace Player
                         Console.WriteLine("mouse wants X Y: " + line);
                     break;
                 case "drag":
-                    // drag PATH X1 Y1 X2 Y2: the left button goes down at X1 Y1 on PATH, the mouse
-                    // moves to X2 Y2 over a frame, and the button comes up there.
+                    // drag PATH X1 Y1 X2 Y2 [hold]: the left button goes down at X1 Y1 on PATH, the mouse
+                    // moves to X2 Y2 over a frame, and the button comes up there (with hold: at `drop`).
                     string[] d = line.Split(' ');
-                    GObject dragged = d.Length == 6 ? UIDriver.Find(d[1]) : null;
+                    GObject dragged = d.Length == 6 || (d.Length == 7 && d[6] == "hold") ? UIDriver.Find(d[1]) : null;
                     if (dragged == null || !float.TryParse(d[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float x1) || !float.TryParse(d[3], NumberStyles.Float, CultureInfo.InvariantCulture, out float y1)
                         || !float.TryParse(d[4], NumberStyles.Float, CultureInfo.InvariantCulture, out float x2) || !float.TryParse(d[5], NumberStyles.Float, CultureInfo.InvariantCulture, out float y2))
                     {
@@ -154,7 +161,16 @@ namespace Player
                     UnityPlayer.MousePosition = new Vector3(x2, y2, 0f);
                     dragged.onDragMove.Call();
                     UnityPlayer.Frame();
-                    dragged.onDragEnd.Call();
+                    if (d.Length == 7)
+                        held = dragged;
+                    else
+                        dragged.onDragEnd.Call();
+                    break;
+                case "drop":
+                    // The button held since `drag ... hold` comes up where the mouse is.
+                    if (held != null)
+                        held.onDragEnd.Call();
+                    held = null;
                     break;
                 case "wait":
                     int frames = (int)Math.Round(double.Parse(arg, CultureInfo.InvariantCulture) / UnityPlayer.FrameTime);
