@@ -1514,6 +1514,7 @@ public class Wnd_GameMain : Window
                         }
                     }
                     add.tooltips = beginttip;
+                    add.onRightClick.Add(SelectStuff);
                     List<ThingDef> ts = WorldMgr.Instance.curWorld.Warehouse.FindMadeItemDefByThingDef(b, false);
                     // A building is greyed when no material can be found for it, unless quick
                     // build is on.

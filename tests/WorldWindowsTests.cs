@@ -39,4 +39,37 @@ public class WorldWindowsTests
             Assert.Contains("Wnd_StorageArea/all UI_Checkbox \"全部\"\n", screens[3]);
         }
     }
+
+    [Fact]
+    public void TheBuildMenuPicksABuildingsStuffAndAFinishedTablesProduceWindowQueuesItsRecipe()
+    {
+        // A right click on the carpenter's table in the build menu opens its stuffs; wood is picked and
+        // the table placed. The table is finished through the Lua console (the disciples' building is
+        // not this test's), then selected: its produce command opens the window; its recipe is queued twice.
+        using (var run = InTheBeginnerWorld("click Wnd_GameMain/buildbnt", "wait 0.5", "click Wnd_GameMain/MainList/ListType/1", "wait 0.3",
+            "rclick Wnd_GameMain/MainList/List/0", "wait 0.3", "show",
+            "click Wnd_SelectStuff/list/1", "wait 0.3", "mouse 900 600", "click UI_WorldLayer", "wait 0.3",
+            "rclick UI_WorldLayer", "wait 0.3", "click UI_WorldLayer", "wait 0.3", "show",
+            "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():BuildFinish(false)",
+            "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "wait 0.5",
+            "click UI_WorldLayer", "wait 0.3", "click Wnd_GameMain/thinginfo/cmdbnts/1", "wait 0.3", "show",
+            "click Wnd_BuildingProduce/SelectList/0", "click Wnd_BuildingProduce/SelectList/0", "wait 0.3", "show"))
+        {
+            string[] screens = run.Output.Split("\n--\n");
+            Assert.True(screens.Length >= 4, run.Output);
+            Assert.Contains("Wnd_SelectStuff/frame UI_WindowFrame \"木工台的材料\"", screens[0]);
+            Assert.Contains("Wnd_SelectStuff/list/0 UI_SelectStuffPopupMenu_item \"任意材料\"", screens[0]);
+            Assert.Contains("Wnd_SelectStuff/list/1 UI_SelectStuffPopupMenu_item \"木头\"", screens[0]);
+            // The picked stuff closes the window and the table is laid out in wood, waiting for it.
+            Assert.DoesNotContain("Wnd_SelectStuff [", screens[1]);
+            Assert.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"木工台\"", screens[1]);
+            Assert.Contains("x10 木头", screens[1]);
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/1 UI_ThingCMDButton \"生产\"", screens[2]);
+            Assert.Contains("Wnd_BuildingProduce/frame UI_WindowFrame \"木工台\"", screens[2]);
+            Assert.Contains("Wnd_BuildingProduce/SelectList/0 UI_ThingSelectItem \"木料\"", screens[2]);
+            Assert.DoesNotContain("Wnd_BuildingProduce/Plist/0 ", screens[2]);
+            Assert.Contains("Wnd_BuildingProduce/Plist/0 UI_ThingSelectItem \"木料\"", screens[3]);
+            Assert.Contains("Wnd_BuildingProduce/Plist/1 UI_ThingSelectItem \"木料\"", screens[3]);
+        }
+    }
 }
