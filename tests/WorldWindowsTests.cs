@@ -15,17 +15,19 @@ public class WorldWindowsTests
     }
 
     [Fact]
-    public void ADraggedStorageAreaShowsItsSizeAtTheMouseAndItsFilterWindowKeepsTheKindsTakenOut()
+    public void DraggedAreasAndWallsShowTheirSizeAtTheMouseAndAStorageAreasFilterWindowKeepsTheKindsTakenOut()
     {
         // The build menu's storage tool, a drag on the map (a look while the button is down), a right
         // click back to selecting, a click on the new area, its filter command; wood taken out, the
-        // window closed and opened again.
+        // window closed and opened again; then a wall of the build menu dragged along a line.
         using (var run = InTheBeginnerWorld("click Wnd_GameMain/buildbnt", "wait 0.5", "click Wnd_GameMain/MainList/List/0", "wait 0.2",
             "drag UI_WorldLayer 900 500 1000 560 hold", "show", "drop", "wait 0.5", "show",
             "rclick UI_WorldLayer", "wait 0.2", "mouse 950 530", "click UI_WorldLayer", "wait 0.5",
             "click Wnd_GameMain/thinginfo/cmdbnts/2", "wait 0.3", "show",
             "click Wnd_StorageArea/list/0/title", "click Wnd_StorageArea/frame/n5", "wait 0.3",
-            "click Wnd_GameMain/thinginfo/cmdbnts/2", "wait 0.3", "show"))
+            "click Wnd_GameMain/thinginfo/cmdbnts/2", "wait 0.3", "show",
+            "click Wnd_StorageArea/frame/n5", "click Wnd_GameMain/buildbnt", "wait 0.3", "click Wnd_GameMain/MainList/ListType/2", "wait 0.3",
+            "click Wnd_GameMain/MainList/List/0", "wait 0.3", "drag UI_WorldLayer 900 650 1100 650 hold", "show", "drop", "wait 0.3", "show"))
         {
             string[] screens = run.Output.Split("\n--\n");
             Assert.True(screens.Length >= 4, run.Output);
@@ -37,6 +39,10 @@ public class WorldWindowsTests
             Assert.Contains("Wnd_StorageArea/list/16/title UI_Checkbox \"食物\" selected", screens[2]);
             Assert.Contains("Wnd_StorageArea/list/0/title UI_Checkbox \"木材\"\n", screens[3]);
             Assert.Contains("Wnd_StorageArea/all UI_Checkbox \"全部\"\n", screens[3]);
+            // A wall dragged out along a line in the build menu's build mode: the same tip, gone at the drop.
+            Assert.Contains("Wnd_GameMain/MainList/List/0 UI_bnt_building \"木墙\" selected", screens[4]);
+            Assert.Contains("Wnd_TipMouse/title GRichTextField \"3x1\"", screens[4]);
+            Assert.DoesNotContain("Wnd_TipMouse [", screens[5]);
         }
     }
 
