@@ -26,6 +26,15 @@ namespace Player
             // The map's views of items and plants make their own sprites when they wake.
             UnityPlayer.RegisterResource("Item/ItemTemplate", path => Holding<ItemView>(path));
             UnityPlayer.RegisterResource("Item/ItemFabaoTemplate", path => Holding<ItemView>(path));
+            // A fabao in flight: its item view and the line that ties it to its owner's hand.
+            UnityPlayer.RegisterResource("Item/ItemFabao", path =>
+            {
+                var go = Holding<ItemView>(path);
+                FabaoHelper helper = go.AddComponent<FabaoHelper>();
+                helper.View = go.GetComponent<ItemView>();
+                helper.HandLine = go.AddComponent<LineRenderer>();
+                return go;
+            });
             UnityPlayer.RegisterResource("Plant/PlantTemplate", path => Holding<PlantView>(path));
             UnityPlayer.RegisterResource("Building/BuildingTemplate", path =>
             {
