@@ -28,7 +28,6 @@ public class WorldLogTests
                 "at XiaWorld.ThingMgr.RandomFabaoName(",        // a fabao's name
                 "at XiaWorld.PropertyMgr.GetDef(",              // a property by name
                 "at XiaWorld.Fight.FabaoBase.Init(",            // the teacher's flying fabao
-                "at XiaWorld.AchievementMgr.UnLockAchievement(",
                 "at XiaWorld.MessageMgr.AddMessage(",           // the heat warning at the change of day
                 "CantFind NpcStory :Social_",
                 "cant find mooddef:",
