@@ -64,15 +64,6 @@ namespace Player
                     return go;
                 });
             }
-            // A fabao in flight: its item view, and the line from the owner's hand.
-            UnityPlayer.RegisterResource("Item/ItemFabao", path =>
-            {
-                var go = Holding<ItemView>(path);
-                FabaoHelper helper = go.AddComponent<FabaoHelper>();
-                helper.View = go.GetComponent<ItemView>();
-                helper.HandLine = Child(go, "HandLine").gameObject.AddComponent<LineRenderer>();
-                return go;
-            });
             NpcModels.Register();
             // The stage a person is shown on in the windows: the window adds the view, the camera films it.
             UnityPlayer.RegisterResource("NpcShow", path =>
