@@ -57,6 +57,11 @@ namespace XiaWorld
                     return false;
                 }
             }
+            else if (!MaybeCarryOut && AreaMgr.Instance.FindStorageSpace(OwnerThing.Key, null, npc, 10000, 1, OwnerThing as ItemThing, false) == null)
+            {
+                // Bound for storage, but no storage cell takes it (none drawn yet, or all full).
+                return false;
+            }
             return CheckTouchPath(npc, OwnerThing, g_emPathEndMode.Touch) > 0;
         }
 
