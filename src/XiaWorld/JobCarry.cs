@@ -31,6 +31,15 @@ namespace XiaWorld
         {
             base.OnPreStart(npc);
             cs = CMD as CommandCarry;
+            SpaceID = 0;
+        }
+
+        /// <summary>
+        /// A job that found nothing to carry (SpaceID still 0) ends at once.
+        /// </summary>
+        protected override bool OnCheckFaildCondition()
+        {
+            return SpaceID > 0;
         }
 
         protected override void OnAfterLoad(SL_Job data)

@@ -13,6 +13,10 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCarryOut : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
+
         [JsonProperty]
         private List<int> ItemIDs = new List<int>();
         /// <summary>Per item: the cell it is put down on.</summary>
@@ -51,6 +55,7 @@ namespace XiaWorld
 
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             Map map = Worker.map;
             List<int> from = new List<int>();
             foreach (int id in ItemIDs)
@@ -105,11 +110,16 @@ namespace XiaWorld
                     list.Add(new ToilLockThing(space, c, true));
                 }
             }
-            return list.Count > 0 ? list : null;
+            Ready = list.Count > 0;
+            return Ready ? list : null;
         }
 
         protected override bool OnCheckFaildCondition()
         {
+            if (!Ready)
+            {
+                return false;
+            }
             return ItemIDs.Count > 0;
         }
 

@@ -11,6 +11,10 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCarryToBed : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
+
         [JsonProperty]
         private int BedID;
         [JsonProperty]
@@ -28,12 +32,17 @@ namespace XiaWorld
 
         protected override bool OnCheckFaildCondition()
         {
+            if (!Ready)
+            {
+                return false;
+            }
             Npc him = CMD != null ? CMD.OwnerThing as Npc : null;
             return him != null && him.IsValid && Worker.CanDoAction;
         }
 
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             Npc him = CMD != null ? CMD.OwnerThing as Npc : null;
             BuildingThing bed = CMD != null ? CMD.WorkParam0 as BuildingThing : null;
             if (him == null || bed == null || !bed.IsValid || him.InBuilding == bed)
@@ -52,6 +61,7 @@ namespace XiaWorld
             list.Add(new ToilPickUpNpc(him));
             list.Add(ToilGoto.GotoThing(bed, g_emPathEndMode.Touch, WorkSpace));
             list.Add(new ToilPickUpNpc(null, true).SetFlag("Lay"));
+            Ready = true;
             return list;
         }
 

@@ -13,6 +13,9 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCarryWater : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
         /// <summary>What one load holds; a water tank asks in such loads.</summary>
         private const int LoadCount = 60;
 
@@ -32,8 +35,14 @@ namespace XiaWorld
             Count = data != null ? Mathf.Clamp(data.locktool != null ? data.locktool.FreeCount : data.count, 1, LoadCount) : LoadCount;
         }
 
+        protected override bool OnCheckFaildCondition()
+        {
+            return Ready;
+        }
+
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             Thing building = CMD != null ? CMD.OwnerThing : null;
             if (building == null || !building.IsValid || building.Bag == null)
             {
@@ -50,6 +59,7 @@ namespace XiaWorld
             list.Add(new ToilIdle(2f, false, TFMgr.Get("打水"), "assemble"));
             list.Add(ToilGoto.GotoThing(building, g_emPathEndMode.Touch));
             list.Add(new ToilIdle(1f, false, TFMgr.Get("倒水"), "assemble").SetFlag("Pour"));
+            Ready = true;
             return list;
         }
 

@@ -11,18 +11,27 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCloseTo : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
+
         public JobCloseTo()
         {
         }
 
         protected override bool OnCheckFaildCondition()
         {
+            if (!Ready)
+            {
+                return false;
+            }
             Thing target = CMD != null ? CMD.WorkParam0 as Thing : null;
             return target != null && target.IsValid;
         }
 
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             Thing target = CMD != null ? CMD.WorkParam0 as Thing : null;
             if (target == null || !target.IsValid || target == Worker)
             {
@@ -30,6 +39,7 @@ namespace XiaWorld
             }
             List<ToilBase> list = new List<ToilBase>();
             list.Add(ToilGoto.GotoThing(target, g_emPathEndMode.Touch, 0, true).SetFlag("Close"));
+            Ready = true;
             return list;
         }
 

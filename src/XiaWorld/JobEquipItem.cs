@@ -10,6 +10,10 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobEquipItem : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
+
         public JobEquipItem()
         {
         }
@@ -25,12 +29,17 @@ namespace XiaWorld
 
         protected override bool OnCheckFaildCondition()
         {
+            if (!Ready)
+            {
+                return false;
+            }
             ItemThing item = Item;
             return item != null && item.IsValid;
         }
 
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             ItemThing item = Item;
             if (item == null || !item.IsValid || Worker.CheckEquipCell(item) == g_emEquipType.None)
             {
@@ -45,6 +54,7 @@ namespace XiaWorld
             }
             list.Add(new ToilPickUp(item, 1, 0));
             list.Add(new ToilIdle(1f, false, TFMgr.Get("装备"), "assemble").SetFlag("Equip"));
+            Ready = true;
             return list;
         }
 

@@ -12,6 +12,10 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobSetupBuilding : JobBase
     {
+        /// <summary>Set once the toils are laid out; a job that found nothing to do ends at once.</summary>
+        [JsonProperty]
+        private bool Ready;
+
         public JobSetupBuilding()
         {
         }
@@ -27,12 +31,17 @@ namespace XiaWorld
 
         protected override bool OnCheckFaildCondition()
         {
+            if (!Ready)
+            {
+                return false;
+            }
             Thing th = Target;
             return th != null && th.IsValid;
         }
 
         protected override List<ToilBase> GetToilList()
         {
+            Ready = false;
             ItemThing item = CMD != null ? CMD.OwnerThing as ItemThing : null;
             Thing th = Target;
             if (item == null || item.PackBuilding <= 0 || th == null)
@@ -49,6 +58,7 @@ namespace XiaWorld
             }
             list.Add(ToilGoto.GotoThing(th));
             list.Add(new ToilSetupBuilding(th.ID).SetFlag("Put"));
+            Ready = true;
             return list;
         }
 
