@@ -45,6 +45,16 @@ namespace Player
                     return go;
                 });
             }
+            // An effect on the map (EffectPool.GetEffect): its helper loads the effect's art under the handle.
+            foreach (string effect in new[] { "Effect", "EffectNoRot" })
+            {
+                UnityPlayer.RegisterResource(effect, path =>
+                {
+                    var go = Holding<EffectHelper>(path);
+                    go.GetComponent<EffectHelper>().Handle = Child(go, "Handle");
+                    return go;
+                });
+            }
             // The stage a person is shown on in the windows: the window adds the view, the camera films it.
             UnityPlayer.RegisterResource("NpcShow", path =>
             {

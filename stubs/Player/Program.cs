@@ -80,7 +80,12 @@ namespace Player
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
             // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
-            UnityPlayer.RegisterScene("GameWorld", () => new GameObject("GameMain").AddComponent(Game.GetType("GameMain")));
+            // The scene's effect pool hands out the map's effects (steps in water and snow, hits, ...).
+            UnityPlayer.RegisterScene("GameWorld", () =>
+            {
+                new GameObject("EffectPool").AddComponent(Game.GetType("XiaWorld.EffectPool"));
+                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+            });
             // The editor's run stops before MainManager.Run opens the touch layer, but its map modes read it:
             // the scene holds one, which goes with the scene.
             UnityPlayer.RegisterScene("CustomEditor", () =>
