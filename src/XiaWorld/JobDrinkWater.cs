@@ -45,6 +45,17 @@ namespace XiaWorld
             return list;
         }
 
+        protected override void OnLeaveJob(KStateQUnit unit)
+        {
+            // The need's order ends with the job, had or not (no food or water within reach):
+            // a new one comes with the next level of the need, so a person who finds nothing
+            // does not look again and again and can go to work.
+            if (CMD != null)
+            {
+                CMD.FinishCommand();
+            }
+        }
+
         protected override void OnToilFinish(ToilBase toil, g_emJobToilState state)
         {
             if (state == g_emJobToilState.Succeeded && toil.Flag == "Drink")
