@@ -54,7 +54,7 @@ namespace Player
                     return go;
                 });
             }
-            // An effect on the map: its helper loads the effect's own art under the handle.
+            // An effect on the map (EffectPool.GetEffect): its helper loads the effect's art under the handle.
             foreach (string effect in new[] { "Effect", "EffectNoRot" })
             {
                 UnityPlayer.RegisterResource(effect, path =>

@@ -80,11 +80,11 @@ namespace Player
                 new GameObject("MainMenu").AddComponent<MainMenuOpener>();
             });
             // The map's touch layer is opened by the game itself (MainManager.Run through UIMgr).
+            // The scene's effect pool hands out the map's effects (steps in water and snow, hits, ...).
             UnityPlayer.RegisterScene("GameWorld", () =>
             {
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
-                // The pool of the map's effects (it reads their table when it starts).
                 new GameObject("EffectPool").AddComponent(Game.GetType("XiaWorld.EffectPool"));
+                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
             });
             // The editor's run stops before MainManager.Run opens the touch layer, but its map modes read it:
             // the scene holds one, which goes with the scene.
