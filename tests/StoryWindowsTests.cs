@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 11: the windows that tell a story or teach: Wnd_TeachMash, Wnd_StorySelect.</summary>
+/// <summary>Issue 11: the windows that tell a story or teach: Wnd_TeachMash, Wnd_StorySelect, Wnd_TalkPanel.</summary>
 public class StoryWindowsTests
 {
     [Fact]
@@ -42,7 +42,8 @@ public class StoryWindowsTests
                 "type Wnd_ConsoleWindow/n119/title world:ShowStoryBox('路边有一只受伤的小狐狸。', '小狐狸', {'带回门派', '视而不见'}, function(i) return '选了' .. i end)",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "wait 1", "show",
                 "click Wnd_StorySelect/list/1", "wait 1", "show",
-                "click Wnd_StorySelect/list/0", "wait 1", "show");
+                "click Wnd_StorySelect/list/0", "wait 1", "show",
+                "wait 8", "show", "click Wnd_TalkPanel/desc", "wait 3", "show");
             string[] screens = run.Output.Split("\n--\n");
             Assert.Contains("Wnd_StorySelect/frame/title GTextField \"小狐狸\"", screens[0]);
             Assert.Contains("Wnd_StorySelect/desc GRichTextField \"路边有一只受伤的小狐狸。\"", screens[0]);
@@ -54,6 +55,10 @@ public class StoryWindowsTests
             Assert.DoesNotContain("Wnd_StorySelect/list/1 ", screens[1]);
             Assert.DoesNotContain("Wnd_StorySelect", screens[2]);
             Assert.Contains("Wnd_GameMain [Wnd_GameMain]", screens[2]);
+            // The first day's mysterious teacher lands and speaks; a click on his words closes them.
+            Assert.Contains("Wnd_TalkPanel/title GTextField \"神秘修行者\"", screens[3]);
+            Assert.Contains("Wnd_TalkPanel/desc GTextField \"贫道云游至此", screens[3]);
+            Assert.DoesNotContain("Wnd_TalkPanel", screens[4]);
         }
     }
 }

@@ -9,7 +9,8 @@ public class WorldWindowsTests
         var run = new PlayerRun();
         Directory.CreateDirectory(run.UserFolder);
         File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-        var all = new System.Collections.Generic.List<string> { "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8" };
+        var all = new System.Collections.Generic.List<string> { "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 12",
+            "click Wnd_TalkPanel/desc", "wait 2.5" };
         all.AddRange(commands);
         return run.Run("-st", all.ToArray());
     }

@@ -97,7 +97,7 @@ namespace FairyGUI
 
         /// <summary>
         /// Clicks the object at path: a button's selection changes by its mode, onClick fires, a
-        /// list item is then selected and its list's onClickItem fires; PATH/INDEX on a combo box
+        /// list item is then selected and its list's onClickItem fires; the click then bubbles up to its parents; PATH/INDEX on a combo box
         /// picks that item.
         /// </summary>
         public static bool Click(string path)
@@ -126,6 +126,9 @@ namespace FairyGUI
                     obj.onClick.Call();
                 if (obj.parent is GList list)
                     list.ItemClicked(obj);
+                // The click bubbles up to the parents that hold the object, as a touch does.
+                for (GObject o = obj.parent; o != null && o != GRoot.inst; o = o.parent)
+                    o.onClick.Call();
             }
             finally
             {
