@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading.Tasks;
 
 /// <summary>Starts the Player as a user does, feeds it commands on standard input and returns what it printed.</summary>
 public sealed class PlayerRun : IDisposable
@@ -10,7 +12,12 @@ public sealed class PlayerRun : IDisposable
     public string Output { get; private set; }
     public int ExitCode { get; private set; }
 
-    public PlayerRun Run(string launcher, params string[] commands)
+    /// <summary>The Player of a run driven step by step (Start, Do, End), and what it printed so far.</summary>
+    private Process player;
+    private Task<string> playerErr;
+    private readonly StringBuilder printed = new StringBuilder();
+
+    private ProcessStartInfo StartInfo(string launcher)
     {
         var start = new ProcessStartInfo("dotnet")
         {
@@ -23,7 +30,12 @@ public sealed class PlayerRun : IDisposable
         if (launcher != null)
             start.ArgumentList.Add(launcher);
         start.Environment["XIAWORLD_USER"] = UserFolder;
-        using (Process p = Process.Start(start))
+        return start;
+    }
+
+    public PlayerRun Run(string launcher, params string[] commands)
+    {
+        using (Process p = Process.Start(StartInfo(launcher)))
         {
             var err = p.StandardError.ReadToEndAsync();
             var output = p.StandardOutput.ReadToEndAsync();
@@ -41,8 +53,72 @@ public sealed class PlayerRun : IDisposable
         return this;
     }
 
+    /// <summary>Starts the Player for a run driven step by step: the test looks at the screen (Do) before it acts again.</summary>
+    public PlayerRun Start(string launcher)
+    {
+        player = Process.Start(StartInfo(launcher));
+        playerErr = player.StandardError.ReadToEndAsync();
+        return this;
+    }
+
+    /// <summary>Sends the commands and a closing `show`, and returns what the Player printed for them (its
+    /// last screen at the end). The game's frames only run for commands, so it waits between two calls.</summary>
+    public string Do(params string[] commands)
+    {
+        int shows = 1;
+        foreach (string c in commands)
+        {
+            player.StandardInput.WriteLine(c);
+            if (c.Trim() == "show")
+                shows++;
+        }
+        player.StandardInput.WriteLine("show");
+        player.StandardInput.Flush();
+        var said = new StringBuilder();
+        while (shows > 0)
+        {
+            Task<string> line = player.StandardOutput.ReadLineAsync();
+            if (!line.Wait(120000) || line.Result == null)
+            {
+                printed.Append(said);
+                if (!player.HasExited)
+                    player.Kill(true);
+                throw new TimeoutException("the Player stopped answering:\n" + Tail(printed.ToString()) + playerErr.Result);
+            }
+            said.Append(line.Result).Append('\n');
+            if (line.Result == "--")
+                shows--;
+        }
+        printed.Append(said);
+        return said.ToString();
+    }
+
+    /// <summary>Ends a run driven step by step: the end of input quits as the game's own quit does.</summary>
+    public PlayerRun End()
+    {
+        player.StandardInput.Close();
+        var rest = player.StandardOutput.ReadToEndAsync();
+        if (!player.WaitForExit(120000))
+        {
+            player.Kill(true);
+            throw new TimeoutException("the Player did not quit:\n" + Tail(printed.ToString()) + playerErr.Result);
+        }
+        Output = printed.Append(rest.Result).ToString();
+        ExitCode = player.ExitCode;
+        return this;
+    }
+
+    /// <summary>The last few thousand characters of what the Player printed, for a failed check's message.</summary>
+    public static string Tail(string output) => output.Length > 4000 ? output.Substring(output.Length - 4000) : output;
+
     public void Dispose()
     {
+        if (player != null)
+        {
+            if (!player.HasExited)
+                player.Kill(true);
+            player.Dispose();
+        }
         if (Directory.Exists(UserFolder))
             Directory.Delete(UserFolder, true);
     }
