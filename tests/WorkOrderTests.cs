@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,28 +14,51 @@ public class WorkOrderTests
             // The beginner's start is open once the tutorial has been seen.
             Directory.CreateDirectory(run.UserFolder);
             File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            var commands = new System.Collections.Generic.List<string> { "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
-                "show", "click Wnd_GameMain/cmds/0", "drag UI_WorldLayer 0 0 1919 1079" };
-            // Wild mushrooms grow around the start: the harvest order takes every one on the screen.
-            for (int i = 0; i < 12; i++)
-                commands.AddRange(new[] { "wait 5", "show" });
-            commands.AddRange(new[] { "wait 60", "show", "wait 30", "show" });
-            run.Run("-st", commands.ToArray());
-            string[] screens = run.Output.Split("\n--\n");
-            string tail = run.Output.Length > 4000 ? run.Output.Substring(run.Output.Length - 4000) : run.Output;
-            Assert.Contains("Wnd_GameMain/cmds/0 UI_cmd_icon \"收获\"", screens[0]);
+            run.Start("-st");
+            // The settings' threading off (the orders are then looked over in step with the frames).
+            run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
+            string start = run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8");
+            Assert.Contains("Wnd_GameMain/cmds/0 UI_cmd_icon \"收获\"", start);
+            Assert.Equal(0, FoodOnTheGround(start));
+            // Which disciple farms is the start's pick: the work table turns farming (harvest's work) on for all.
+            string works = run.Do("click Wnd_GameMain/MainMenu/0", "wait 0.3");
+            MatchCollection heads = Regex.Matches(works, @"^Wnd_NpcWork/n15/(\d+) UI_ItemTextOnlyWork ""(.*)""", RegexOptions.Multiline);
+            int columns = heads.Count, farming = -1;
+            foreach (Match head in heads)
+                if (head.Groups[2].Value == "农人")
+                    farming = int.Parse(head.Groups[1].Value);
+            Assert.True(farming > 0, works);
+            for (int cell = farming; works.Contains("Wnd_NpcWork/n23/" + cell + " "); cell += columns)
+            {
+                if (!works.Contains("Wnd_NpcWork/n23/" + cell + " UI_Button_Priority selected"))
+                    Assert.Contains("Wnd_NpcWork/n23/" + cell + " UI_Button_Priority selected", run.Do("click Wnd_NpcWork/n23/" + cell));
+            }
+            // Wild mushrooms grow here and there: the harvest order takes every one on the screen, dragged
+            // over the screen round the start and the eight around it (the mouse at a screen edge pans).
+            run.Do("click Wnd_NpcWork/frame/n5", "click Wnd_GameMain/cmds/0", "drag UI_WorldLayer 20 20 1900 1060");
+            foreach (string edge in new[] { "1915 540", "960 1075", "5 540", "5 540", "960 5", "960 5", "1915 540", "1915 540" })
+                run.Do("mouse " + edge, edge.StartsWith("960") ? "wait 1.1" : "wait 2", "drag UI_WorldLayer 20 20 1900 1060");
+            run.Do("mouse 960 540");
             // A disciple takes the order and gathers a mushroom (the head list shows what each one does).
-            Assert.True(screens.Any(s => s.Contains("/n11 GTextField \"(收获)收获:野菇")), tail);
+            Until(run, s => s.Contains("/n11 GTextField \"(收获)收获:野菇"), 240, "wait 0.25");
             // The crop lies on the ground: the resource tree's food count goes up from none, by three a
             // mushroom, and stays once the work is done.
-            int before = FoodOnTheGround(screens[0]);
-            int late = FoodOnTheGround(screens[screens.Length - 3]);
-            int last = FoodOnTheGround(screens[screens.Length - 2]);
-            Assert.Equal(0, before);
+            int last = -1;
+            Until(run, s => !s.Contains("/n11 GTextField \"(收获)") && last == (last = FoodOnTheGround(s)), 60, "wait 2");
             Assert.True(last > 0 && last % 3 == 0, "food on the ground: " + last);
-            Assert.Equal(late, last);
-            Assert.Equal(0, run.ExitCode);
+            Assert.Equal(last, FoodOnTheGround(run.Do("wait 10")));
+            Assert.Equal(0, run.End().ExitCode);
         }
+    }
+
+    /// <summary>Does the step until the screen shows what is sought, at most so many times.</summary>
+    private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
+    {
+        string screen = run.Do(step);
+        for (int i = 1; i < tries && !seen(screen); i++)
+            screen = run.Do(step);
+        Assert.True(seen(screen), PlayerRun.Tail(screen));
+        return screen;
     }
 
     /// <summary>The count on the resource tree's food group (its icon is the food icon), 0 when it is hidden or not made yet.</summary>
