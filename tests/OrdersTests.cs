@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -12,24 +13,30 @@ public class OrdersTests
             // The beginner's start is open once the tutorial has been seen.
             Directory.CreateDirectory(run.UserFolder);
             File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            var commands = new System.Collections.Generic.List<string> { "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
+            run.Start("-st");
+            // The settings' threading off (the orders are then looked over in step with the frames).
+            run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
+            string ordered = run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
                 "click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
-                "mouse 1176 540", "click UI_WorldLayer", "wait 0.3", "show" };
-            // A look every second while the disciple finishes the walk it is on and takes the order.
-            for (int i = 0; i < 20; i++)
-                commands.AddRange(new[] { "wait 1", "show" });
-            commands.AddRange(new[] { "wait 30", "show" });
-            run.Run("-st", commands.ToArray());
-            string[] screens = run.Output.Split("\n--\n");
-            Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", screens[0]);
-            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"跟随\"", screens[0]);
+                "mouse 1176 540", "click UI_WorldLayer", "wait 0.3");
+            Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", ordered);
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"跟随\"", ordered);
             // The disciple takes the order once the walk it is on ends, walks, and the order ends.
             const string moving = "Wnd_GameMain/thinginfo/count GTextField \"(移动)";
-            Assert.True(System.Array.Exists(screens, s => s.Contains(moving)), run.Output.Length > 4000 ? run.Output.Substring(run.Output.Length - 4000) : run.Output);
-            string last = screens[screens.Length - 2];
+            Until(run, s => s.Contains(moving), 120, "wait 0.25");
+            string last = Until(run, s => !s.Contains(moving), 60, "wait 1");
             Assert.Contains("Wnd_GameMain/thinginfo/count GTextField", last);
-            Assert.DoesNotContain(moving, last);
-            Assert.Equal(0, run.ExitCode);
+            Assert.Equal(0, run.End().ExitCode);
         }
+    }
+
+    /// <summary>Does the step until the screen shows what is sought, at most so many times.</summary>
+    private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
+    {
+        string screen = run.Do(step);
+        for (int i = 1; i < tries && !seen(screen); i++)
+            screen = run.Do(step);
+        Assert.True(seen(screen), PlayerRun.Tail(screen));
+        return screen;
     }
 }
