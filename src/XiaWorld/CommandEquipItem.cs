@@ -4,22 +4,13 @@ namespace XiaWorld
 {
     /// <summary>
     /// The owner npc is to put on the given item (a tool, a weapon, an umbrella), taking it from
-    /// the ground or from his bag. The order is over once the item is gone.
+    /// the ground or from his bag. It keeps its item, is over and is found as the eat order is.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class CommandEquipItem : Command
+    public class CommandEquipItem : CommandEatItem
     {
-        [JsonProperty]
-        public int ItemId;
-
         public CommandEquipItem()
         {
-        }
-
-        protected override void OnInit(params object[] objs)
-        {
-            Thing t = objs.Length > 0 ? objs[0] as Thing : null;
-            ItemId = t != null ? t.ID : 0;
         }
 
         /// <summary>
@@ -32,26 +23,6 @@ namespace XiaWorld
                 Thing item = ThingMgr.Instance.FindThingByID(ItemId);
                 return item != null && item.AtG ? item.Key : base.GridKey;
             }
-        }
-
-        protected override bool CheckRemoveAble()
-        {
-            Thing item = ThingMgr.Instance.FindThingByID(ItemId);
-            return item == null || !item.IsValid;
-        }
-
-        protected override bool CouldBeFind(Npc npc)
-        {
-            if (!base.CouldBeFind(npc))
-            {
-                return false;
-            }
-            ItemThing item = ThingMgr.Instance.FindThingByID(ItemId) as ItemThing;
-            if (item == null || item.FreeCount <= 0)
-            {
-                return false;
-            }
-            return !item.AtG || CheckTouchPath(npc, item, g_emPathEndMode.Touch) > 0;
         }
     }
 }

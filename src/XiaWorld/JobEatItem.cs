@@ -15,13 +15,19 @@ namespace XiaWorld
         {
         }
 
-        private ItemThing Item
+        protected virtual ItemThing Item
         {
             get
             {
                 CommandEatItem cmd = CMD as CommandEatItem;
                 return cmd != null ? ThingMgr.Instance.FindThingByID(cmd.ItemId) as ItemThing : null;
             }
+        }
+
+        /// <summary>Whether the order ends once the item is eaten.</summary>
+        protected virtual bool EndsTheOrder
+        {
+            get { return true; }
         }
 
         protected override bool OnCheckFaildCondition()
@@ -64,7 +70,7 @@ namespace XiaWorld
             Worker.EatItem(item);
             item.SubCount(1);
             Worker.AddMemery(string.Format(TFMgr.Get("服用了{0}"), name));
-            if (CMD != null)
+            if (EndsTheOrder && CMD != null)
             {
                 CMD.FinishCommand();
             }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace XiaWorld
@@ -9,7 +8,7 @@ namespace XiaWorld
     /// 0 when it lies on the map): he takes one, walking to it if it lies out, and eats it.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class JobEatPracticeFood : JobBase
+    public class JobEatPracticeFood : JobEatItem
     {
         [JsonProperty]
         private int ItemID;
@@ -29,46 +28,15 @@ namespace XiaWorld
             ItemID = item != null ? item.ID : 0;
         }
 
-        protected override bool OnCheckFaildCondition()
+        protected override ItemThing Item
         {
-            ItemThing item = ThingMgr.Instance.FindThingByID(ItemID) as ItemThing;
-            return item != null && (item.IsValid || Worker.ItemInHand == item);
+            get { return ThingMgr.Instance.FindThingByID(ItemID) as ItemThing; }
         }
 
-        protected override List<ToilBase> GetToilList()
+        /// <summary>The practice need keeps its order; it is taken again when the need runs low.</summary>
+        protected override bool EndsTheOrder
         {
-            ItemThing item = ThingMgr.Instance.FindThingByID(ItemID) as ItemThing;
-            if (item == null || !item.IsValid)
-            {
-                return null;
-            }
-            List<ToilBase> list = new List<ToilBase>();
-            if (item.AtG)
-            {
-                list.Add(new ToilLockThing(item, 1));
-                list.Add(ToilGoto.GotoGrid(item.Key, g_emPathEndMode.Touch));
-                list.Add(new ToilLockThing(item, 1, true));
-            }
-            list.Add(new ToilPickUp(item, 1, 0));
-            list.Add(new ToilIdle(3f, false, TFMgr.Get("服用"), "eat").SetFlag("Eat"));
-            return list;
-        }
-
-        protected override void OnToilFinish(ToilBase toil, g_emJobToilState state)
-        {
-            if (state != g_emJobToilState.Succeeded || toil.Flag != "Eat")
-            {
-                return;
-            }
-            ItemThing item = Worker.ItemInHand;
-            if (item == null)
-            {
-                return;
-            }
-            string name = item.GetName();
-            Worker.EatItem(item);
-            item.SubCount(1);
-            Worker.AddMemery(string.Format(TFMgr.Get("服用了{0}"), name));
+            get { return false; }
         }
     }
 }
