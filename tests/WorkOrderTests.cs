@@ -17,7 +17,11 @@ public class WorkOrderTests
             run.Start("-st");
             // The settings' threading off (the orders are then looked over in step with the frames).
             run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
-            string start = run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8");
+            // The first day's teacher lands by the start and the camera follows him until his talk is
+            // closed; then the camera is free.
+            run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
+            Until(run, s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
+            string start = run.Do("click Wnd_TalkPanel/desc", "wait 2.5");
             Assert.Contains("Wnd_GameMain/cmds/0 UI_cmd_icon \"收获\"", start);
             Assert.Equal(0, FoodOnTheGround(start));
             // Which disciple farms is the start's pick: the work table turns farming (harvest's work) on for all.
@@ -35,12 +39,20 @@ public class WorkOrderTests
             }
             // Wild mushrooms grow here and there: the harvest order takes every one on the screen, dragged
             // over the screen round the start and the eight around it (the mouse at a screen edge pans).
-            run.Do("click Wnd_NpcWork/frame/n5", "click Wnd_GameMain/cmds/0", "drag UI_WorldLayer 20 20 1900 1060");
+            // A disciple takes the order and gathers a mushroom (the head list shows what each one does):
+            // a look every quarter second from the first drag on.
+            const string harvesting = "/n11 GTextField \"(收获)收获:野菇";
+            bool seen = run.Do("click Wnd_NpcWork/frame/n5", "click Wnd_GameMain/cmds/0", "drag UI_WorldLayer 20 20 1900 1060").Contains(harvesting);
             foreach (string edge in new[] { "1915 540", "960 1075", "5 540", "5 540", "960 5", "960 5", "1915 540", "1915 540" })
-                run.Do("mouse " + edge, edge.StartsWith("960") ? "wait 1.1" : "wait 2", "drag UI_WorldLayer 20 20 1900 1060");
+            {
+                seen |= run.Do("mouse " + edge).Contains(harvesting);
+                for (int i = edge.StartsWith("960") ? 4 : 7; i > 0; i--)
+                    seen |= run.Do("wait 0.25").Contains(harvesting);
+                seen |= run.Do("drag UI_WorldLayer 20 20 1900 1060").Contains(harvesting);
+            }
             run.Do("mouse 960 540");
-            // A disciple takes the order and gathers a mushroom (the head list shows what each one does).
-            Until(run, s => s.Contains("/n11 GTextField \"(收获)收获:野菇"), 240, "wait 0.25");
+            if (!seen)
+                Until(run, s => s.Contains(harvesting), 240, "wait 0.25");
             // The crop lies on the ground: the resource tree's food count goes up from none, by three a
             // mushroom, and stays once the work is done.
             int last = -1;
