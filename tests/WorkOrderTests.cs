@@ -55,8 +55,16 @@ public class WorkOrderTests
                 Until(run, s => s.Contains(harvesting), 240, "wait 0.25");
             // The crop lies on the ground: the resource tree's food count goes up from none, by three a
             // mushroom, and stays once the work is done.
-            int last = -1;
-            Until(run, s => !s.Contains("/n11 GTextField \"(收获)") && last == (last = FoodOnTheGround(s)), 60, "wait 2");
+            // The work is done when for three looks two seconds apart no one harvests and the count is the same.
+            int last = -1, quiet = 0;
+            for (int i = 0; i < 90 && quiet < 3; i++)
+            {
+                string screen = run.Do("wait 2");
+                int food = FoodOnTheGround(screen);
+                quiet = !screen.Contains("/n11 GTextField \"(收获)") && food == last ? quiet + 1 : 0;
+                last = food;
+            }
+            Assert.Equal(3, quiet);
             Assert.True(last > 0 && last % 3 == 0, "food on the ground: " + last);
             Assert.Equal(last, FoodOnTheGround(run.Do("wait 10")));
             Assert.Equal(0, run.End().ExitCode);
