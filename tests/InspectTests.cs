@@ -85,10 +85,14 @@ public class InspectTests
     {
         using (var run = new PlayerRun().Run("-st", "click Wnd_MainMenu/n36", "show"))
         {
-            // Four achievements in the table, the fourth hidden until unlocked: three listed, the title counts all four.
-            Assert.Contains("Wnd_Achievement/frame UI_WindowFrame \"成就 (0/4)\"", run.Output);
+            // Twenty-six achievements in the table, the fourth hidden until unlocked: twenty-five listed
+            // by number, the hidden one skipped, the title counts all twenty-six.
+            Assert.Contains("Wnd_Achievement/frame UI_WindowFrame \"成就 (0/26)\"", run.Output);
             Assert.Contains("Wnd_Achievement/n36/2 UI_AchievementBnt \"画符百张\"", run.Output);
-            Assert.DoesNotContain("Wnd_Achievement/n36/3 ", run.Output);
+            Assert.Contains("Wnd_Achievement/n36/3 UI_AchievementBnt \"神兵化铁\"", run.Output);
+            Assert.Contains("Wnd_Achievement/n36/24 UI_AchievementBnt \"妖兽成精\"", run.Output);
+            Assert.DoesNotContain("Wnd_Achievement/n36/25 ", run.Output);
+            Assert.DoesNotContain("夺舍重生", run.Output);
             Assert.Contains("Wnd_Achievement/n32/0 UI_GodCount \"飞升：0人\"", run.Output);
         }
     }
