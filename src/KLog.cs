@@ -139,7 +139,9 @@ public static class KLog
         }
         if (console)
         {
-            if (level >= KLogLevel.Error)
+            // A line written at NONE (a level no sink is set to) is a plain line, as the
+            // settings' load counts are.
+            if (level >= KLogLevel.Error && level != KLogLevel.NONE)
             {
                 UnityEngine.Debug.LogError(msg);
             }

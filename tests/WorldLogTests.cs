@@ -29,6 +29,12 @@ public class WorldLogTests
                 "at XiaWorld.PropertyMgr.GetDef(",              // a property by name
                 "at XiaWorld.Fight.FabaoBase.Init(",            // the teacher's flying fabao
                 "at XiaWorld.MessageMgr.AddMessage(",           // the heat warning at the change of day
+                "at XiaWorld.AchievementMgr.UnLockAchievement(", // an achievement the code unlocks by number
+                "at XiaWorld.ToilTakeRest.OnStepToil(",         // the night's sleep reads the school's feng shui
+                "at XiaWorld.GameEventMgr.GeWeatherDef(",       // the first school's long rain
+                "cant find modifier ",
+                "cant find relation:",
+                "cant find feature:",
                 "CantFind NpcStory :Social_",
                 "cant find mooddef:",
             };

@@ -174,6 +174,7 @@ namespace XiaWorld
                 // Night hours sleep, the rest are free, until the player plans otherwise.
                 TimePlanning[i] = (i >= 22 || i < 6) ? g_emTimePlanning.Sleep : g_emTimePlanning.None;
             }
+            UpdateFengShui();
         }
 
         public void CreateSchool()
@@ -290,22 +291,23 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The school's feng shui is the mean rank of its rooms; none without rooms.
+        /// The school's feng shui: each room's rank turned into a score (best +5 to worst -5), the
+        /// mean of these read against the school's rank table. Without rooms the score is 0, a good
+        /// place.
         /// </summary>
         void UpdateFengShui()
         {
-            if (UnitFengshui.Count == 0)
-            {
-                FengShui = FengShuiScore.phase_none;
-                return;
-            }
             float sum = 0;
             foreach (var kv in UnitFengshui)
             {
-                sum += (int)kv.Value;
+                int v;
+                if (GameDefine.SchoolFengshuiConvert.TryGetValue((int)kv.Value, out v))
+                {
+                    sum += v;
+                }
             }
-            int r = (int)Math.Round(sum / UnitFengshui.Count);
-            FengShui = (FengShuiScore)Math.Max(1, Math.Min(6, r));
+            float score = UnitFengshui.Count == 0 ? 0 : sum / UnitFengshui.Count;
+            FengShui = (FengShuiScore)GameDefine.GetSchoollFengshui(score);
         }
 
         public Tang GetTang(int id)
@@ -491,6 +493,7 @@ namespace XiaWorld
                 set.ObjectCreationHandling = ObjectCreationHandling.Replace;
                 JsonConvert.PopulateObject(JsonConvert.SerializeObject(s), this, set);
             }
+            UpdateFengShui();
             yield break;
         }
 
