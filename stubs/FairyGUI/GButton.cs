@@ -236,21 +236,29 @@ namespace FairyGUI
             return null;
         }
 
-        /// <summary>A click as the pointer makes it: the selection changes by mode, then onClick.</summary>
+        /// <summary>The state a click leaves the button in (its selection changes by mode); onClick only with clickCall.</summary>
         public void FireClick(bool downEffect) { FireClick(downEffect, false); }
 
         public void FireClick(bool downEffect, bool clickCall)
         {
-            PerformClick();
+            ChangeStateOnClick();
+            if (clickCall)
+                onClick.Call();
         }
 
-        internal void PerformClick()
+        void ChangeStateOnClick()
         {
             if (changeStateOnClick && (mode == ButtonMode.Check || (mode == ButtonMode.Radio && !_selected)))
             {
                 selected = !_selected;
                 onChanged.Call();
             }
+        }
+
+        /// <summary>A click as the pointer makes it: the selection changes by mode, then onClick.</summary>
+        internal void PerformClick()
+        {
+            ChangeStateOnClick();
             if (linkedPopup != null)
                 GRoot.inst.TogglePopup(linkedPopup, this);
             onClick.Call();

@@ -68,6 +68,9 @@ namespace FairyGUI
         public GObject AddItemFromPool() { return AddChild(GetFromPool(null)); }
         public GObject AddItemFromPool(string url) { return AddChild(GetFromPool(url)); }
 
+        /// <summary>An item's click, however it is made (touch or onClick.Call), is a click on the list's item.</summary>
+        EventCallback1 _clickItem;
+
         public override GObject AddChildAt(GObject child, int index)
         {
             base.AddChildAt(child, index);
@@ -76,12 +79,17 @@ namespace FairyGUI
                 button.selected = false;
                 button.changeStateOnClick = false;
             }
+            if (_clickItem == null)
+                _clickItem = context => ItemClicked((GObject)context.sender);
+            child.onClick.Add(_clickItem);
             return child;
         }
 
         public override GObject RemoveChildAt(int index, bool dispose)
         {
             GObject child = base.RemoveChildAt(index, dispose);
+            if (_clickItem != null)
+                child.onClick.Remove(_clickItem);
             if (_lastSelectedIndex >= _children.Count)
                 _lastSelectedIndex = -1;
             return child;

@@ -96,8 +96,8 @@ namespace FairyGUI
         }
 
         /// <summary>
-        /// Clicks the object at path: a button's selection changes by its mode, onClick fires, a
-        /// list item is then selected and its list's onClickItem fires; the click then bubbles up to its parents; PATH/INDEX on a combo box
+        /// Clicks the object at path: a button's selection changes by its mode, onClick fires (on a
+        /// list item it selects the item and fires its list's onClickItem); the click then bubbles up to its parents; PATH/INDEX on a combo box
         /// picks that item.
         /// </summary>
         public static bool Click(string path)
@@ -120,12 +120,11 @@ namespace FairyGUI
             Stage.inst.touchTarget = obj;
             try
             {
+                // A list item's click also selects it and fires its list's onClickItem (GList hooks its items' onClick).
                 if (obj is GButton button)
                     button.PerformClick();
                 else
                     obj.onClick.Call();
-                if (obj.parent is GList list)
-                    list.ItemClicked(obj);
                 // The click bubbles up to the parents that hold the object, as a touch does.
                 for (GObject o = obj.parent; o != null && o != GRoot.inst; o = o.parent)
                     o.onClick.Call();
