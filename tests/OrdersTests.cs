@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Job 5: orders on the game screen, the map's touch layer and a disciple's commands.</summary>
@@ -16,9 +17,14 @@ public class OrdersTests
             run.Start("-st");
             // The settings' threading off (the orders are then looked over in step with the frames).
             run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
-            string ordered = run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8",
+            // The first day's teacher lands by the start and clears the tall plants and rocks around him;
+            // the camera follows him until his talk is closed. Two cells right of him is open ground.
+            run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
+            Until(run, s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
+            string ordered = run.Do("click Wnd_TalkPanel/desc", "wait 2.5",
                 "click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
                 "mouse 1176 540", "click UI_WorldLayer", "wait 0.3");
+            Assert.DoesNotContain("no such object", ordered);
             Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", ordered);
             Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"跟随\"", ordered);
             // The disciple takes the order once the walk it is on ends, walks, and the order ends.
@@ -30,13 +36,17 @@ public class OrdersTests
         }
     }
 
-    /// <summary>Does the step until the screen shows what is sought, at most so many times.</summary>
+    /// <summary>Does the step until the screen shows what is sought, at most so many times; a miss tells what the selected one did meanwhile.</summary>
     private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
     {
+        var doing = new System.Text.StringBuilder();
         string screen = run.Do(step);
         for (int i = 1; i < tries && !seen(screen); i++)
+        {
+            doing.Append(Regex.Match(screen, @"Wnd_GameMain/thinginfo/count GTextField ""[^""]*""").Value).Append('\n');
             screen = run.Do(step);
-        Assert.True(seen(screen), PlayerRun.Tail(screen));
+        }
+        Assert.True(seen(screen), doing + PlayerRun.Tail(screen));
         return screen;
     }
 }
