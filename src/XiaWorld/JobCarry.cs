@@ -9,6 +9,8 @@ namespace XiaWorld
     /// Carries an item stack (the Carry order's owner) to a free storage cell, or to the thing the
     /// order names (PutCarry, ZhenCarry): lock the stack, walk to it, pick it up, walk to the
     /// cell and put it in. Each unit put away counts toward the order.
+    /// For a bag's beg order (BagBegItem, its geting data given) the nearest stack of the wanted
+    /// item is brought to the order's owner and put in its bag, as many as are still wanted.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCarry : JobBase
@@ -22,6 +24,9 @@ namespace XiaWorld
         private int SpaceID;
 
         private CommandCarry cs;
+        /// <summary>The stack being brought to a bag that begs for it.</summary>
+        [JsonProperty]
+        private int BegItemID;
 
         public JobCarry()
         {
@@ -32,6 +37,7 @@ namespace XiaWorld
             base.OnPreStart(npc);
             cs = CMD as CommandCarry;
             SpaceID = 0;
+            BegItemID = 0;
         }
 
         /// <summary>
@@ -50,8 +56,10 @@ namespace XiaWorld
 
         protected override List<ToilBase> GetToilList()
         {
-            // The beg order (an item asked for by a bag) is carried by other means for now: no
-            // toils, so the job ends at once.
+            if (CMD is CommandBagBegItem)
+            {
+                return GetBegToilList(CMD as CommandBagBegItem);
+            }
             if (cs == null)
             {
                 return null;
@@ -97,6 +105,40 @@ namespace XiaWorld
             return tlist;
         }
 
+        /// <summary>
+        /// The nearest free stack of the begged item, as many as the bag still wants: lock, walk,
+        /// pick up, walk to the owner ("Reach" puts it in the bag).
+        /// </summary>
+        private List<ToilBase> GetBegToilList(CommandBagBegItem beg)
+        {
+            ThingsBag.GetingData data = beg.getdata;
+            Thing owner = beg.OwnerThing;
+            if (data == null || string.IsNullOrEmpty(data.name) || owner == null || !owner.IsValid || owner.Bag == null)
+            {
+                return null;
+            }
+            int want = data.locktool != null ? data.locktool.LockCount : data.count;
+            ItemThing it = Worker.map.Things.FindItem(Worker, SeachR, data.name, 0, true, null, 0, 9999, (ItemThing i) => i.AtG);
+            if (it == null || want <= 0)
+            {
+                return null;
+            }
+            int c = Mathf.Min(want, it.FreeCount);
+            if (c <= 0)
+            {
+                return null;
+            }
+            SpaceID = owner.ID;
+            BegItemID = it.ID;
+            List<ToilBase> tlist = new List<ToilBase>();
+            tlist.Add(new ToilLockThing(it, c, false));
+            tlist.Add(ToilGoto.GotoThing(it));
+            tlist.Add(new ToilLockThing(it, c, true));
+            tlist.Add(new ToilPickUp(it, c, 1));
+            tlist.Add(ToilGoto.GotoThing(owner, g_emPathEndMode.Touch).SetFlag("Reach"));
+            return tlist;
+        }
+
         protected override void OnToilFinish(ToilBase toil, g_emJobToilState state)
         {
             base.OnToilFinish(toil, state);
@@ -112,6 +154,12 @@ namespace XiaWorld
             }
             int count = item.Count;
             Thing target = ThingMgr.Instance.FindThingByID(SpaceID);
+            if (CMD is CommandBagBegItem && target != null && target.IsValid && target.Bag != null)
+            {
+                // The bag counts the item off its request and ends the order when all are in.
+                target.Bag.AddItem(item);
+                return;
+            }
             if (target is SpaceThing && target.IsValid)
             {
                 (target as SpaceThing).PutInThing(item);
@@ -129,7 +177,7 @@ namespace XiaWorld
 
         public override string GetDesc()
         {
-            ItemThing it = CMD != null ? CMD.OwnerThing as ItemThing : null;
+            ItemThing it = CMD != null ? (CMD is CommandBagBegItem ? ThingMgr.Instance.FindThingByID(BegItemID) : CMD.OwnerThing) as ItemThing : null;
             return it != null ? string.Format(TFMgr.Get("搬运:{0}"), it.GetName()) : base.GetDesc();
         }
     }
