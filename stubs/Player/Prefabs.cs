@@ -44,6 +44,8 @@ namespace Player
                 view.Door = Child(go, "Door").gameObject.AddComponent<SpriteRenderer>();
                 return go;
             });
+            // The scaffold shown on each cell of a building under construction, played to the build's progress.
+            UnityPlayer.RegisterResource("BuildAni", path => Holding<Animator>(path));
             // A thing's icon over its view: a sprite on a child of the root.
             foreach (string icon in new[] { "ItemIcon", "NpcIcon", "BuildingIcon" })
             {
