@@ -32,7 +32,7 @@ namespace XiaWorld
         {
             ThingsBag.GetingData data = objs.Length > 0 ? objs[0] as ThingsBag.GetingData : null;
             ItemName = data != null && !string.IsNullOrEmpty(data.name) ? data.name : "Item_Water";
-            Count = data != null ? Mathf.Clamp(data.locktool != null ? data.locktool.FreeCount : data.count, 1, LoadCount) : LoadCount;
+            Count = data != null ? Mathf.Clamp(data.locktool != null ? data.locktool.LockCount : data.count, 1, LoadCount) : LoadCount;
         }
 
         protected override bool OnCheckFaildCondition()
