@@ -32,6 +32,7 @@ public class WorldLogTests
                 "at XiaWorld.AchievementMgr.UnLockAchievement(", // an achievement the code unlocks by number
                 "at XiaWorld.ToilTakeRest.OnStepToil(",         // the night's sleep reads the school's feng shui
                 "at XiaWorld.GameEventMgr.GeWeatherDef(",       // the first school's long rain
+                "at XiaWorld.JobFeedHim.",                      // food or water brought to a hungry one
                 "cant find modifier ",
                 "cant find relation:",
                 "cant find feature:",

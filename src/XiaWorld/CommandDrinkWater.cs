@@ -20,7 +20,21 @@ namespace XiaWorld
             {
                 return false;
             }
-            return base.CouldBeFind(npc);
+            if (!base.CouldBeFind(npc))
+            {
+                return false;
+            }
+            // For one who feeds him (JobFeedHim): water is fetched from the nearest water cell the
+            // worker can reach (WorkParam2 2, terrain), WorkParam1 is its key.
+            Map map = npc.map;
+            int key = map.Terrain.FindTerrain(npc.Key, (TerrainDef t, int node) => t.IsWater && !map.IsInDark(node), g_emPathEndMode.Touch);
+            if (key <= 0)
+            {
+                return false;
+            }
+            WorkParam1 = key;
+            WorkParam2 = 2;
+            return true;
         }
     }
 }

@@ -20,7 +20,20 @@ namespace XiaWorld
             {
                 return false;
             }
-            return base.CouldBeFind(npc);
+            if (!base.CouldBeFind(npc))
+            {
+                return false;
+            }
+            // For one who feeds him (JobFeedHim): the food found for the worker lies on the map
+            // (WorkParam2 0), WorkParam1 is the item.
+            ItemThing food = JobEatFood.FindFood(npc);
+            if (food == null)
+            {
+                return false;
+            }
+            WorkParam1 = food;
+            WorkParam2 = 0;
+            return true;
         }
     }
 }

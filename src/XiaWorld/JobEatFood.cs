@@ -54,7 +54,7 @@ namespace XiaWorld
         /// The nearest food on the worker's map that is free, found and not in the dark, whose food
         /// feeds (nutrition above 0).
         /// </summary>
-        private static ItemThing FindFood(Npc npc)
+        internal static ItemThing FindFood(Npc npc)
         {
             List<Thing> items = ThingMgr.Instance.GetThingList(g_emThingType.Item);
             if (items == null)
