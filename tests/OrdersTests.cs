@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,18 +10,10 @@ public class OrdersTests
     {
         using (var run = new PlayerRun())
         {
-            // The beginner's start is open once the tutorial has been seen.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            run.Start("-st");
-            // The settings' threading off (the orders are then looked over in step with the frames).
-            run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
             // The first day's teacher lands by the start and clears the tall plants and rocks around him;
-            // the camera follows him until his talk is closed. Two cells right of him is open ground.
-            run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
-            Until(run, s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
-            string ordered = run.Do("click Wnd_TalkPanel/desc", "wait 2.5",
-                "click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
+            // the camera looks at him once his talk is closed. Two cells right of him is open ground.
+            run.IntoTheBeginnerWorld();
+            string ordered = run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.5", "click Wnd_GameMain/thinginfo/moveto",
                 "mouse 1176 540", "click UI_WorldLayer", "wait 0.3");
             Assert.DoesNotContain("no such object", ordered);
             Assert.Contains("Wnd_GameMain/cmds/3 UI_cmd_icon \"采矿\"", ordered);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 /// <summary>Issue 11: the picker windows open from the game's own buttons and hand the pick back to their caller.</summary>
@@ -10,12 +8,7 @@ public class PickerWindowsTests
     {
         using (var run = new PlayerRun())
         {
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            run.Start("-st");
-            // The settings' threading off (the orders are then looked over in step with the frames).
-            run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5",
-                "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 8");
+            run.IntoTheBeginnerWorld();
             // Wnd_SelectCommon: founding the school, the suffix button offers the suffixes; the pick ends the name.
             string suffixes = run.Do("click Wnd_GameMain/MainMenu/1", "click Wnd_School/create", "type Wnd_Message/input/title 青云",
                 "click Wnd_Message/SuffixBnt");
@@ -30,7 +23,7 @@ public class PickerWindowsTests
             run.Do("click Wnd_School/frame/n5", "key Space", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8",
                 "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); n.map:DropItems('Item_JYRabbitClaw', nil, 1, n.Key)",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "mouse 960 540");
-            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"兔爪\""), 10, "click UI_WorldLayer", "wait 0.3");
+            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"兔爪\""), 10, "click UI_WorldLayer", "wait 0.3");
             string pick = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
             Assert.Contains("Wnd_SelectNpc/frame UI_WindowFrame \"选择角色\"", pick);
             Assert.Contains("Wnd_SelectNpc/n25/0 UI_Bnt_SelectNpcItem", pick);
@@ -49,18 +42,9 @@ public class PickerWindowsTests
             Assert.Contains("Wnd_BrokenNeck/n145 UI_Button \"突破\"", neck);
             run.Do("click Wnd_BrokenNeck/n145", "mouse 960 540", "click UI_WorldLayer", "click Wnd_Message/n30");
             // A look every quarter second while the disciple turns to the breakthrough.
-            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/count GTextField \"(突破瓶颈)"), 120, "wait 0.25");
+            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/count GTextField \"(突破瓶颈)"), 120, "wait 0.25");
             Assert.Equal(0, run.End().ExitCode);
         }
     }
 
-    /// <summary>Does the step until the screen shows what is sought, at most so many times.</summary>
-    private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
-    {
-        string screen = run.Do(step);
-        for (int i = 1; i < tries && !seen(screen); i++)
-            screen = run.Do(step);
-        Assert.True(seen(screen), PlayerRun.Tail(screen));
-        return screen;
-    }
 }

@@ -108,6 +108,33 @@ public sealed class PlayerRun : IDisposable
         return this;
     }
 
+    /// <summary>Does the step until the screen shows what is sought, at most so many times; the last screen.</summary>
+    public string Until(Func<string, bool> seen, int tries, params string[] step)
+    {
+        string screen = Do(step);
+        for (int i = 1; i < tries && !seen(screen); i++)
+            screen = Do(step);
+        Xunit.Assert.True(seen(screen), Tail(screen));
+        return screen;
+    }
+
+    /// <summary>
+    /// A player who has seen the tutorial (its flag opens the beginner's start) turns the settings'
+    /// threading off (the orders are then looked over in step with the frames) and enters the
+    /// beginner world; the first day's teacher lands by the start, the camera following him, and his
+    /// talk is closed: the camera is free again, looking at him. Returns that screen.
+    /// </summary>
+    public string IntoTheBeginnerWorld()
+    {
+        Directory.CreateDirectory(UserFolder);
+        File.WriteAllText(Path.Combine(UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+        Start("-st");
+        Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5",
+            "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
+        Until(s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
+        return Do("click Wnd_TalkPanel/desc", "wait 2.5");
+    }
+
     /// <summary>The last few thousand characters of what the Player printed, for a failed check's message.</summary>
     public static string Tail(string output) => output.Length > 4000 ? output.Substring(output.Length - 4000) : output;
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,17 +9,7 @@ public class WorkOrderTests
     {
         using (var run = new PlayerRun())
         {
-            // The beginner's start is open once the tutorial has been seen.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-            run.Start("-st");
-            // The settings' threading off (the orders are then looked over in step with the frames).
-            run.Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5");
-            // The first day's teacher lands by the start and the camera follows him until his talk is
-            // closed; then the camera is free.
-            run.Do("click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
-            Until(run, s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
-            string start = run.Do("click Wnd_TalkPanel/desc", "wait 2.5");
+            string start = run.IntoTheBeginnerWorld();
             Assert.Contains("Wnd_GameMain/cmds/0 UI_cmd_icon \"收获\"", start);
             Assert.Equal(0, FoodOnTheGround(start));
             // Which disciple farms is the start's pick: the work table turns farming (harvest's work) on for all.
@@ -52,7 +40,7 @@ public class WorkOrderTests
             }
             run.Do("mouse 960 540");
             if (!seen)
-                Until(run, s => s.Contains(harvesting), 240, "wait 0.25");
+                run.Until(s => s.Contains(harvesting), 240, "wait 0.25");
             // The crop lies on the ground: the resource tree's food count goes up from none, by three a
             // mushroom, and stays once the work is done.
             // The work is done when for three looks two seconds apart no one harvests and the count is the same.
@@ -71,15 +59,6 @@ public class WorkOrderTests
         }
     }
 
-    /// <summary>Does the step until the screen shows what is sought, at most so many times.</summary>
-    private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
-    {
-        string screen = run.Do(step);
-        for (int i = 1; i < tries && !seen(screen); i++)
-            screen = run.Do(step);
-        Assert.True(seen(screen), PlayerRun.Tail(screen));
-        return screen;
-    }
 
     /// <summary>The count on the resource tree's food group (its icon is the food icon), 0 when it is hidden or not made yet.</summary>
     private static int FoodOnTheGround(string screen)

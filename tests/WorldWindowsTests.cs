@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 /// <summary>Issue 11: the windows the world opens from the map, a thing's commands and the build menu.</summary>
@@ -9,23 +7,8 @@ public class WorldWindowsTests
     static PlayerRun InTheBeginnerWorld()
     {
         var run = new PlayerRun();
-        Directory.CreateDirectory(run.UserFolder);
-        File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
-        run.Start("-st");
-        run.Do("wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
-        Until(run, s => s.Contains("Wnd_TalkPanel ["), "wait 0.5");
-        run.Do("click Wnd_TalkPanel/desc", "wait 2.5");
+        run.IntoTheBeginnerWorld();
         return run;
-    }
-
-    /// <summary>Does the step (a user's look, or a click on the map) until the screen shows what is sought; a few tries at most.</summary>
-    static string Until(PlayerRun run, Func<string, bool> seen, params string[] step)
-    {
-        string screen = "";
-        for (int i = 0; i < 10 && !seen(screen); i++)
-            screen = run.Do(step);
-        Assert.True(seen(screen), PlayerRun.Tail(screen));
-        return screen;
     }
 
     [Fact]
@@ -43,7 +26,7 @@ public class WorldWindowsTests
             // A click on a cell selects what lies or walks there first (a disciple, the teacher, a
             // mushroom); the same cell clicked again goes on to the next sort, the storage area at last.
             run.Do("rclick UI_WorldLayer", "wait 0.2", "mouse 950 530");
-            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/2 UI_ThingCMDButton \"仓库筛选\""), "click UI_WorldLayer", "wait 0.3");
+            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/2 UI_ThingCMDButton \"仓库筛选\""), 10, "click UI_WorldLayer", "wait 0.3");
             string filter = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/2", "wait 0.3");
             Assert.Contains("Wnd_StorageArea/frame UI_WindowFrame \"仓库的储存类型\"", filter);
             Assert.Contains("Wnd_StorageArea/list/0/title UI_Checkbox \"木材\" selected", filter);
@@ -77,12 +60,12 @@ public class WorldWindowsTests
             // The picked stuff closes the window and the table is laid out in wood, waiting for it (a
             // click on its cell selects what walks or lies there first, the table on a later click).
             run.Do("click Wnd_SelectStuff/list/1", "wait 0.3", "mouse 900 600", "click UI_WorldLayer", "wait 0.3", "rclick UI_WorldLayer", "wait 0.3");
-            string laid = Until(run, s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"木工台\""), "click UI_WorldLayer", "wait 0.3");
+            string laid = run.Until(s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"木工台\""), 10, "click UI_WorldLayer", "wait 0.3");
             Assert.DoesNotContain("Wnd_SelectStuff [", laid);
             Assert.Contains("x10 木头", laid);
             run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():BuildFinish(false)",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "wait 0.5");
-            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/1 UI_ThingCMDButton \"生产\""), "click UI_WorldLayer", "wait 0.3");
+            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/1 UI_ThingCMDButton \"生产\""), 10, "click UI_WorldLayer", "wait 0.3");
             string produce = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/1", "wait 0.3");
             Assert.Contains("Wnd_BuildingProduce/frame UI_WindowFrame \"木工台\"", produce);
             Assert.Contains("Wnd_BuildingProduce/SelectList/0 UI_ThingSelectItem \"木料\"", produce);
