@@ -33,6 +33,7 @@ public class WorldLogTests
                 "at XiaWorld.ToilTakeRest.OnStepToil(",         // the night's sleep reads the school's feng shui
                 "at XiaWorld.GameEventMgr.GeWeatherDef(",       // the first school's long rain
                 "at XiaWorld.JobFeedHim.",                      // food or water brought to a hungry one
+                "at XiaWorld.BehaviourBasePractice.Check(",     // a disciple's leisure instead of practice
                 "cant find modifier ",
                 "cant find relation:",
                 "cant find feature:",
