@@ -12,9 +12,10 @@ namespace Player
         private static readonly string[] Slots = { "clothes", "Larms", "Rarms", "Lfoot1", "Lfoot2", "Rfoot1", "Rfoot2", "Llegs", "Rlegs", "trousers",
             "body", "Lhands", "Rhands", "head", "hair", "zhuangshi" };
         private static readonly string[] ClothesParts = { "clothes", "Larms", "Rarms", "Lfoot1", "Lfoot2", "Rfoot1", "Rfoot2", "Llegs", "Rlegs", "trousers" };
-        // The rig: the bones the views bind effects, props and the talk bubble to.
+        // The rig: the bones the views bind effects, props and the talk bubble to (BipYun: where a
+        // beast's flyer goes).
         private static readonly string[] Bones = { "Bip001 Spine", "Bip001 Spine1", "Bip001 Head", "Bip001 L Hand", "Bip001 R Hand", "Bip001 L Calf",
-            "Bip001 R Calf", "Bip001 Prop1", "Bip001 Prop2", "point eyes", "point weapon1", "Dummy001" };
+            "Bip001 R Calf", "Bip001 Prop1", "Bip001 Prop2", "point eyes", "point weapon1", "Dummy001", "BipYun" };
         private const int BodyTypes = 4;
         private const int Hairs = 20;
         private const int Ornaments = 20;

@@ -66,6 +66,13 @@ namespace Player
                     return go;
                 });
             }
+            // What a person flies on (NpcView._EnterFly): the weapon he stands on goes on its first child.
+            UnityPlayer.RegisterResource("Mod/FlyPoint/", path =>
+            {
+                var go = new GameObject(path);
+                Child(go, "Point");
+                return go;
+            });
             NpcModels.Register();
             // The stage a person is shown on in the windows: the window adds the view, the camera films it.
             UnityPlayer.RegisterResource("NpcShow", path =>
