@@ -118,8 +118,12 @@ namespace XiaWorld
                 return null;
             }
             int want = data.locktool != null ? data.locktool.LockCount : data.count;
+            if (want <= 0)
+            {
+                return null;
+            }
             ItemThing it = Worker.map.Things.FindItem(Worker, SeachR, data.name, 0, true, null, 0, 9999, (ItemThing i) => i.AtG);
-            if (it == null || want <= 0)
+            if (it == null)
             {
                 return null;
             }

@@ -97,8 +97,8 @@ namespace FairyGUI
 
         /// <summary>
         /// Clicks the object at path: a button's selection changes by its mode, onClick fires (on a
-        /// list item it selects the item and fires its list's onClickItem); the click then bubbles up to its parents; PATH/INDEX on a combo box
-        /// picks that item.
+        /// list item it selects the item and fires its list's onClickItem); the click then bubbles
+        /// up to its parents; PATH/INDEX on a combo box picks that item.
         /// </summary>
         public static bool Click(string path)
         {
