@@ -1,4 +1,4 @@
-// Stands in for Unity: UnityEngine.Networking's UnityWebRequest; local files are read, the network is not reached.
+// Stands in for Unity: UnityEngine.Networking's UnityWebRequest; local files are read, http(s) addresses are answered from the stand-in servers (stubs/WebServers), the network is not reached.
 using System.IO;
 using System.Text;
 

@@ -178,8 +178,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A download: local files (file:// or a plain path) are read; the network is not reached here, so other
-    /// addresses end with an error. Done at the end of the frame it was made in.
+    /// A download: local files (file:// or a plain path) are read; the network is not reached here: an http(s)
+    /// address is answered from the stand-in servers' folder (UnityPlayer.WebFolder/HOST/PATH), a host
+    /// with no folder there can't be reached and other addresses end with an error. Done at the end of
+    /// the frame it was made in.
     /// </summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
@@ -206,6 +208,12 @@ namespace UnityEngine
                 string p = url.Substring(7);
                 if (p.Length > 2 && p[0] == '/' && p[2] == ':') p = p.Substring(1);
                 return p;
+            }
+            Uri web;
+            if (Uri.TryCreate(url, UriKind.Absolute, out web) && (web.Scheme == Uri.UriSchemeHttp || web.Scheme == Uri.UriSchemeHttps))
+            {
+                string host = Path.Combine(UnityPlayer.WebFolder, web.Host);
+                return Directory.Exists(host) ? Path.Combine(host, Uri.UnescapeDataString(web.AbsolutePath).TrimStart('/')) : null;
             }
             if (url.Contains("://")) return null;
             return url;

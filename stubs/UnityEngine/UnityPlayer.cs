@@ -54,15 +54,33 @@ namespace UnityEngine
         {
             string env = Environment.GetEnvironmentVariable("XIAWORLD_DATA");
             if (!string.IsNullOrEmpty(env)) return env;
+            return FindProjectFolder("Data");
+        }
+
+        /// <summary>The folder of the stand-in web servers (stubs/WebServers/HOST/PATH), which WWW answers http(s) addresses from.</summary>
+        public static string WebFolder
+        {
+            get
+            {
+                if (s_WebFolder == null) s_WebFolder = FindProjectFolder(Path.Combine("stubs", "WebServers"));
+                return s_WebFolder;
+            }
+        }
+
+        private static string s_WebFolder;
+
+        /// <summary>The folder at this path under the project's root (the folder holding src/XiaWorld.csproj), found from the working folder or the program's.</summary>
+        private static string FindProjectFolder(string relative)
+        {
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
                 for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
                 {
-                    string candidate = Path.Combine(d.FullName, "Data");
+                    string candidate = Path.Combine(d.FullName, relative);
                     if (Directory.Exists(candidate) && File.Exists(Path.Combine(d.FullName, "src", "XiaWorld.csproj"))) return candidate;
                 }
             }
-            return Path.Combine(Directory.GetCurrentDirectory(), "Data");
+            return Path.Combine(Directory.GetCurrentDirectory(), relative);
         }
 
         /// <summary>Set at the end of the frame in which Application.Quit was asked, when no OnApplicationQuit cancelled it.</summary>
