@@ -131,7 +131,8 @@ namespace FairyGUI
 
         /// <summary>
         /// What the binders don't carry, from the package's description Data/Resources/UI/PKG_fui.xml:
-        /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt; and
+        /// &lt;packageDescription&gt;&lt;component name="ITEM"&gt; with &lt;Button mode="Check"/&gt;, a controller's pages
+        /// (&lt;controller name="NAME" pages="ID,NAME,..."/&gt;) and
         /// &lt;displayList&gt;&lt;list name="CHILD" defaultItem="URL"/&gt;&lt;/displayList&gt; (a list's own
         /// items as &lt;item url="URL" name="NAME"/&gt; inside it; a combo box child's items as
         /// &lt;component name="CHILD"&gt;&lt;ComboBox&gt;&lt;item title="" value=""/&gt;), as the package's
@@ -159,6 +160,14 @@ namespace FairyGUI
         {
             if (desc == null)
                 return;
+            // A controller's pages as made in the editor: <controller name="NAME" pages="ID,NAME,ID,NAME"/>; the first is selected.
+            foreach (XML e in desc.Elements("controller"))
+            {
+                Controller c = com.GetController(e.GetAttribute("name", string.Empty));
+                string[] pages = e.GetAttribute("pages", string.Empty).Split(',');
+                for (int i = 1; c != null && c.pageCount == 0 && i < pages.Length; i += 2)
+                    c.AddPage(pages[i]);
+            }
             XML button = desc.GetNode("Button");
             if (button != null && com is GButton b && Enum.TryParse(button.GetAttribute("mode", "Common"), out ButtonMode mode))
                 b.mode = mode;
