@@ -1,6 +1,6 @@
 /// <summary>
 /// Message ids that code raises and clears by name (MessageMgr.AddMessage/RemoveMessage): rows of
-/// Settings/Ui/NpcUIEvent.txt of their own (the old MsgMgr numbers 38 and 39 are other messages
+/// Settings/Ui/NpcUIEvent/NpcUIEvent.txt of their own (the old MsgMgr numbers 38 and 39 are other messages
 /// there).
 /// </summary>
 public static class MessageShowKind
