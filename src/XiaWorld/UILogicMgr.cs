@@ -49,13 +49,19 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The one instance of a window class, made the first time it is asked for.
+        /// The one instance of a world's window class, made the first time it is asked for while a
+        /// world is there (its GameMain, not being torn down); null while none is. The windows end
+        /// with the world (Destroy).
         /// </summary>
         public static T GetWindow<T>() where T : Window, new()
         {
             Window w;
             if (!s_mapWindows.TryGetValue(typeof(T), out w) || w == null)
             {
+                if (GameMain.Instance == null || GameMain.Instance.Destorying || MainManager.Instance == null || MainManager.Instance.Destroying)
+                {
+                    return null;
+                }
                 w = new T();
                 s_mapWindows[typeof(T)] = w;
             }
@@ -393,6 +399,11 @@ namespace XiaWorld
             m_CurMode = null;
             m_LastMode = null;
             UIHide = false;
+            foreach (var w in s_mapWindows.Values)
+            {
+                w.Dispose();
+            }
+            s_mapWindows.Clear();
         }
     }
 }
