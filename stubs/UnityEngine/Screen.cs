@@ -1,4 +1,6 @@
-// Stands in for Unity: UnityEngine.Screen, Resolution, Cursor, QualitySettings, SystemInfo (a fixed 1920x1080 screen unless set).
+// Stands in for Unity: UnityEngine.Screen, Resolution, Cursor, QualitySettings, SystemInfo (a 1920x1080 screen unless set).
+// As the Unity player does, the screen's size and mode and the quality level start from the player's prefs
+// (Screenmanager Resolution Width/Height, Screenmanager Fullscreen mode, UnityGraphicsQuality); a size or mode set is kept there.
 namespace UnityEngine
 {
     public struct Resolution
@@ -19,16 +21,41 @@ namespace UnityEngine
 
     public static class Screen
     {
-        private static int s_Width = 1920;
-        private static int s_Height = 1080;
+        private const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
+        private static int s_Width;
+        private static int s_Height;
+        private static bool s_FullScreen;
+        private static bool s_Restored;
 
-        public static int width => s_Width;
-        public static int height => s_Height;
+        /// <summary>The size and mode the player's prefs keep, read at the first use after a start.</summary>
+        private static void Restore()
+        {
+            if (s_Restored) return;
+            s_Restored = true;
+            s_Width = PlayerPrefs.GetInt(WidthKey, 1920);
+            s_Height = PlayerPrefs.GetInt(HeightKey, 1080);
+            s_FullScreen = PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.Windowed) != (int)FullScreenMode.Windowed;
+        }
+
+        /// <summary>Drops the size and mode in memory: the next use reads them from the prefs again.</summary>
+        internal static void Forget() => s_Restored = false;
+
+        public static int width { get { Restore(); return s_Width; } }
+        public static int height { get { Restore(); return s_Height; } }
         public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
+        public static bool fullScreen
+        {
+            get { Restore(); return s_FullScreen; }
+            set
+            {
+                Restore();
+                s_FullScreen = value;
+                PlayerPrefs.SetInt(ModeKey, (int)(value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed));
+            }
+        }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
         public static int sleepTimeout { get; set; }
-        public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static Resolution[] resolutions => new[]
         {
@@ -43,6 +70,8 @@ namespace UnityEngine
             s_Width = width;
             s_Height = height;
             fullScreen = fullscreen;
+            PlayerPrefs.SetInt(WidthKey, width);
+            PlayerPrefs.SetInt(HeightKey, height);
         }
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
@@ -70,13 +99,16 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int s_Level = 3;
+        private static int? s_Level;
         public static int antiAliasing { get; set; }
         public static int vSyncCount { get; set; } = 1;
         public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
-        public static int GetQualityLevel() => s_Level;
+        public static int GetQualityLevel() => s_Level ?? (s_Level = PlayerPrefs.GetInt("UnityGraphicsQuality", 3)).Value;
         public static void SetQualityLevel(int index) => s_Level = index;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => s_Level = index;
+
+        /// <summary>Drops the level in memory: the next use reads it from the prefs again.</summary>
+        internal static void Forget() => s_Level = null;
     }
 
     public static class SystemInfo

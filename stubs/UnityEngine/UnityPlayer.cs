@@ -637,8 +637,9 @@ namespace UnityEngine
             s_QuitPending = false;
             SceneManager.ClearEvents();
             Time.ResetAll();
-            Screen.SetResolution(1920, 1080, false);
             PlayerPrefs.Forget();
+            Screen.Forget();
+            QualitySettings.Forget();
             ResourcesLoads.Clear();
             Resources.ClearCache();
             s_Resources.Clear();
