@@ -102,7 +102,7 @@ public class GameMain : MonoBehaviour
             }
             else
             {
-                Seed = GameWatch.Instance.Seed.GetHashCode();
+                Seed = GameUlt.StableHash(GameWatch.Instance.Seed);
             }
         }
         MainManager = new MainManager();

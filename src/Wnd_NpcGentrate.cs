@@ -182,7 +182,7 @@ public class Wnd_NpcGentrate : Window
             randoming = true;
             // randoming must be true during the roll so OnNpcSlotChanged queues slot changes
             // instead of applying them mid-roll.
-            Npc npc = Mechine.RandomNpc(m, true, sex, str.GetHashCode(), m == 0, f, l, true, false);
+            Npc npc = Mechine.RandomNpc(m, true, sex, GameUlt.StableHash(str), m == 0, f, l, true, false);
             if (m == 0)
             {
                 ClearNpcSolt(0);
@@ -478,7 +478,7 @@ public class Wnd_NpcGentrate : Window
                 str = str.Replace("\n", "");
                 str = str.Replace("\0", "");
                 str = str.Replace("\t", "");
-                var npc = Mechine.RandomNpc(i, true, (g_emNpcSex)int.Parse(ns[0]), str.GetHashCode(), i == 0, ns[1], ns[2]);
+                var npc = Mechine.RandomNpc(i, true, (g_emNpcSex)int.Parse(ns[0]), GameUlt.StableHash(str), i == 0, ns[1], ns[2]);
                 randoming = false;
                 if (i == 0)
                 {
@@ -507,7 +507,7 @@ public class Wnd_NpcGentrate : Window
                 // Each reincarnated NPC keeps its old first name but gets a fresh random suffix.
                 // OldStory[i] has only three entries, so more than three old NPCs would index past
                 // it.
-                var npc = Mechine.RandomNpc(i, true, oldnpc.sex, str.GetHashCode(), i == 0, name, suffix, false, i == 0);
+                var npc = Mechine.RandomNpc(i, true, oldnpc.sex, GameUlt.StableHash(str), i == 0, name, suffix, false, i == 0);
                 npc.PropertyMgr.RelationData.AddOrEditorNameCacheData(s, "Reincarnation", oldnpc.pname, oldnpc.sname, 0, 0, false, false);
                 npc.SpecailDesc = string.Format(TFMgr.Get("{0}{1}的转世"), oldnpc.pname, oldnpc.sname);
                 npc.PropertyMgr.EffectStory(NpcMgr.Instance.GetStory(OldStory[i]), false);

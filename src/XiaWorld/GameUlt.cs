@@ -553,6 +553,20 @@ namespace XiaWorld
             return result;
         }
         /// <summary>
+        /// A string's hash as Unity's Mono gives it (h * 31 + each char), the same in every run;
+        /// .NET's string.GetHashCode differs from process to process, so a seed hashed by it
+        /// would not give the same world twice.
+        /// </summary>
+        public static int StableHash(string s)
+        {
+            int h = 0;
+            foreach (char c in s)
+            {
+                h = unchecked(h * 31 + c);
+            }
+            return h;
+        }
+        /// <summary>
         /// 数字转中文
         /// </summary>
         public static string Num2Chinese(int number)

@@ -369,6 +369,12 @@ namespace XiaWorld
 
         public override void Step(float dt)
         {
+            // The global mode reads the world layer, which MainManager.Run opens only once the
+            // world (or a save) is loaded; until then it is not stepped.
+            if (UI_WorldLayer.Instance == null)
+            {
+                return;
+            }
             int key = CurKey();
             m_GlobalMode?.OnUpdate(key, dt);
             if (m_CurMode != null)
