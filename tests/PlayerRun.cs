@@ -119,17 +119,25 @@ public sealed class PlayerRun : IDisposable
     }
 
     /// <summary>
-    /// A player who has seen the tutorial (its flag opens the beginner's start) turns the settings'
+    /// A new player starts the tutorial from the menu (which unlocks the other starts) and, once its
+    /// world is open, goes back to the menu through the game screen's system menu.
+    /// </summary>
+    public static readonly string[] TutorialThenBackToTheMenu =
+    {
+        "wait 6", "click Wnd_MainMenu/n32", "wait 5", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/5", "click Wnd_Message/n30", "wait 1",
+    };
+
+    /// <summary>
+    /// A player who has started the tutorial (which opens the beginner's start) turns the settings'
     /// threading off (the orders are then looked over in step with the frames) and enters the
     /// beginner world; the first day's teacher lands by the start, the camera following him, and his
     /// talk is closed: the camera is free again, looking at him. Returns that screen.
     /// </summary>
     public string IntoTheBeginnerWorld()
     {
-        Directory.CreateDirectory(UserFolder);
-        File.WriteAllText(Path.Combine(UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
         Start("-st");
-        Do("wait 6", "click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5",
+        Do(TutorialThenBackToTheMenu);
+        Do("click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5",
             "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
         Until(s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
         return Do("click Wnd_TalkPanel/desc", "wait 2.5");
