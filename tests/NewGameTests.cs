@@ -77,9 +77,11 @@ public class NewGameTests
             Assert.Contains("Wnd_TalkPanel/title GTextField \"神秘修行者\"", tutorial);
             run.Do("click Wnd_TalkPanel/desc", "wait 1", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/5", "click Wnd_Message/n30");
         }
-        string rolled = run.Do("wait 6", "click Wnd_MainMenu/n6", "click Wnd_Message/n30", "wait 1",
+        string rolled = run.Do("wait 6", "click Wnd_MainMenu/n6", "click Wnd_Message/n30", "wait 1", "show",
             "click Wnd_GameDIY/n188", "type Wnd_Message/input 67890", "click Wnd_Message/n30", "click Wnd_GameDIY/n175", "wait 5",
             "click Wnd_NpcGentrate/PropertyPanel/n78", "type Wnd_InputNpc/F 林", "type Wnd_InputNpc/L 远山", "click Wnd_InputNpc/ok", "wait 0.5");
+        // The custom difficulty's totals, each label at its normal step.
+        Assert.Contains("Wnd_GameDIY/n131/txt GTextField \"100 %\"", rolled);
         // The others are named from the race's name tables, not "男人"/"女人".
         Assert.Matches("Wnd_NpcGentrate/n67/1 UI_WndBnt_NpcGenerate \"\\p{IsCJKUnifiedIdeographs}{2,}\"", rolled);
         Assert.DoesNotMatch("Wnd_NpcGentrate/n67/\\d+ UI_WndBnt_NpcGenerate \"[男女]人\"", rolled);
