@@ -97,8 +97,8 @@ namespace FairyGUI
             child.parent = null;
             if (tree != null)
             {
-                child.SetTree(null);
                 tree.AfterRemoved(child);
+                child.SetTree(null);
             }
             return child;
         }
