@@ -40,7 +40,7 @@ public class Wnd_NpcInfo : Window
             new Panel_NpcMood(UIInfo.m_n116),
             new Panel_NpcHealth(UIInfo.m_Heath),
             new Panel_NpcPractice(UIInfo.m_Practice),
-            null,
+            new Panel_NpcEquip(UIInfo.m_equpt),
         };
         string[] titles = { TFMgr.Get("信息"), TFMgr.Get("心情"), TFMgr.Get("健康"), TFMgr.Get("修行"), TFMgr.Get("装备") };
         UIInfo.m_NpcInfoBnts.RemoveChildrenToPool();
@@ -107,6 +107,8 @@ public class Wnd_NpcInfo : Window
             health.UpdateData(npc);
         else if (panel is Panel_NpcPractice practice)
             practice.UpdateData(npc);
+        else if (panel is Panel_NpcEquip equip)
+            equip.UpdateData(npc);
     }
 
     void LeavePage()

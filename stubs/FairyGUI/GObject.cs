@@ -164,6 +164,7 @@ namespace FairyGUI
         {
             tooltipFunc = fn;
             tooltipData = data;
+            HookTooltip();
         }
 
         public TooltipTextDelegate tooltipFunc { get; private set; }
@@ -178,7 +179,38 @@ namespace FairyGUI
         public string tooltips
         {
             get { return _tooltips; }
-            set { _tooltips = value; }
+            set
+            {
+                _tooltips = value;
+                HookTooltip();
+            }
+        }
+
+        /// <summary>An object with a tip shows it when the pointer rolls over it and hides it when the pointer leaves.</summary>
+        void HookTooltip()
+        {
+            if (tooltipFunc != null || !string.IsNullOrEmpty(_tooltips))
+            {
+                onRollOver.Add(TooltipRollOver);
+                onRollOut.Add(TooltipRollOut);
+            }
+            else
+            {
+                onRollOver.Remove(TooltipRollOver);
+                onRollOut.Remove(TooltipRollOut);
+            }
+        }
+
+        void TooltipRollOver(EventContext context)
+        {
+            string tip = GetTooltipText();
+            if (!string.IsNullOrEmpty(tip))
+                root.ShowTooltips(tip);
+        }
+
+        void TooltipRollOut(EventContext context)
+        {
+            root.HideTooltips();
         }
 
         public virtual string text

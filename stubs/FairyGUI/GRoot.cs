@@ -23,6 +23,7 @@ namespace FairyGUI
         readonly List<GObject> _popupStack = new List<GObject>();
         GObject _modalWaitPane;
         GObject _tooltipWin;
+        GLabel _defaultTooltipWin;
 
         public GRoot()
         {
@@ -198,24 +199,38 @@ namespace FairyGUI
         /// <summary>The popups shown now, bottom to top.</summary>
         public List<GObject> popups { get { return new List<GObject>(_popupStack); } }
 
+        /// <summary>Shows msg in the default tip (a label with its title) after 0.1 s, as FairyGUI does.</summary>
         public void ShowTooltips(string msg)
         {
-            if (_tooltipWin == null)
-                _tooltipWin = new GLabel { name = "tooltips" };
-            _tooltipWin.text = msg;
-            AddChild(_tooltipWin);
+            if (_defaultTooltipWin == null)
+            {
+                _defaultTooltipWin = new GLabel { name = "tooltips", touchable = false };
+                _defaultTooltipWin.AddChild(new GTextField { name = "title" });
+            }
+            _defaultTooltipWin.text = msg;
+            ShowTooltipsWin(_defaultTooltipWin);
         }
 
         public void ShowTooltipsWin(GObject tooltipWin)
         {
             HideTooltips();
             _tooltipWin = tooltipWin;
-            AddChild(tooltipWin);
+            Timers.inst.Add(0.1f, 1, ShowTooltipsNow);
+        }
+
+        void ShowTooltipsNow(object param)
+        {
+            if (_tooltipWin != null)
+                AddChild(_tooltipWin);
         }
 
         public void HideTooltips()
         {
-            _tooltipWin?.RemoveFromParent();
+            if (_tooltipWin != null)
+            {
+                _tooltipWin.RemoveFromParent();
+                _tooltipWin = null;
+            }
         }
 
         public GObject touchTarget { get { return null; } }

@@ -136,6 +136,35 @@ namespace FairyGUI
             return true;
         }
 
+        /// <summary>The object the pointer rests on and its parents, innermost first.</summary>
+        static List<GObject> hovered = new List<GObject>();
+
+        /// <summary>
+        /// Rests the pointer on the object at path (an empty path: off the UI): the objects it leaves
+        /// get onRollOut, innermost first, then those it enters get onRollOver, outermost first.
+        /// </summary>
+        public static bool Hover(string path)
+        {
+            GObject obj = string.IsNullOrEmpty(path) ? null : Find(path);
+            if (obj == null && !string.IsNullOrEmpty(path))
+                return false;
+            var chain = new List<GObject>();
+            for (GObject o = obj; o != null && o != GRoot.inst; o = o.parent)
+            {
+                if (!o.visible || !o.enabled || !o.touchable)
+                    return false;
+                chain.Add(o);
+            }
+            foreach (GObject o in hovered)
+                if (!chain.Contains(o))
+                    o.onRollOut.Call();
+            for (int i = chain.Count - 1; i >= 0; i--)
+                if (!hovered.Contains(chain[i]))
+                    chain[i].onRollOver.Call();
+            hovered = chain;
+            return true;
+        }
+
         /// <summary>Right-clicks the object at path: its onRightClick fires, then its list's onRightClickItem.</summary>
         public static bool RightClick(string path)
         {

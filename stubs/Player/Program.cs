@@ -124,6 +124,10 @@ namespace Player
                     if (!UIDriver.Click(arg))
                         Console.WriteLine("no such object, or hidden or disabled: " + arg);
                     break;
+                case "hover":
+                    if (!UIDriver.Hover(arg))
+                        Console.WriteLine("no such object, or hidden or disabled: " + arg);
+                    break;
                 case "rclick":
                     if (!UIDriver.RightClick(arg))
                         Console.WriteLine("no such object, or hidden or disabled: " + arg);
