@@ -23,17 +23,21 @@ public class InspectTests
     }
 
     [Fact]
-    public void ASelectedDisciplesInfoWindowShowsTheirNameAndItsPagesSwitch()
+    public void ASelectedDisciplesInfoWindowShowsTheirNameHealthBarsAndEquipmentAndABarShowsItsTip()
     {
-        using (var run = InTheWorldWithTheFirstDiscipleSelected("show", "click Wnd_GameMain/thinginfo/NpcInfoBnts/0", "show", "click Wnd_NpcInfo/NpcInfoBnts/1", "show"))
+        using (var run = InTheWorldWithTheFirstDiscipleSelected("show", "click Wnd_GameMain/thinginfo/NpcInfoBnts/0", "show", "click Wnd_NpcInfo/NpcInfoBnts/1", "show",
+            "click Wnd_NpcInfo/NpcInfoBnts/2", "hover Wnd_NpcInfo/Heath/n120/1", "wait 0.2", "show", "click Wnd_NpcInfo/NpcInfoBnts/4", "show"))
         {
             string[] screens = Screens(run.Output);
-            Assert.True(screens.Length >= 3, run.Output);
+            Assert.True(screens.Length >= 5, run.Output);
             string head = Regex.Match(screens[0], "^Wnd_GameMain/lisNpcs/0 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
             Assert.NotEmpty(head);
             // The thing panel shows the person picked, with the buttons of the person's pages.
             Assert.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"" + head + "\"", screens[0]);
             Assert.DoesNotContain("Wnd_NpcInfo [", screens[0]);
+            // The resource tree beside it: one row a group, seven groups.
+            Assert.Contains("Wnd_GameMain/resfull/n76/6 UI_ResTreeNode", screens[0]);
+            Assert.DoesNotContain("Wnd_GameMain/resfull/n76/7 ", screens[0]);
 
             Assert.Contains("Wnd_NpcInfo/frame UI_WindowFrame \"" + head + "\"", screens[1]);
             Assert.Contains("Wnd_NpcInfo/NpcInfoBnts/0 GButton \"信息\" selected", screens[1]);
@@ -41,6 +45,13 @@ public class InspectTests
 
             Assert.Contains("Wnd_NpcInfo/NpcInfoBnts/1 GButton \"心情\" selected", screens[2]);
             Assert.Contains("Wnd_NpcInfo/n116/n77/0 UI_InfoListItem \"基本期望-10\"", screens[2]);
+
+            // The health page's body-function bars; the pointer resting on one shows its tip.
+            Assert.Contains("Wnd_NpcInfo/Heath/n120/1 UI_JinengProgressBar value=100/100", screens[3]);
+            Assert.Contains("Wnd_NpcInfo/Heath/n120/1/text GTextField \"意识\"", screens[3]);
+            Assert.Matches("tooltips/title GTextField \"意识\\(100 ?%\\)", screens[3]);
+            // The equipment page shows what the person fights with.
+            Assert.Contains("Wnd_NpcInfo/equpt/Weapon UI_Bnt_EquipItem \"拳头\"", screens[4]);
         }
     }
 
