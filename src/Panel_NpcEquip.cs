@@ -9,14 +9,13 @@ using XiaWorld.UI.InGame;
 /// </summary>
 public class Panel_NpcEquip : Panel_Base
 {
-    UI_WindowEquip Panel;
     Npc npc;
     Dictionary<g_emEquipType, UI_Bnt_EquipItem> Slots;
-    Dictionary<g_emEquipType, UI_Checkbox> FuActive;
+    /// <summary>The boxes of the talisman slots Fu1 to Fu6, in that order.</summary>
+    UI_Checkbox[] FuActive;
 
     public Panel_NpcEquip(UI_WindowEquip p)
     {
-        Panel = p;
         Slots = new Dictionary<g_emEquipType, UI_Bnt_EquipItem>()
         {
             { g_emEquipType.Weapon, p.m_Weapon },
@@ -40,15 +39,7 @@ public class Panel_NpcEquip : Panel_Base
         // The list holds the tool slots, where manuals and tools are carried.
         for (g_emEquipType t = g_emEquipType.Tool1; t < g_emEquipType._ToolEnd; t++)
             Slots[t] = (UI_Bnt_EquipItem)p.m_n87.GetChildAt(t - g_emEquipType.Tool1);
-        FuActive = new Dictionary<g_emEquipType, UI_Checkbox>()
-        {
-            { g_emEquipType.Fu1, p.m_fu1_a },
-            { g_emEquipType.Fu2, p.m_fu2_a },
-            { g_emEquipType.Fu3, p.m_fu3_a },
-            { g_emEquipType.Fu4, p.m_fu4_a },
-            { g_emEquipType.Fu5, p.m_fu5_a },
-            { g_emEquipType.Fu6, p.m_fu6_a },
-        };
+        FuActive = new UI_Checkbox[] { p.m_fu1_a, p.m_fu2_a, p.m_fu3_a, p.m_fu4_a, p.m_fu5_a, p.m_fu6_a };
     }
 
     public override void OnShow(object[] objs = null)
@@ -77,7 +68,7 @@ public class Panel_NpcEquip : Panel_Base
             slot.Value.icon = item != null ? item.def.GetTexPath() : null;
             slot.Value.tooltips = item != null ? item.GetDesc() : null;
         }
-        foreach (KeyValuePair<g_emEquipType, UI_Checkbox> fu in FuActive)
-            fu.Value.selected = npc.Equip.CheackFuThingActive((int)fu.Key);
+        for (int i = 0; i < FuActive.Length; i++)
+            FuActive[i].selected = npc.Equip.CheackFuThingActive((int)g_emEquipType.Fu1 + i);
     }
 }
