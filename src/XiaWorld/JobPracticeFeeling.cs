@@ -39,7 +39,9 @@ namespace XiaWorld
         {
             if (Did)
             {
-                Worker.PropertyMgr.Practice.Up2Disciple(Worker.PropertyMgr.Practice.Gong.Name);
+                // No name: ChangeGong starts the gong PreApprentice set from its first stage (the
+                // gong's own name would be taken as no change, leaving it without a stage).
+                Worker.PropertyMgr.Practice.Up2Disciple(null);
             }
         }
     }

@@ -446,13 +446,16 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// An outer disciple becomes an inner one.
+        /// An outer disciple becomes an inner one: the player picks one of the school's gongs, and the
+        /// person founds their own line with it (NpcPractice.PreApprentice), feels heaven and earth
+        /// and then becomes a disciple at the gong's first stage.
         /// </summary>
         public void UpNpc2Disciple(Npc npc)
         {
-            npc.ChangeRank(g_emNpcRank.Disciple);
-            GameWatch.Instance.BuryingPoint(BuryingPointType.Up2Disciple, 1);
-            UpdateCount();
+            Wnd_SelectGongs2.Instance.Select(npc, delegate (string gong)
+            {
+                npc.PropertyMgr.Practice.PreApprentice(gong);
+            }, null);
         }
 
         /// <summary>
