@@ -2379,7 +2379,8 @@ namespace XiaWorld
 
         public float DanEffectBroken()
         {
-            return me.GetProperty("PracticeRateAddPFromDan");
+            // An AddP property adds to a factor of 1, as its kin are read: no elixir taken leaves the rate as it is.
+            return 1 + me.GetProperty("PracticeRateAddPFromDan");
         }
 
         public float FengshuiEffectBroken()
