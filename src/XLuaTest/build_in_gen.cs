@@ -252,8 +252,9 @@ namespace XiaWorld
         /// test stops matching it.
         /// </summary>
         _CountEnd = 2000,
-        ClosedDoor,
-        Complex,
+        /// <summary>The bounds of the counted kinds under the names the achievement window reads.</summary>
+        ClosedDoor = _CountBegin,
+        Complex = _CountEnd,
     }
     public enum g_emAudioGroup
     {
@@ -681,7 +682,8 @@ namespace XiaWorld
         Bad = 4,
         VeryBad = 5,
         Worst = 6,
-        Normal,
+        /// <summary>The middle rank, Good: the ranks from it down add to a soul crystal's power-up by their step past it.</summary>
+        Normal = Good,
     }
     public enum g_emFightDriverEvent
     {
@@ -761,7 +763,8 @@ namespace XiaWorld
         Dan2 = 3,
         God = 4,
         God2 = 5,
-        GuanFu,
+        /// <summary>The rank a master needs to take in apprentices: the golden core, Dan2 (金丹期).</summary>
+        GuanFu = Dan2,
     }
     /// <summary>
     /// Null (0) is no direction; the four straight directions come before the diagonals.
@@ -1090,7 +1093,8 @@ namespace XiaWorld
         Coma = 4,
         Dying = 8,
         Demon = 16,
-        Good = 32,
+        /// <summary>In good health: none of the other states, as Normal.</summary>
+        Good = Normal,
     }
     public enum g_emNpcInteractiveKind
     {
