@@ -1333,6 +1333,7 @@ public class ThingUICommandDefine
                         if (!string.IsNullOrEmpty(rs) && rs != ((AreaPlant)a).PlantName)
                         {
                             ((AreaPlant)a).PlantName = rs;
+                            ReplayMgr.Instance.RecordCMD(new ReplayCommandPlantArea((AreaPlant)a, rs));
                             // Tutorial tasks are finished when the beginner plants are chosen.
                             if (World.Instance.NewBee && rs == "Wheat")
                             {

@@ -114,7 +114,9 @@ public class Wnd_NpcWork : Window
             return;
         var pair = (KeyValuePair<Npc, g_emBehaviourWorkKind>)cell.data;
         JobNpcEngine engine = pair.Key.JobEngine;
-        engine.ChangeBehaviourEnable(pair.Value, !engine.CheckBehaviourEnable(pair.Value));
+        bool enable = !engine.CheckBehaviourEnable(pair.Value);
+        ReplayMgr.Instance.RecordCMD(new ReplayCommandNpcJob(pair.Key, pair.Value, enable));
+        engine.ChangeBehaviourEnable(pair.Value, enable);
         UpdateCell(cell);
     }
 

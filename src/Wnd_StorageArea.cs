@@ -65,6 +65,7 @@ public class Wnd_StorageArea : Window
         if (!box.selected)
             Area.ExcludeItemLable.Add(lable);
         UpdateAll();
+        ReplayMgr.Instance.RecordCMD(new ReplayCommandStorageArea(Area, Area.ExcludeItemLable.ConvertAll(l => (g_emItemLable)l)));
         Area.CleanExcludeItems();
     }
 
@@ -80,6 +81,7 @@ public class Wnd_StorageArea : Window
             if (!all)
                 Area.ExcludeItemLable.Add(lable);
         }
+        ReplayMgr.Instance.RecordCMD(new ReplayCommandStorageArea(Area, Area.ExcludeItemLable.ConvertAll(l => (g_emItemLable)l)));
         Area.CleanExcludeItems();
     }
 

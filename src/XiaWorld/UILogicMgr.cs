@@ -287,6 +287,11 @@ namespace XiaWorld
             {
                 return;
             }
+            // The modes a ReplayCommandChangeMode carries (a build with no name repeats the last one).
+            if (mode == g_emUILogicMode.Select || mode == g_emUILogicMode.Command || mode == g_emUILogicMode.Area || mode == g_emUILogicMode.Build && objs != null && objs.Length > 0)
+            {
+                ReplayMgr.Instance.RecordCMD(new ReplayCommandChangeMode(mode, objs));
+            }
             UILogicModeBase old = m_CurMode;
             if (old != null)
             {

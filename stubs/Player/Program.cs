@@ -84,7 +84,10 @@ namespace Player
             UnityPlayer.RegisterScene("GameWorld", () =>
             {
                 new GameObject("EffectPool").AddComponent(Game.GetType("XiaWorld.EffectPool"));
-                new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+                Component main = new GameObject("GameMain").AddComponent(Game.GetType("GameMain"));
+                // The replay the scene plays (GameMain.ReplayFile, set in the inspector): a name under the user
+                // folder's saves/replays, or a file path, from the environment variable XIAWORLD_REPLAY.
+                main.GetType().GetField("ReplayFile").SetValue(main, Environment.GetEnvironmentVariable("XIAWORLD_REPLAY"));
             });
             // The editor's run stops before MainManager.Run opens the touch layer, but its map modes read it:
             // the scene holds one, which goes with the scene.
