@@ -89,4 +89,31 @@ public class DevToolsTests
             Assert.DoesNotContain("Wnd_ConsoleWindow [", closed);
         }
     }
+
+    [Fact]
+    public void AReplayOfAnEarlierGamePlacesItsBuildOrderAgain()
+    {
+        using (var recorded = new PlayerRun())
+        using (var replayed = new PlayerRun())
+        {
+            // A build order given in one game (the carpenter's table placed, then the build mode left with a
+            // right click) is recorded and written as the last replay when the game ends.
+            string[] placeTheTable = { "click Wnd_GameMain/buildbnt", "wait 0.5", "click Wnd_GameMain/MainList/ListType/1", "wait 0.3",
+                "click Wnd_GameMain/MainList/List/0", "wait 0.3", "mouse 900 600", "click UI_WorldLayer", "wait 0.3", "rclick UI_WorldLayer", "wait 0.3" };
+            recorded.IntoTheBeginnerWorld();
+            recorded.Do(placeTheTable);
+            Assert.Equal(0, recorded.End().ExitCode);
+            string replay = Path.Combine(recorded.UserFolder, "saves", "replays", "Last.replay");
+            Assert.True(File.Exists(replay), Path.Combine(recorded.UserFolder, "saves"));
+
+            // The next game, started with that replay, gives the same order by itself at the same time.
+            replayed.ReplayFile = replay;
+            replayed.IntoTheBeginnerWorld();
+            string log = Path.Combine(replayed.UserFolder, "Player.log");
+            replayed.Until(s => File.ReadAllText(log).Contains("Replay finished"), 60, "wait 1");
+            // A disciple goes to build the table (the head list shows what each one does).
+            replayed.Until(s => s.Contains("/n11 GTextField \"(建造)建造:木工台"), 240, "wait 0.25");
+            Assert.Equal(0, replayed.End().ExitCode);
+        }
+    }
 }

@@ -9,6 +9,9 @@ public sealed class PlayerRun : IDisposable
 {
     public readonly string UserFolder = Path.Combine(Path.GetTempPath(), "xiaworld-test-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>The replay the game world plays (the Player's XIAWORLD_REPLAY), if any.</summary>
+    public string ReplayFile;
+
     public string Output { get; private set; }
     public int ExitCode { get; private set; }
 
@@ -30,6 +33,8 @@ public sealed class PlayerRun : IDisposable
         if (launcher != null)
             start.ArgumentList.Add(launcher);
         start.Environment["XIAWORLD_USER"] = UserFolder;
+        if (ReplayFile != null)
+            start.Environment["XIAWORLD_REPLAY"] = ReplayFile;
         return start;
     }
 
