@@ -138,9 +138,13 @@ namespace XiaWorld
             Refresh(item.def.Name);
         }
 
+        /// <summary>
+        /// Counted in the stock: a stack out of every bag. One in a bag (a build site's, a carrier's) is
+        /// not, as after a load, where only the items put on the ground register again.
+        /// </summary>
         static bool Live(ItemThing item)
         {
-            return item != null && item.IsValid && item.Count > 0;
+            return item != null && item.IsValid && item.Count > 0 && item.InWhoseBag == 0;
         }
 
         /// <summary>{ how many there are, how many the open requests want }, null when neither.</summary>
@@ -302,7 +306,7 @@ namespace XiaWorld
                 return;
             }
             m_fCheck = 0f;
-            m_setItems.RemoveWhere(item => !Live(item));
+            m_setItems.RemoveWhere(item => item == null || !item.IsValid || item.Count <= 0);
             m_setBags.RemoveWhere(bag => bag == null || bag.m_lisGetingList.Count == 0 || bag.Owner == null || !bag.Owner.IsValid);
             HashSet<string> names = new HashSet<string>(m_mapItemsAtGround.Keys);
             foreach (ItemThing item in m_setItems)
