@@ -49,13 +49,19 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The one instance of a window class, made the first time it is asked for.
+        /// The one instance of a world's window class, made the first time it is asked for while a
+        /// world is there (its GameMain, not being torn down); null while none is. The windows end
+        /// with the world (Destroy).
         /// </summary>
         public static T GetWindow<T>() where T : Window, new()
         {
             Window w;
             if (!s_mapWindows.TryGetValue(typeof(T), out w) || w == null)
             {
+                if (GameMain.Instance == null || GameMain.Instance.Destorying || MainManager.Instance == null || MainManager.Instance.Destroying)
+                {
+                    return null;
+                }
                 w = new T();
                 s_mapWindows[typeof(T)] = w;
             }
@@ -374,6 +380,12 @@ namespace XiaWorld
 
         public override void Step(float dt)
         {
+            // The global mode reads the world layer, which MainManager.Run opens only once the
+            // world (or a save) is loaded; until then it is not stepped.
+            if (UI_WorldLayer.Instance == null)
+            {
+                return;
+            }
             int key = CurKey();
             m_GlobalMode?.OnUpdate(key, dt);
             if (m_CurMode != null)
@@ -398,6 +410,11 @@ namespace XiaWorld
             m_CurMode = null;
             m_LastMode = null;
             UIHide = false;
+            foreach (var w in s_mapWindows.Values)
+            {
+                w.Dispose();
+            }
+            s_mapWindows.Clear();
         }
     }
 }
