@@ -91,6 +91,26 @@ public class DevToolsTests
     }
 
     [Fact]
+    public void InTheSandboxTheGMMenuListsItemsAndDropsOneOnTheMap()
+    {
+        using (var run = new PlayerRun().Start("-st"))
+        {
+            // The tutorial unlocks the sandbox; its world opens with the build mode's menu, whose item
+            // generator opens the GM menu on the plain items.
+            run.Do(PlayerRun.TutorialThenBackToTheMenu);
+            run.Do("click Wnd_MainMenu/n67", "click Wnd_MainMenu/n17");
+            run.Until(s => s.Contains("Wnd_GameMain/buildmenulist/3 GButton \"生成物品\""), 20, "wait 1");
+            string menu = run.Do("click Wnd_GameMain/buildmenulist/3", "wait 0.5");
+            Assert.Contains("Wnd_GM/n53/0 GButton \"普通物品\"", menu);
+            Assert.Contains("Wnd_GM/n54/0 GButton \"木头\"", menu);
+            // A click drops the item on the map and selects it.
+            string dropped = run.Do("click Wnd_GM/n54/0", "wait 0.5");
+            Assert.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"木头\"", dropped);
+            Assert.Equal(0, run.End().ExitCode);
+        }
+    }
+
+    [Fact]
     public void AReplayOfAnEarlierGamePlacesItsBuildOrderAgain()
     {
         using (var recorded = new PlayerRun())
