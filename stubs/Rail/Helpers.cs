@@ -1,5 +1,5 @@
 // Stands in for the WeGame (rail) SDK: the player, system, DLC, users, browser, utils and
-// achievement helpers, for a local offline user. DLCs answer not installed unless a test's own
+// achievement helpers, for the local player (online). DLCs answer not installed unless a test's own
 // code lists them in RailDlcs.Installed.
 using System;
 using System.Collections.Generic;
@@ -83,8 +83,8 @@ namespace rail
 
     internal class RailSystemHelperImpl : IRailSystemHelper
     {
-        /// <summary>Offline: the stand-in reaches no servers.</summary>
-        public RailSystemState GetPlatformSystemState() { return RailSystemState.kSystemStatePlatformOffline; }
+        /// <summary>Online: the local player reaches the stand-in's space works, as a signed-in player does.</summary>
+        public RailSystemState GetPlatformSystemState() { return RailSystemState.kSystemStatePlatformOnline; }
     }
 
     internal class RailDlcHelperImpl : IRailDlcHelper

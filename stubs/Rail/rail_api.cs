@@ -14,7 +14,7 @@ namespace rail
         private static List<KeyValuePair<RAILEventID, Func<EventBase>>> pending = new List<KeyValuePair<RAILEventID, Func<EventBase>>>();
         private static readonly Dictionary<RAILEventID, List<RailEventCallBackHandler>> handlers = new Dictionary<RAILEventID, List<RailEventCallBackHandler>>();
 
-        /// <summary>Starts the local, offline platform: always there on this machine.</summary>
+        /// <summary>Starts the local platform: always there on this machine.</summary>
         public static bool RailInitialize()
         {
             return true;
