@@ -70,7 +70,7 @@ public static class GFileUtil
     /// The game was made on a file system that ignores case ("Settings/NPC" finds "Settings/Npc"),
     /// so a name is matched folder by folder without regard to case; null when nothing fits.
     /// </summary>
-    static string FindIgnoringCase(string root, string rel)
+    public static string FindIgnoringCase(string root, string rel)
     {
         string path = root;
         foreach (string part in rel.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))

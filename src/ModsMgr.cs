@@ -13,9 +13,10 @@ using XiaWorld;
 
 /// <summary>
 /// Knows the mods and reads the game's settings through them. The game's own Data folder is the
-/// base mod; the others are the folders under the user folder's Mods (and, on Steam, the
-/// subscribed workshop items), each with an Info.json. Which mods are active and in what order is
-/// kept in GlobleDataMgr.WorkShopInfos (saved in the user folder). Settings are read from the base
+/// base mod; the others are the folders under the user folder's Mods, what the custom editor
+/// saved (saves/CreateReincarnation) and the subscribed workshop items (Steam, WeGame), each with
+/// an Info.json. Which mods are active and in what order is kept in GlobleDataMgr.WorkShopInfos
+/// (saved in the user folder); OtherWorld mods are active whenever they are there. Settings are read from the base
 /// first and then from each active mod in its order, so a later mod adds to or overrides what
 /// came before; language files come from Language/{language}/ beside them.
 /// </summary>
@@ -163,6 +164,12 @@ public class ModsMgr
                 AddMod(dir, true, null);
             }
         }
+        // What the custom editor saved: a local mod of its own (moved here from Mods/ once).
+        string created = GFileUtil.LocateFile("saves/CreateReincarnation");
+        if (Directory.Exists(created))
+        {
+            AddMod(created, true, null);
+        }
         if (GameWatch.Instance != null && GameWatch.Instance.gmod == GameWatch.GMode.ST)
         {
             PublishedFileId_t[] items = new PublishedFileId_t[SteamUGC.GetNumSubscribedItems()];
@@ -175,6 +182,16 @@ public class ModsMgr
                 if (SteamUGC.GetItemInstallInfo(item, out size, out folder, 1000u, out stamp) && Directory.Exists(folder))
                 {
                     AddMod(folder, false, item.m_PublishedFileId.ToString());
+                }
+            }
+        }
+        if (GameWatch.Instance != null && GameWatch.Instance.gmod == GameWatch.GMode.WG && RailManager.Initialized)
+        {
+            foreach (string folder in WeGameUserSpeceDown.Instance.GetItemInstallFolderList())
+            {
+                if (Directory.Exists(folder))
+                {
+                    AddMod(folder, false, null);
                 }
             }
         }
@@ -211,7 +228,10 @@ public class ModsMgr
             {
                 mod.Sort = int.MaxValue;
             }
-            mod.IsActive = !close && mod.Enable && mod.IsValid;
+            // OtherWorld content (the editor's persons and stories) is never listed to be ticked:
+            // it is active whenever it is there.
+            bool otherWorld = mod.Tags.Contains(WorkShopTag.OtherWorld.ToString());
+            mod.IsActive = !close && (mod.Enable || otherWorld) && mod.IsValid;
             if (mod.IsActive)
             {
                 m_lisActive.Add(mod);
@@ -321,9 +341,11 @@ public class ModsMgr
         return mod == m_cBase ? null : mod.Name;
     }
 
+    /// <summary>The path of name in the mod, its parts matched without regard to case as GFileUtil does.</summary>
     static string Join(ModData mod, string name)
     {
-        return System.IO.Path.Combine(mod.Path, name.Replace('\\', '/').TrimStart('/'));
+        string rel = name.Replace('\\', '/').TrimStart('/');
+        return GFileUtil.FindIgnoringCase(mod.Path, rel) ?? System.IO.Path.Combine(mod.Path, rel);
     }
 
     /// <summary>Language/{language}/name, or null while the game speaks the language of its data.</summary>
