@@ -1,3 +1,4 @@
+// Stands in for the Windows file dialog (the system's open-file dialog), which can't be shown here.
 using System;
 using System.IO;
 
