@@ -16,9 +16,9 @@ using XiaWorld;
 /// base mod; the others are the folders under the user folder's Mods, what the custom editor
 /// saved (saves/CreateReincarnation) and the subscribed workshop items (Steam, WeGame), each with
 /// an Info.json. Which mods are active and in what order is kept in GlobleDataMgr.WorkShopInfos
-/// (saved in the user folder); OtherWorld mods are active whenever they are there. Settings are read from the base
-/// first and then from each active mod in its order, so a later mod adds to or overrides what
-/// came before; language files come from Language/{language}/ beside them.
+/// (saved in the user folder); OtherWorld mods are active whenever they are there. Settings are
+/// read from the base first and then from each active mod in its order, so a later mod adds to or
+/// overrides what came before; language files come from Language/{language}/ beside them.
 /// </summary>
 public class ModsMgr
 {
