@@ -11,13 +11,15 @@ namespace Player
         {
             UnityPlayer.RegisterResource("Npc", path =>
             {
-                var go = new GameObject(path);
+                // On layer 10, the one the code's masks pick people on (1 << 10, 1024).
+                var go = new GameObject(path) { layer = 10 };
                 NpcView view = go.AddComponent<NpcView>();
                 view.RotHandle = Child(go, "Rot");
                 view.ShadowHandle = Child(go, "Shadow");
                 view.ShieldRoot = Child(go, "Shield");
                 view.LineView = go.AddComponent<LineView>();
-                view.fogunit = go.AddComponent<FogOfWarUnit>();
+                // The fog unit's object follows the turning handle (NpcView.LateUpdate), so it is a child.
+                view.fogunit = Child(go, "Fog").gameObject.AddComponent<FogOfWarUnit>();
                 view.col = go.AddComponent<BoxCollider2D>();
                 view.Audio = go.AddComponent<AudioSource>();
                 view.ViewCamera = Child(go, "Camera").gameObject.AddComponent<Camera>();
