@@ -27,6 +27,50 @@ public class OrdersTests
         }
     }
 
+    [Fact]
+    public void ADiscipleExploresAnOrderedCellAndOneOrderedToAttackFights()
+    {
+        using (var run = new PlayerRun())
+        {
+            run.IntoTheBeginnerWorld();
+            // The explore order is the hunters' work: the work table turns it on for all.
+            string works = run.Do("click Wnd_GameMain/MainMenu/0", "wait 0.3");
+            MatchCollection heads = Regex.Matches(works, @"^Wnd_NpcWork/n15/(\d+) UI_ItemTextOnlyWork ""(.*)""", RegexOptions.Multiline);
+            int hunting = -1;
+            foreach (Match head in heads)
+                if (head.Groups[2].Value == "猎户")
+                    hunting = int.Parse(head.Groups[1].Value);
+            Assert.True(hunting > 0, works);
+            for (int cell = hunting; works.Contains("Wnd_NpcWork/n23/" + cell + " "); cell += heads.Count)
+            {
+                if (!works.Contains("Wnd_NpcWork/n23/" + cell + " UI_Button_Priority selected"))
+                    run.Do("click Wnd_NpcWork/n23/" + cell);
+            }
+            // Explore on a cell off to the right: a disciple takes water along, explores (the head list
+            // shows what each one does), and the order ends.
+            string ordered = run.Do("click Wnd_NpcWork/frame/n5", "click Wnd_GameMain/cmds/6", "mouse 1800 900", "click UI_WorldLayer", "wait 0.3");
+            Assert.Contains("Wnd_GameMain/cmds/6 UI_cmd_icon \"探索\"", ordered);
+            const string exploring = "/n11 GTextField \"(探索)";
+            run.Until(s => s.Contains(exploring), 120, "wait 1");
+            run.Until(s => !s.Contains(exploring), 120, "wait 1");
+            // Attack: the camera follows the second disciple (a right click on his head), the first one
+            // takes the attack order, and the second is its target: the mouse looks for him round the
+            // screen's middle (the head message asks for a target while one is under the mouse). He is
+            // one of ours, so the game asks first. The first disciple fights.
+            run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
+            const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
+            bool found = false;
+            for (int i = 0; i < 400 && !found; i++)
+                found = run.Do("mouse " + (960 + i % 4 * 40) + " " + (540 - i / 4 % 5 * 40), "wait 0.05").Contains(aimed);
+            Assert.True(found);
+            string asked = run.Do("click UI_WorldLayer", "wait 0.1");
+            Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", asked);
+            run.Do("click Wnd_Message/n30");
+            run.Until(s => s.Contains("Wnd_GameMain/lisNpcs/0/n11 GTextField \"(战斗)"), 20, "wait 0.1");
+            Assert.Equal(0, run.End().ExitCode);
+        }
+    }
+
     /// <summary>Does the step until the screen shows what is sought, at most so many times; a miss tells what the selected one did meanwhile.</summary>
     private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
     {
