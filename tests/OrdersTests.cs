@@ -54,14 +54,14 @@ public class OrdersTests
             run.Until(s => s.Contains(exploring), 120, "wait 1");
             run.Until(s => !s.Contains(exploring), 120, "wait 1");
             // Attack: the camera follows the second disciple (a right click on his head), the first one
-            // takes the attack order, and the second is its target: the mouse looks for him round the
-            // screen's middle (the head message asks for a target while one is under the mouse). He is
-            // one of ours, so the game asks first. The first disciple fights.
+            // takes the attack order, and the mouse looks for a target round the screen's middle (the
+            // head message asks for one while one is under the mouse): the second or another of ours,
+            // so the game asks first. The first disciple fights.
             run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
             const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
             bool found = false;
-            for (int i = 0; i < 400 && !found; i++)
-                found = run.Do("mouse " + (960 + i % 4 * 40) + " " + (540 - i / 4 % 5 * 40), "wait 0.05").Contains(aimed);
+            for (int i = 0; i < 300 && !found; i++)
+                found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
             Assert.True(found);
             string asked = run.Do("click UI_WorldLayer", "wait 0.1");
             Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", asked);
