@@ -10,7 +10,7 @@ public class DevToolsTests
         using (var run = new PlayerRun())
         {
             // The tutorial button unlocks the beginner mode, which starts a world on a fixed seed.
-            run.Run("-st", "click Wnd_MainMenu/n32", "wait 1");
+            run.TutorialSeen();
             run.Run("-st",
                 "wait 6",
                 "click Wnd_MainMenu/n64",
@@ -34,8 +34,7 @@ public class DevToolsTests
         using (var run = new PlayerRun())
         {
             // A player who has done the tutorial once starts the beginner mode.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             run.Run("-st",
                 "wait 6",
                 "click Wnd_MainMenu/n64",

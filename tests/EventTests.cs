@@ -10,8 +10,7 @@ public class EventTests
         using (var run = new PlayerRun())
         {
             // The beginner's start is open once the tutorial has been seen; the top speed is 5 times.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             run.Start("-st");
             run.Do("wait 6", "click Wnd_MainMenu/n12", "type Wnd_Setting/n119 5倍速", "click Wnd_Setting/frame/n5",
                 "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 13",

@@ -10,8 +10,7 @@ public class InspectTests
     static PlayerRun InTheWorldWithTheFirstDiscipleSelected(params string[] after)
     {
         var run = new PlayerRun();
-        Directory.CreateDirectory(run.UserFolder);
-        File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+        run.TutorialSeen();
         var commands = new List<string> { "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 3", "click Wnd_GameMain/lisNpcs/0" };
         commands.AddRange(after);
         return run.Run("-st", commands.ToArray());

@@ -132,6 +132,9 @@ public sealed class PlayerRun : IDisposable
         "wait 6", "click Wnd_MainMenu/n32", "wait 5", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/5", "click Wnd_Message/n30", "wait 1",
     };
 
+    /// <summary>A player's first start: the menu's tutorial button, which opens the beginner's start; then the game is left.</summary>
+    public PlayerRun TutorialSeen() => Run("-st", "wait 6", "click Wnd_MainMenu/n32", "wait 1");
+
     /// <summary>
     /// A player who has started the tutorial (which opens the beginner's start) turns the settings'
     /// threading off (the orders are then looked over in step with the frames) and enters the

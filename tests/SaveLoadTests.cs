@@ -35,8 +35,7 @@ public class SaveLoadTests
     {
         using (var run = new PlayerRun())
         {
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             // The game menu's System button, its save item, a name, save.
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 10",
                 "show", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/2", "type Wnd_Save/input 太一门",

@@ -58,8 +58,7 @@ public class SettingsTests
     static PlayerRun TutorialDone()
     {
         var run = new PlayerRun();
-        Directory.CreateDirectory(run.UserFolder);
-        File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+        run.TutorialSeen();
         return run;
     }
 

@@ -12,8 +12,7 @@ public class SpeedTests
         using (var run = new PlayerRun())
         {
             // The beginner's start is open once the tutorial has been seen.
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             var commands = new List<string> { "wait 6", "click Wnd_MainMenu/n12", "type Wnd_Setting/n119 5倍速", "click Wnd_Setting/frame/n5",
                 "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 13",
                 "click Wnd_TalkPanel/desc", "click Wnd_SelectGongs2/n59", "wait 1", "show", "wait 2", "show" };

@@ -20,9 +20,8 @@ public class StartTests
     {
         using (var run = new PlayerRun())
         {
-            // A player who has seen the big update page once (the menu shows it on the first entry).
-            System.IO.Directory.CreateDirectory(run.UserFolder);
-            System.IO.File.WriteAllText(System.IO.Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tShowUpdateBig\t1\n");
+            // The first start shows the big update page once, on entering the menu.
+            run.Run("-st", "wait 6", "click Wnd_MainMenu/n38", "wait 1", "click Wnd_Update/frame/n5");
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n38", "wait 1", "show", "click Wnd_Update/frame/n5");
             Assert.Contains("Wnd_MainMenu/new GTextField \"1.1\"", run.Output);
             Assert.Contains("Wnd_Update/n175 GTextField \"Version 1.1", run.Output);

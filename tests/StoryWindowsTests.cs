@@ -34,8 +34,7 @@ public class StoryWindowsTests
     {
         using (var run = new PlayerRun())
         {
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             // A script pops the story the way the game's Lua does; the choices are the player's.
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 3",
                 "key LeftControl+F8",

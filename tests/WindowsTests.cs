@@ -8,8 +8,7 @@ public class WindowsTests
     public void TheMainMenuButtonsOfTheGameOpenTheWorkSchoolAndWorldWindows()
     {
         var run = new PlayerRun();
-        Directory.CreateDirectory(run.UserFolder);
-        File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+        run.TutorialSeen();
         using (run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 3",
             "click Wnd_GameMain/MainMenu/0", "show", "click Wnd_GameMain/MainMenu/1", "show", "click Wnd_GameMain/MainMenu/2", "show"))
         {

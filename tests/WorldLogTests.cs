@@ -9,8 +9,7 @@ public class WorldLogTests
     {
         using (var run = new PlayerRun())
         {
-            Directory.CreateDirectory(run.UserFolder);
-            File.WriteAllText(Path.Combine(run.UserFolder, "PlayerPrefs.txt"), "i\tTeach\t1\n");
+            run.TutorialSeen();
             // The school starts at about eight in the morning; the day changes some 400 seconds later.
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 430", "show");
             Assert.Equal(0, run.ExitCode);
