@@ -71,6 +71,36 @@ public class OrdersTests
         }
     }
 
+    [Fact]
+    public void AnInnerDiscipleSentOnATripFromTheWorldMapLeavesTheMapAndComesBack()
+    {
+        using (var run = new PlayerRun())
+        {
+            // The first disciple is taken in as an inner disciple (the Lua console fills the foundation, the
+            // practice page's n149 offers the gongs); the world map's picker offers inner disciples only.
+            run.IntoTheBeginnerWorld();
+            run.Do("click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8",
+                "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().PropertyMgr.Practice:AddZhuJi(25000)",
+                "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "click Wnd_GameMain/thinginfo/NpcInfoBnts/3", "wait 0.5",
+                "click Wnd_NpcInfo/Practice/n149", "click Wnd_SelectGongs2/list/0", "wait 1");
+            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/lvl GRichTextField \"练气期\""), 10, "wait 5");
+            // The world map's first place, 历练, the disciple picked; the game runs at its top speed.
+            string picker = run.Do("click Wnd_GameMain/MainMenu/2", "click Wnd_World/goexp", "wait 0.1");
+            Assert.Contains("Wnd_World/name UI_GongNameLableBak \"青竹林\"", picker);
+            string name = Regex.Match(picker, "^Wnd_SelectNpc/n25/0 UI_Bnt_SelectNpcItem \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
+            Assert.NotEmpty(name);
+            run.Do("click Wnd_SelectNpc/n25/0", "click Wnd_SelectNpc/n27", "click Wnd_GameMain/gameplay/3");
+            // Once the practice sitting ends the disciple sets off, walks off the map and is away (its head
+            // tells where; the panel of the one selected is gone with it), then comes back onto the map
+            // (a right click on its head selects it there).
+            const string away = "Wnd_GameMain/lisNpcs/0/n11 GTextField \"历练:青竹林\"";
+            Assert.DoesNotContain("Wnd_GameMain/thinginfo/n12 ", run.Until(s => s.Contains(away), 80, "wait 10"));
+            run.Until(s => !s.Contains(away), 30, "wait 10");
+            Assert.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"" + name + "\"", run.Do("rclick Wnd_GameMain/lisNpcs/0", "wait 0.1"));
+            Assert.Equal(0, run.End().ExitCode);
+        }
+    }
+
     /// <summary>Does the step until the screen shows what is sought, at most so many times; a miss tells what the selected one did meanwhile.</summary>
     private static string Until(PlayerRun run, Func<string, bool> seen, int tries, params string[] step)
     {
