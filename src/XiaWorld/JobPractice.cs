@@ -9,12 +9,29 @@ namespace XiaWorld
     [Newtonsoft.Json.JsonObjectAttribute(Newtonsoft.Json.MemberSerialization.OptIn)]
     public class JobPractice : JobBase
     {
+        private float newjobT = 0;
+
         public JobPractice() { }
 
         protected override bool OnCheckFaildCondition()
         {
-            // Practice needs a gong to practise.
-            return Worker.PropertyMgr.Practice.Gong != null;
+            // Practice needs a gong to practise, and yields to a more urgent job.
+            return Worker.PropertyMgr.Practice.Gong != null && !SoonerJobWaits(this, ref newjobT);
+        }
+
+        /// <summary>
+        /// As free practice does (JobBasePractice): at most every 5 seconds the job looks for a
+        /// more urgent one (a lower sort, such as an ordered elixir); true when one waits.
+        /// </summary>
+        internal static bool SoonerJobWaits(JobBase job, ref float newjobT)
+        {
+            if (World.Instance.TolSecond - newjobT < 5)
+            {
+                return false;
+            }
+            newjobT = World.Instance.TolSecond;
+            JobBase newjob = job.Worker.JobEngine.TryFindJob();
+            return newjob != null && newjob.BehavioursSort < job.BehavioursSort;
         }
 
         protected override List<ToilBase> GetToilList()

@@ -11,8 +11,15 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobPracticeSkill : JobBase
     {
+        private float newjobT = 0;
+
         public JobPracticeSkill()
         {
+        }
+
+        protected override bool OnCheckFaildCondition()
+        {
+            return !JobPractice.SoonerJobWaits(this, ref newjobT);
         }
 
         protected override List<ToilBase> GetToilList()
