@@ -96,9 +96,32 @@ public class MapRender : MonoBehaviour
         }
     }
 
-    /// <summary>The mouse brush that paints on the canvas while enabled.</summary>
+    /// <summary>
+    /// The mouse brush that paints on the canvas while enabled: while the left button is down, a
+    /// dot of the canvas's "Painter" texture under the pointer (the screen laid over the texture).
+    /// </summary>
     public class MousePaint : MonoBehaviour
     {
+        void Update()
+        {
+            if (!Input.GetMouseButton(0))
+            {
+                return;
+            }
+            PaintCanvas canvas = GetComponent<PaintCanvas>();
+            Texture2D tex = canvas.GetPaintMainTexture("Painter");
+            Vector3 p = Input.mousePosition;
+            int x = (int)(p.x / Screen.width * tex.width);
+            int y = (int)(p.y / Screen.height * tex.height);
+            for (int i = -2; i <= 2; i++)
+            {
+                for (int j = -2; j <= 2; j++)
+                {
+                    tex.SetPixel(x + i, y + j, Color.black);
+                }
+            }
+            canvas.Painted = true;
+        }
     }
 
     static MapRender s_instance;

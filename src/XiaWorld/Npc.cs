@@ -2477,6 +2477,7 @@ namespace XiaWorld
             JobEngine.AddBehaviour(new BehaviourGoMapExplore(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
             JobEngine.AddBehaviour(new BehaviourMakeItem(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3, g_emProduceKind.RefiningDan));
             JobEngine.AddBehaviour(new BehaviourRefiningFabao(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
+            JobEngine.AddBehaviour(new BehaviourPaintCharm(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
             JobEngine.AddBehaviour(new BehaviourMelting(g_emBehaviourKind.Magic, g_emBehaviourWorkKind.None, 3));
             JobEngine.AddBehaviour(new BehaviourMoveThingTo(g_emBehaviourKind.Work, g_emBehaviourWorkKind.None, 3));
             JobEngine.AddBehaviour(new BehaviourFeedHim(g_emBehaviourKind.Work, g_emBehaviourWorkKind.None, 3));
