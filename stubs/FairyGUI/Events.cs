@@ -97,6 +97,9 @@ namespace FairyGUI
         public bool Call(object data)
         {
             var context = new EventContext { sender = _owner, initiator = _owner, type = _type, data = data };
+            // The pointer's place on the stage (from the top left), as FairyGUI's input events carry it.
+            context.inputEvent.x = UnityEngine.Input.mousePosition.x;
+            context.inputEvent.y = UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y;
             Invoke(context);
             return context._defaultPrevented;
         }

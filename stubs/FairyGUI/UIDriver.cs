@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using UnityEngine;
 
 namespace FairyGUI
 {
@@ -60,6 +61,15 @@ namespace FairyGUI
                     sb.Append(" selectedIndex=").Append(list.selectedIndex);
                 if (c is GLoader loader && !string.IsNullOrEmpty(loader.url))
                     sb.Append(" url=").Append(loader.url);
+                // A mark only seen, not touched (the minimap's markers): where it is on the screen and the pages it shows.
+                if (!c.touchable)
+                {
+                    Vector2 at = c.LocalToGlobal(Vector2.zero);
+                    sb.Append(" at=").Append(Math.Round(at.x).ToString(CultureInfo.InvariantCulture)).Append(',').Append(Math.Round(at.y).ToString(CultureInfo.InvariantCulture));
+                    if (c is GComponent marked)
+                        foreach (Controller page in marked.Controllers)
+                            sb.Append(' ').Append(page.name).Append('=').Append(page.selectedIndex);
+                }
                 sb.Append('\n');
                 if (c is GComponent cc && c.visible)
                     Describe(cc, p, sb);

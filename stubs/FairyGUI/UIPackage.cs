@@ -1,6 +1,7 @@
 // Stands in for FairyGUI: UIPackage. With no package files, an item is the binder class registered
 // for it; creating it builds the binder's controllers, transitions and children from its fields.
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Reflection;
 using FairyGUI.Utils;
@@ -191,6 +192,18 @@ namespace FairyGUI
             // A child combo box's items: <component name="CHILD"><ComboBox><item title="" value=""/></ComboBox></component>.
             foreach (XML e in display.Elements("component"))
             {
+                // A child's place and size as laid out in the editor: <component name="CHILD" xy="X,Y" size="W,H"/>.
+                GObject laid = com.GetChild(e.GetAttribute("name", string.Empty));
+                if (laid != null && e.HasAttribute("xy"))
+                {
+                    string[] xy = e.GetAttribute("xy").Split(',');
+                    laid.SetXY(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                }
+                if (laid != null && e.HasAttribute("size"))
+                {
+                    string[] size = e.GetAttribute("size").Split(',');
+                    laid.SetSize(float.Parse(size[0], CultureInfo.InvariantCulture), float.Parse(size[1], CultureInfo.InvariantCulture));
+                }
                 XML cb = e.GetNode("ComboBox");
                 if (cb == null || !(com.GetChild(e.GetAttribute("name", string.Empty)) is GComboBox combo))
                     continue;
