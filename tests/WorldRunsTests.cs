@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -21,6 +23,58 @@ public class WorldRunsTests
             string after = run.Until(s => !s.Contains("Wnd_GameMain/lisNpcs/" + who + "/n11 GTextField \"(喝水)"), 60, "wait 1");
             Assert.Contains("Wnd_NpcInfo/NpcInfoBnts/1 GButton \"心情\" selected", after);
             Assert.DoesNotContain("UI_InfoListItem \"口渴", after);
+            Assert.Equal(0, run.End().ExitCode);
+        }
+    }
+
+    [Fact]
+    public void AnAnimalAttackedOnTheMapIsHurtByADisciplesBlows()
+    {
+        using (var run = new PlayerRun())
+        {
+            run.IntoTheBeginnerWorld();
+            // After a while at top speed, paused: the minimap marks ours (Mode 0) and the others (Mode 2).
+            string screen = run.Do("click Wnd_GameMain/gameplay/3", "wait 5", "click Wnd_GameMain/gameplay/0");
+            var marks = Regex.Matches(screen, @"^Wnd_GameMain/n102/\d+ UI_mini_npc at=(\d+),(\d+) Mode=(\d)", RegexOptions.Multiline)
+                .Select(m => (x: int.Parse(m.Groups[1].Value), y: int.Parse(m.Groups[2].Value), mode: m.Groups[3].Value)).ToList();
+            var ours = marks.First(m => m.mode == "0");
+            // The nearest others first: a click on the minimap brings the camera there, and clicks round
+            // the screen's middle pick what lies there until a wild rabbit is picked.
+            const string rabbit = "Wnd_GameMain/thinginfo/n12 GRichTextField \"野兔\"";
+            int hitX = 0, hitY = 0;
+            foreach (var other in marks.Where(m => m.mode == "2").OrderBy(m => Math.Abs(m.x - ours.x) + Math.Abs(m.y - ours.y)))
+            {
+                run.Do("mouse " + other.x + " " + (1080 - other.y), "click Wnd_GameMain/n102");
+                for (int i = 0; i < 81 && hitX == 0; i++)
+                {
+                    int x = 960 + (i % 9 - 4) * 30, y = 540 + (i / 9 - 4) * 30;
+                    screen = run.Do("mouse " + x + " " + y, "click UI_WorldLayer");
+                    // The school's stele opens its window: closed again.
+                    if (screen.Contains("Wnd_SelectGongs2 ["))
+                        screen = run.Do("click Wnd_SelectGongs2/n59");
+                    if (screen.Contains(rabbit))
+                        (hitX, hitY) = (x, y);
+                }
+                if (hitX != 0)
+                    break;
+            }
+            Assert.True(hitX != 0, PlayerRun.Tail(screen));
+            Assert.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100", screen);
+            // The first disciple takes the attack order; the mouse looks for the rabbit round its place
+            // (the head message asks for a target while one is under the mouse); the game asks first.
+            run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.1", "click Wnd_GameMain/thinginfo/atk", "mouse " + (hitX + 400) + " " + (hitY + 300), "wait 0.05");
+            const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
+            bool found = false;
+            for (int i = 0; i < 49 && !found; i++)
+                found = run.Do("mouse " + (hitX + (i % 7 - 3) * 20) + " " + (hitY + (i / 7 - 3) * 20), "wait 0.05").Contains(aimed);
+            Assert.True(found);
+            Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", run.Do("click UI_WorldLayer"));
+            // Confirmed; the rabbit is picked again (paused a moment) and watched at top speed: the
+            // disciple's blows bring its health down.
+            Assert.Contains(rabbit, run.Do("click Wnd_Message/n30", "click Wnd_GameMain/gameplay/0", "click UI_WorldLayer", "click Wnd_GameMain/gameplay/3"));
+            string hurt = run.Until(s => !s.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100"), 240, "wait 0.25");
+            Assert.Contains(rabbit, hurt);
+            Assert.Matches(@"Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=\d", hurt);
             Assert.Equal(0, run.End().ExitCode);
         }
     }
