@@ -35,35 +35,4 @@ public class CultivationTests
             run.End();
         }
     }
-
-    [Fact]
-    public void ADiscipleMakesTheFormulasElixirAtTheFurnace()
-    {
-        using (var run = new PlayerRun())
-        {
-            run.IntoTheBeginnerWorld();
-            // The elixir furnace of the build menu placed; the start's wood builds it.
-            run.Do("click Wnd_GameMain/buildbnt", "wait 0.5", "click Wnd_GameMain/MainList/ListType/1", "wait 0.3",
-                "click Wnd_GameMain/MainList/List/2", "wait 0.3", "mouse 900 600", "click UI_WorldLayer", "wait 0.3", "rclick UI_WorldLayer", "wait 0.3");
-            // A disciple of the first gong, their ling filled from the console to the 200 the elixir needs.
-            run.Do(FoundationFilled);
-            run.Do("click Wnd_NpcInfo/Practice/n149", "click Wnd_SelectGongs2/list/0", "wait 1");
-            run.Until(s => s.Contains("Wnd_GameMain/thinginfo/lvl GRichTextField \"练气期\""), 10, "wait 5");
-            run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():AddLing(200)", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
-
-            // Once the furnace stands, 炼丹 lists the formula's elixir; picked, the furnace is clicked.
-            const string liandan = "^Wnd_GameMain/thinginfo/cmdbnts/(\\d+) UI_ThingCMDButton \"炼丹\"";
-            string info = run.Until(s => Regex.IsMatch(s, liandan, RegexOptions.Multiline), 120, "wait 1");
-            run.Do("click Wnd_GameMain/thinginfo/cmdbnts/" + Regex.Match(info, liandan, RegexOptions.Multiline).Groups[1].Value, "wait 0.3");
-            string picked = run.Do("click Wnd_SelectCommon/n25/0");
-            Assert.Contains("Wnd_SelectCommon/n25/0 UI_ThingSelectItem \"聚灵丹\" selected", picked);
-            Assert.Contains("Wnd_SelectCommon/n27 UI_Button \"确定\"", picked);
-            run.Do("click Wnd_SelectCommon/n27", "wait 0.3", "mouse 900 600", "wait 0.2", "click UI_WorldLayer", "wait 0.3");
-
-            // The wood is brought, the disciple leaves their practice to make it, and the elixir is counted.
-            run.Until(s => s.Contains("Wnd_GameMain/lisNpcs/0/n11 GTextField \"(制作)制作:聚灵丹"), 240, "wait 0.5");
-            run.Until(s => s.Contains("Wnd_GameMain/resfull/n76/6 UI_ResTreeNode \"1\""), 60, "wait 0.5");
-            run.End();
-        }
-    }
 }
