@@ -65,8 +65,7 @@ public class Wnd_StorageArea : Window
         if (!box.selected)
             Area.ExcludeItemLable.Add(lable);
         UpdateAll();
-        ReplayMgr.Instance.RecordCMD(new ReplayCommandStorageArea(Area, Area.ExcludeItemLable.ConvertAll(l => (g_emItemLable)l)));
-        Area.CleanExcludeItems();
+        FilterChanged();
     }
 
     void OnClickAll()
@@ -81,6 +80,12 @@ public class Wnd_StorageArea : Window
             if (!all)
                 Area.ExcludeItemLable.Add(lable);
         }
+        FilterChanged();
+    }
+
+    /// <summary>The filter as changed: recorded for the replay, and what it now leaves out is taken out of the area.</summary>
+    void FilterChanged()
+    {
         ReplayMgr.Instance.RecordCMD(new ReplayCommandStorageArea(Area, Area.ExcludeItemLable.ConvertAll(l => (g_emItemLable)l)));
         Area.CleanExcludeItems();
     }

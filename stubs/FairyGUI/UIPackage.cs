@@ -205,7 +205,7 @@ namespace FairyGUI
                     laid.SetSize(float.Parse(size[0], CultureInfo.InvariantCulture), float.Parse(size[1], CultureInfo.InvariantCulture));
                 }
                 XML cb = e.GetNode("ComboBox");
-                if (cb == null || !(com.GetChild(e.GetAttribute("name", string.Empty)) is GComboBox combo))
+                if (cb == null || !(laid is GComboBox combo))
                     continue;
                 var titles = new List<string>();
                 var values = new List<string>();
