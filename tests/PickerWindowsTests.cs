@@ -16,13 +16,17 @@ public class PickerWindowsTests
             string named = run.Do("click Wnd_SelectCommon/n25/4", "click Wnd_SelectCommon/n27", "click Wnd_Message/n30", "wait 0.5");
             Assert.Contains("Wnd_School/frame UI_WindowFrame \"青云宗\"", named);
 
-            // Wnd_SelectNpc: an equipment lying on the disciple's cell (the beginner world has none, so the
-            // console drops one there), the game paused meanwhile; a second click on the head centres the
-            // camera on the disciple's cell. A click there selects what is there first: the equipment at
-            // once, or after the disciple or another walking by.
-            run.Do("click Wnd_School/frame/n5", "key Space", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8",
-                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); n.map:DropItems('Item_JYRabbitClaw', nil, 1, n.Key)",
-                "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "mouse 960 540");
+            // Wnd_SelectNpc: an equipment lying on a disciple's cell (the beginner world has none, so the
+            // console drops one on the first disciple whose cell holds no item), the game paused meanwhile;
+            // a second click on the head centres the camera on the disciple's cell. A click there selects
+            // what is there first: the equipment at once, or after the disciple or another walking by.
+            run.Do("click Wnd_School/frame/n5", "key Space");
+            for (int head = 0; !run.Do("click Wnd_GameMain/lisNpcs/" + head, "click Wnd_GameMain/lisNpcs/" + head, "key LeftControl+F8",
+                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); if n.map.Things:GetThingAtGrid(n.Key, 2) == nil then " +
+                "n.map:DropItems('Item_JYRabbitClaw', nil, 1, n.Key); print('claw dropped') end",
+                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8").Contains("]claw dropped"); head++)
+                Assert.True(head < 3, "every disciple stands on an item");
+            run.Do("mouse 960 540");
             run.Until(s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"兔爪\""), 10, "click UI_WorldLayer", "wait 0.3");
             string pick = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
             Assert.Contains("Wnd_SelectNpc/frame UI_WindowFrame \"选择角色\"", pick);
