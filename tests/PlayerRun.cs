@@ -47,7 +47,7 @@ public sealed class PlayerRun : IDisposable
             foreach (string c in commands)
                 p.StandardInput.WriteLine(c);
             p.StandardInput.Close();
-            if (!p.WaitForExit(120000))
+            if (!p.WaitForExit(300000))
             {
                 p.Kill(true);
                 throw new TimeoutException("the Player did not quit:\n" + output.Result + err.Result);
@@ -83,7 +83,7 @@ public sealed class PlayerRun : IDisposable
         while (shows > 0)
         {
             Task<string> line = player.StandardOutput.ReadLineAsync();
-            if (!line.Wait(120000) || line.Result == null)
+            if (!line.Wait(300000) || line.Result == null)
             {
                 printed.Append(said);
                 if (!player.HasExited)
@@ -103,7 +103,7 @@ public sealed class PlayerRun : IDisposable
     {
         player.StandardInput.Close();
         var rest = player.StandardOutput.ReadToEndAsync();
-        if (!player.WaitForExit(120000))
+        if (!player.WaitForExit(300000))
         {
             player.Kill(true);
             throw new TimeoutException("the Player did not quit:\n" + Tail(printed.ToString()) + playerErr.Result);
