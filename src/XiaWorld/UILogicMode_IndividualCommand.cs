@@ -25,7 +25,7 @@ namespace XiaWorld
         /// </summary>
         private string szParam;
         /// <summary>
-        /// Index read from objs[2] for RefiningFabao. It is added to g_emItemLable.ReviveMedicine
+        /// Index read from objs[2] for RefiningFabao. It is added to g_emItemLable.FightFabao
         /// to pick the label of the item to refine.
         /// </summary>
         private int param1;
@@ -1106,7 +1106,7 @@ namespace XiaWorld
                 case g_emIndividualCommandType.RefiningFabao:
                     {
                         BindThing.RemoveCommand("RefiningFabao");
-                        // Assumes the RefiningFabao labels follow ReviveMedicine in enum order, so
+                        // Assumes the RefiningFabao labels follow FightFabao in enum order, so
                         // param1 acts as an offset from it.
                         BindThing.AddCommand("RefiningFabao", (g_emItemLable)((int)(g_emItemLable.FightFabao + param1)), t);
                     }
