@@ -253,6 +253,28 @@ function GameUlt.GetYunYangDuration(name, plus)
 	return (3 + plus // 2) * 600
 end
 
+-- Following (the 跟随 button on a person of ours, "me"): the Lua map mode FollowTarget waits for a
+-- click on another person of ours, whom that person then follows.
+local FollowTarget = LogicMode:AddMode("FollowTarget", {})
+function FollowTarget:EnterMode(uimode, map, objs)
+	self.Map = map
+	uimode:SetKeyCondition("Npc")
+	uimode:OpenThingCheck()
+	uimode:SetHeadMsg("请选择跟随的对象", 0)
+end
+function FollowTarget:CheckThing(uimode, key)
+	local npc = self.Map.Things:GetThingAtGrid(key, 1)
+	return npc.IsPlayerThing and npc ~= self.Follower
+end
+function FollowTarget:Apply(uimode, key)
+	self.Follower:SetFollow(self.Map.Things:GetThingAtGrid(key, 1))
+end
+
+function GameUlt.SelectFollowTarget()
+	FollowTarget.Follower = me.npcObj
+	world:EnterUILuaMode("FollowTarget")
+end
+
 -- The lair's monster (modifier MakeMapYaoShou): the ids of the lair's boxes it watches.
 local MakeMapYaoShou = GameMain:GetMod("_ModifierScript"):CreateClass("MakeMapYaoShou")
 function MakeMapYaoShou:ListenRemove(ids)

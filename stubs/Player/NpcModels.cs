@@ -1,4 +1,4 @@
-// Stands in for the Unity player's prefabs of the people's body models (Mod/Npc/RACE/...): the rigged base
+// Stands in for the Unity player's prefabs of the people's body models (Mod/Npc/RACE/...): a beast's whole model, the rigged base
 // of a race and the part models the resource loader swaps into it, each part a skinned mesh with a
 // textured, masked material, named as the loader finds them.
 using System.Text.RegularExpressions;
@@ -25,7 +25,7 @@ namespace Player
             UnityPlayer.RegisterResource("Mod/Npc/", Build);
         }
 
-        /// <summary>The model at PATH: Mod/Npc/RACE/Base, or Mod/Npc/RACE/SEX/FILE for the parts.</summary>
+        /// <summary>The model at PATH: Mod/Npc/RACE/Base, Mod/Npc/RACE/SEX/FILE for the parts, or Mod/Npc/RACE for a beast.</summary>
         private static Object Build(string path)
         {
             string file = path.Substring(path.LastIndexOf('/') + 1);
@@ -42,6 +42,12 @@ namespace Player
             }
             // The parts' own rig, outside the parts: the loader rebinds the parts' bones by name.
             Transform rig = Child(root.transform, "Bip001");
+            // A beast's model (Mod/Npc/RACE) is whole: its rig holds the bones.
+            if (path.Split('/').Length == 3)
+            {
+                foreach (string bone in Bones)
+                    Child(rig, bone);
+            }
             Match m;
             if ((m = Regex.Match(file, "^(lady|Man)(\\d{3})_(\\d+)$")).Success)
             {
