@@ -6,12 +6,16 @@ namespace XiaWorld
     /// <summary>
     /// Clears a plant that has a Cutoff order: the worker claims it, walks up to it, cuts it down
     /// (ToilCutoff yields its harvest and drops) and the order ends. The plant comes from
-    /// CMD.OwnerThing in OnInit and is not saved.
+    /// CMD.OwnerThing in OnInit and is not saved. Without an order the job clears a site (a
+    /// building's footprint, a planting cell): the plants and whether they are taken off come as
+    /// its parameters, and each is claimed, walked to and cut in turn.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCutoff : JobBase
     {
         protected PlantThing Plant;
+        protected List<PlantThing> Plants;
+        private bool remove;
 
         public JobCutoff()
         {
@@ -19,14 +23,22 @@ namespace XiaWorld
 
         protected override void OnInit(params object[] objs)
         {
+            if (CMD == null)
+            {
+                Plants = objs[0] as List<PlantThing>;
+                remove = (bool)objs[1];
+                return;
+            }
             Plant = CMD.OwnerThing as PlantThing;
             // The order's owner must be a PlantThing.
             GException.G_Assert(Plant != null);
+            Plants = new List<PlantThing> { Plant };
+            remove = RemovePlant;
         }
 
         protected override bool OnCheckFaildCondition()
         {
-            return Plant != null && Plant.IsValid;
+            return Plants != null && Plants.Exists(p => p != null && p.IsValid);
         }
 
         /// <summary>Whether the cut plant is taken off the map (true) or left to CutRemove.</summary>
@@ -41,11 +53,17 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> tlist = new List<ToilBase>();
-            // The plant is claimed before the walk so no other worker takes it on the way.
-            tlist.Add(new ToilLockThing(Plant, 1, false, null, false));
-            tlist.Add(ToilGoto.GotoThing(Plant, g_emPathEndMode.Touch));
-            // What the worker still holds on the plant is given back when the job ends.
-            tlist.Add(new ToilCutoff(Plant, RemovePlant));
+            // The plants are claimed before the walk so no other worker takes them on the way.
+            foreach (PlantThing plant in Plants)
+            {
+                tlist.Add(new ToilLockThing(plant, 1, false, null, false));
+            }
+            foreach (PlantThing plant in Plants)
+            {
+                tlist.Add(ToilGoto.GotoThing(plant, g_emPathEndMode.Touch));
+                // What the worker still holds on the plant is given back when the job ends.
+                tlist.Add(new ToilCutoff(plant, remove));
+            }
             return tlist;
         }
 
