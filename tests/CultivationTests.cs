@@ -35,4 +35,46 @@ public class CultivationTests
             run.End();
         }
     }
+
+    [Fact]
+    public void ADiscipleMakesTheFormulasElixirAtTheFurnace()
+    {
+        using (var run = new PlayerRun())
+        {
+            run.IntoTheBeginnerWorld();
+            // Each start work goes to one person, perhaps the one who becomes the disciple: on the work
+            // table (the first main menu button) the second person takes up building (筑工) and the
+            // physician's work (郎中), which brings an elixir's makings.
+            string table = run.Do("click Wnd_GameMain/MainMenu/0", "wait 0.3");
+            int columns = Regex.Matches(table, "^Wnd_NpcWork/n15/\\d+ ", RegexOptions.Multiline).Count;
+            foreach (string work in new[] { "筑工", "郎中" })
+            {
+                string cell = "Wnd_NpcWork/n23/" + (columns + int.Parse(Regex.Match(table, "^Wnd_NpcWork/n15/(\\d+) UI_ItemTextOnlyWork \"" + work + "\"", RegexOptions.Multiline).Groups[1].Value));
+                if (!table.Contains(cell + " UI_Button_Priority selected"))
+                    Assert.Contains(cell + " UI_Button_Priority selected", run.Do("click " + cell));
+            }
+            run.Do("click Wnd_NpcWork/frame/n5");
+
+            // The elixir furnace of the build menu placed; then a disciple of the first gong, their ling filled
+            // from the console to the 200 the elixir needs once 炼丹 is no longer grayed (the furnace stands).
+            run.Do("click Wnd_GameMain/buildbnt", "wait 0.5", "click Wnd_GameMain/MainList/ListType/1", "wait 0.3",
+                "click Wnd_GameMain/MainList/List/2", "wait 0.3", "mouse 900 600", "click UI_WorldLayer", "wait 0.3", "rclick UI_WorldLayer", "wait 0.3");
+            run.Do(FoundationFilled);
+            run.Do("click Wnd_NpcInfo/Practice/n149", "click Wnd_SelectGongs2/list/0", "wait 1");
+            const string liandan = "^Wnd_GameMain/thinginfo/cmdbnts/(\\d+) UI_ThingCMDButton \"炼丹\"";
+            run.Until(s => Regex.IsMatch(s, liandan, RegexOptions.Multiline), 120, "wait 1");
+            string info = run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():AddLing(200)", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+
+            // 炼丹 lists the formula's elixir; picked, the furnace is clicked.
+            run.Do("click Wnd_GameMain/thinginfo/cmdbnts/" + Regex.Match(info, liandan, RegexOptions.Multiline).Groups[1].Value, "wait 0.3");
+            string picked = run.Do("click Wnd_SelectCommon/n25/0");
+            Assert.Contains("Wnd_SelectCommon/n25/0 UI_ThingSelectItem \"聚灵丹\" selected", picked);
+            run.Do("click Wnd_SelectCommon/n27", "wait 0.3", "mouse 900 600", "wait 0.2", "click UI_WorldLayer", "wait 0.3");
+
+            // The wood is brought, the disciple leaves their practice to make it, and the elixir is counted.
+            run.Until(s => s.Contains("Wnd_GameMain/lisNpcs/0/n11 GTextField \"(制作)制作:聚灵丹"), 240, "wait 0.5");
+            run.Until(s => s.Contains("Wnd_GameMain/resfull/n76/6 UI_ResTreeNode \"1\""), 60, "wait 0.5");
+            run.End();
+        }
+    }
 }
