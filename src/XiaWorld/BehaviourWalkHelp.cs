@@ -1,11 +1,11 @@
 namespace XiaWorld
 {
 	/// <summary>
-	/// Helps a visitor that asked for help nearby.
+	/// Takes in, helps, expels or persuades a visitor nearby, as the order on the visitor says.
 	/// </summary>
 	public class BehaviourWalkHelp : BehaviourBase
 	{
-		private static readonly string[] CommandTypes = { "WalkerHelp" };
+		private static readonly string[] CommandTypes = { "WalkerAccept", "WalkerHelp", "WalkerExpel", "WalkerPersuade" };
 
 		public BehaviourWalkHelp(g_emBehaviourKind kind, g_emBehaviourWorkKind workkind, int MPriority) : base(kind, workkind, MPriority)
 		{
