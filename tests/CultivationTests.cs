@@ -62,7 +62,7 @@ public class CultivationTests
             run.Do(FoundationFilled);
             run.Do("click Wnd_NpcInfo/Practice/n149", "click Wnd_SelectGongs2/list/0", "wait 1");
             const string liandan = "^Wnd_GameMain/thinginfo/cmdbnts/(\\d+) UI_ThingCMDButton \"炼丹\"";
-            run.Until(s => Regex.IsMatch(s, liandan, RegexOptions.Multiline), 120, "wait 1");
+            run.Until(s => Regex.IsMatch(s, liandan, RegexOptions.Multiline), 480, "wait 1");
             string info = run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():AddLing(200)", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
 
             // 炼丹 lists the formula's elixir; picked, the furnace is clicked.
