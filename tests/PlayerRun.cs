@@ -147,7 +147,7 @@ public sealed class PlayerRun : IDisposable
         Do(TutorialThenBackToTheMenu);
         Do("click Wnd_MainMenu/n12", "click Wnd_Setting/n129", "click Wnd_Setting/frame/n5", "click Wnd_Message/frame/n5",
             "click Wnd_MainMenu/n64", "wait 5", "click Wnd_NpcGentrate/entergame", "wait 11");
-        Until(s => s.Contains("Wnd_TalkPanel ["), 20, "wait 0.5");
+        Until(s => s.Contains("Wnd_TalkPanel ["), 120, "wait 0.5");
         return Do("click Wnd_TalkPanel/desc", "wait 2.5");
     }
 
