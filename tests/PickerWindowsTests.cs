@@ -21,11 +21,7 @@ public class PickerWindowsTests
             // a second click on the head centres the camera on the disciple's cell. A click there selects
             // what is there first: the equipment at once, or after the disciple or another walking by.
             run.Do("click Wnd_School/frame/n5", "key Space");
-            for (int head = 0; !run.Do("click Wnd_GameMain/lisNpcs/" + head, "click Wnd_GameMain/lisNpcs/" + head, "key LeftControl+F8",
-                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); if n.map.Things:GetThingAtGrid(n.Key, 2) == nil then " +
-                "n.map:DropItems('Item_JYRabbitClaw', nil, 1, n.Key); print('claw dropped') end",
-                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8").Contains("]claw dropped"); head++)
-                Assert.True(head < 3, "every disciple stands on an item");
+            run.DropOnAFreePersonsCell("Item_JYRabbitClaw");
             run.Do("mouse 960 540");
             run.Until(s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"兔爪\""), 10, "click UI_WorldLayer", "wait 0.3");
             string pick = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");

@@ -151,6 +151,20 @@ public sealed class PlayerRun : IDisposable
         return Do("click Wnd_TalkPanel/desc", "wait 2.5");
     }
 
+    /// <summary>
+    /// The console drops one of the item on the cell of the first person of the game screen's list whose
+    /// cell holds no item (a drop on an item's cell lands beside it); the second click on that person's
+    /// head has centred the camera on the cell.
+    /// </summary>
+    public void DropOnAFreePersonsCell(string item)
+    {
+        for (int head = 0; !Do("click Wnd_GameMain/lisNpcs/" + head, "click Wnd_GameMain/lisNpcs/" + head, "key LeftControl+F8",
+            "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); if n.map.Things:GetThingAtGrid(n.Key, 2) == nil then " +
+            "n.map:DropItems('" + item + "', nil, 1, n.Key); print('item dropped') end",
+            "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8").Contains("]item dropped"); head++)
+            Xunit.Assert.True(head < 3, "every person stands on an item");
+    }
+
     /// <summary>The last few thousand characters of what the Player printed, for a failed check's message.</summary>
     public static string Tail(string output) => output.Length > 4000 ? output.Substring(output.Length - 4000) : output;
 

@@ -25,11 +25,7 @@ public class RefiningTests
             // The game paused, a piece of wood dropped on the cell of the first person whose cell holds no
             // item, the camera centred there.
             run.Do("click Wnd_GameMain/gameplay/0");
-            for (int head = 0; !run.Do("click Wnd_GameMain/lisNpcs/" + head, "click Wnd_GameMain/lisNpcs/" + head, "key LeftControl+F8",
-                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); if n.map.Things:GetThingAtGrid(n.Key, 2) == nil then " +
-                "n.map:DropItems('Item_Wood', nil, 1, n.Key); print('wood dropped') end",
-                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8").Contains("]wood dropped"); head++)
-                Assert.True(head < 3, "every person stands on an item");
+            run.DropOnAFreePersonsCell("Item_Wood");
 
             // The disciple's ling filled to the 500 the wood needs; 炼宝, then the wood clicked.
             string info = run.Do("click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing():AddLing(500)",
