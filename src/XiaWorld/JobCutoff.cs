@@ -13,7 +13,6 @@ namespace XiaWorld
     [JsonObject(MemberSerialization.OptIn)]
     public class JobCutoff : JobBase
     {
-        protected PlantThing Plant;
         protected List<PlantThing> Plants;
         private bool remove;
 
@@ -29,10 +28,10 @@ namespace XiaWorld
                 remove = (bool)objs[1];
                 return;
             }
-            Plant = CMD.OwnerThing as PlantThing;
+            PlantThing plant = CMD.OwnerThing as PlantThing;
             // The order's owner must be a PlantThing.
-            GException.G_Assert(Plant != null);
-            Plants = new List<PlantThing> { Plant };
+            GException.G_Assert(plant != null);
+            Plants = new List<PlantThing> { plant };
             remove = RemovePlant;
         }
 
