@@ -298,6 +298,10 @@ public class ModsMgr
         {
             mod.Tags = new List<string>();
         }
+        if (mod.Desc == null)
+        {
+            mod.Desc = string.Empty;
+        }
         mod.Path = dir.Replace('\\', '/');
         mod.Local = local;
         mod.IsInstall = true;
