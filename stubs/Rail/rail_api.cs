@@ -1,6 +1,7 @@
 // Stands in for the WeGame (rail) SDK: rail_api, the factory of helpers, and the event queue. An
 // async call queues its work; rail_api.RailFireEvents (the game's RailManager runs it each frame)
-// carries it out and hands the event to the handlers registered for its id.
+// carries it out and hands the event to the handlers registered for its id. The WeGame mods server's
+// stand-in (WegameModsServer) starts with it.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,11 @@ namespace rail
         private static readonly IRailFactory factory = new RailFactoryImpl();
         private static List<KeyValuePair<RAILEventID, Func<EventBase>>> pending = new List<KeyValuePair<RAILEventID, Func<EventBase>>>();
         private static readonly Dictionary<RAILEventID, List<RailEventCallBackHandler>> handlers = new Dictionary<RAILEventID, List<RailEventCallBackHandler>>();
+
+        static rail_api()
+        {
+            WegameModsServer.Start();
+        }
 
         /// <summary>Starts the local platform: always there on this machine.</summary>
         public static bool RailInitialize()

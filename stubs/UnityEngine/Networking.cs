@@ -1,4 +1,4 @@
-// Stands in for Unity: UnityEngine.Networking's UnityWebRequest; local files are read, http(s) addresses are answered from the stand-in servers (stubs/WebServers), the network is not reached.
+// Stands in for Unity: UnityEngine.Networking's UnityWebRequest; local files are read, http(s) addresses are answered from the stand-in servers (the pages they make, stubs/WebServers), the network is not reached.
 using System.IO;
 using System.Text;
 
@@ -28,7 +28,9 @@ namespace UnityEngine.Networking
         public AsyncOperation SendWebRequest()
         {
             string path = WWW.LocalPath(url);
-            if (path == null) error = "Cannot connect to destination host";
+            string page = UnityPlayer.WebPage(url);
+            if (page != null) { downloadHandler.m_Data = Encoding.UTF8.GetBytes(page); responseCode = 200; }
+            else if (path == null) error = "Cannot connect to destination host";
             else if (!File.Exists(path)) { error = "HTTP/1.1 404 Not Found"; responseCode = 404; }
             else { downloadHandler.m_Data = File.ReadAllBytes(path); responseCode = 200; }
             isDone = true;

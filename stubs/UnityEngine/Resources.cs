@@ -179,7 +179,8 @@ namespace UnityEngine
 
     /// <summary>
     /// A download: local files (file:// or a plain path) are read; the network is not reached here: an http(s)
-    /// address is answered from the stand-in servers' folder (UnityPlayer.WebFolder/HOST/PATH), a host
+    /// address is answered from the stand-in servers: a page one makes when asked (UnityPlayer.WebPages), else
+    /// their folder (UnityPlayer.WebFolder/HOST/PATH), a host
     /// with no folder there can't be reached and other addresses end with an error. Done at the end of
     /// the frame it was made in.
     /// </summary>
@@ -192,7 +193,9 @@ namespace UnityEngine
         {
             this.url = url;
             string path = LocalPath(url);
-            if (path == null) error = "Cannot connect to destination host";
+            string page = UnityPlayer.WebPage(url);
+            if (page != null) m_Bytes = Encoding.UTF8.GetBytes(page);
+            else if (path == null) error = "Cannot connect to destination host";
             else if (!File.Exists(path)) error = "404 Not Found";
             else m_Bytes = File.ReadAllBytes(path);
             ResourcesLoads.Add(m_Op);

@@ -69,6 +69,22 @@ namespace UnityEngine
 
         private static string s_WebFolder;
 
+        /// <summary>
+        /// The pages a stand-in server makes when asked, by HOST/PATH (the WeGame mods table, stubs/Rail):
+        /// WWW and UnityWebRequest answer them before the files of the web folder.
+        /// </summary>
+        public static readonly Dictionary<string, Func<string>> WebPages = new Dictionary<string, Func<string>>();
+
+        /// <summary>The page a stand-in server makes for this http(s) address; null when none makes it.</summary>
+        internal static string WebPage(string url)
+        {
+            Uri web;
+            Func<string> make;
+            if (Uri.TryCreate(url, UriKind.Absolute, out web) && (web.Scheme == Uri.UriSchemeHttp || web.Scheme == Uri.UriSchemeHttps)
+                && WebPages.TryGetValue(web.Host + Uri.UnescapeDataString(web.AbsolutePath), out make)) return make();
+            return null;
+        }
+
         /// <summary>The folder at this path under the project's root (the folder holding src/XiaWorld.csproj), found from the working folder or the program's.</summary>
         private static string FindProjectFolder(string relative)
         {
