@@ -23,6 +23,11 @@ public class WorldRunsTests
             string after = run.Until(s => !s.Contains("Wnd_GameMain/lisNpcs/" + who + "/n11 GTextField \"(喝水)"), 60, "wait 1");
             Assert.Contains("Wnd_NpcInfo/NpcInfoBnts/1 GButton \"心情\" selected", after);
             Assert.DoesNotContain("UI_InfoListItem \"口渴", after);
+            // Food at its worst (from the console) is told in the messages as hunger, not as thirst.
+            string name = Regex.Match(after, @"Wnd_GameMain/lisNpcs/" + who + @" UI_Bnt_NpcHead ""([^""]+)""").Groups[1].Value;
+            run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().Needs:AddNeedValue(1, -1000)",
+                "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+            run.Until(s => s.Contains("/n6 GTextField \"" + name + "饿坏了\""), 10, "wait 1");
             Assert.Equal(0, run.End().ExitCode);
         }
     }

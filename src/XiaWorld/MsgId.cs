@@ -1,12 +1,12 @@
 namespace XiaWorld
 {
     /// <summary>
-    /// MessageMgr message ids named by the modifiers. A notice keeps the id it has in the old
-    /// message system (MsgMgr), as MessageShowKind does.
+    /// MessageMgr message ids named by the modifiers.
     /// </summary>
     public static class MsgId
     {
-        /// <summary>A spirit's time is over and it leaves (old message 55).</summary>
-        public const int SpiritOver = 55;
+        /// <summary>A spirit's time is over and it leaves: branch 1 of the row whose branch 0 tells
+        /// its coming (old message 55; row 55 is the lair's warning).</summary>
+        public const int SpiritOver = 14;
     }
 }
