@@ -1966,37 +1966,29 @@ namespace XiaWorld {
             {
                 return;
             }
-            NpcBodyData.NpcDamage npcDamage = null;
+            // The source text is made first and handed to the body data, which writes it on the
+            // damage record before it checks for death, so a killing blow names its source.
+            string cause = from;
+            if (from != null && !string.IsNullOrEmpty(damage.DescTags))
+            {
+                string[] tags = damage.DescTags.Split(',');
+                // DescTags is a comma-separated list. One tag is chosen at random and joined
+                // to the source. For example, the tags "a,b" yield "<from>的a" or "<from>的b".
+                cause = string.Format(TFMgr.Get("{0}的{1}"), from, tags[UnityEngine.Random.Range(0, tags.Length)]);
+            }
             if ((int)damage.PartKind != 0)
             {
                 NpcBodyData.NpcBodyPart part = npc.PropertyMgr.BodyData.RandomPart(damage.PartKind);
-                // No body part of the requested kind exists, so the injury is dropped and no
-                // source text is set.
+                // No body part of the requested kind exists, so the injury is dropped.
                 if (part == null)
                 {
                     return;
                 }
-                npcDamage = npc.PropertyMgr.BodyData.AddDamage(part, damage.Name, basep, true, fight, 0f, 0f);
+                npc.PropertyMgr.BodyData.AddDamage(part, damage.Name, basep, true, fight, 0f, 0f, cause);
             }
             else if (!string.IsNullOrEmpty(damage.PartName))
             {
-                npcDamage = npc.PropertyMgr.BodyData.AddDamage(damage.PartName, damage.Name, basep, true, fight, 0f, 0f);
-            }
-            // The source text is only written when the body data returned a damage record and a
-            // source string was given.
-            if (npcDamage != null && from != null)
-            {
-                if (!string.IsNullOrEmpty(damage.DescTags))
-                {
-                    string[] tags = damage.DescTags.Split(',');
-                    // DescTags is a comma-separated list. One tag is chosen at random and joined
-                    // to the source. For example, the tags "a,b" yield "<from>的a" or "<from>的b".
-                    npcDamage.From = string.Format(TFMgr.Get("{0}的{1}"), from, tags[UnityEngine.Random.Range(0, tags.Length)]);
-                }
-                else
-                {
-                    npcDamage.From = from;
-                }
+                npc.PropertyMgr.BodyData.AddDamage(damage.PartName, damage.Name, basep, true, fight, 0f, 0f, cause);
             }
         }
 

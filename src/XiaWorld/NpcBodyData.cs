@@ -222,7 +222,7 @@ namespace XiaWorld
             return parts[parts.Count - 1];
         }
 
-        public NpcDamage AddDamage(string partName, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f)
+        public NpcDamage AddDamage(string partName, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f, string from = null)
         {
             NpcBodyPart part = GetPart(partName);
             if (part == null)
@@ -230,14 +230,15 @@ namespace XiaWorld
                 KLog.Warn("cant find body part:{0}", partName);
                 return null;
             }
-            return AddDamage(part, name, p, makemood, fight, treat, treatDuration);
+            return AddDamage(part, name, p, makemood, fight, treat, treatDuration, from);
         }
 
         /// <summary>
         /// Puts the damage on the part at Progress p (a damage of that name already there goes up by
-        /// p). makemood gives the character a bad mood for it, outside fights.
+        /// p). makemood gives the character a bad mood for it, outside fights. from, when given,
+        /// is its cause, written before the death check reads it.
         /// </summary>
-        public NpcDamage AddDamage(NpcBodyPart part, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f)
+        public NpcDamage AddDamage(NpcBodyPart part, string name, float p = 1f, bool makemood = false, bool fight = false, float treat = 0f, float treatDuration = 0f, string from = null)
         {
             if (Dead || part == null || part.Removed)
             {
@@ -261,6 +262,10 @@ namespace XiaWorld
                 {
                     DamageParts.Add(part);
                 }
+            }
+            if (from != null)
+            {
+                damage.From = from;
             }
             if (treatDuration > 0f)
             {
