@@ -28,6 +28,10 @@ public class WorldRunsTests
             run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().Needs:AddNeedValue(1, -1000)",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             run.Until(s => s.Contains("/n6 GTextField \"" + name + "饿坏了\""), 10, "wait 1");
+            // A lover set from the console is listed on the info page under the other's name.
+            run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); local l=n.map.Things:GetPlayerActiveNpcs(n.Race.RaceType); " +
+                "n.PropertyMgr.RelationData:AddRelationShip(l[0].ID==n.ID and l[1] or l[0], 'Lover')", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+            Assert.Matches("Wnd_NpcInfo/NpcInfo/n99/\\d+ UI_FeatureItem \"[^\"]+的恋人\"", run.Do("click Wnd_NpcInfo/NpcInfoBnts/0"));
             Assert.Equal(0, run.End().ExitCode);
         }
     }
