@@ -176,11 +176,7 @@ namespace XiaWorld
 						{
 							from = "Scald3";
 						}
-						NpcBodyData.NpcDamage npcDamage = base.Worker.PropertyMgr.BodyData.RandomDamage(World.RandomRange(0.3f, 0.8f), from, g_emBodyPartKind.Flesh);
-						if (npcDamage != null)
-						{
-							npcDamage.From = TFMgr.Get("灭火失败");
-						}
+						base.Worker.PropertyMgr.BodyData.RandomDamage(World.RandomRange(0.3f, 0.8f), from, g_emBodyPartKind.Flesh, TFMgr.Get("灭火失败"));
 					}
 				}
 			}

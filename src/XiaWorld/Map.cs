@@ -2594,7 +2594,7 @@ namespace XiaWorld
                         var part = npc.PropertyMgr.BodyData.RandomPart();
                         if(part!=null)
                         {
-                            npc.AddDamage(part.def.Name, "Jin_ThunderDamage", 1, true).From = TFMgr.Get("雷击");
+                            npc.AddDamage(part.def.Name, "Jin_ThunderDamage", 1, true, TFMgr.Get("雷击"));
                         }
                     }
                 }

@@ -2441,11 +2441,7 @@ namespace XiaWorld
                 int injuries = Mathf.FloorToInt((ling - maxLing) / (maxLing * 0.4f));
                 for (int i = 0; i < injuries; i++)
                 {
-                    var dmg = PropertyMgr.BodyData.AddDamage("TheWholeBody", "LingSpillsInjury", 1f, true, false, 0f, 0f);
-                    if (dmg != null)
-                    {
-                        dmg.From = item.GetName() + TFMgr.Get("内灵气");
-                    }
+                    PropertyMgr.BodyData.AddDamage("TheWholeBody", "LingSpillsInjury", 1f, true, false, 0f, 0f, item.GetName() + TFMgr.Get("内灵气"));
                 }
             }
             AddLing(ling);
@@ -2745,9 +2741,9 @@ namespace XiaWorld
         #endregion
 
         #region Property
-        public NpcBodyData.NpcDamage AddDamage(string partname, string name, float p = 1f, bool makemood = false)
+        public NpcBodyData.NpcDamage AddDamage(string partname, string name, float p = 1f, bool makemood = false, string from = null)
         {
-            return PropertyMgr.BodyData.AddDamage(partname, name, p, makemood, false, 0f, 0f);
+            return PropertyMgr.BodyData.AddDamage(partname, name, p, makemood, false, 0f, 0f, from);
         }
 
         public NpcMoodMgr.NpcMood AddMood(string name, string ex = "")

@@ -281,11 +281,11 @@ namespace XiaWorld
             return damage;
         }
 
-        /// <summary>Damage of that name on a random part of that kind.</summary>
-        public NpcDamage RandomDamage(float p, string name, g_emBodyPartKind kind)
+        /// <summary>Damage of that name on a random part of that kind (from: its cause, as AddDamage).</summary>
+        public NpcDamage RandomDamage(float p, string name, g_emBodyPartKind kind, string from = null)
         {
             NpcBodyPart part = RandomPart(kind);
-            return part == null ? null : AddDamage(part, name, p, true, false, 0f, 0f);
+            return part == null ? null : AddDamage(part, name, p, true, false, 0f, 0f, from);
         }
 
         public NpcDamage GetDamage(int id)

@@ -344,10 +344,9 @@ namespace XiaWorld
         {
             if (string.IsNullOrEmpty(from))
                 from = TFMgr.Get("历练");
-            NpcBodyData.NpcDamage dmg = npcObj.AddDamage(partname, name, p, false);
+            NpcBodyData.NpcDamage dmg = npcObj.AddDamage(partname, name, p, false, from);
             if (dmg != null)
             {
-                dmg.From = from;
                 NpcBodyData.NpcBodyPart part = npcObj.PropertyMgr.BodyData.GetPart(partname);
                 GameDefine.AddTempDescLine(string.Format(TFMgr.Get("{0}的{1}受伤了!"), npcObj.GetName(), part.def.DisplayName));
             }
@@ -363,10 +362,9 @@ namespace XiaWorld
             NpcBodyData.NpcBodyPart part = npcObj.PropertyMgr.BodyData.RandomPart(pp);
             if (part != null)
             {
-                NpcBodyData.NpcDamage dmg = npcObj.PropertyMgr.BodyData.AddDamage(part, name, p, true, false, 0f, 0f);
+                NpcBodyData.NpcDamage dmg = npcObj.PropertyMgr.BodyData.AddDamage(part, name, p, true, false, 0f, 0f, from);
                 if (dmg != null)
                 {
-                    dmg.From = from;
                     GameDefine.AddTempDescLine(string.Format(TFMgr.Get("{0}的{1}受伤了!"), npcObj.GetName(), part.def.DisplayName));
                 }
             }

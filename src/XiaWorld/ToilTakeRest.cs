@@ -157,13 +157,11 @@ namespace XiaWorld
                     {
                         if (npc.IsDisciple)
                         {
-                            NpcBodyData.NpcDamage d = npc.PropertyMgr.BodyData.RandomDamage(1f, "LingSpillsInjury", g_emBodyPartKind.Meridian);
-                            d.From = TFMgr.Get("凶宅");
+                            npc.PropertyMgr.BodyData.RandomDamage(1f, "LingSpillsInjury", g_emBodyPartKind.Meridian, TFMgr.Get("凶宅"));
                         }
                         else
                         {
-                            NpcBodyData.NpcDamage d = npc.PropertyMgr.BodyData.AddDamage("Heart", "Palpitation", 1f);
-                            d.From = TFMgr.Get("凶宅");
+                            npc.PropertyMgr.BodyData.AddDamage("Heart", "Palpitation", 1f, from: TFMgr.Get("凶宅"));
                         }
                     }
                 }
