@@ -12,17 +12,27 @@ public class CultivationTests
     };
 
     [Fact]
-    public void AnOuterDiscipleWithFullFoundationBecomesADiscipleOfTheGongPickedOnThePracticePage()
+    public void AnOuterDisciplesFoundationGrowsAndTheirPromoteOrderMakesThemADiscipleWhoEquipsAManual()
     {
         using (var run = new PlayerRun())
         {
             run.IntoTheBeginnerWorld();
+            // 筑基 is on for everyone from the start: on the work table, and the first person's foundation grows.
+            string table = run.Do("click Wnd_GameMain/MainMenu/0", "wait 0.3");
+            Assert.Contains("Wnd_NpcWork/n23/" + Regex.Match(table, "^Wnd_NpcWork/n15/(\\d+) UI_ItemTextOnlyWork \"筑基\"", RegexOptions.Multiline).Groups[1].Value + " UI_Button_Priority selected", table);
+            run.Do("click Wnd_NpcWork/frame/n5");
+            run.Until(s => Regex.IsMatch(s, "^Wnd_GameMain/thinginfo/zhuji UI_Body_P value=[\\d.]*[1-9]", RegexOptions.Multiline), 120, "click Wnd_GameMain/lisNpcs/0", "wait 1");
+
+            // Once full, the practice page shows it, and the person's commands offer the promote order.
             string page = run.Do(FoundationFilled);
+            Assert.Contains("Wnd_NpcInfo/Practice/n125 GTextField \"25000/25000\"", page);
             Assert.Contains("Wnd_NpcInfo/Practice/prank GTextField \"无\"", page);
             string head = Regex.Match(page, "^Wnd_GameMain/lisNpcs/0 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
+            const string promote = "^Wnd_GameMain/thinginfo/cmdbnts/(\\d+) UI_ThingCMDButton \"晋升内门\"";
+            Assert.Matches(new Regex(promote, RegexOptions.Multiline), page);
 
-            // n149 opens the school's gongs for the person; the gong picked, they sit and feel heaven and earth.
-            string gongs = run.Do("click Wnd_NpcInfo/Practice/n149");
+            // The promote order opens the school's gongs for the person; the gong picked, they sit and feel heaven and earth.
+            string gongs = run.Do("click Wnd_NpcInfo/frame/n5", "click Wnd_GameMain/thinginfo/cmdbnts/" + Regex.Match(page, promote, RegexOptions.Multiline).Groups[1].Value);
             Assert.Contains("Wnd_SelectGongs2/title GTextField \"" + head + "的功法\"", gongs);
             string gong = Regex.Match(gongs, "^Wnd_SelectGongs2/list/0 UI_ThingSelectItem \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
             Assert.NotEmpty(gong);
@@ -32,6 +42,17 @@ public class CultivationTests
             string disciple = run.Do("click Wnd_GameMain/thinginfo/NpcInfoBnts/3", "wait 0.5");
             Assert.Contains("Wnd_NpcInfo/Practice/gongname UI_Button \"" + gong + "\"", disciple);
             Assert.Contains("Wnd_NpcInfo/Practice/stagename UI_Button \"练气初期\"", disciple);
+
+            // A manual dropped by the console on the disciple's cell, the camera on it (the game paused meanwhile);
+            // their own 装备道具 picks it there, and their equipment page shows it.
+            string info = run.Until(s => s.Contains("]manual dropped"), 10, "key Space", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8",
+                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); if n.map.Things:GetThingAtGrid(n.Key, 2) == nil then " +
+                "n.LuaHelper:DropEsotericCustomize('清风', 1, 0); print('manual dropped') end", "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8", "key Space", "wait 1");
+            string equip = run.Do("click Wnd_GameMain/thinginfo/cmdbnts/" + Regex.Match(info, "^Wnd_GameMain/thinginfo/cmdbnts/(\\d+) UI_ThingCMDButton \"装备道具\"", RegexOptions.Multiline).Groups[1].Value,
+                "mouse 960 540", "click UI_WorldLayer", "wait 0.3");
+            Assert.DoesNotContain("不能装备或者已被锁定", equip);
+            run.Do("click Wnd_GameMain/thinginfo/NpcInfoBnts/4");
+            run.Until(s => s.Contains("Wnd_NpcInfo/equpt/n87/0 UI_Bnt_EquipItem \"清风"), 30, "wait 1");
             run.End();
         }
     }

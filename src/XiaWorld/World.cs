@@ -458,6 +458,8 @@ namespace XiaWorld
             {
                 SchoolMgr.Instance.UnLockGong(list2[RandomRange(0, list2.Count)], false);
             }
+            // A new world's outer disciples practise their foundation from its start.
+            SchoolMgr.Instance.Practice = true;
 
 
 
