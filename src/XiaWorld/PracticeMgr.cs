@@ -604,11 +604,11 @@ namespace XiaWorld
             {
                 if (magic.Kind==g_emMagicKind.Good)
                 {
-                    looker.AddMood("NiceThing2_1 ", string.Empty);
+                    looker.AddMood("NiceThing2_1", string.Empty);
                 }
                 else
                 {
-                    looker.AddMood("TerribleThing6 ", string.Empty);
+                    looker.AddMood("TerribleThing6", string.Empty);
                 }
                 return;
             }
