@@ -4,8 +4,9 @@ using Newtonsoft.Json;
 namespace XiaWorld
 {
     /// <summary>
-    /// 闲逛: free time with nothing to do. The person strolls to a walkable cell near him and
-    /// lingers there for a few seconds.
+    /// 闲逛: free time with nothing to do. The person strolls to a walkable cell near him that he
+    /// may stay on (Npc.CheckKeyStayOK: a guard keeps to its guard area, and one outside it walks
+    /// back in) and lingers there for a few seconds.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class JobFree : JobBase
@@ -17,7 +18,12 @@ namespace XiaWorld
         protected override List<ToilBase> GetToilList()
         {
             List<ToilBase> list = new List<ToilBase>();
-            int pos = this.Worker.map.Terrain.RandomTerrain(this.Worker.Key, (TerrainDef def, int node) => true, true, 0, 5);
+            int pos = this.Worker.map.Terrain.RandomTerrain(this.Worker.Key, (TerrainDef def, int node) => this.Worker.CheckKeyStayOK(node), true, 0, 5);
+            if (pos <= 0 && this.Worker.GuardAreaId > 0 && !this.Worker.CheckKeyStayOK(this.Worker.Key))
+            {
+                // A guard led out of its guard area (by a chase) walks back into it.
+                pos = AreaMgr.Instance.FindAreaByID(this.Worker.GuardAreaId).RandomGridWableAble(this.Worker);
+            }
             if (pos > 0)
             {
                 list.Add(ToilGoto.GotoGrid(pos));
