@@ -23,6 +23,16 @@ public class OrdersTests
             Until(run, s => s.Contains(moving), 120, "wait 0.25");
             string last = Until(run, s => !s.Contains(moving), 60, "wait 1");
             Assert.Contains("Wnd_GameMain/thinginfo/count GTextField", last);
+            // 跟随: the camera follows the second disciple (a right click on his head), and a click half a
+            // cell up and right of the screen's middle is on his cell. The first follows him once the job
+            // he is on ends, until 取消跟随.
+            string second = Regex.Match(last, "^Wnd_GameMain/lisNpcs/1 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
+            const string follows = "Wnd_GameMain/lisNpcs/0/n11 GTextField \"跟随";
+            run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
+            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""), 40, "click UI_WorldLayer", "wait 0.3");
+            Until(run, s => s.Contains(follows + second + "\""), 30, "wait 1");
+            run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
+            Until(run, s => !s.Contains(follows), 20, "wait 0.3");
             Assert.Equal(0, run.End().ExitCode);
         }
     }

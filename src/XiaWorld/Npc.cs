@@ -2631,6 +2631,7 @@ namespace XiaWorld
                     JobEngine.AddBehaviour(new BehaviourEatFood(g_emBehaviourKind.Need, g_emBehaviourWorkKind.None, 3));
                     JobEngine.AddBehaviour(new BehaviourTakeRest(g_emBehaviourKind.Need, g_emBehaviourWorkKind.None, 3));
                     JobEngine.AddBehaviour(new BehaviourGetFun(g_emBehaviourKind.Need, g_emBehaviourWorkKind.None, 3));
+                    JobEngine.AddBehaviour(new BehaviourAnimalFollow(g_emBehaviourKind.Need, g_emBehaviourWorkKind.None, 3));
                     if (enemy)
                     {
                         JobEngine.AddBehaviour(new BehaviourLeaveMap(g_emBehaviourKind.Free, g_emBehaviourWorkKind.None, 3));
