@@ -30,12 +30,13 @@ public class Wnd_TalkPanel : Window
     }
 
     /// <summary>
-    /// The same talk for a coroutine: yielding it waits until the player has closed the panel.
+    /// The same talk for a coroutine: yielding it waits until the player has closed the panel, or
+    /// until the world, whose window it is, has ended.
     /// </summary>
     public static IEnumerator ShowTalk(string name, string txt, Action cb = null)
     {
         Talk(name, txt, cb);
-        while (Instance.isShowing)
+        while (Instance != null && Instance.isShowing)
             yield return null;
     }
 

@@ -62,10 +62,10 @@ public class SettingsTests
         return run;
     }
 
-    /// <summary>Into a beginner world and its system menu (the game screen's last main button).</summary>
+    /// <summary>Into a beginner world, some 14 s in (the teacher has landed and talks), and its system menu (the game screen's last main button).</summary>
     static readonly string[] IntoTheWorldsSystemMenu =
     {
-        "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 8", "click Wnd_GameMain/MainMenu/4",
+        "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 14", "click Wnd_GameMain/MainMenu/4",
     };
 
     static string[] Then(params string[] more)
@@ -108,7 +108,7 @@ public class SettingsTests
                 "click Wnd_Message/n31",
                 "show",
                 "click Wnd_Setting/frame/n5",
-                "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 8",
+                "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 15",
                 "show",
                 "quit",
                 "click Wnd_Message/n30",
@@ -130,6 +130,11 @@ public class SettingsTests
             Assert.Contains("Wnd_GameMain [", screens[4]);
             Assert.Contains("Wnd_MessageBox [", screens[4]);
             Assert.Equal("", screens[5].Trim());
+            // The first world is left while its teacher talks, and the game's log tells of no fault from
+            // his talk; the second world's teacher talks.
+            Assert.Contains("Wnd_TalkPanel [", screens[1]);
+            Assert.Contains("Wnd_TalkPanel [", screens[4]);
+            Assert.DoesNotContain("at Wnd_TalkPanel.", File.ReadAllText(Path.Combine(run.UserFolder, "Player.log")));
 
             run.Run("-st", "click Wnd_MainMenu/n12", "show");
             Assert.Contains("Wnd_Setting/voice UI_SliderH value=20/100", run.Output);

@@ -693,9 +693,17 @@ namespace XiaWorld
             // Set before the talk, so a save made during the dialogue does not replay the arrival.
             HasTeacher = true;
             yield return new WaitForSeconds(1);
+            if (Instance == null)
+            {
+                yield break;
+            }
             yield return Wnd_TalkPanel.ShowTalk(TFMgr.Get("神秘修行者"), UILogicMgr.Instance.GetTeacherData(10003));
 
             yield return new WaitForSeconds(2);
+            if (Instance == null)
+            {
+                yield break;
+            }
             MapCamera.Instance.LockAtThing(null);
         }
 
