@@ -17,10 +17,12 @@ public class PickerWindowsTests
             Assert.Contains("Wnd_School/frame UI_WindowFrame \"青云宗\"", named);
 
             // Wnd_SelectNpc: an equipment lying on a disciple's cell (the beginner world has none, so the
-            // console drops one on the first disciple whose cell holds no item), the game paused meanwhile;
-            // a second click on the head centres the camera on the disciple's cell. A click there selects
-            // what is there first: the equipment at once, or after the disciple or another walking by.
-            run.Do("click Wnd_School/frame/n5", "key Space");
+            // console drops one on the first disciple whose cell holds no item), the game paused meanwhile
+            // (its pause button, until the screen shows it paused: the Space key is read on the game's fixed
+            // tick only, every other frame); a second click on the head centres the camera on the disciple's
+            // cell. A click there selects what is there first: the disciple, then the equipment.
+            run.Do("click Wnd_School/frame/n5");
+            run.Until(s => s.Contains("Wnd_GameMain/pauseicon GImage\n"), 10, "click Wnd_GameMain/gameplay/0");
             run.DropOnAFreePersonsCell("Item_JYRabbitClaw");
             run.Do("mouse 960 540");
             run.Until(s => s.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"兔爪\""), 10, "click UI_WorldLayer", "wait 0.3");
@@ -29,7 +31,7 @@ public class PickerWindowsTests
             Assert.Contains("Wnd_SelectNpc/n25/0 UI_Bnt_SelectNpcItem", pick);
             string order = run.Do("click Wnd_SelectNpc/n25/0", "click Wnd_SelectNpc/n27", "click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8",
                 "type Wnd_ConsoleWindow/n119/title print('equip order: ' .. tostring(world:GetSelectThing():CheckCommandSingle('EquipItem', false) ~= nil))",
-                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8", "key Space");
+                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8", "click Wnd_GameMain/gameplay/1");
             Assert.Contains("equip order: true", order);
 
             // Wnd_BrokenNeck: the disciple made an inner disciple and brought to the first stage's bottleneck
