@@ -23,6 +23,8 @@ namespace FoW
     {
         internal int width, height;
         internal byte[] explored = new byte[0];
+        /// <summary>Told each cell a load makes explored (its index and row), as exploring tells the game.</summary>
+        internal Action<int, int> onExplored;
 
         internal void Resize(int w, int h)
         {
@@ -42,11 +44,16 @@ namespace FoW
             LoadSaveData(data);
         }
 
+        /// <summary>The saved cells become the explored ones; each that was not explored before is told as newly explored.</summary>
         public void LoadSaveData(byte[] data)
         {
             if (data == null) return;
-            Array.Clear(explored, 0, explored.Length);
-            Array.Copy(data, explored, Math.Min(data.Length, explored.Length));
+            for (int i = 0; i < explored.Length; i++)
+            {
+                byte was = explored[i];
+                explored[i] = i < data.Length ? data[i] : (byte)0;
+                if (was == 0 && explored[i] != 0 && onExplored != null) onExplored(i, width > 0 ? i / width : 0);
+            }
         }
     }
 
@@ -73,6 +80,7 @@ namespace FoW
         private void Awake()
         {
             current = this;
+            Drawer.onExplored = (i, y) => { if (bSendMessage) SendExplored(i, y); };
             Reinitialize();
         }
 
