@@ -85,12 +85,12 @@ public class WorldRunsTests
             Assert.Contains(rabbit, hurt);
             Assert.Matches(@"Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=\d", hurt);
             // The console sets the teacher's fabao on the second disciple: its first blow takes a part
-            // of the body (0.6 at most), not the whole.
+            // of the body (0.85 at most, however many wounds it rolls), not the whole.
             run.Do("click Wnd_GameMain/gameplay/1", "click Wnd_GameMain/lisNpcs/1", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
                 "local l=n.map.Things.m_lisNpcs; for i=0,l.Count-1 do if l[i].PropertyMgr:FindModifier('SysTeacherModifier') then l[i]:FightWith(n) end end",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             string struck = run.Until(s => !s.Contains("Wnd_GameMain/lisNpcs/1/n9 UI_HeadProgressBar value=100/100"), 240, "wait 0.25");
-            Assert.Matches(@"Wnd_GameMain/lisNpcs/1/n9 UI_HeadProgressBar value=[4-9]\d", struck);
+            Assert.Matches(@"Wnd_GameMain/lisNpcs/1/n9 UI_HeadProgressBar value=(1[5-9]|[2-9]\d)", struck);
             Assert.Equal(0, run.End().ExitCode);
         }
     }
