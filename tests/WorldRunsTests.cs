@@ -32,6 +32,11 @@ public class WorldRunsTests
             run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); local l=n.map.Things:GetPlayerActiveNpcs(n.Race.RaceType); " +
                 "n.PropertyMgr.RelationData:AddRelationShip(l[0].ID==n.ID and l[1] or l[0], 'Lover')", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             Assert.Matches("Wnd_NpcInfo/NpcInfo/n99/\\d+ UI_FeatureItem \"[^\"]+的恋人\"", run.Do("click Wnd_NpcInfo/NpcInfoBnts/0"));
+            // Another disciple, wounded to a coma and starved from the console, dies: his health page names hunger.
+            run.Do("click Wnd_GameMain/lisNpcs/" + (who == "0" ? "1" : "0"), "wait 0.3", "click Wnd_GameMain/thinginfo/NpcInfoBnts/2", "key LeftControl+F8",
+                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do " +
+                "n:AddDamage('TheWholeBody', d) end; n.Needs:AddNeedValue(1, -1000)", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+            run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因：饥饿\""), 10, "wait 1");
             Assert.Equal(0, run.End().ExitCode);
         }
     }

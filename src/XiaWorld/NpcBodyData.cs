@@ -277,7 +277,7 @@ namespace XiaWorld
                 Mgr.me.AddMood("TerribleThing1", def.DisplayName);
             }
             Changed();
-            CheckDeath(damage.From);
+            CheckDeath(damage.From ?? damage.def.DisplayName);
             return damage;
         }
 
@@ -310,7 +310,7 @@ namespace XiaWorld
                 return;
             }
             damage.Progress = Mathf.Clamp01(p);
-            CheckDeath(damage.From);
+            CheckDeath(damage.From ?? damage.def.DisplayName);
         }
 
         public void RemoveDamage(int id)
@@ -447,8 +447,9 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// The character dies of cause. message logs it; god is passed on to the death (a god
-        /// leaves no corpse count).
+        /// The character dies of cause (none given: the worst damage on its deadly parts, by its
+        /// source, else its name). message logs it; god is passed on to the death (a god leaves no
+        /// corpse count).
         /// </summary>
         public void Kill(string cause = null, bool message = true, bool god = false)
         {
@@ -456,6 +457,7 @@ namespace XiaWorld
             {
                 return;
             }
+            cause = cause ?? DeadlyDamage();
             Dead = true;
             Npc npc = Mgr != null ? Mgr.me : null;
             if (npc == null)
@@ -481,10 +483,27 @@ namespace XiaWorld
             {
                 if (part.def.Deadly > 0 && part.Integrity <= 0f)
                 {
-                    Kill(from ?? part.def.DisplayName);
+                    Kill(from ?? DeadlyDamage() ?? part.def.DisplayName);
                     return;
                 }
             }
+        }
+
+        /// <summary>The worst damage on the deadly parts: its source, else its name (null when none).</summary>
+        string DeadlyDamage()
+        {
+            NpcDamage worst = null;
+            foreach (NpcBodyPart part in Parts)
+            {
+                foreach (NpcDamage d in part.Damages)
+                {
+                    if (part.def.Deadly > 0 && (worst == null || d.GetValue() > worst.GetValue()))
+                    {
+                        worst = d;
+                    }
+                }
+            }
+            return worst == null ? null : worst.From ?? worst.def.DisplayName;
         }
 
         void Changed()
