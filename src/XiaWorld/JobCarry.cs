@@ -87,6 +87,9 @@ namespace XiaWorld
                     return null;
                 }
                 c = Mathf.Min(c, space.Lock.FreeCount);
+                // The cell is kept for this kind while reserved, so no other kind is carried onto it.
+                space.LockThingDef = it.def;
+                space.LockThingCantStack = !it.CanStack;
                 target = space;
             }
             if (target == null || !target.IsValid || c <= 0)

@@ -71,6 +71,7 @@ namespace XiaWorld
                 {
                     m_Thing.Lock.Lock(npc, held - Count);
                 }
+                FreeSpaceKind();
                 m_bDid = true;
                 return;
             }
@@ -94,6 +95,17 @@ namespace XiaWorld
             if (m_Thing != null && npc != null)
             {
                 m_Thing.Lock.UnLockAllByOwner(npc);
+                FreeSpaceKind();
+            }
+        }
+
+        /// <summary>A storage cell left empty and reserved by no one is no longer kept for a kind.</summary>
+        private void FreeSpaceKind()
+        {
+            SpaceThing space = m_Thing as SpaceThing;
+            if (space != null && space.CurThing == null && space.Lock.LockCount == 0)
+            {
+                space.LockThingDef = null;
             }
         }
 
