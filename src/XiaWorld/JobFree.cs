@@ -26,7 +26,7 @@ namespace XiaWorld
             }
             if (pos > 0)
             {
-                list.Add(ToilGoto.GotoGrid(pos));
+                list.Add(ToilGoto.GotoGrid(pos).SetFogFind(false));
             }
             list.Add(new ToilIdle(World.RandomRange(3f, 6f), false, TFMgr.Get("闲逛")));
             return list;
