@@ -29,7 +29,15 @@ public class OrdersTests
             string second = Regex.Match(last, "^Wnd_GameMain/lisNpcs/1 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
             const string follows = "Wnd_GameMain/lisNpcs/0/n11 GTextField \"跟随";
             run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
-            Until(run, s => s.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""), 40, "click UI_WorldLayer", "wait 0.3");
+            string clicked = run.Do("click UI_WorldLayer", "wait 0.3");
+            for (int i = 1; i < 40 && !clicked.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""); i++)
+            {
+                // He may walk by the school's stele, and a click on it opens its window: closed, and the order given again.
+                if (clicked.Contains("Wnd_SelectGongs2 ["))
+                    run.Do("click Wnd_SelectGongs2/n59", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
+                clicked = run.Do("click UI_WorldLayer", "wait 0.3");
+            }
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\"", clicked);
             Until(run, s => s.Contains(follows + second + "\""), 30, "wait 1");
             run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
             Until(run, s => !s.Contains(follows), 20, "wait 0.3");
