@@ -141,7 +141,7 @@ namespace XiaWorld
             // Clearing the job and the target makes the guard drop pursuit once it leaves its
             // area.
             npc.JobEngine.ClearJob();
-            npc.FightWith(null);
+            npc.FightBody.SetTarget(null);
         }
 
         protected override void OnAfterLoad()
