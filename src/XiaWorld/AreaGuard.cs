@@ -94,6 +94,11 @@ namespace XiaWorld
                 if (guardNpc == null)
                     continue;
 
+                var guardJob = guardNpc.JobEngine.CurJob;
+                // Guards in JobYSSleep are never woken here.
+                if (guardJob is JobYSSleep)
+                    continue;
+
                 if (guardNpc.IsSleeping)
                 {
                     // A sleeping guard has a 20% chance to sleep on and ignore this intruder.
@@ -102,11 +107,6 @@ namespace XiaWorld
 
                     guardNpc.JobEngine.InterruptJob("Enter Guard Wakeup", true);
                 }
-
-                var guardJob = guardNpc.JobEngine.CurJob;
-                // Guards in JobYSSleep are never woken here.
-                if (guardJob is JobYSSleep)
-                    continue;
 
                 if (!guardNpc.FightBody.IsFighting)
                 {
