@@ -37,7 +37,7 @@ public class OrdersTests
                     run.Do("click Wnd_SelectGongs2/n59", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
                 clicked = run.Do("click UI_WorldLayer", "wait 0.3");
             }
-            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\"", clicked);
+            Assert.True(clicked.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""), PlayerRun.Tail(clicked));
             Until(run, s => s.Contains(follows + second + "\""), 30, "wait 1");
             run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
             Until(run, s => !s.Contains(follows), 20, "wait 0.3");
