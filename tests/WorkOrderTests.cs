@@ -5,6 +5,7 @@ using Xunit;
 /// Issue 10: work orders. A harvest ordered on the map is gathered by a disciple and its crop lies on the ground.
 /// Issue 25: trees ordered felled and rocks ordered mined leave their logs and stone there too, and a farm
 /// laid from the build menu's area tab is sown with the crop chosen for it.
+/// Issue 32: the farm's ripe wheat is harvested unasked and the farm sown again.
 /// </summary>
 public class WorkOrderTests
 {
@@ -87,6 +88,16 @@ public class WorkOrderTests
             Assert.True(wood > startWood, "wood on the ground: " + wood);
             Assert.True(stone > startStone, "stone on the ground: " + stone);
             Assert.Equal(Counts(last), Counts(run.Do("wait 10")));
+            // The farm's wheat takes days to grow: the console (Ctrl+F8) brings it to its full growth. At the top
+            // speed it ripens and a farmer harvests it unasked: its grain shows in the resource tree's food
+            // group (opened; the mining tool is left first). A click on the grain there looks at a pile of it,
+            // where the wheat stood, and clicks there come to the wheat sown again, growing.
+            run.Do("rclick UI_WorldLayer", "click Wnd_GameMain/lisNpcs/0", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local m=world:GetSelectThing().map " +
+                "for k=0,m.Size*m.Size-1 do local p=m.Things:GetThingAtGrid(k,3) if p~=nil and p.def.Name=='Wheat' then p.GrowProgress=99.9 end end",
+                "click Wnd_ConsoleWindow/DO", "key LeftControl+F8", "click Wnd_GameMain/gameplay/3", "click Wnd_GameMain/resfull/n76/0");
+            string grain = run.Until(s => s.Contains("/icon GMyLoader url=thing://2,Item_Grain,"), 600, "wait 2");
+            run.Do("click Wnd_GameMain/resfull/n76/" + Regex.Match(grain, @"n76/(\d+)/icon GMyLoader url=thing://2,Item_Grain,").Groups[1].Value, "mouse 960 540");
+            run.Until(s => s.Contains("thinginfo/n12 GRichTextField \"小麦\"") && s.Contains("thinginfo/count GTextField \"(成长中)\""), 240, "click UI_WorldLayer", "wait 0.5");
             // The felling and mining orders named what they took (a rock by its name, not its def's).
             string output = run.End().Output;
             Assert.Contains("/n11 GTextField \"(砍树)移除:杨树", output);
