@@ -495,9 +495,13 @@ namespace XiaWorld
             NpcDamage worst = null;
             foreach (NpcBodyPart part in Parts)
             {
+                if (part.def.Deadly <= 0)
+                {
+                    continue;
+                }
                 foreach (NpcDamage d in part.Damages)
                 {
-                    if (part.def.Deadly > 0 && (worst == null || d.GetValue() > worst.GetValue()))
+                    if (worst == null || d.GetValue() > worst.GetValue())
                     {
                         worst = d;
                     }
