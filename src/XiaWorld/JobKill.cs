@@ -52,7 +52,7 @@ namespace XiaWorld
             Npc target = (data.Job as JobKill).Target;
             if (did && target != null && !target.IsDeath)
             {
-                target.DoDeath(false);
+                target.PropertyMgr.BodyData.Kill(data.Job.Worker.GetName());
             }
         }
     }
