@@ -85,6 +85,18 @@ public class OrdersTests
             Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", asked);
             run.Do("click Wnd_Message/n30");
             run.Until(s => s.Contains("Wnd_GameMain/lisNpcs/0/n11 GTextField \"(战斗)"), 20, "wait 0.1");
+            // The third, wounded to a coma from the console, is attacked the same way by the fourth (an
+            // outer disciple, who does not fight one who cannot act but kills him): his health page names the fourth.
+            string fourth = Regex.Match(asked, "^Wnd_GameMain/lisNpcs/3 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
+            run.Do("click Wnd_GameMain/lisNpcs/2", "wait 0.3", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
+                "for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do n:AddDamage('TheWholeBody', d) end", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8",
+                "rclick Wnd_GameMain/lisNpcs/2", "wait 0.3", "click Wnd_GameMain/lisNpcs/3", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
+            found = false;
+            for (int i = 0; i < 300 && !found; i++)
+                found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
+            Assert.True(found);
+            run.Do("click UI_WorldLayer", "wait 0.1", "click Wnd_Message/n30", "click Wnd_GameMain/lisNpcs/2", "click Wnd_GameMain/thinginfo/NpcInfoBnts/2");
+            run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因：" + fourth + "\""), 60, "wait 0.5");
             Assert.Equal(0, run.End().ExitCode);
         }
     }
