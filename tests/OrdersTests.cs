@@ -76,11 +76,7 @@ public class OrdersTests
             // head message asks for one while one is under the mouse): the second or another of ours,
             // so the game asks first. The first disciple fights.
             run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
-            const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
-            bool found = false;
-            for (int i = 0; i < 300 && !found; i++)
-                found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
-            Assert.True(found);
+            AimAtATarget(run);
             string asked = run.Do("click UI_WorldLayer", "wait 0.1");
             Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", asked);
             run.Do("click Wnd_Message/n30");
@@ -91,10 +87,7 @@ public class OrdersTests
             run.Do("click Wnd_GameMain/lisNpcs/2", "wait 0.3", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
                 "for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do n:AddDamage('TheWholeBody', d) end", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8",
                 "rclick Wnd_GameMain/lisNpcs/2", "wait 0.3", "click Wnd_GameMain/lisNpcs/3", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
-            found = false;
-            for (int i = 0; i < 300 && !found; i++)
-                found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
-            Assert.True(found);
+            AimAtATarget(run);
             run.Do("click UI_WorldLayer", "wait 0.1", "click Wnd_Message/n30", "click Wnd_GameMain/lisNpcs/2", "click Wnd_GameMain/thinginfo/NpcInfoBnts/2");
             run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因：" + fourth + "\""), 60, "wait 0.5");
             Assert.Equal(0, run.End().ExitCode);
@@ -129,6 +122,16 @@ public class OrdersTests
             Assert.Contains("Wnd_GameMain/thinginfo/n12 GRichTextField \"" + name + "\"", run.Do("rclick Wnd_GameMain/lisNpcs/0", "wait 0.1"));
             Assert.Equal(0, run.End().ExitCode);
         }
+    }
+
+    /// <summary>Moves the mouse round the screen's middle until the head message asks for a target, one being under the mouse.</summary>
+    private static void AimAtATarget(PlayerRun run)
+    {
+        const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
+        bool found = false;
+        for (int i = 0; i < 300 && !found; i++)
+            found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
+        Assert.True(found);
     }
 
     /// <summary>Does the step until the screen shows what is sought, at most so many times; a miss tells what the selected one did meanwhile.</summary>

@@ -91,16 +91,16 @@ public class WorldRunsTests
             Assert.Matches(@"Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=\d", hurt);
             // The console sets the teacher's fabao on the second disciple: its first blow takes a part
             // of the body (0.85 at most, however many wounds it rolls), not the whole.
-            run.Do("click Wnd_GameMain/gameplay/1", "click Wnd_GameMain/lisNpcs/1", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
-                "local l=n.map.Things.m_lisNpcs; for i=0,l.Count-1 do if l[i].PropertyMgr:FindModifier('SysTeacherModifier') then l[i]:FightWith(n) end end",
+            const string teacherFights = "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); local l=n.map.Things.m_lisNpcs; " +
+                "for i=0,l.Count-1 do if l[i].PropertyMgr:FindModifier('SysTeacherModifier') then l[i]:FightWith(n{0}) end end";
+            run.Do("click Wnd_GameMain/gameplay/1", "click Wnd_GameMain/lisNpcs/1", "key LeftControl+F8", string.Format(teacherFights, ""),
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             string struck = run.Until(s => !s.Contains("Wnd_GameMain/lisNpcs/1/n9 UI_HeadProgressBar value=100/100"), 240, "wait 0.25");
             Assert.Matches(@"Wnd_GameMain/lisNpcs/1/n9 UI_HeadProgressBar value=(1[5-9]|[2-9]\d)", struck);
             // Its next blows bring him into a coma (his info tells it), and the teacher stops there; told
             // from the console to kill, his fabao's next hit does: the health page names it as the cause.
             run.Until(s => s.Contains("Wnd_GameMain/thinginfo/count GTextField \"昏迷 \""), 240, "wait 0.25");
-            run.Do("click Wnd_GameMain/thinginfo/NpcInfoBnts/2", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
-                "local l=n.map.Things.m_lisNpcs; for i=0,l.Count-1 do if l[i].PropertyMgr:FindModifier('SysTeacherModifier') then l[i]:FightWith(n, true) end end",
+            run.Do("click Wnd_GameMain/thinginfo/NpcInfoBnts/2", "key LeftControl+F8", string.Format(teacherFights, ", true"),
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             string dead = run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因："), 240, "wait 0.25");
             Assert.Matches("Wnd_NpcInfo/Heath/n127 GTextField \"死因：[^\"]+的[^\"]+\"", dead);
