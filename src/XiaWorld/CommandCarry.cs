@@ -68,7 +68,8 @@ namespace XiaWorld
         public void AddCount(int count)
         {
             TotalCount += count;
-            m_cLock.ChangeTotalCount(TotalCount, true);
+            // The order shrinks below what its carriers hold while they take parts of the stack.
+            m_cLock.ChangeTotalCount(TotalCount, false);
         }
     }
 }

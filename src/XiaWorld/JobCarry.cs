@@ -86,6 +86,11 @@ namespace XiaWorld
                 {
                     return null;
                 }
+                if (space.CurThing == null)
+                {
+                    // An empty cell takes no more than one stack of the kind, as PutInThing caps it.
+                    space.Lock.ChangeTotalCount(Mathf.Min(space.def.MaxStack, it.def.MaxStack));
+                }
                 c = Mathf.Min(c, space.Lock.FreeCount);
                 // The cell is kept for this kind while reserved, so no other kind is carried onto it.
                 space.LockThingDef = it.def;
@@ -160,6 +165,8 @@ namespace XiaWorld
                 return;
             }
             int count = item.Count;
+            // A part split off the stack was taken off the order already (ItemThing.Split).
+            bool whole = cs != null && cs.OwnerThing == item;
             Thing target = ThingMgr.Instance.FindThingByID(SpaceID);
             if (CMD is CommandBagBegItem && target != null && target.IsValid && target.Bag != null)
             {
@@ -169,6 +176,8 @@ namespace XiaWorld
             }
             if (target is SpaceThing && target.IsValid)
             {
+                // The carrier's reservation gives way to the stack it brings.
+                target.Lock.UnLockAllByOwner(worker);
                 (target as SpaceThing).PutInThing(item);
             }
             else
@@ -176,7 +185,7 @@ namespace XiaWorld
                 // A named thing takes the item on the ground beside it.
                 worker.map.DropItem(item, worker.Key, false, false);
             }
-            if (cs != null)
+            if (whole)
             {
                 cs.FinishCount(count);
             }

@@ -82,6 +82,10 @@ namespace XiaWorld
                     space = AreaMgr.Instance.FindStorageSpace(it.Key, null, Worker, 10000, c, it);
                     if (space != null)
                     {
+                        if (space.CurThing == null)
+                        {
+                            space.Lock.ChangeTotalCount(Mathf.Min(space.def.MaxStack, it.def.MaxStack));
+                        }
                         c = Mathf.Min(c, space.Lock.FreeCount);
                         key = space.Key;
                     }
@@ -136,14 +140,15 @@ namespace XiaWorld
                 return;
             }
             // The order counts what was carried first, so a stack put down off the way gets a
-            // fresh order to storage.
-            if (CMD is CommandCarry)
+            // fresh order to storage; a part split off the stack was taken off it already.
+            if (CMD is CommandCarry && CMD.OwnerThing == item)
             {
                 (CMD as CommandCarry).FinishCount(item.Count);
             }
             SpaceThing space = i < SpaceIDs.Count ? ThingMgr.Instance.FindThingByID(SpaceIDs[i]) as SpaceThing : null;
             if (space != null && space.IsValid)
             {
+                space.Lock.UnLockAllByOwner(Worker);
                 space.PutInThing(item);
             }
             else
