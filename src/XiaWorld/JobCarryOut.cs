@@ -88,6 +88,9 @@ namespace XiaWorld
                         }
                         c = Mathf.Min(c, space.Lock.FreeCount);
                         key = space.Key;
+                        // Kept for this kind, as JobCarry keeps it, so no other kind is carried onto it.
+                        space.LockThingDef = it.def;
+                        space.LockThingCantStack = !it.CanStack;
                     }
                     else
                     {
