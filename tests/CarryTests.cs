@@ -1,8 +1,11 @@
+using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Issue 10: the people's orders and steps. A storage area drawn on the map takes the loose start wood.
-/// Issue 32: wood and stone carried at once each land in a cell of their own.</summary>
+/// Issue 32: wood and stone carried at once each land in a cell of their own. Issue 39: wood carried into a partly
+/// filled cell fills it to a stack at most, and each cell stays reserved for what it holds.</summary>
 public class CarryTests
 {
     [Fact]
@@ -12,11 +15,13 @@ public class CarryTests
         {
             // The first day's teacher lands by the start and the camera looks at him, so the cell in the
             // screen's middle is one he stands on: once his talk is closed, a click there selects him and the
-            // console drops a stone (found, to be carried) three cells to his left. Then the build menu's
-            // storage tool lays a storage area of three cells, his and the two to its right.
+            // console drops 70 wood on his cell and a stone and 40 wood (found, to be carried) three cells to his
+            // left, keeping his map and cell (M, K). Then the build menu's storage tool lays a storage area of three
+            // cells, his and the two to its right: the 70 lie in its first cell, the 40 and the start's 50 are carried.
             run.IntoTheBeginnerWorld();
             run.Do("mouse 960 540", "click UI_WorldLayer", "key LeftControl+F8",
-                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); n.map:DropItems('Item_Stone', nil, 1, n.Key - 3, true, true)",
+                "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); M=n.map; K=n.Key; M:DropItems('Item_Wood', nil, 70, K, true, true); " +
+                "M:DropItems('Item_Stone', nil, 1, K - 3, true, true); M:DropItems('Item_Wood', nil, 40, K - 3, true, true)",
                 "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             string laid = run.Do("click Wnd_GameMain/buildbnt", "click Wnd_GameMain/MainList/List/0",
                 "drag UI_WorldLayer 960 540 1176 540", "mouse 960 540", "wait 0.3");
@@ -31,9 +36,20 @@ public class CarryTests
             // three cells; one may hold what the teacher's clearing dropped there), and no one carries any more.
             run.Until(s => Regex.IsMatch(s, Tip("木头")) && Regex.IsMatch(s, Tip("石块")) && !s.Contains(carryingWood) && !s.Contains(carryingStone), 60,
                 "wait 1", "mouse 900 500", "wait 0.3", "mouse 960 540", "wait 0.3", "show", "mouse 1068 540", "wait 0.3", "show", "mouse 1176 540", "wait 0.3");
-            // No stack was poured onto a cell kept for another kind.
-            Assert.DoesNotContain("Process error", run.End().Output);
-            Assert.Equal(0, run.ExitCode);
+            // The console prints each storage cell's item, stack and reserved count: all 160 wood are stored, a
+            // stack of 100 at most, and each cell is reserved for just what it holds.
+            string read = run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title for i = 0, 2 do local s = M.Things:GetThingAtGrid(K + i, 5); " +
+                "local t = s.CurThing; print('cell ' .. (t and t.def.Name or '-') .. ' ' .. (t and t.Count or 0) .. ' ' .. s.Lock.LockCount) end",
+                "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8");
+            var cells = Regex.Matches(Regex.Match(read, "Wnd_ConsoleWindow/context/title .*").Value, @"\]cell (\S+) (\d+) (\d+)\[")
+                .Select(m => (item: m.Groups[1].Value, count: int.Parse(m.Groups[2].Value), locked: int.Parse(m.Groups[3].Value))).ToList();
+            string seen = string.Join(", ", cells);
+            Assert.True(cells.Count == 3, seen);
+            Assert.True(cells.Where(c => c.item == "Item_Wood").Sum(c => c.count) == 160, seen);
+            Assert.True(cells.All(c => c.count <= 100 && c.locked == c.count), seen);
+            // No stack was poured onto a cell kept for another kind, and no reservation went wrong (the game's log).
+            Assert.Equal(0, run.End().ExitCode);
+            Assert.DoesNotContain("Process error", run.Output + File.ReadAllText(Path.Combine(run.UserFolder, "Player.log")));
         }
     }
 
