@@ -135,6 +135,11 @@ namespace XiaWorld {
             Lock.UnLockAllByOwner(CurThing);
             Lock.ChangeTotalCount(Mathf.Min(this.def.MaxStack, CurThing.def.MaxStack));
             Lock.Lock(CurThing, CurThing.Count);
+            // A stack taken from in part has room again.
+            if (Lock.FreeCount > 0)
+            {
+                this.ParentArea.SpaceFree(this);
+            }
         }
         /// <summary>
         /// An empty or invalid slot takes t itself. Otherwise t is merged into the existing stack,
@@ -214,7 +219,11 @@ namespace XiaWorld {
             {
                 var t = map.Things.GetThingAtGrid(Key, g_emThingType.Item);
                 if (t != null)
+                {
                     PutInThing(t, true);
+                    // Stored, it needs no carrying (ItemThing.FixItem gives none to a stored item).
+                    t.RemoveCommand("Carry");
+                }
             }
             if (this.ParentArea != null && this.ParentArea.def.IsPlant > 0)
             {
