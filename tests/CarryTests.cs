@@ -36,8 +36,9 @@ public class CarryTests
             // three cells; one may hold what the teacher's clearing dropped there), and no one carries any more.
             run.Until(s => Regex.IsMatch(s, Tip("木头")) && Regex.IsMatch(s, Tip("石块")) && !s.Contains(carryingWood) && !s.Contains(carryingStone), 60,
                 "wait 1", "mouse 900 500", "wait 0.3", "mouse 960 540", "wait 0.3", "show", "mouse 1068 540", "wait 0.3", "show", "mouse 1176 540", "wait 0.3");
-            // The console prints each storage cell's item, stack and reserved count: all 160 wood are stored, a
-            // stack of 100 at most, and each cell is reserved for just what it holds.
+            // The console prints each storage cell's item, stack and reserved count: all 160 wood are stored (with
+            // what the teacher's clearing may have dropped on a cell), a stack of 100 at most, and each cell is
+            // reserved for just what it holds.
             string read = run.Do("key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title for i = 0, 2 do local s = M.Things:GetThingAtGrid(K + i, 5); " +
                 "local t = s.CurThing; print('cell ' .. (t and t.def.Name or '-') .. ' ' .. (t and t.Count or 0) .. ' ' .. s.Lock.LockCount) end",
                 "click Wnd_ConsoleWindow/DO", "show", "key LeftControl+F8");
@@ -45,7 +46,7 @@ public class CarryTests
                 .Select(m => (item: m.Groups[1].Value, count: int.Parse(m.Groups[2].Value), locked: int.Parse(m.Groups[3].Value))).ToList();
             string seen = string.Join(", ", cells);
             Assert.True(cells.Count == 3, seen);
-            Assert.True(cells.Where(c => c.item == "Item_Wood").Sum(c => c.count) == 160, seen);
+            Assert.True(cells.Where(c => c.item == "Item_Wood").Sum(c => c.count) >= 160, seen);
             Assert.True(cells.All(c => c.count <= 100 && c.locked == c.count), seen);
             // No stack was poured onto a cell kept for another kind, and no reservation went wrong (the game's log).
             Assert.Equal(0, run.End().ExitCode);
