@@ -221,8 +221,10 @@ namespace XiaWorld {
                 if (t != null)
                 {
                     PutInThing(t, true);
-                    // Stored, it needs no carrying (ItemThing.FixItem gives none to a stored item).
-                    t.RemoveCommand("Carry");
+                    // Stored, it needs no carrying (ItemThing.FixItem gives none to a stored item), unless the
+                    // area refuses it; on a load the item keeps the orders it was saved with.
+                    if (!WorldMgr.Instance.IsLoading && (this.ParentArea as AreaStorage).CheckItemVaild(t as ItemThing))
+                        t.RemoveCommand("Carry");
                 }
             }
             if (this.ParentArea != null && this.ParentArea.def.IsPlant > 0)
