@@ -99,13 +99,18 @@ namespace XiaWorld
             }
         }
 
-        /// <summary>A storage cell left empty and reserved by no one is no longer kept for a kind.</summary>
+        /// <summary>A storage cell left empty and reserved by no one is no longer kept for a kind; one with room is offered again.</summary>
         private void FreeSpaceKind()
         {
             SpaceThing space = m_Thing as SpaceThing;
             if (space != null && space.CurThing == null && space.Lock.LockCount == 0)
             {
                 space.LockThingDef = null;
+            }
+            // A reservation given back leaves room in a cell PutInThing may have reported full.
+            if (space != null && space.ParentArea != null && space.Lock.FreeCount > 0)
+            {
+                space.ParentArea.SpaceFree(space);
             }
         }
 
