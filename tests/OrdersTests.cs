@@ -23,22 +23,25 @@ public class OrdersTests
             Until(run, s => s.Contains(moving), 120, "wait 0.25");
             string last = Until(run, s => !s.Contains(moving), 60, "wait 1");
             Assert.Contains("Wnd_GameMain/thinginfo/count GTextField", last);
-            // 跟随: the camera follows the second disciple (a right click on his head), and a click half a
-            // cell up and right of the screen's middle is on his cell. The first follows him once the job
-            // he is on ends, until 取消跟随.
+            // 跟随: the game paused, a right click on the second disciple's head puts the camera on him, and it stays
+            // there once the first is selected (that ends the camera's follow, but he stands still), so a click half a
+            // cell up and right of the screen's middle is on his cell. Played on, the first follows him once the job
+            // he is on ends, until 取消跟随. The click takes the first person listed on that cell: if that is the
+            // first disciple no order is given, if another of ours the first follows that one (and stops); the mode
+            // left (a right click), the game runs a moment and the second is aimed at again.
             string second = Regex.Match(last, "^Wnd_GameMain/lisNpcs/1 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
             const string follows = "Wnd_GameMain/lisNpcs/0/n11 GTextField \"跟随";
-            run.Do("rclick Wnd_GameMain/lisNpcs/1", "wait 0.3", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
-            string clicked = run.Do("click UI_WorldLayer", "wait 0.3");
-            for (int i = 1; i < 40 && !clicked.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""); i++)
+            string clicked = "";
+            for (int i = 0; i < 10 && !clicked.Contains(follows + second + "\""); i++)
             {
-                // He may walk by the school's stele, and a click on it opens its window: closed, and the order given again.
-                if (clicked.Contains("Wnd_SelectGongs2 ["))
-                    run.Do("click Wnd_SelectGongs2/n59", "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594");
-                clicked = run.Do("click UI_WorldLayer", "wait 0.3");
+                if (clicked.Contains(follows))
+                    run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
+                clicked = run.Do("rclick UI_WorldLayer", "click Wnd_GameMain/gameplay/1", "wait 0.5", "click Wnd_GameMain/gameplay/0", "rclick Wnd_GameMain/lisNpcs/1",
+                    "click Wnd_GameMain/lisNpcs/0", "click Wnd_GameMain/thinginfo/cmdbnts/0", "mouse 1014 594", "click UI_WorldLayer", "wait 0.3");
+                if (clicked.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""))
+                    clicked = Until(run, s => s.Contains(follows), 30, "click Wnd_GameMain/gameplay/1", "wait 1");
             }
-            Assert.True(clicked.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消跟随\""), PlayerRun.Tail(clicked));
-            Until(run, s => s.Contains(follows + second + "\""), 30, "wait 1");
+            Assert.True(clicked.Contains(follows + second + "\""), PlayerRun.Tail(clicked));
             run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0");
             Until(run, s => !s.Contains(follows), 20, "wait 0.3");
             Assert.Equal(0, run.End().ExitCode);
