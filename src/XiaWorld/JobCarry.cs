@@ -86,15 +86,8 @@ namespace XiaWorld
                 {
                     return null;
                 }
-                if (space.CurThing == null)
-                {
-                    // An empty cell takes no more than one stack of the kind, as PutInThing caps it.
-                    space.Lock.ChangeTotalCount(Mathf.Min(space.def.MaxStack, it.def.MaxStack));
-                }
+                space.KeepFor(it);
                 c = Mathf.Min(c, space.Lock.FreeCount);
-                // The cell is kept for this kind while reserved, so no other kind is carried onto it.
-                space.LockThingDef = it.def;
-                space.LockThingCantStack = !it.CanStack;
                 target = space;
             }
             if (target == null || !target.IsValid || c <= 0)

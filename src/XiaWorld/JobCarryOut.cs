@@ -82,15 +82,9 @@ namespace XiaWorld
                     space = AreaMgr.Instance.FindStorageSpace(it.Key, null, Worker, 10000, c, it);
                     if (space != null)
                     {
-                        if (space.CurThing == null)
-                        {
-                            space.Lock.ChangeTotalCount(Mathf.Min(space.def.MaxStack, it.def.MaxStack));
-                        }
+                        space.KeepFor(it);
                         c = Mathf.Min(c, space.Lock.FreeCount);
                         key = space.Key;
-                        // Kept for this kind, as JobCarry keeps it, so no other kind is carried onto it.
-                        space.LockThingDef = it.def;
-                        space.LockThingCantStack = !it.CanStack;
                     }
                     else
                     {

@@ -73,6 +73,19 @@ namespace XiaWorld {
             set { LockCantStack = value; }
         }
         /// <summary>
+        /// Keeps the cell for the item's kind while a carrier reserves it, so no other kind is carried onto it;
+        /// an empty cell takes no more than one stack of the kind, as PutInThing caps it.
+        /// </summary>
+        public void KeepFor(ItemThing it)
+        {
+            if (CurThing == null)
+            {
+                Lock.ChangeTotalCount(Mathf.Min(this.def.MaxStack, it.def.MaxStack));
+            }
+            LockThingDef = it.def;
+            LockThingCantStack = !it.CanStack;
+        }
+        /// <summary>
         /// Re-attaches the finish handler to every command still running after a load. This lets
         /// CMDCount reach zero again and the slot remove itself.
         /// </summary>
