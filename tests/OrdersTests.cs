@@ -86,13 +86,22 @@ public class OrdersTests
             run.Until(s => s.Contains("Wnd_GameMain/lisNpcs/0/n11 GTextField \"(战斗)"), 20, "wait 0.1");
             // The third, wounded to a coma from the console, is attacked the same way by the fourth (an
             // outer disciple, who does not fight one who cannot act but kills him): his health page names the fourth.
+            // The camera stays on the third (his cell in the screen's middle, where the mouse is first); the click takes
+            // the one listed first there, which may be another standing on his cell (a hare): the fourth then fights
+            // that one and the third is aimed at again.
             string fourth = Regex.Match(asked, "^Wnd_GameMain/lisNpcs/3 UI_Bnt_NpcHead \"([^\"]+)\"", RegexOptions.Multiline).Groups[1].Value;
             run.Do("click Wnd_GameMain/lisNpcs/2", "wait 0.3", "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); " +
-                "for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do n:AddDamage('TheWholeBody', d) end", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8",
-                "rclick Wnd_GameMain/lisNpcs/2", "wait 0.3", "click Wnd_GameMain/lisNpcs/3", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
-            AimAtATarget(run);
-            run.Do("click UI_WorldLayer", "wait 0.1", "click Wnd_Message/n30", "click Wnd_GameMain/lisNpcs/2", "click Wnd_GameMain/thinginfo/NpcInfoBnts/2");
-            run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因：" + fourth + "\""), 60, "wait 0.5");
+                "for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do n:AddDamage('TheWholeBody', d) end", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+            string killed = "Wnd_NpcInfo/Heath/n127 GTextField \"死因：" + fourth + "\"", health = "";
+            for (int i = 0; i < 3 && !health.Contains(killed); i++)
+            {
+                run.Do(i > 0 ? "click Wnd_NpcInfo/frame/n5" : "wait 0", "rclick Wnd_GameMain/lisNpcs/2", "wait 0.3", "click Wnd_GameMain/lisNpcs/3", "wait 0.3", "click Wnd_GameMain/thinginfo/atk");
+                AimAtATarget(run);
+                run.Do("click UI_WorldLayer", "wait 0.1", "click Wnd_Message/n30", "click Wnd_GameMain/lisNpcs/2", "click Wnd_GameMain/thinginfo/NpcInfoBnts/2");
+                for (int w = 0; w < 60 && !health.Contains(killed); w++)
+                    health = run.Do("wait 0.5");
+            }
+            Assert.True(health.Contains(killed), PlayerRun.Tail(health));
             Assert.Equal(0, run.End().ExitCode);
         }
     }
@@ -127,13 +136,13 @@ public class OrdersTests
         }
     }
 
-    /// <summary>Moves the mouse round the screen's middle until the head message asks for a target, one being under the mouse.</summary>
+    /// <summary>Moves the mouse from the screen's middle round it until the head message asks for a target, one being under the mouse.</summary>
     private static void AimAtATarget(PlayerRun run)
     {
         const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
         bool found = false;
         for (int i = 0; i < 300 && !found; i++)
-            found = run.Do("mouse " + (840 + i % 7 * 40) + " " + (420 + i / 7 % 7 * 40), "wait 0.05").Contains(aimed);
+            found = run.Do("mouse " + (840 + (i + 3) % 7 * 40) + " " + (420 + (i / 7 + 3) % 7 * 40), "wait 0.05").Contains(aimed);
         Assert.True(found);
     }
 
