@@ -526,7 +526,7 @@ public class BackStoriesMgr
         _currBackStoryData.BeginYear = 0;
         // The new story is pending at once, so it shows in the list with "*" before its first
         // save.
-        _noSaveData[_currBackStoryData.ID] = _currBackStoryData;
+        _noSaveData[_currBackStoryData.ID] = GetBackStoryCopy(_currBackStoryData);
         RefreshStoryList();
         OpenNpcBackStory(_currBackStoryData);
     }
