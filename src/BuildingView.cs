@@ -229,12 +229,13 @@ public class BuildingView : ThingViewBase
     }
 
     /// <summary>
-    /// Restores maincolor without colorfix. bShowFengshui is never cleared here, so OnFire stays
-    /// suppressed after this.
+    /// Restores maincolor without colorfix. bShowFengshui is cleared here, so OnFire tints again
+    /// after this.
     /// </summary>
     public void CloseShowFengshui()
     {
         if (!bShowFengshui) return;
+        bShowFengshui = false;
 
         var c1 = maincolor;
         if (Spr != null)
