@@ -23,7 +23,10 @@ public static class DataTools_l
         for (int i = 0; i < strArray.Length; i++)
         {
             int tryTem = -1;
-            int.TryParse(strArray[i], out tryTem);
+            if (!int.TryParse(strArray[i], out tryTem))
+            {
+                tryTem = -1;
+            }
             IntArray[i] = tryTem;
         }
         return IntArray;
@@ -69,7 +72,7 @@ public static class DataTools_l
 public class TimerManager
 {
     private SynchronizationContext _mainThreadSynContext;
-    private static Timer _Mytimer;
+    private Timer _Mytimer;
     private System.Action<object> _Action;
 
     public TimerManager()
@@ -80,6 +83,10 @@ public class TimerManager
     public void ForTime(System.Action<object> callback, object state, int duetime = -1, int period = -1)
     {
         _Action = callback;
+        if (_Mytimer != null)
+        {
+            _Mytimer.Dispose();
+        }
         _Mytimer = new Timer(TimerUp, state, duetime, period);
     }
 
