@@ -2227,8 +2227,8 @@ public class Panel_ThingInfo : Panel_Base
                 var min = dat[11];
                 var max = dat[13];
                 var di = 0.9f * ch.Length + dd.x;
-                var s = Mathf.Lerp(min, max, (ch[0] * ch[1]) % 200 / 200f);
-                var v = Mathf.Lerp(min, max, (ch[0] * ch[2]) % 200 / 200f);
+                var s = Mathf.Lerp(min, max, (ch[0] * ch[1 % ch.Length]) % 200 / 200f);
+                var v = Mathf.Lerp(min, max, (ch[0] * ch[2 % ch.Length]) % 200 / 200f);
                 bar.m_n60.image.color =
                     Color.HSVToRGB((float) ((hue + 3.1415927f / GameDefine.PI2 * di) % 1f), s, v);
                 bar.title = ch.Substring(0, 1);
