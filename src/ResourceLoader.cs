@@ -469,7 +469,7 @@ public class ResourceLoader : MonoBehaviour
                                 AssLoaderOption.DontGenerateAvatar = true;
                                 AssLoaderOption.MaterialParam = "Npc";
                                 AssLoaderOption.Scale = 0.01f;
-                                AssLoaderOption.AnimatorController = rootobj.GetComponent<RuntimeAnimatorController>();
+                                AssLoaderOption.AnimatorController = rootobj.GetComponent<Animator>().runtimeAnimatorController;
                             }
                             if(ani_type == 1)
                             {
@@ -515,9 +515,9 @@ public class ResourceLoader : MonoBehaviour
                     // not wait forever.
                     yield return new WaitUntil(() => ok);
 
-                    // Add throws if the path is already present, so the AsyncLoading guard above
-                    // is what keeps two loads of one path from both reaching here.
-                    mapOutsideObj.Add(path, obj);
+                    // The indexer replaces any entry a synchronous Load stored meanwhile; the
+                    // AsyncLoading guard above keeps two async loads of one path from both reaching here.
+                    mapOutsideObj[path] = obj;
                     AsyncLoading.Remove(path);
 
                 }
@@ -669,6 +669,7 @@ public class ResourceLoader : MonoBehaviour
                             UpMaskColor[i].a = 0;
                         }
                         maskdtextex.SetPixels(UpMaskColor);
+                        maskdtextex.Apply();
                         dmat.SetTexture("_MaskTex", maskdtextex);
                     }
 
@@ -719,6 +720,7 @@ public class ResourceLoader : MonoBehaviour
                                 DownMaskColor[i].a = 0;
                             }
                             maskdtextex.SetPixels(DownMaskColor);
+                            maskdtextex.Apply();
                             umat.SetTexture("_MaskTex", maskdtextex);
                         }
                     }
@@ -759,6 +761,7 @@ public class ResourceLoader : MonoBehaviour
                     BodyMaskColor[i].a = 0;
                 }
                 maskdtextex.SetPixels(BodyMaskColor);
+                maskdtextex.Apply();
                 bmat.SetTexture("_MaskTex", maskdtextex);
             }
             bp.sharedMaterial = bmat;
