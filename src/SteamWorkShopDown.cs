@@ -36,6 +36,7 @@ public class SteamWorkShopDown
     EUGCQuery m_uGCQuerySort;
 
     EUserUGCListSortOrder m_eUserUGCListSortOrder;
+    EUserUGCList? m_eUserUGCList;
 
     System.Action<System.Collections.Generic.List<UsersInfoData>> _Personinfo;
     System.Action<bool, ulong, bool> SetVoteAction;
@@ -217,6 +218,7 @@ public class SteamWorkShopDown
         m_alltag = alltag;
         m_extag = extag;
         m_uGCQuerySort = uGCQuery;
+        m_eUserUGCList = null;
 		m_callBackAction = callBackAction;
         // Results pile up across pages in this one dictionary, so it is cleared once per new
         // query, not per page.
@@ -354,7 +356,7 @@ public class SteamWorkShopDown
                 problist.IsSub = SteamUGC.GetItemState(steamUGCDetails.m_nPublishedFileId);
                 // Global position across pages, assuming full pages before this one; e.g. page 3,
                 // 50 results, i 4 gives 104.
-                problist.Index = (int)i + (int)(param.m_unNumResultsReturned * (m_unpage-1));           
+                problist.Index = (int)i + (int)(50u * (m_unpage-1));           
                 // Keyed by uID, so an item that shows up on two pages keeps only the later copy.
                 workShopInfos[problist.uID] = problist;
             }
@@ -364,7 +366,14 @@ public class SteamWorkShopDown
         if (param.m_unNumResultsReturned >= 50 && getall)
         {
             m_unpage++;
-            StartGetAllUGC(m_uGCQuerySort);
+            if (m_eUserUGCList.HasValue)
+            {
+                StartGetUserUGC(m_eUserUGCList.Value, m_eUserUGCListSortOrder);
+            }
+            else
+            {
+                StartGetAllUGC(m_uGCQuerySort);
+            }
         }
         else
         {
@@ -401,6 +410,7 @@ public class SteamWorkShopDown
         m_alltag = alltag;
         m_extag = extag;
         m_eUserUGCListSortOrder = sortOrder;
+        m_eUserUGCList = eUserUGCList;
         m_callBackAction = callBackAction;
         workShopInfos.Clear();
         StartGetUserUGC(eUserUGCList, m_eUserUGCListSortOrder);
