@@ -28,9 +28,10 @@ public class TFMgr {
         if (init) return;
 
         ReadLanguage();
-        // Cleared before loading, so entries PerInit already added are dropped when this runs
-        // after it.
+        // Cleared before loading; entries PerInit already added are reloaded on the next C#
+        // lookup.
         KV.Clear();
+        perinit = false;
 
         if (selectLanguage == "cn") {
             init = true;
