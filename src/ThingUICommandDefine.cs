@@ -643,7 +643,7 @@ public class ThingUICommandDefine
                     }
                     else
                     {
-                        CommandSimpleAction action = building.CheckCommandSingle("SimpleAction", false) as CommandSimpleAction;
+                        CommandSimpleAction action = building.CheckCommandSingle("AlarmbellAction", false) as CommandSimpleAction;
                         if (action != null && action.Flag == "Alarmbell")
                         {
                             action.FinishCommand(true);
@@ -1982,7 +1982,7 @@ public class ThingUICommandDefine
                     bool isAnimal = npc.Race.RaceType == g_emNpcRaceType.Animal;
                     if (npc.IsPlayerThing && !isAnimal)
                         return false;
-                    if (npc.Race.RaceType != g_emNpcRaceType.Wisdom || npc.IsDeath || npc.IsEliteEnemy)
+                    if (npc.Race.RaceType == g_emNpcRaceType.Wisdom || npc.IsDeath || npc.IsEliteEnemy)
                         return false;
                     return true;
                 },
