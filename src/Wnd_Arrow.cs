@@ -53,7 +53,10 @@ public class Wnd_Arrow : Window
     public void ArrowPos(Vector3 pos, int dir = 0)
     {
         ShowOrUpdate(dir);
-        position = UIInfo.GlobalToLocal(MapCamera.Instance.MainCamera.WorldToScreenPoint(pos));
+        Vector3 sp = MapCamera.Instance.MainCamera.WorldToScreenPoint(pos);
+        sp.y = Screen.height - sp.y;
+        position = UIInfo.GlobalToLocal(sp);
+        ThingID = 0;
         Offset.x = 0;
         Offset.y = 0;
     }
