@@ -259,7 +259,9 @@ public class Wnd_ConsoleWindow : Window
         }
         catch (Exception)
         {
+            Application.logMessageReceived -= HandleLog;
             KLog.Warn("Console show txt error : {0}", logs[logs.Count - 1].message);
+            Application.logMessageReceived += HandleLog;
         }
     }
 
@@ -286,14 +288,14 @@ public class Wnd_ConsoleWindow : Window
 
         // Subscribed only while shown. Messages logged while the window is hidden are not
         // recorded.
-        Application.logMessageReceivedThreaded += HandleLog;
+        Application.logMessageReceived += HandleLog;
 
         base.OnShown(objs);
     }
 
     protected override void OnHide()
     {
-        Application.logMessageReceivedThreaded -= HandleLog;
+        Application.logMessageReceived -= HandleLog;
         
         base.OnHide();
     }
