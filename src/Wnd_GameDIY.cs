@@ -145,6 +145,8 @@ public class Wnd_GameDIY : Window
                     CurPack = pack;
                     GameWatch.Instance.Seed = pack.Seed;
                     UpdateData();
+                    UIInfo.m_n169.m_n113.value = pack.GetLabelSelect("MapSize");
+                    UIInfo.m_n169.m_n113.onChanged.Call();
                 }
             }, true, TFMgr.Get("分享码"), 1);
         });
