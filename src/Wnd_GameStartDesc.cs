@@ -101,7 +101,9 @@ public class Wnd_GameStartDesc : Window
     {
         if (CallBack != null)
         {
-            CallBack();
+            Action cb = CallBack;
+            CallBack = null;
+            cb();
         }
     }
 }
