@@ -202,12 +202,11 @@ public class Wnd_MainMenu : Window
                 var newpath = GFileUtil.LocateFile("Mods/CreateReincarnation");
                 if (Directory.Exists(oldpath))
                 {
-                    // If the new folder already exists the old one is removed instead of merged;
-                    // Directory.Delete without recursion throws if the old folder still holds
-                    // files.
+                    // If the new folder already exists the old one is removed instead of merged,
+                    // together with any files it still holds.
                     if (Directory.Exists(newpath))
                     {
-                        Directory.Delete(oldpath);
+                        Directory.Delete(oldpath, true);
                     }
                     else
                     {
@@ -228,7 +227,7 @@ public class Wnd_MainMenu : Window
                 {
                     if (Directory.Exists(newpath))
                     {
-                        Directory.Delete(oldpath);
+                        Directory.Delete(oldpath, true);
                     }
                     else
                     {
@@ -1028,10 +1027,11 @@ public class Wnd_MainMenu : Window
                 string displayname = s.file;
                 string name = displayname;
 
-                // Broken entries set no data, so rename and delete receive a null name for them.
+                // Broken entries store only the file name, so rename and delete can still act on them.
                 if (s.V == -1)
                 {
                     item.title = string.Format(TFMgr.Get("{0}[color=#ff0000](错误)[/color]"), name);
+                    item.data = displayname;
                     item.data2 = 3;
                     item.m_error.visible = true;
                     item.m_n113.onClick.Add(OnClickDel);
@@ -1132,8 +1132,13 @@ public class Wnd_MainMenu : Window
                 {
                     if (rs2 == "1")
                     {
-                        File.Delete(newName);
-                        File.Move(fileName, newName);
+                        string tempName = fileName + ".tmp";
+                        File.Move(fileName, tempName);
+                        if (File.Exists(newName))
+                        {
+                            File.Delete(newName);
+                        }
+                        File.Move(tempName, newName);
                         this.UpdateSaveFile();
                     }
                 });
