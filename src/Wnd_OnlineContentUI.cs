@@ -79,7 +79,7 @@ public class Wnd_OnlineContentUI : Window
 			if (flag2)
 			{
 				Pagenum--;
-				LinkCloud(null, false);
+				LinkCloud(searchtxt, false);
 			}
 		});
 		OnlineContent.m_downpage.onClick.Add(delegate()
@@ -90,7 +90,7 @@ public class Wnd_OnlineContentUI : Window
 			if (flag2)
 			{
 				Pagenum++;
-				LinkCloud(null, false);
+				LinkCloud(searchtxt, false);
 			}
 		});
 		OnlineContent.m_tagslist.RemoveChildrenToPool();
@@ -1335,8 +1335,8 @@ public class Wnd_OnlineContentUI : Window
 						bool flag6 = GameWatch.Instance.gmod == GameWatch.GMode.WG;
 						if (flag6)
 						{
-							WeGameUserSpeceDown.Instance.CancelDown(currmod, null);
-							DoSubMob(false, currmod);
+							WeGameUserSpeceDown.Instance.CancelDown(ModDownloading, null);
+							DoSubMob(false, ModDownloading);
 							DownBack(ModDownloading, false);
 						}
 					}
