@@ -158,8 +158,10 @@ public class Wnd_Save : Window
                 {
                     if (rs == "1")
                     {
+                        string tempName = file + ".tmp";
+                        File.Move(file, tempName);
                         File.Delete(newName);
-                        File.Move(file, newName);
+                        File.Move(tempName, newName);
                         UpdateSaveFile();
                     }
                 }, true);
