@@ -61,7 +61,7 @@ public class Wnd_SkillTree : Window
         if (!npc.IsPlayerThing || npc.IsVistor)
             return;
         EsotericaData esoterica = EsotericaMgr.Instance.GetEsoterica(thing.EsotericaID);
-        float exp = npc.PropertyMgr.Practice.GetTreeExpNeed(esoterica.GetRealDifficulty(npc.PropertyMgr.Practice.Gong.ElementKind));
+        float exp = npc.PropertyMgr.Practice.GetTreeExpNeed(npc.PropertyMgr.Practice.Gong != null ? esoterica.GetRealDifficulty(npc.PropertyMgr.Practice.Gong.ElementKind) : esoterica.Difficulty);
         Wnd_Message.Show(string.Format(TFMgr.Get("确定要消耗{0:F0}点参悟值领悟{1}么？\n这将消耗掉这本秘籍。"), exp, esoterica.DisplayName), 2, (rs) =>
         {
             if (rs == "1")
@@ -144,8 +144,8 @@ public class Wnd_SkillTree : Window
 
             item.title = esoterica.DisplayName;
             EsotericaDef def = EsotericaMgr.Instance.GetEsotericaTemplate(esoterica.TID);
-            float exp = npc.PropertyMgr.Practice.GetTreeExpNeed(esoterica.GetRealDifficulty(npc.PropertyMgr.Practice.Gong.ElementKind));
-            string tips = string.Format(TFMgr.Get("提高道行: {0}\n"), esoterica.GetRealDifficultyDesc(npc.PropertyMgr.Practice.Gong.ElementKind));
+            float exp = npc.PropertyMgr.Practice.GetTreeExpNeed(npc.PropertyMgr.Practice.Gong != null ? esoterica.GetRealDifficulty(npc.PropertyMgr.Practice.Gong.ElementKind) : esoterica.Difficulty);
+            string tips = string.Format(TFMgr.Get("提高道行: {0}\n"), npc.PropertyMgr.Practice.Gong != null ? esoterica.GetRealDifficultyDesc(npc.PropertyMgr.Practice.Gong.ElementKind) : esoterica.Difficulty.ToString());
             if (esoterica.Element != g_emElementKind.None)
             {
                 item.m_five.visible = true;
@@ -253,7 +253,7 @@ public class Wnd_SkillTree : Window
                     }
                 }
                 string tips = TFMgr.Get("[color=#0000FF]已参悟[/color]\n");
-                tips += string.Format(TFMgr.Get("提高道行: {0}\n"), esoterica.GetRealDifficultyDesc(npc.PropertyMgr.Practice.Gong.ElementKind));
+                tips += string.Format(TFMgr.Get("提高道行: {0}\n"), npc.PropertyMgr.Practice.Gong != null ? esoterica.GetRealDifficultyDesc(npc.PropertyMgr.Practice.Gong.ElementKind) : esoterica.Difficulty.ToString());
                 tips += string.Format(TFMgr.Get("[{2}]\n所需境界:{3}{4}\n<font color=#9e6404>{0}</font>\n{1}"),
                GameDefine.GetFixedStory(null, def.GetEffectDesc(esoterica, null)),
                esoterica.Desc, esoterica.DisplayName, GameDefine.GongStageLevelTxt[esoterica.GLevel], prev);
