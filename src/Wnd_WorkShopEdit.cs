@@ -87,13 +87,13 @@ public class Wnd_WorkShopEdit : Window
 		base.OnShown(objs);
 		ResettingTags();
 		string oldStr = currWorkShopInfo.Desc;
-		// Skips the section header added on upload; the offset of 6 assumes the translated header
-		// plus its line break is six characters.
+		// Skips the section header added on upload, using the length of the translated header
+		// plus its line break.
 		int index = oldStr.IndexOf(TFMgr.Get("[简介]"));
 		string ShowStr = string.Empty;
 		if (index != -1)
 		{
-			index = index + 6;
+			index = index + TFMgr.Get("[简介]\r\n").Length;
 			ShowStr = oldStr.Substring(index, oldStr.Length - index);
 		}
 		else
@@ -189,14 +189,17 @@ public class Wnd_WorkShopEdit : Window
 	public void UpLoadMod(ModsMgr.ModData uploadmod)
 	{
 		float outVersion;
-		// The version field must parse; the game-version field is parsed without a check, and on
-		// failure it reads as 0 and passes.
+		// The version field and the game-version field must both parse.
 		if (!float.TryParse(EditModInfoWindow.m_version.m_title.text, out outVersion))
 		{
 			Wnd_Message.Show(TFMgr.Get("版本号请使用浮点数"), 1, null, true, null, 0, 0, string.Empty);
 			return;
 		}
-		float.TryParse(EditModInfoWindow.m_gameVersion.m_title.text, out outVersion);
+		if (!float.TryParse(EditModInfoWindow.m_gameVersion.m_title.text, out outVersion))
+		{
+			Wnd_Message.Show(TFMgr.Get("版本号请使用浮点数"), 1, null, true, null, 0, 0, string.Empty);
+			return;
+		}
 		if (outVersion > GameWatch.AppVersion)
 		{
 			Wnd_Message.Show(TFMgr.Get("设置的所需游戏版本比当前游戏版本更高，请确认"), 1, null, true, null, 0, 0, string.Empty);
