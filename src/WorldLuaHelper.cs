@@ -388,8 +388,8 @@ public class WorldLuaHelper
     {
         if (string.IsNullOrEmpty(name))
             return false;
-        // Returns the result of IsLocked as-is, under this method's name.
-        return PlacesMgr.Instance.IsLocked(name);
+        // Returns the negation of IsLocked, so true means the place is unlocked.
+        return !PlacesMgr.Instance.IsLocked(name);
     }
     // 解锁一个地点
     public bool UnLockPlace(string name)
