@@ -293,8 +293,11 @@ namespace XiaWorld
                 if (f != null)
                 {
                     ThingMgr.Instance.RemoveThing(f);
+                    int idx = m_lisSpace.IndexOf(f);
                     m_lisSpace.Remove(f);
                     m_lisFreeSpace.Remove(f);
+                    for (int i = idx; i < m_lisSpace.Count; i++)
+                        m_lisSpace[i].Index = i;
                 }
             }
             if (EventRemoveGrid != null)
@@ -403,9 +406,9 @@ namespace XiaWorld
             }
             if (show)
             {
-                // Redraws only when going from hidden to shown, or when cells changed since the
-                // last draw.
-                if (!this.show || gridShowChange)
+                // Redraws when going from hidden to shown, when cells changed since the last
+                // draw, or when the layer was just cleaned.
+                if (!this.show || gridShowChange || clean)
                 {
                     for (int i = 0; i < m_lisGrids.Count; i++)
                     {
