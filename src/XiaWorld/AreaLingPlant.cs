@@ -120,7 +120,8 @@ namespace XiaWorld
                 foreach (var id in ids)
                 {
                     var npc = ThingMgr.Instance.FindThingByID(id) as Npc;
-                    this.NpcLeavePrative(npc);
+                    if (npc != null)
+                        this.NpcLeavePrative(npc);
                 }
             }
         }
@@ -246,6 +247,8 @@ namespace XiaWorld
                 foreach (var kv in this.DicNpcModifierId)
                 {
                     var npc = ThingMgr.Instance.FindThingByID(kv.Key) as Npc;
+                    if (npc == null)
+                        continue;
                     var gongEk = npc.PropertyMgr.Practice.Gong.ElementKind;
                     // Each relation's weight is multiplied by the practice LogicStage.
                     int times = npc.PropertyMgr.Practice.LogicStage;//修行身附近影响加剧
