@@ -300,6 +300,8 @@ namespace XiaWorld
                 var nodes = m_RoomWall.GetGridData(thing.Key);
                 if (remove)
                 {
+                    if (nodes != null)
+                        nodes.Remove(area);
                     MapRender.Instance.SetTileData(g_emTileMapType.PlantBuildingRoof, thing.Key, 0, 0, g_emThingDir.Down);
                 }
                 else
@@ -432,7 +434,7 @@ namespace XiaWorld
             var aab = m_RoomWall.GetGridData(key);
             if (aab != null)
             {
-                for (int i = 0; i < aab.Count; i++)
+                for (int i = aab.Count - 1; i >= 0; i--)
                 {
                     (aab[i] as AreaRoom).OnWallLeave(t);
                 }
@@ -498,7 +500,7 @@ namespace XiaWorld
             if (areas == null)
                 return;
 
-            for (int i = 0; i < areas.Count; i++)
+            for (int i = areas.Count - 1; i >= 0; i--)
             {
                 // Removal can shrink this list through the remove callback.
                 areas[i].RemoveAllGrid();
