@@ -318,9 +318,9 @@ namespace XiaWorld
 
 		protected override void OnThingLeave(int key, Thing thing)
 		{
-			// This uses >= 0 where the enter check uses > 0. The owners are copied first because
+			// This uses the same > 0 check as the enter path. The owners are copied first because
 			// RemoveOwner can change the list being iterated.
-			if (thing.def.Type == g_emThingType.Building && thing.TagData.CheckTag("Sleep") >= 0)
+			if (thing.def.Type == g_emThingType.Building && thing.TagData.CheckTag("Sleep") > 0)
 			{
 				BuildingThing buildingThing = thing as BuildingThing;
 				List<Npc> list = new List<Npc>();
