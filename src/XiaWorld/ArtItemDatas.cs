@@ -33,8 +33,8 @@ namespace XiaWorld
             ArtItemDef def=null;
             if (!m_mapArts.TryGetValue(itemname,out def))
                 return null;
-            // Index 0 is never returned; only 1 to Count-1 are valid.
-            if (def.List == null || def.List.Count == 0|| index <=0 || index >= def.List.Count)
+            // Valid indices run from 0 to Count-1.
+            if (def.List == null || def.List.Count == 0|| index <0 || index >= def.List.Count)
                 return null;
             return def.List[index];
         }
