@@ -214,6 +214,8 @@ public class EffectHelper : MonoBehaviour
     {
         follow = true;
         destory = d;
+        nextpos = Vector3.zero;
+        speed = 1;
         if (effectobj != null)
         {
             ResourceLoader.Inst.Recycle(effectobj);
