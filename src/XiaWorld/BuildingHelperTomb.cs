@@ -27,9 +27,8 @@ namespace XiaWorld
             {
                 tt = 0;
                 var ms = building.FengShui;
-                // The early return applies to VeryBad and every rank above it. That leaves only
-                // ranks below VeryBad, so the VeryBad and Worst rates below are not reached.
-                if (ms>=g_emFengshuiRank.VeryBad)
+                // The early return applies to every rank other than Bad, VeryBad and Worst.
+                if (ms != g_emFengshuiRank.Bad && ms != g_emFengshuiRank.VeryBad && ms != g_emFengshuiRank.Worst)
                 {
                     return;
                 }
@@ -53,7 +52,7 @@ namespace XiaWorld
                             rate = 0.005f;
                         }
 
-                        // Per-second chance: 0.0001 for Bad and zero otherwise. It converts only
+                        // Per-second chance: 0.0001 for Bad, 0.002 for VeryBad, 0.005 for Worst. It converts only
                         // the first qualifying owner.
                         if (World.RandomRate(rate))
                         {
