@@ -267,14 +267,13 @@ namespace XiaWorld
 
         public bool HaveFreeOwner()
         {
-            // An OwnerCount of 0 means there is no limit. AddOwner, however, refuses every owner
-            // in that case, since Count >= 0 always holds.
+            // An OwnerCount of 0 means there is no limit. AddOwner follows the same rule.
             return def.Building.OwnerCount == 0 || Owners.Count < def.Building.OwnerCount;
         }
 
         public void AddOwner(Npc npc)
         {
-            if (Owners.Count >= def.Building.OwnerCount)
+            if (def.Building.OwnerCount > 0 && Owners.Count >= def.Building.OwnerCount)
             {
                 return;
             }
@@ -1176,6 +1175,10 @@ namespace XiaWorld
                     KLog.Log(KLogLevel.Log, "Build Faild!");
                     BuildPercentage = 0;
                     m_fBuildWorkValue = 0;
+                    if (m_lisBuildTempCost != null)
+                    {
+                        m_lisBuildTempCost.Clear();
+                    }
                     ChangeState(g_emBuildingState.WaitMats);
                     if (View != null)
                     {
@@ -1517,7 +1520,10 @@ namespace XiaWorld
                         {
                             AtRoom.UpdateData(1);
                         }
-                        SchoolMgr.Instance.SetUnitFengshui(ID, FengShui);
+                        else
+                        {
+                            SchoolMgr.Instance.SetUnitFengshui(ID, FengShui);
+                        }
                     }
                 }
             }
