@@ -113,6 +113,8 @@ namespace XiaWorld
                 if(this.isthing)
                 {
                     var target = ThingMgr.Instance.FindThingByID(keys[0]);
+                    if (target == null)
+                        return false;
                     return npc.map.CheckPath(npc, target.Key, g_emPathEndMode.Touch, false, true) > 0;
 
                 }
