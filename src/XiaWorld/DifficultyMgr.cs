@@ -167,7 +167,7 @@ namespace XiaWorld
                 string value = def.Values[GetLabelSelect(name)].Value;
                 var values = value.Split(',');
 
-                return float.Parse(values[index]);
+                return float.Parse(values[index], System.Globalization.CultureInfo.InvariantCulture);
             }
 
         }
