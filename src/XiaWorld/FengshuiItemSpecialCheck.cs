@@ -167,10 +167,6 @@ namespace XiaWorld
 					{
 						return false;
 					}
-					if (sexMode == 2f && sex != g_emNpcSex.Female)
-					{
-						return false;
-					}
 					if (sex == g_emNpcSex.Male)
 					{
 						maleCount++;
