@@ -852,9 +852,9 @@ namespace XiaWorld.Fight
         {
             if (Target == null || !Target.FB_IsVaild(OwnerNpc, Target.FB_ID != (OwnerNpc == null ? 0 : OwnerNpc.KillNpc)))
             {
-                // This clears Target directly rather than through SetTarget, so the previous
-                // target's FB_LockCount is not decremented here.
-                Target = null;
+                // This clears Target through SetTarget, so the previous target's FB_LockCount is
+                // decremented here.
+                SetTarget(null);
                 return true;
             }
             float distance = (Pos - Target.FB_TargetPos).sqrMagnitude;
