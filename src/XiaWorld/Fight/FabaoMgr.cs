@@ -100,7 +100,13 @@ namespace XiaWorld.Fight
                     {
                         // The saved id is passed through, so MID is not advanced here and the
                         // saved MID keeps later ids unique.
-                        nfabao = CreateFaBao(item, ThingMgr.Instance.FindThingByID(fabao.Owner), fabao.ID, fabao.Mode);
+                        var owner = ThingMgr.Instance.FindThingByID(fabao.Owner);
+                        if (owner == null)
+                        {
+                            item.Fabao.RemoveFightID(fabao.ID);
+                            continue;
+                        }
+                        nfabao = CreateFaBao(item, owner, fabao.ID, fabao.Mode);
                     }
                     // Only x and y form the position; the third saved value becomes Height.
                     nfabao.SetPos(new Vector3(fabao.Pos[0], fabao.Pos[1], 0));
