@@ -429,7 +429,7 @@ namespace XiaWorld.Fight
             else if (sh.Type == g_emFightSkillTargetType.AllNpc)
             {
                 List<FightBody> fbs = FightMgr.Instance.GetFightBodys(camp);
-                if (count != 0)
+                if (count != 0 && fbs != null)
                 {
                     // The random comparer scrambles the order, so when count caps the result the
                     // first matches taken vary from call to call.
@@ -753,9 +753,9 @@ namespace XiaWorld.Fight
             float cost = sd.LingCost;
             if (Npc != null)
             {
-                // This check multiplies LingCost by the property directly. For example, LingCost
-                // 20 with property 0.5 requires 10 ling.
-                cost *= Npc.GetProperty("NpcFight_SpellLingCostAddP");
+                // This check scales LingCost by 1 plus the property, as CostSkillLing does. For
+                // example, LingCost 20 with property 0.5 requires 30 ling.
+                cost *= (1 + Npc.GetProperty("NpcFight_SpellLingCostAddP"));
             }
 
             if (cost > 0 && Npc != null && Npc.LingV < cost)
@@ -1429,7 +1429,7 @@ namespace XiaWorld.Fight
                 Npc.SetFightPartsFightState(false);
             }
             EventMgr.Instance.EventTrigger(g_emEvent.UpdateNpcWeapon, Npc);
-            if(Npc.CanDoMagic())
+            if(Npc.CanDoMagic() && Npc.view != null)
             {
                 Npc.view.CloseShield();
             }
