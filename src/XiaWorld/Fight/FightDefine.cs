@@ -125,8 +125,8 @@ namespace XiaWorld.Fight
                     Type = g_emFightSkillTargetType.AutoThing,
                     Desc = TFMgr.Get("灵气最低的目标"),
                     Con = (FightBody m, FightBody t) => {
-                        // Unlike AllNpc, t.Npc is read without a null check here.
-                        if (!t.IsFighting && t.Npc.Race.RaceType != g_emNpcRaceType.Wisdom)
+                        // As in AllNpc, a non-fighting target without an Npc scores 0.
+                        if (!t.IsFighting && (t.Npc == null || t.Npc.Race.RaceType != g_emNpcRaceType.Wisdom))
                         {
                             return 0f;
                         }
@@ -142,7 +142,7 @@ namespace XiaWorld.Fight
                     Type = g_emFightSkillTargetType.AutoThing,
                     Desc = TFMgr.Get("距离最近的目标"),
                     Con = (FightBody m, FightBody t) => {
-                        if (!t.IsFighting && t.Npc.Race.RaceType != g_emNpcRaceType.Wisdom)
+                        if (!t.IsFighting && (t.Npc == null || t.Npc.Race.RaceType != g_emNpcRaceType.Wisdom))
                         {
                             return 0f;
                         }
@@ -418,7 +418,7 @@ namespace XiaWorld.Fight
             {
                 case g_emFightSkillKind.Damage:
                     text += string.Format(TFMgr.Get("对目标造成{0:F0}点灵气伤害"), 
-                        def.Value * (npc != null ? npc.GetProperty("NpcFight_SpellPowerAddP") : 1f));
+                        def.Value * (npc != null ? 1f + npc.GetProperty("NpcFight_SpellPowerAddP") : 1f));
                     break;
                 case g_emFightSkillKind.Fabao:
                     // These kinds show Value as a percentage via P0, so 0.25 shows as 25%.
@@ -426,7 +426,7 @@ namespace XiaWorld.Fight
                     break;
                 case g_emFightSkillKind.Health:
                     text += string.Format(TFMgr.Get("回复目标{0:F0}点灵气"), 
-                        def.Value * (npc != null ? npc.GetProperty("NpcFight_SpellPowerAddP") : 1f));
+                        def.Value * (npc != null ? 1f + npc.GetProperty("NpcFight_SpellPowerAddP") : 1f));
                     break;
                 case g_emFightSkillKind.Sheild:
                     text += string.Format(TFMgr.Get("提高护体金光强度{0:P0}"), def.Value);
