@@ -125,6 +125,11 @@ namespace XiaWorld.Fight
                 Skilldef = FightMgr.Instance.GetSkillDef(Skill);
 
             UpdateBezier();
+            if (bezier == null)
+            {
+                IsVaild = false;
+                return;
+            }
             // Progress is clamped to 1; arrival is tested at 0.99 further down, so the last
             // partial step still counts as a hit.
             Ps = Mathf.Min(Ps + Speed * dt, 1f);
@@ -210,7 +215,7 @@ namespace XiaWorld.Fight
             {
                 Thing tt = ThingMgr.Instance.FindThingByID(TThing);
                 // If the target Thing is gone and no curve was built yet, bezier stays null;
-                // UndateView then returns, but HitPoint still reads bezier on arrival.
+                // Step then marks the missile invalid so it is removed without arriving.
                 if (tt != null)
                 {
                     if (bezier == null)
