@@ -56,7 +56,8 @@ namespace XiaWorld.Fight
                 }
                 else
                 {
-                    // The cache is not updated here; the getter keeps any earlier cached thing.
+                    // The cache is updated here so the getter returns the new thing.
+                    _Thing = value;
                     ThingID = value.ID;
                 }
             }
