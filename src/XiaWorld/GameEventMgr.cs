@@ -53,6 +53,21 @@ namespace XiaWorld
 			{
 				this.Data.EventData = new Dictionary<int, GameEventMgr.EventSaveData>();
 			}
+			// WeightAddtion is not saved, so it is rebuilt from the saved modifiers.
+			this.WeightAddtion.Clear();
+			foreach (GameEventMgr.WeightModifier weightModifier in this.Data.WeightModifiers)
+			{
+				bool flag2 = weightModifier == null;
+				if (!flag2)
+				{
+					foreach (int num in weightModifier.IDs)
+					{
+						float num2 = 0f;
+						this.WeightAddtion.TryGetValue(num, out num2);
+						this.WeightAddtion[num] = num2 + weightModifier.Value;
+					}
+				}
+			}
 			return base.Load(data);
 		}
 
