@@ -339,6 +339,7 @@ namespace XiaWorld
                     v2 += n2.Rank == g_emNpcRank.Disciple ? 1 : 0;
                     v2 += n2.Camp == Fight.g_emFightCamp.Enemy ? 10 : 0;
                     v2 += n2.IsEliteEnemy ? 2 : 0;
+                    v2 += (n2.IsCorpse || n2 == caster || !n2.IsSelectAble) ? -10000 : 0;
                     v2 += n2.IsPart ? 1000 : 0;
                     return v2.CompareTo(v1);
                 });
@@ -353,7 +354,7 @@ namespace XiaWorld
         public static string RemoveHtmlAndUBBTag(string html, int length = 0)
         {
             string tstr = Regex.Replace(html, "<[^>]+>", string.Empty);
-            tstr = Regex.Replace(tstr, @"\[[^>]+]", string.Empty);
+            tstr = Regex.Replace(tstr, @"\[[^\]]+]", string.Empty);
             if (length > 0 && tstr.Length > length)
                 return tstr.Substring(0, length);
             return tstr;
