@@ -436,8 +436,9 @@ namespace XiaWorld
 					globleDataMgr.Datas = new Dictionary<string, float>();
 					globleDataMgr.Datas_S = new Dictionary<string, string>();
 					GlobleDataMgr.Instance = globleDataMgr;
-					// Writes only if modifier was set in the migrated data; otherwise nothing is
-					// written after the old file is deleted.
+					// The migrated data is marked as changed so it is written right after the old
+					// file is deleted.
+					globleDataMgr.modifier = true;
 					GlobleDataMgr.SaveData();
 				}
 				catch (Exception ex)
