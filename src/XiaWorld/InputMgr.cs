@@ -722,12 +722,13 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// RemoveInputKeyData does not remove the ID from _inputKeyEventTriggers. Render keeps
-        /// polling that ID, but the lookup fails, so it raises no events.
+        /// RemoveInputKeyData also removes the ID from _inputKeyEventTriggers, so Render stops
+        /// polling that ID.
         /// </summary>
         public void RemoveInputKeyData(string ID){
 			InputKeyData keydata =  GetInputKeyData(ID);
 			m_InputKeyDic.Remove(ID);
+			_inputKeyEventTriggers.Remove(ID);
 			if (keydata == null) return;
 			List<InputKeyData> inputKeyDatas=null;
 			if(m_InputKeyDicForType.TryGetValue(keydata._Type, out inputKeyDatas))
