@@ -1002,7 +1002,7 @@ namespace XiaWorld
             // Spirit energy is shared in proportion to count; e.g. 100 ling over 4 units gives 25
             // to a split of 1.
             _item.AddLing(LingV * count / Count);
-            _item.Hp = MaxHp;
+            _item.Hp = Hp;
             _item.FSItemState = FSItemState;
             AddLing(-LingV * count / Count);
             // Count is reduced after the ling share is computed, since the ratio uses the old
