@@ -339,6 +339,8 @@ namespace XiaWorld
                 }
             } catch(Exception ex) {
                 KLog.Err(ex.ToString());
+                // Setting Runing first stops InterruptJob from returning early on a Pause state.
+                State = g_emJobToilState.Runing;
                 InterruptJob("Error", false);
                 return;
             }
