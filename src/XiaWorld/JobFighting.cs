@@ -244,7 +244,7 @@ namespace XiaWorld
                         {
                             this.Worker.view.Face2Pos(GridMgr.Inst.Grid2Pos(key));
                         }
-                        else if(t!=null)
+                        else if(t!=null && this.Worker.view!=null)
                         {
                             this.Worker.view.Face2Pos(GridMgr.Inst.Grid2Pos(t.Key));
                         }
