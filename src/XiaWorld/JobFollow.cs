@@ -137,8 +137,11 @@ namespace XiaWorld
                 var link3 = followot.PropertyMgr.FindModifier("SysNewYearLink") as Modifier.Modifier_Link;
 
                 // The worker is appended to the chain end and follows whoever owns that link.
-                link3.SetLink(Worker);
-                Follow = link3.Mgr.me;
+                if (link3 != null)
+                {
+                    link3.SetLink(Worker);
+                    Follow = link3.Mgr.me;
+                }
             }
         }
 
