@@ -104,7 +104,7 @@ namespace XiaWorld
                 case "PutDownNpc":
                 {
                     Npc moveNpc = cs.moveItem as Npc;
-                    MoveEnd(moveNpc, moveNpc.Key, npc);
+                    MoveEnd(moveNpc, moveNpc.Key, toil.GetActor());
                     break;
                 }
                 case "Reach":
