@@ -68,6 +68,11 @@ namespace XiaWorld
                 }
 
                 var target = ThingMgr.Instance.FindThingByID(TargetID) as Npc;
+                if (target == null)
+                {
+                    CMD.FinishCommand(false, false);
+                    return;
+                }
 
                 // Both sides are updated, so the target records the worker as master and the
                 // worker adds the target as apprentice.
