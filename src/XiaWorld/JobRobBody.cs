@@ -38,7 +38,8 @@ namespace XiaWorld
 
                 Npc target = ThingMgr.Instance.FindThingByID(cmd.NpcID) as Npc;
                 // The takeover level comes from the command definition's Param.
-                RobBody(Worker, target, CMD.def.Param);
+                if (target != null)
+                    RobBody(Worker, target, CMD.def.Param);
             }
             CMD.FinishCommand(false, false);
         }
