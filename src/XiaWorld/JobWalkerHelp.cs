@@ -184,8 +184,10 @@ namespace XiaWorld
 
 
                 }
-                // Runs for every param, clearing the waiting flag once the exchange is done.
-                npc.SubSpecialFlag(g_emNpcSpecailFlag.WaitHelping);
+                // Clears the waiting flag once the exchange is done, except for a helper type 3
+                // visitor just taken in, who keeps it.
+                if (!(CMD.def.Param == 1 && helptype == 3))
+                    npc.SubSpecialFlag(g_emNpcSpecailFlag.WaitHelping);
 
             }
 
