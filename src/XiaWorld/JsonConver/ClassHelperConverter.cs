@@ -162,6 +162,7 @@ namespace XiaWorld.JsonConver
                             else
                             {
                                 KLog.Warn("CantFind:" + arr[0]);
+                                reader.Skip();
                             }
                         }
                         else if (arr[1] == "P")
@@ -179,10 +180,15 @@ namespace XiaWorld.JsonConver
                                     object v = serializer.Deserialize(reader, pro.PropertyType);
                                     pro.SetValue(obj, v, null);
                                 }
+                                else
+                                {
+                                    reader.Skip();
+                                }
                             }
                             else
                             {
                                 KLog.Warn("CantFind:" + arr[0]);
+                                reader.Skip();
                             }
 
                         }
