@@ -25,6 +25,8 @@ namespace XiaWorld.JsonConver
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             reader.Read();
             var name = reader.ReadAsString();
             //读N出来
