@@ -96,7 +96,8 @@ namespace XiaWorld
         {
             int c = 0;
             // m_mapLockSave may be null until Fix or Lock has run.
-            m_mapLockSave.TryGetValue(ID, out c);
+            if (m_mapLockSave != null)
+                m_mapLockSave.TryGetValue(ID, out c);
             return c;
         }
 
