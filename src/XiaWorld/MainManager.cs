@@ -592,7 +592,7 @@ namespace XiaWorld
             }
             // Saves from 0.9512 or earlier get the demon-beast sleep correction. Later corrections
             // are picked by CorrectMaxVersion inside VersionCorrect.
-            if (GameWatch.Instance.LoadVersion <= 0.9512)
+            if (GameWatch.Instance.LoadVersion <= 0.9512f)
             {
                 CorrectBornYaoShou();
             }
