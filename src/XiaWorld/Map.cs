@@ -2071,7 +2071,7 @@ namespace XiaWorld
             for (int i = 0; i < rs.Length; ++i)
             {
                 float t = GetElementTemp[i];
-                if (i > 1)
+                if (i >= 1 && i <= 5)
                 {
                     t += GetElementTemp[6];
                 }
@@ -2239,7 +2239,7 @@ namespace XiaWorld
                             Stuff = d.Stuff,
                         };
                         var def = ThingMgr.Instance.GetDef(g_emThingType.Item, ga.Name);
-                        totalpercent += def.Rate * ga.Count;
+                        totalpercent += Mathf.Max(1, def.Rate) * ga.Count;
                         gs.Add(ga);
                         if(onDrop!=null)
                         {
