@@ -1051,6 +1051,7 @@ namespace XiaWorld
                         {
                             RemoveMessage(removeMsg);
                         }
+                        removes.Clear();
                     }
                 }
             }
