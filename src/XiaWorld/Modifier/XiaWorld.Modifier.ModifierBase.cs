@@ -840,7 +840,7 @@ namespace XiaWorld.Modifier
                     XiaWorld.Npc npc = XiaWorld.ThingMgr.Instance.FindThingByID(lable.OwnerID) as XiaWorld.Npc;
                     if (npc != null)
                     {
-                        npc.PropertyMgr.RelationData.RemoveFavour(Mgr.me, lable.Name);
+                        Mgr.me.PropertyMgr.RelationData.RemoveFavour(npc, lable.Name);
                     }
                 }
             }
@@ -962,8 +962,8 @@ namespace XiaWorld.Modifier
             }
             if (def.Damages != null)
             {
-                // Each stack adds one full set of def.Damages. A decrease pops one id per stack
-                // from the end of lisDamages.
+                // Each stack adds one full set of def.Damages. A decrease pops up to one full set
+                // of ids per stack from the end of lisDamages.
                 for (int i = 0; i < Mathf.Abs(scount); i++)
                 {
                     if (scount > 0)
@@ -980,9 +980,12 @@ namespace XiaWorld.Modifier
                     }
                     else
                     {
-                        int disease = lisDamages[(lisDamages.Count - 1)];
-                        Mgr.BodyData.RemoveDamage(disease);
-                        lisDamages.RemoveAt((lisDamages.Count - 1));
+                        for (int j = 0; j < def.Damages.Count && lisDamages.Count > 0; j++)
+                        {
+                            int disease = lisDamages[(lisDamages.Count - 1)];
+                            Mgr.BodyData.RemoveDamage(disease);
+                            lisDamages.RemoveAt((lisDamages.Count - 1));
+                        }
                     }
                 }
             }
