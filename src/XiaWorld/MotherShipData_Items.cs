@@ -240,7 +240,7 @@ namespace XiaWorld
                 {
                     // No entry for this kind means nothing to avoid, so the check passes. Any
                     // covered grid with a squared distance under 32 fails it.
-                    g_emRoomKind rk = (g_emRoomKind)(1 << ((int)Localtion - 207));
+                    g_emRoomKind rk = (g_emRoomKind)(1 << ((int)Localtion - 200));
                     System.Collections.Generic.List<int> sp;
                     if (RoomKindKeys.TryGetValue(rk, out sp))
                     {
