@@ -357,6 +357,11 @@ namespace XiaWorld
                 data = new MsgData();
                 dic[def.Type] = data;
             }
+            else if (data.id != 0)
+            {
+                OnRemoveMsg(data);
+                Wnd_GameMain.Instance.RemoveMsg(data);
+            }
             data.tid = npcid;
             data.id = id;
             data.param = param;
