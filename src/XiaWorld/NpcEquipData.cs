@@ -118,8 +118,12 @@ namespace XiaWorld
 			{
 				NormalWeapon = ThingMgr.Instance.FindThingByID(data.Equip.Normal) as ItemThing;
 			}
-			// Reads data.Equip even when the check above found it null, so a save with no Equip
-			// data fails here.
+			// A save with no Equip data has no slots or talismans to restore.
+			if (data.Equip == null)
+			{
+				UpdateAtkFabaoCount();
+				return;
+			}
 			foreach (var a in data.Equip.Equips)
 			{
 				var item = ThingMgr.Instance.FindThingByID(a.Value) as ItemThing;
