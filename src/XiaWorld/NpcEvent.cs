@@ -77,8 +77,8 @@ namespace XiaWorld
                 if (h != null && h.IsPlayerThing&&!h.IsPuppet&&!h.IsZombie)
                 {
                     // The reward is read from a table indexed by the dead NPC's GongStateLevel,
-                    // and the AddTreeExp call is made on the dead NPC's own practice data.
-                    npc.PropertyMgr.Practice.AddTreeExp(GameDefine.TREEEXP_KILL[(int)npc.PropertyMgr.Practice.GongStateLevel]);
+                    // and the AddTreeExp call is made on the killer's practice data.
+                    h.PropertyMgr.Practice.AddTreeExp(GameDefine.TREEEXP_KILL[(int)npc.PropertyMgr.Practice.GongStateLevel]);
                 }
             }
             // Disciples' deaths cause no mood or grudge among other NPCs.
