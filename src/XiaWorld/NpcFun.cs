@@ -79,11 +79,14 @@ namespace XiaWorld
             fun = null;
             // Least tired activities come first; equal fatigue is shuffled by a random comparison,
             // so repeated ties do not always favour the same one.
+            var tieOrder = new Dictionary<FunBase, float>();
+            foreach (var r in m_lisFuns)
+                tieOrder[r] = World.RandomRange(0f, 1f);
             m_lisFuns.Sort((FunBase fun1, FunBase fun2) => {
                 float ft1 = GetTired(fun1.FunDef.FunType);
                 float ft2 = GetTired(fun2.FunDef.FunType);
                 if (ft1 == ft2)
-                    return World.RandomRange(-1, 1);
+                    return tieOrder[fun1].CompareTo(tieOrder[fun2]);
                 return ft1.CompareTo(ft2);
             });
             for(int i = 0; i < m_lisFuns.Count; ++i)
