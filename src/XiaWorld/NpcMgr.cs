@@ -892,10 +892,10 @@ namespace XiaWorld
                         }
                         else
                         {
+                            // The replaced definition is removed from the random list before the
+                            // new one may be added, so that a name does not appear twice.
+                            m_lisRandomMoods.Remove(m_mapMoodDefs[def.Name]);
                             m_mapMoodDefs[def.Name] = def;
-                            // An overriding definition is removed from the random list before it
-                            // may be re-added, so that a name does not appear twice.
-                            m_lisRandomMoods.Remove(def);
                         }
                         if (def.HappenChance > 0)
                         {
