@@ -382,8 +382,8 @@ namespace XiaWorld
             Npc father = NpcRandomMechine.RandomNpc(npc.RaceDefName, g_emNpcSex.Male, age:ageRange);
             Npc mom = NpcRandomMechine.RandomNpc(npc.RaceDefName, g_emNpcSex.Female, age:ageRange);
 
-            KLog.Dbg("F:" + father.GetName());
-            KLog.Dbg("M:" + mom.GetName());
+            KLog.Dbg("F:" + father?.GetName());
+            KLog.Dbg("M:" + mom?.GetName());
 
 
         }
