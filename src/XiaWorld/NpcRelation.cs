@@ -75,10 +75,9 @@ namespace XiaWorld
             {
                 foreach (var npc in list)
                 {
-                    // Each other active player wisdom Npc is iterated, yet the mask cleared is
-                    // always this Npc's own.
+                    // Each other active player wisdom Npc drops its stale relations to this Npc.
                     if (npc != Mgr.me)
-                        CleanNpcMask(Mgr.me);
+                        npc.PropertyMgr.RelationData.CleanNpcMask(Mgr.me);
                 }
             }
         }
@@ -1683,8 +1682,8 @@ namespace XiaWorld
         public void CleanNpcMask(Npc npc)
 		{
             RemoveNpcRelationShip(npc);
-            // Favour records are keyed by ID elsewhere, but Key is used here.
-            m_mapRelations.Remove(npc.Key);
+            // Favour records are keyed by ID.
+            m_mapRelations.Remove(npc.ID);
             // Entries bound to npc are removed here, so the loop that resets their ID to 0
             // afterwards finds none.
             m_mapNameCache.RemoveAll(data => data.ID == npc.ID);
