@@ -223,16 +223,7 @@ namespace XiaWorld
             }
             else
             {
-                // If bonuses have pushed the clamped sum below zero, Addv is raised so BaseLevel +
-                // Addv is 0 before AddBase, so a raise in base level is not absorbed by the
-                // negative bonus.
-                int fix = 0;
-                if (rer.BaseLevel + rer.Addv < 0)
-                {
-                    rer.Addv += -(rer.BaseLevel + rer.Addv);
-                }
-
-                rer.AddBase(v + fix);
+                rer.AddBase(v);
             }
         }
 
