@@ -139,7 +139,7 @@ namespace XiaWorld
             foreach (var item in placeDef.Children)
             {
                 var v = GetPlaceData(item);
-                if (!v.UnLock)
+                if (v == null || !v.UnLock)
                     return false;
             }
             return true;
@@ -548,14 +548,14 @@ namespace XiaWorld
                                 TriggerStory(data.Place, data.NpcID);
                                 data.Story = World.RandomRange(2f, 4f) * 600f; ;
                             }
-                            // A stay lasts 16800 seconds. StageP is zeroed before Duration is
-                            // read, so the modifier gets Duration 0 here, unlike CallBackNpc.
+                            // A stay lasts 16800 seconds. Duration is read from StageP before it is
+                            // zeroed, so the modifier lasts as long as the stay, as in CallBackNpc.
                             if (data.StageP >= 16800f)
                             {
-                                data.StageP = 0;
                                 data.Stage = 2;
                                 ModifierBase modifier = npc.AddModifier("Modifier_Sys_CanNotExperience");
                                 modifier.Duration = data.StageP;
+                                data.StageP = 0;
                                 GameEventMgr.Instance.TriggerEvent(10032, npc);
                             }
                         }
