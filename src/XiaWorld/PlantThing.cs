@@ -162,7 +162,7 @@ namespace XiaWorld
             if (def.Harvest.HarvestValueMin >= 1)
                 return 1;
 
-            return Mathf.Lerp(def.Harvest.HarvestValueMin, 1, (HarvestProgress - def.Harvest.HarvestValueMin * 100) / (1 - def.Harvest.HarvestValueMin));
+            return Mathf.Lerp(def.Harvest.HarvestValueMin, 1, (HarvestProgress - def.Harvest.HarvestValueMin * 100) / ((1 - def.Harvest.HarvestValueMin) * 100));
         }
 
         public List<ItemThing> DoHarvest(Npc npc, bool needcarry = true, float addfix = 1)
@@ -1060,12 +1060,15 @@ namespace XiaWorld
                     }
 
 
-                    var modelPath = "Plant/PlantTemplate";
-                    var obj = ResourceLoader.Inst.NewGameObject(modelPath);
-                    obj.transform.SetParent(MapRender.Instance.ThingRoot.transform);
-                    View = obj.GetComponent<PlantView>();
+                    if (View == null)
+                    {
+                        var modelPath = "Plant/PlantTemplate";
+                        var obj = ResourceLoader.Inst.NewGameObject(modelPath);
+                        obj.transform.SetParent(MapRender.Instance.ThingRoot.transform);
+                        View = obj.GetComponent<PlantView>();
 
-                    View.Init(this);
+                        View.Init(this);
+                    }
                 }
 
                 if (!string.IsNullOrEmpty(def.TexPath))
@@ -1223,6 +1226,7 @@ namespace XiaWorld
             if (area == null)
             {
                 Debug.LogError("Plant:" + GetName());
+                return;
             }
             // These values are recomputed only every 60 seconds. The LingSha gain below still
             // applies every step.
