@@ -33,9 +33,8 @@ namespace XiaWorld
                 Values = new float[vts.Length];
                 for (int i = 0; i < vts.Length; i++)
                 {
-                    // float.Parse uses the current culture, so the parse depends on that culture's
-                    // decimal separator.
-                    Values[i] = float.Parse(vts[i]);
+                    // Parsed with the invariant culture, so '.' is always the decimal separator.
+                    Values[i] = float.Parse(vts[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             if (level>= Values.Length)
