@@ -146,7 +146,7 @@ namespace XiaWorld
             // Dead NPCs still on the map are cleared as well.
             foreach (var v in m_lisNpcs)
             {
-                if (v.IsValid && v.AtG && v.IsDeath)
+                if (v.IsValid && v.AtG && (v.IsDeath || v.IsBoss))
                 {
                     removelist.Add(v);
                 }
@@ -696,6 +696,18 @@ namespace XiaWorld
                     }
                     if (things.Remove((int)t.ThingType))
                     {
+                        List<Thing> aa = m_ThingsAtGrid.GetGridData(oldkey, null);
+                        if (aa != null)
+                        {
+                            aa.Remove(t);
+                        }
+                        m_TypeThings[t.ThingType].Remove(t);
+                        if (t.ThingType == g_emThingType.Item)
+                        {
+                            RemoveItem(t);
+                        }
+                        t.IsThingsDataAdd = false;
+                        map.AddBeauty(t.Key, -t.Beauty);
                         this.AddThing(t);
                     }
                 }
