@@ -31,7 +31,7 @@ namespace XiaWorld
         {
             // An id of 0 means there was no target at construction, so the toil ends at once
             // without touching any egg.
-            if(BirthTargetId == 0)
+            if(BirthTargetId == 0 || target == null)
             {
                 unit.IsFinished = true;
                 return;
@@ -49,7 +49,7 @@ namespace XiaWorld
 
             // If the egg stops being valid, for example after hatching or removal, the toil counts
             // as done.
-            if(!target.IsValid)
+            if(target == null || !target.IsValid)
             {
                 unit.IsFinished = true;
                 m_bDid = true;
