@@ -62,7 +62,7 @@ namespace XiaWorld
 
             // Held tools are not restored by loading, so a running cut of a standing tree
             // re-equips the axe here.
-            if(State == g_emJobToilState.Runing)
+            if(State == g_emJobToilState.Runing && plant != null)
             {
                 if (plant.def.Plant.Kind == g_emPlantKind.HighPlant && plant.PlantState != g_emPlantState.HarvestedDie)
                 {
@@ -149,7 +149,8 @@ namespace XiaWorld
             {
                 if (plant.def.Plant.Kind == g_emPlantKind.HighPlant && plant.PlantState != g_emPlantState.HarvestedDie)
                 {
-                    plant.View.CutEnd();
+                    if (plant.View != null)
+                        plant.View.CutEnd();
                 }
 
                 // Dead plants are removed without any harvest.
