@@ -145,8 +145,11 @@ namespace XiaWorld
                             ef = EffectPool.Instance.RandomEffect(g_emSkillShape.Single, g_emFightSkillTargetTeam.None,
                         npc.PropertyMgr.Practice.Gong.ElementKind);
                         }
-                        var g = EffectPool.Instance.GetEffect(ef, npc.ViewHitPos);
-                        g.transform.SetParent(npc.view.RotHandle);
+                        if (npc.view != null)
+                        {
+                            var g = EffectPool.Instance.GetEffect(ef, npc.ViewHitPos);
+                            g.transform.SetParent(npc.view.RotHandle);
+                        }
                         // The next cast waits for the full length of the chosen animation, so
                         // casts never overlap.
                         castskill = NpcMgr.Instance.AniData.GetAnimationData(aniname).length;
