@@ -43,9 +43,10 @@ namespace XiaWorld
         }
         protected override void OnLeaveToil(KStateQUnit unit)
         {
-            // The terrain is removed on leave whatever m_bDid says, so an interrupted toil still
-            // removes the floor.
-            npc.map.Terrain.RemoveTerrain(key, true);
+            // The terrain is removed on leave only when m_bDid is set, so an interrupted toil
+            // leaves the floor in place.
+            if (m_bDid)
+                npc.map.Terrain.RemoveTerrain(key, true);
         }
 
         public override string GetDesc()
