@@ -74,7 +74,7 @@ namespace XiaWorld
                     normalAtkIndex = World.RandomRange(0, atkAnis.Count);
                 }
 
-                if (npc.CheckSpecialFlag(g_emNpcSpecailFlag.LostHand) >= 2)
+                if (atkAnis != null && npc.CheckSpecialFlag(g_emNpcSpecailFlag.LostHand) >= 2)
                 {
                     normalAtkIndex = Mathf.Clamp(3, 0, atkAnis.Count - 1);
                 }
