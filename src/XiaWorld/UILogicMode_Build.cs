@@ -48,6 +48,8 @@ namespace XiaWorld
                 // built before, it falls back to Select.
                 buildname = LastBuildName;
                 StuffDef = LastStuff;
+                MoveBuilding = null;
+                MoveBuildingItem = null;
 
                 if (string.IsNullOrEmpty(buildname))
                 {
@@ -941,7 +943,7 @@ namespace XiaWorld
                         k2 = TerrainMgr.Instance.GetTerraniDef(def.Building.FloorDefName).TiledID;
                     }
 
-                    if ((StuffDef != null && def.Building.BeMade.InheritStuffTileID != 0) || def.Building.IsFloor > 0)
+                    if (((StuffDef != null && def.Building.BeMade.InheritStuffTileID != 0) || def.Building.IsFloor > 0) && StuffDef.Item.BeMaterial != null)
                     {
                         color = StuffDef.Item.BeMaterial.ColorWhenBeMain;
                         if (def.Building.IsFloor > 0)
