@@ -454,9 +454,9 @@ namespace XiaWorld
                         return false;
                     if (npc2.IsCorpse)
                         return false;
-                    // Only hostile or neutral wisdom-race NPCs are huntable; player NPCs, corpses
+                    // Only non-wisdom-race NPCs (animals) are huntable; player NPCs, corpses
                     // and hidden ones are excluded above.
-                    if (npc2.Race.RaceType != g_emNpcRaceType.Wisdom)
+                    if (npc2.Race.RaceType == g_emNpcRaceType.Wisdom)
                         return false;
                     break;
                 }
