@@ -52,7 +52,7 @@ namespace XiaWorld
         {
             get
             {
-                return Warehouse.GetBuildingCount("FengShui") > 0;
+                return FengshuiEnable > 0 || Warehouse.GetBuildingCount("FengShui") > 0;
             }
         }
 
@@ -870,9 +870,9 @@ namespace XiaWorld
                 DayCount++;
                 YearDayCount++;
 
-                // The year rolls over only once YearDayCount goes past YearLength, not when it
-                // reaches it.
-                if (YearDayCount > Weather.YearLength)
+                // The year rolls over when YearDayCount reaches YearLength, matching SetDay's
+                // range.
+                if (YearDayCount >= Weather.YearLength)
                 {
                     YearDayCount = 0;
                     YearCount++;
