@@ -54,6 +54,9 @@ namespace XiaWorld {
                             while (enumerator.MoveNext())
                             {
                                 var node = enumerator.Current as XmlElement;
+                                if (node == null){
+                                    continue;
+                                }
                                 var style = node.GetAttribute("Name");
                                 var desc = node.GetAttribute("Desc");
                                 // Duplicate style names are kept once, so a repeat does not raise
