@@ -1906,7 +1906,7 @@ public class ReincarnationMgr
 		// IsCreat is set only after the local write succeeds.
 		rdata.IsCreat = 1;
 		
-		NpcMgr.Instance.AddReincarnateData(rdata);
+		NpcMgr.Instance.AddReincarnateData(GetReincarnateCopy(rdata));
 		
 		if (_noSaveData != null)
 			_noSaveData.Remove(rdata.ID);
