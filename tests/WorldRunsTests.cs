@@ -74,6 +74,8 @@ public class WorldRunsTests
             }
             Assert.True(hitX != 0, PlayerRun.Tail(screen));
             Assert.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100", screen);
+            // A wild animal can be hunted: the hunt order's button is on its panel.
+            Assert.Matches("Wnd_GameMain/thinginfo/cmdbnts/\\d+ UI_ThingCMDButton \"狩猎\"", screen);
             // The first disciple takes the attack order; the mouse looks for the rabbit round its place
             // (the head message asks for a target while one is under the mouse); the game asks first.
             run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.1", "click Wnd_GameMain/thinginfo/atk", "mouse " + (hitX + 400) + " " + (hitY + 300), "wait 0.05");
