@@ -1542,7 +1542,7 @@ public class Wnd_OnlineContentUI : Window
 						bool flag5 = GameWatch.Instance.gmod == GameWatch.GMode.WG;
 						if (flag5)
 						{
-							WeGameUserSpeceDown.Instance.CancelDown(currmod, null);
+							WeGameUserSpeceDown.Instance.CancelDown(ModDownloading, null);
 						}
 						DoSubMob(false, ModDownloading);
 					}
