@@ -515,14 +515,14 @@ public class Wnd_OnlineContentUI : Window
 				}
 				OnlineContent.m_modactor.m_down.text = text4;
 			}
-			// Text after the intro marker (starting 4 characters past where it begins) becomes the
-			// body; without the marker the whole description is used.
+			// Text after the intro marker (starting just past it) becomes the body; without the
+			// marker the whole description is used.
 			int num3 = text.IndexOf(TFMgr.Get("[简介]"));
 			string text5 = string.Empty;
 			bool flag7 = num3 != -1;
 			if (flag7)
 			{
-				num3 += 4;
+				num3 += TFMgr.Get("[简介]").Length;
 				text5 = text.Substring(num3, text.Length - num3);
 			}
 			else

@@ -543,9 +543,8 @@ public class Wnd_WorkShopUIManager : Window
         string Context = string.Empty;
         if (index != -1)
         {
-            // Skips past the marker returned by TFMgr.Get("[简介]"). The fixed 4 matches the
-            // marker's length only while its translation is exactly four characters long.
-            index += 4;
+            // Skips past the marker returned by TFMgr.Get("[简介]").
+            index += TFMgr.Get("[简介]").Length;
             Context = desc.Substring(index, desc.Length - index);
         }
         else
