@@ -28,7 +28,8 @@ public class SaveLoadTests
     /// <summary>
     /// A new game saved under a typed name through the game menu's Wnd_Save, the Player started
     /// again on the same user folder: the main menu's load list has the save, and loading it brings
-    /// back the world with the same disciples at the same time of day.
+    /// back the world with the same disciples at the same time of day. Renamed in Wnd_Save to its own
+    /// name, the overwrite confirmed, the save is still there.
     /// </summary>
     [Fact]
     public void ASaveIsListedAfterARestartAndLoadsBackTheSameWorld()
@@ -39,7 +40,9 @@ public class SaveLoadTests
             // The game menu's System button, its save item, a name, save.
             run.Run("-st", "wait 6", "click Wnd_MainMenu/n64", "wait 3", "click Wnd_NpcGentrate/entergame", "wait 10",
                 "show", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/2", "type Wnd_Save/input 太一门",
-                "click Wnd_Save/n3", "wait 2", "show");
+                "click Wnd_Save/n3", "wait 2", "show",
+                "click Wnd_Message/n27", "click Wnd_Save/frame/n5", "click Wnd_GameMain/MainMenu/4", "click PopupMenu/list/2",
+                "click Wnd_Save/n2/0/n116", "click Wnd_Message/n30", "click Wnd_Message/n30", "wait 1");
             string saved = run.Output.Split("\n--\n")[0];
             Assert.Contains("Wnd_Message/text GTextField \"存档完毕！\"", run.Output);
             string[] names = Names(saved);
