@@ -92,20 +92,20 @@ namespace XiaWorld.Fight
                     {
                         continue;
                     }
+                    var owner = ThingMgr.Instance.FindThingByID(fabao.Owner);
+                    if (owner == null)
+                    {
+                        item.Fabao.RemoveFightID(fabao.ID);
+                        continue;
+                    }
                     if (fabao.Mode == g_emFaBaoMode.Jie)
                     {
-                        nfabao = CreateJieCloud(item, ThingMgr.Instance.FindThingByID(fabao.Owner) as Npc, fabao.ID);
+                        nfabao = CreateJieCloud(item, owner as Npc, fabao.ID);
                     }
                     else
                     {
                         // The saved id is passed through, so MID is not advanced here and the
                         // saved MID keeps later ids unique.
-                        var owner = ThingMgr.Instance.FindThingByID(fabao.Owner);
-                        if (owner == null)
-                        {
-                            item.Fabao.RemoveFightID(fabao.ID);
-                            continue;
-                        }
                         nfabao = CreateFaBao(item, owner, fabao.ID, fabao.Mode);
                     }
                     // Only x and y form the position; the third saved value becomes Height.
