@@ -518,9 +518,9 @@ namespace XiaWorld.Fight
                 Npc pnpc = Target.BindThing as Npc;
                 // A target with a broken neck can only be healed by itself.
                 if (pnpc != null && pnpc.IsBrokenNeck && Target.BindThing != npc) return;
-                // Example: Value 10 plus addv 2 with spell power 1.5 gives 18 Ling. This needs a
-                // non-null npc.
-                Target.BindThing.AddLing((skilldef.Value +addv)* npc.GetProperty("NpcFight_SpellPowerAddP"));
+                // Example: Value 10 plus addv 2 with spell power bonus 0.5 gives 18 Ling. This needs
+                // a non-null npc.
+                Target.BindThing.AddLing((skilldef.Value +addv)* (1 + npc.GetProperty("NpcFight_SpellPowerAddP")));
             }
             else if (skilldef.Kind == g_emFightSkillKind.Fabao)
             {
