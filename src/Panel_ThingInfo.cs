@@ -1288,9 +1288,9 @@ public class Panel_ThingInfo : Panel_Base
                     bnt.tooltips = FightDefine.GetSkillDesc(skilldef.Name, npc);
                     bnt.icon     = skilldef.GetIcon();
                     bnt.onClick.Clear();
-                    // The base ling cost is scaled by the NPC's spell ling cost multiplier before
-                    // it is compared with current ling.
-                    var lingCost = skilldef.LingCost * npc.GetProperty("NpcFight_SpellLingCostAddP");
+                    // The base ling cost is scaled by 1 plus the NPC's spell ling cost property
+                    // before it is compared with current ling.
+                    var lingCost = skilldef.LingCost * (1 + npc.GetProperty("NpcFight_SpellLingCostAddP"));
                     // Handlers were cleared above, so a grey skill button is left with no click
                     // action.
                     if (bnt.m_cd.fillAmount > 0 || lingCost > npc.LingV)
