@@ -57,9 +57,10 @@ public class InspectTests
     [Fact]
     public void ADiscipleRaisedThroughTheConsoleShowsRealmStageAndGongOnThePracticePageWhichOpensGongAndSkillTree()
     {
-        using (var run = InTheWorldWithTheFirstDiscipleSelected("show",
+        using (var run = InTheWorldWithTheFirstDiscipleSelected("show", "click Wnd_GameMain/lisNpcs/0",
             "key LeftControl+F8",
-            "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().PropertyMgr.Practice:Up2Disciple(\"Gong_1_Shui\", 0)",
+            "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().PropertyMgr.Practice:Up2Disciple(\"Gong_1_Shui\", 0) " +
+            "world:GetSelectThing():AddMemery(\"[color=#FF0000]甲[/color]遇见了[color=#00FF00]乙[/color]\", 0)",
             "click Wnd_ConsoleWindow/DO",
             "key LeftControl+F8",
             "click Wnd_GameMain/thinginfo/NpcInfoBnts/3", "wait 0.5", "show",
@@ -78,6 +79,9 @@ public class InspectTests
             Assert.Contains("Wnd_NpcInfo/Practice/nextstage UI_Button \"练气中期\"", screens[1]);
             Assert.Contains("Wnd_NpcInfo/Practice/n126 GTextField \"0/100\"", screens[1]);
             Assert.Contains("Wnd_NpcInfo/Practice/gongname UI_Button \"水玄诀\"", screens[1]);
+            // A memory coloured as the stories colour names shows over the head of the disciple (whom the second
+            // click on the head has centred) as its words alone.
+            Assert.Contains("Wnd_DialogboxWindow/n1 GRichTextField \"甲遇见了乙\"", screens[1]);
 
             // The gong's name opens the gong window on the disciple's gong.
             Assert.Contains("Wnd_SelectGongs2/title GTextField \"" + head + "的功法\"", screens[2]);
