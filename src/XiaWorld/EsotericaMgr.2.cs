@@ -124,7 +124,7 @@ namespace XiaWorld
                             string[] array2 = array;
                             foreach (string s in array2)
                             {
-                                esotericaTemplateData.Values.Add(float.Parse(s));
+                                esotericaTemplateData.Values.Add(float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
                         m_mapTemplates[esotericaTemplateData.Name] = esotericaTemplateData;

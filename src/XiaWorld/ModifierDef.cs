@@ -221,7 +221,7 @@ namespace XiaWorld
                 for (int i = 0; i < ss.Length;i++)
                 {
                     // A non-numeric entry throws FormatException and aborts the whole description.
-                    var value = float.Parse(ss[i]);
+                    var value = float.Parse(ss[i], System.Globalization.CultureInfo.InvariantCulture);
                     if (value != 0)
                     {
                         // Negative values keep their own minus sign, so a sign is only added for

@@ -477,7 +477,7 @@ namespace XiaWorld.Modifier
                             ','});
                 for (int i = 0; i < splits.Length; i++)
                 {
-                    float v = float.Parse(splits[i]);
+                    float v = float.Parse(splits[i], System.Globalization.CultureInfo.InvariantCulture);
                     Mgr.BaseData.AddAddion(((XiaWorld.g_emNpcBasePropertyType)(i)), (v * this.Scale), 0);
                     if ((makedesc && (v != 0)))
                     {
@@ -736,7 +736,7 @@ namespace XiaWorld.Modifier
                             ','});
                 for (int i = 0; i < splits.Length; i++)
                 {
-                    float v = float.Parse(splits[i]);
+                    float v = float.Parse(splits[i], System.Globalization.CultureInfo.InvariantCulture);
                     Mgr.BaseData.AddAddion(((XiaWorld.g_emNpcBasePropertyType)(i)), ((((-v * Scale) 
                                         * Stack)
                                         + 0)), 0);
@@ -938,7 +938,7 @@ namespace XiaWorld.Modifier
                             ','});
                 for (int i = 0; i < splits.Length; i++)
                 {
-                    float v = float.Parse(splits[i]);
+                    float v = float.Parse(splits[i], System.Globalization.CultureInfo.InvariantCulture);
                     Mgr.BaseData.AddAddion(((XiaWorld.g_emNpcBasePropertyType)(i)), ((((v * Scale) 
                                         * scount)
                                         + 0)), 0);
