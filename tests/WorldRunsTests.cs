@@ -37,6 +37,13 @@ public class WorldRunsTests
                 "type Wnd_ConsoleWindow/n119/title local n=world:GetSelectThing(); for _,d in ipairs({'Cut','Stab','Contusion','Internal'}) do " +
                 "n:AddDamage('TheWholeBody', d) end; n.Needs:AddNeedValue(1, -1000)", "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
             run.Until(s => s.Contains("Wnd_NpcInfo/Heath/n127 GTextField \"死因：饥饿\""), 10, "wait 1");
+            // The console sets the last hour of the year's last day (its 40th): the next day is the new
+            // year's first of spring, not a 41st day of winter.
+            const string lastDay = "Wnd_GameMain/n99 GTextField \"天苍246年 冬 第12日\"";
+            run.Do("click Wnd_GameMain/lisNpcs/" + who, "key LeftControl+F8", "type Wnd_ConsoleWindow/n119/title world:GetSelectThing().map.World:SetDay(39, 23)",
+                "click Wnd_ConsoleWindow/DO", "key LeftControl+F8");
+            run.Until(s => s.Contains(lastDay), 10, "wait 0.1");
+            Assert.Contains("Wnd_GameMain/n99 GTextField \"天苍247年 春 第1日\"", run.Until(s => !s.Contains(lastDay), 60, "wait 1"));
             Assert.Equal(0, run.End().ExitCode);
         }
     }
@@ -74,8 +81,12 @@ public class WorldRunsTests
             }
             Assert.True(hitX != 0, PlayerRun.Tail(screen));
             Assert.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100", screen);
-            // A wild animal can be hunted: the hunt order's button is on its panel.
-            Assert.Matches("Wnd_GameMain/thinginfo/cmdbnts/\\d+ UI_ThingCMDButton \"狩猎\"", screen);
+            // The hunting order clicked on the rabbit marks it (its panel's button then takes the order
+            // back, and does); a right click leaves the order.
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消狩猎\"",
+                run.Do("click Wnd_GameMain/cmds/4", "mouse " + hitX + " " + hitY, "click UI_WorldLayer", "wait 0.1"));
+            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"狩猎\"", run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0"));
+            run.Do("rclick UI_WorldLayer");
             // The first disciple takes the attack order; the mouse looks for the rabbit round its place
             // (the head message asks for a target while one is under the mouse); the game asks first.
             run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.1", "click Wnd_GameMain/thinginfo/atk", "mouse " + (hitX + 400) + " " + (hitY + 300), "wait 0.05");
