@@ -86,13 +86,13 @@ public class Wnd_Console : MonoBehaviour
             XiaWorld.World.Instance.GameMode = XiaWorld.g_emGameMode.Normal;
         }
 
-        // The threaded event also delivers messages logged off the main thread.
-        Application.logMessageReceivedThreaded += HandleLog;
+        // The main-thread event, so the log list is not changed while OnGUI reads it.
+        Application.logMessageReceived += HandleLog;
 	}
 
 	void OnDisable()
 	{
-		Application.logMessageReceivedThreaded -= HandleLog;
+		Application.logMessageReceived -= HandleLog;
 	}
 
     struct Log
