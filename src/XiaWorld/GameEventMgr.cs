@@ -110,7 +110,7 @@ namespace XiaWorld
 		{
 			// Older saves past day 3000 with more than 10 queued events drop the whole queue once
 			// on load. A LoadVersion of 0 is excluded.
-			bool flag = GameWatch.Instance.LoadVersion <= 0.94902 && GameWatch.Instance.LoadVersion > 0f && World.Instance.DayCount >= 3000 && this.Data.Events != null && this.Data.Events.Count > 10;
+			bool flag = GameWatch.Instance.LoadVersion <= 0.94902f && GameWatch.Instance.LoadVersion > 0f && World.Instance.DayCount >= 3000 && this.Data.Events != null && this.Data.Events.Count > 10;
 			if (flag)
 			{
 				this.Data.Events.Clear();

@@ -363,7 +363,7 @@ namespace XiaWorld
         {
             // Each fix runs only for saves whose LoadVersion is above 0 and at or below its
             // threshold.
-            if (GameWatch.Instance.LoadVersion > 0 && GameWatch.Instance.LoadVersion <= 0.9462)
+            if (GameWatch.Instance.LoadVersion > 0 && GameWatch.Instance.LoadVersion <= 0.9462f)
             {
                 GlobleDataMgr.Instance.CleanFood();
             }
