@@ -1026,7 +1026,7 @@ namespace XiaWorld.Modifier
                 }
                 else
                 {
-                    for (int i = 0; i < -scount; i++)
+                    for (int i = 0; i < -scount * def.Moods.Count; i++)
                     {
                         if (((lisMoods != null) 
                                     && (lisMoods.Count > 0)))
