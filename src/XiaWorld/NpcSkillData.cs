@@ -72,25 +72,25 @@ namespace XiaWorld
             /// </summary>
             public void AddBase(int v)
             {
-                float rer = this.Exp / (float)MaxExp;
+                float expFraction = this.Exp / (float)MaxExp;
                 // The += writes BaseLevel before the clamp and the clamp result then overwrites
                 // it, so the stored value always ends within 0..20.
                 this.BaseLevel = Mathf.Clamp(this.BaseLevel += v, 0, 20);
-                this.Exp = rer * MaxExp;
+                this.Exp = expFraction * MaxExp;
             }
 
             public void Addion(int v)
             {
-                float rer = this.Exp / (float)MaxExp;
+                float expFraction = this.Exp / (float)MaxExp;
                 this.Addv += v;
-                this.Exp = rer * MaxExp;
+                this.Exp = expFraction * MaxExp;
             }
 
             public void AddionOver(int v)
             {
-                float rer = this.Exp / (float)MaxExp;
+                float expFraction = this.Exp / (float)MaxExp;
                 this.Addv2 += v;
-                this.Exp = rer * MaxExp;
+                this.Exp = expFraction * MaxExp;
             }
 
             /// <summary>
@@ -137,21 +137,21 @@ namespace XiaWorld
         /// </summary>
         public void FixSkillData()
         {
-            foreach (var rer in this.m_mapSkills)
+            foreach (var entry in this.m_mapSkills)
             {
-                float rer2 = rer.Value.Exp / (float)rer.Value.MaxExp;
-                rer.Value.BaseLevel = Mathf.Clamp(rer.Value.BaseLevel, 0, 20);
-                rer.Value.Love = Mathf.Clamp(rer.Value.Love, 0, 2);
-                rer.Value.Exp = rer2 * rer.Value.MaxExp;
+                float expFraction = entry.Value.Exp / (float)entry.Value.MaxExp;
+                entry.Value.BaseLevel = Mathf.Clamp(entry.Value.BaseLevel, 0, 20);
+                entry.Value.Love = Mathf.Clamp(entry.Value.Love, 0, 2);
+                entry.Value.Exp = expFraction * entry.Value.MaxExp;
             }
         }
 
         public NpcSkillUnit GetSkill(g_emNpcSkillType type)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
                 return null;
-            return rer;
+            return unit;
         }
 
         /// <summary>
@@ -159,32 +159,32 @@ namespace XiaWorld
         /// </summary>
         public int GetSkillLevel(g_emNpcSkillType type)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
                 return 0;
-            if (rer.Ban)
+            if (unit.Ban)
                 return 0;
-            return rer.Level;
+            return unit.Level;
         }
 
         public int GetSkillMaxLevel(g_emNpcSkillType type)
         {
-            int rer = 20;
-            NpcSkillUnit rer2;
-            if (!this.m_mapSkills.TryGetValue(type, out rer2))
-                return rer;
-            rer += rer2.Addv2;
-            return rer;
+            int maxLevel = 20;
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
+                return maxLevel;
+            maxLevel += unit.Addv2;
+            return maxLevel;
         }
 
         public int GetSkillLove(g_emNpcSkillType type)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
                 return 0;
-            if (rer.Ban)
+            if (unit.Ban)
                 return 0;
-            return rer.Love;
+            return unit.Love;
         }
 
         /// <summary>
@@ -193,64 +193,64 @@ namespace XiaWorld
         /// </summary>
         public void AddSkillLove(g_emNpcSkillType type, int v, bool oncreate = false)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
             {
-                rer = new NpcSkillUnit();
-                rer.Type = type;
-                this.m_mapSkills[type] = rer;
+                unit = new NpcSkillUnit();
+                unit.Type = type;
+                this.m_mapSkills[type] = unit;
             }
 
-            rer.Love += v;
+            unit.Love += v;
             if (!oncreate)
-                rer.Love = Mathf.Clamp(rer.Love, 0, 2);
+                unit.Love = Mathf.Clamp(unit.Love, 0, 2);
         }
 
         public void AddSkillBaseLevel(g_emNpcSkillType type, int v, bool oncreate = false)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
             {
-                rer = new NpcSkillUnit();
-                rer.Type = type;
-                this.m_mapSkills[type] = rer;
+                unit = new NpcSkillUnit();
+                unit.Type = type;
+                this.m_mapSkills[type] = unit;
             }
 
             if (oncreate)
             {
-                rer.BaseLevel += v;
-                rer.BaseLevel = Mathf.Clamp(rer.BaseLevel, 0, 20);
+                unit.BaseLevel += v;
+                unit.BaseLevel = Mathf.Clamp(unit.BaseLevel, 0, 20);
             }
             else
             {
-                rer.AddBase(v);
+                unit.AddBase(v);
             }
         }
 
         public void AddSkillLevelAddion(g_emNpcSkillType type, int v)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
             {
-                rer = new NpcSkillUnit();
-                rer.Type = type;
-                this.m_mapSkills[type] = rer;
+                unit = new NpcSkillUnit();
+                unit.Type = type;
+                this.m_mapSkills[type] = unit;
             }
 
-            rer.Addion(v);
+            unit.Addion(v);
         }
 
         public void AddSkillLevelOverAddion(g_emNpcSkillType type, int v)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
             {
-                rer = new NpcSkillUnit();
-                rer.Type = type;
-                this.m_mapSkills[type] = rer;
+                unit = new NpcSkillUnit();
+                unit.Type = type;
+                this.m_mapSkills[type] = unit;
             }
 
-            rer.AddionOver(v);
+            unit.AddionOver(v);
         }
 
 
@@ -259,27 +259,27 @@ namespace XiaWorld
         /// </summary>
         public void BanSkill(g_emNpcSkillType type, bool b = true)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer))
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit))
                 return;
-            rer.Ban = b;
+            unit.Ban = b;
         }
 
         public void AddSkillExp(g_emNpcSkillType type, float v)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer) || rer.Ban || v == 0f)
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit) || unit.Ban || v == 0f)
                 return;
             // Love 0, 1 and 2 scale experience by 1, 1.4 and 3, then by the intelligence property:
             // with love 1 and a property of 1.5, 100 exp adds 210.
-            float rer2 = 1f;
-            if (rer.Love == 1)
-                rer2 = 1.4f;
-            if (rer.Love == 2)
-                rer2 = 3f;
-            rer2 *= this.Mgr.GetProperty("IntelligenceSkillEXPConstant", false, false);
+            float expMultiplier = 1f;
+            if (unit.Love == 1)
+                expMultiplier = 1.4f;
+            if (unit.Love == 2)
+                expMultiplier = 3f;
+            expMultiplier *= this.Mgr.GetProperty("IntelligenceSkillEXPConstant", false, false);
             // Level-up messages and achievement checks apply only to player-owned characters.
-            if (rer.AddExp(v * rer2) && this.Mgr.me.IsPlayerThing)
+            if (unit.AddExp(v * expMultiplier) && this.Mgr.me.IsPlayerThing)
             {
                 if (MessageMgr.UseOldMessage)
                 {
@@ -303,13 +303,13 @@ namespace XiaWorld
         /// </summary>
         public UnityEngine.Vector2 GetSkillEvaluate(g_emNpcSkillType type)
         {
-            NpcSkillUnit rer;
-            if (!this.m_mapSkills.TryGetValue(type, out rer) || rer.Ban)
+            NpcSkillUnit unit;
+            if (!this.m_mapSkills.TryGetValue(type, out unit) || unit.Ban)
                 return UnityEngine.Vector2.zero;
-            string rer2 = string.Format("MaxSkillAbility_{0}", type);
-            string rer3 = string.Format("SkillAbility_{0}", type);
+            string maxAbilityProperty = string.Format("MaxSkillAbility_{0}", type);
+            string abilityProperty = string.Format("SkillAbility_{0}", type);
 
-            return new UnityEngine.Vector2(this.Mgr.GetProperty(rer3, false, false), this.Mgr.GetProperty(rer2, false, false));
+            return new UnityEngine.Vector2(this.Mgr.GetProperty(abilityProperty, false, false), this.Mgr.GetProperty(maxAbilityProperty, false, false));
         }
     }
 }
