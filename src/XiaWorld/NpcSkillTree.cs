@@ -16,9 +16,9 @@ namespace XiaWorld
 
         public List<string> GetGongTree(string name)
         {
-            List<string> rer = null;
-            NpcSkillTree.m_mapGong2Tree.TryGetValue(name, out rer);
-            return rer;
+            List<string> trees = null;
+            NpcSkillTree.m_mapGong2Tree.TryGetValue(name, out trees);
+            return trees;
         }
 
         public void Init()
@@ -48,25 +48,25 @@ namespace XiaWorld
                 });
 
                 //后处理
-                foreach (var rer in NpcSkillTree.m_mapGong2Tree)
+                foreach (var entry in NpcSkillTree.m_mapGong2Tree)
                 {
-                    foreach (string cur in rer.Value)
+                    foreach (string cur in entry.Value)
                     {
-                        NpcSkillTreeDef rer2 = GetDef(cur);
-                        if ((rer2 != null) && (rer2.Layers != null))
+                        NpcSkillTreeDef treeDef = GetDef(cur);
+                        if ((treeDef != null) && (treeDef.Layers != null))
                         {
                             string text = cur;
-                            for (int i = 0; i < rer2.Layers.Count; i++)
+                            for (int i = 0; i < treeDef.Layers.Count; i++)
                             {
-                                NpcSkillTreeDef rer3 = GetDef(rer2.Layers[i]);
+                                NpcSkillTreeDef layerDef = GetDef(treeDef.Layers[i]);
                                 // Each layer gets the previous layer, or the tree itself for the
                                 // first one, added as a prerequisite.
-                                if (rer3.PreUnit == null)
+                                if (layerDef.PreUnit == null)
                                 {
-                                    rer3.PreUnit = new List<string>();
+                                    layerDef.PreUnit = new List<string>();
                                 }
-                                rer3.PreUnit.Add(text);
-                                text = rer3.Name;
+                                layerDef.PreUnit.Add(text);
+                                text = layerDef.Name;
                             }
                         }
                     }
@@ -76,16 +76,16 @@ namespace XiaWorld
 
                 // Groups every def under its Gong after language data is applied; GetDef also
                 // resolves inheritance on the way.
-                foreach (var rer in NpcSkillTree.m_mapNpcSkillTreeDefs)
+                foreach (var entry in NpcSkillTree.m_mapNpcSkillTreeDefs)
                 {
-                    NpcSkillTreeDef rer2 = GetDef(rer.Key);
+                    NpcSkillTreeDef def = GetDef(entry.Key);
                     List<string> list2 = null;
-                    if (!NpcSkillTree.m_mapGong2Tree.TryGetValue(rer2.Gong, out list2))
+                    if (!NpcSkillTree.m_mapGong2Tree.TryGetValue(def.Gong, out list2))
                     {
                         list2 = new List<string>();
-                        NpcSkillTree.m_mapGong2Tree[rer2.Gong] = list2;
+                        NpcSkillTree.m_mapGong2Tree[def.Gong] = list2;
                     }
-                    list2.Add(rer2.Name);
+                    list2.Add(def.Name);
 
                 }
             }
@@ -103,22 +103,22 @@ namespace XiaWorld
                 return null;
             }
 
-            NpcSkillTreeDef rer = NpcSkillTree.m_mapNpcSkillTreeDefs[name];
-            if (rer._Init == false)
+            NpcSkillTreeDef def = NpcSkillTree.m_mapNpcSkillTreeDefs[name];
+            if (def._Init == false)
             {
-                NpcSkillTreeDef rer2 = NpcSkillTreeDef._Base;
+                NpcSkillTreeDef parentDef = NpcSkillTreeDef._Base;
 
-                if (!string.IsNullOrEmpty(rer.Parent))
+                if (!string.IsNullOrEmpty(def.Parent))
                 {
-                    rer2 = GetDef(rer.Parent);
+                    parentDef = GetDef(def.Parent);
                 }
 
                 // InheritClass's result is returned but not stored back into the dictionary; only
                 // the stored def gets the _Init mark.
-                rer = GameUlt.InheritClass(rer, rer2);
-                rer._Init = true;
+                def = GameUlt.InheritClass(def, parentDef);
+                def._Init = true;
             }
-            return rer;
+            return def;
         }
         public static Dictionary<string, NpcSkillTreeDef> m_mapNpcSkillTreeDefs = null;
     }
