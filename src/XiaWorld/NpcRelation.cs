@@ -172,10 +172,10 @@ namespace XiaWorld
                                     {
                                         // For a female Npc, an invented child takes the spouse's
                                         // surname, provided a spouse was cached first.
-                                        NpcRelationCache rer = m_mapNameCache.Find(cache => (cache.R == "Spouse"));
-                                        if (rer != null)
+                                        NpcRelationCache spouseCache = m_mapNameCache.Find(cache => (cache.R == "Spouse"));
+                                        if (spouseCache != null)
                                         {
-                                            p = rer.PName;
+                                            p = spouseCache.PName;
                                         }
                                         
                                     }
