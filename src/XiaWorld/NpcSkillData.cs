@@ -41,7 +41,7 @@ namespace XiaWorld
                 {
                     // Base plus bonus is capped to 0..20 first, then Addv2 is added outside the
                     // cap, so it is the only way a level goes above 20.
-                    return Mathf.Clamp(this.BaseLevel + this.Addv, 0, 20) + Addv2;
+                    return Mathf.Clamp(this.BaseLevel + this.Addv, 0, GameDefine.MAX_SKILLLEVEL) + Addv2;
                 }
             }
 
@@ -75,7 +75,7 @@ namespace XiaWorld
                 float expFraction = this.Exp / (float)MaxExp;
                 // The += writes BaseLevel before the clamp and the clamp result then overwrites
                 // it, so the stored value always ends within 0..20.
-                this.BaseLevel = Mathf.Clamp(this.BaseLevel += v, 0, 20);
+                this.BaseLevel = Mathf.Clamp(this.BaseLevel += v, 0, GameDefine.MAX_SKILLLEVEL);
                 this.Exp = expFraction * MaxExp;
             }
 
@@ -101,7 +101,7 @@ namespace XiaWorld
             {
                 // Level is at most 20 + Addv2, so this stops gain exactly at the cap reported by
                 // GetSkillMaxLevel.
-                if (this.Level >= 20 + Addv2)
+                if (this.Level >= GameDefine.MAX_SKILLLEVEL + Addv2)
                     return false;
                 this.Exp += v;
                 if ((double)this.Exp >= MaxExp)
@@ -140,7 +140,7 @@ namespace XiaWorld
             foreach (var entry in this.m_mapSkills)
             {
                 float expFraction = entry.Value.Exp / (float)entry.Value.MaxExp;
-                entry.Value.BaseLevel = Mathf.Clamp(entry.Value.BaseLevel, 0, 20);
+                entry.Value.BaseLevel = Mathf.Clamp(entry.Value.BaseLevel, 0, GameDefine.MAX_SKILLLEVEL);
                 entry.Value.Love = Mathf.Clamp(entry.Value.Love, 0, 2);
                 entry.Value.Exp = expFraction * entry.Value.MaxExp;
             }
@@ -169,7 +169,7 @@ namespace XiaWorld
 
         public int GetSkillMaxLevel(g_emNpcSkillType type)
         {
-            int maxLevel = 20;
+            int maxLevel = GameDefine.MAX_SKILLLEVEL;
             NpcSkillUnit unit;
             if (!this.m_mapSkills.TryGetValue(type, out unit))
                 return maxLevel;
@@ -219,7 +219,7 @@ namespace XiaWorld
             if (oncreate)
             {
                 unit.BaseLevel += v;
-                unit.BaseLevel = Mathf.Clamp(unit.BaseLevel, 0, 20);
+                unit.BaseLevel = Mathf.Clamp(unit.BaseLevel, 0, GameDefine.MAX_SKILLLEVEL);
             }
             else
             {
