@@ -770,32 +770,32 @@ namespace XiaWorld
             npc = enemy;
             // The warning area extends 8 cells beyond the rectangle on every side, clamped to the
             // map.
-            int ctzszw = Mathf.Max(0, x1 - 8);
-            int ctzszx = Mathf.Min(x2 + 8, Width - 1);
-            int ctzszy = Mathf.Max(0, y1 - 8);
-            int ctzszz = Mathf.Min(y2 + 8, Height - 1);
+            int warnMinX = Mathf.Max(0, x1 - 8);
+            int warnMaxX = Mathf.Min(x2 + 8, Width - 1);
+            int warnMinY = Mathf.Max(0, y1 - 8);
+            int warnMaxY = Mathf.Min(y2 + 8, Height - 1);
             var ctzareaWarning = AreaMgr.Instance.CreateArea("Warning", rembranch, map) as AreaWarning;
             ctzareaWarning.eventid = 10040;
             ctzareaWarning.destoryWhenTrigger = true;
             ctzareaWarning.msgid = 55;
-            for (int kx = ctzszw; kx <= ctzszx; kx++)
+            for (int kx = warnMinX; kx <= warnMaxX; kx++)
             {
-                for (int ky = ctzszy; ky <= ctzszz; ky++)
+                for (int ky = warnMinY; ky <= warnMaxY; ky++)
                 {
                     ctzareaWarning.AddGrid(kx, ky);
                 }
             }
             int offsetsz = 3;
-            int offszw = Mathf.Max(0, x1 - offsetsz);
-            int offszx = Mathf.Min(x2 + offsetsz,Width - 1);
-            int offszy = Mathf.Max(0, y1 - offsetsz);
-            int offszz = Mathf.Min(y2 + offsetsz, Height - 1);
+            int ringMinX = Mathf.Max(0, x1 - offsetsz);
+            int ringMaxX = Mathf.Min(x2 + offsetsz,Width - 1);
+            int ringMinY = Mathf.Max(0, y1 - offsetsz);
+            int ringMaxY = Mathf.Min(y2 + offsetsz, Height - 1);
             // Four strips that together form a ring up to 3 cells wide around the rectangle: left,
             // right, then bottom and top between them. Each is given as minX, maxX, minY, maxY.
-            int[,] borders = {{offszw,x1,offszy,offszz},
-                {x2,offszx,offszy,offszz},
-                {x1 + 1,x2 - 1,offszy,y1,},
-                {x1 + 1,x2 - 1,y2,offszz}, };
+            int[,] borders = {{ringMinX,x1,ringMinY,ringMaxY},
+                {x2,ringMaxX,ringMinY,ringMaxY},
+                {x1 + 1,x2 - 1,ringMinY,y1,},
+                {x1 + 1,x2 - 1,y2,ringMaxY}, };
             float width = cx - x1;
             float height = cy - y1;
 
