@@ -48,10 +48,10 @@ namespace XiaWorld
 		{
 			return !(lhs == rhs);
 		}
-		public static ExParam Create(object vvv)
+		public static ExParam Create(object value)
 		{
 			ExParam res = new ExParam();
-			res.Set(vvv);
+			res.Set(value);
 			return res;
 		}
 
@@ -59,16 +59,16 @@ namespace XiaWorld
 		/// Resets the cached lookup first so a reused holder never returns the previous Thing or
 		/// Command.
 		/// </summary>
-		public ExParam Set(object vvv)
+		public ExParam Set(object value)
 		{
 			rv = null;
-			if (vvv == null)
+			if (value == null)
 			{
 				t = ParamType.NULL;
 				v = null;
 				return this;
 			}
-			System.Type ps = vvv.GetType();
+			System.Type ps = value.GetType();
 			Type type = typeof(List<>);
 			// This compares against the open generic List<>, so isList never affects the outcome
 			// below.
@@ -89,18 +89,18 @@ namespace XiaWorld
 			{
 				t = ParamType.STRING;
 			}
-			else if (vvv is Thing)
+			else if (value is Thing)
 			{
 				t = ParamType.THING;
 				// Things and commands are stored by ID only, so the stored value survives
 				// serialisation and is resolved again on Get.
-				v = (vvv as Thing).ID;
+				v = (value as Thing).ID;
 				return this;
 			}
-			else if (vvv is Command)
+			else if (value is Command)
 			{
 				t = ParamType.COMMAND;
-				v = (vvv as Command).ID;
+				v = (value as Command).ID;
 				return this;
 			}
 			else
@@ -108,11 +108,11 @@ namespace XiaWorld
 				t = ParamType.Other;
 				// Any other type is kept as a JSON string; read it back with GetOtherValue, not
 				// Get.
-				v = JsonConvert.SerializeObject(vvv);
+				v = JsonConvert.SerializeObject(value);
 				return this;
 			}
 			// Only int, float, bool and string reach this line and are stored as they are.
-			v = vvv;
+			v = value;
 			return this;
 		}
 

@@ -385,12 +385,12 @@ namespace XiaWorld
                 // cells are redrawn.
                 if (!fristShow || map.IsInLight(dkey))
                 {
-                    float vvv = map.GetLing(dkey);
+                    float ling = map.GetLing(dkey);
 
                     Color c = Color.clear;
                     GridMgr.Inst.Key2P(dkey, out int x, out int z);
                     // Alpha reaches its maximum at 200 energy, which gives 0.4.
-                    c.a = Mathf.Min(200, vvv) / 500;
+                    c.a = Mathf.Min(200, ling) / 500;
                     MapRender.Instance.GetLingTex().SetPixel(x, z, c);
                 }
             }

@@ -466,19 +466,19 @@ namespace XiaWorld
             var oldMood = RealMoodValue;
             // Shown mood moves 6% of the gap per second, at least 0.1: a gap of 50 gives 3 per
             // second.
-            var vvv = UnityEngine.Mathf.Clamp(CurMoodValue, 0, 200);
-            float v = UnityEngine.Mathf.Max(UnityEngine.Mathf.Abs(vvv - RealMoodValue) * 0.06f, 0.1f);
+            var targetMood = UnityEngine.Mathf.Clamp(CurMoodValue, 0, 200);
+            float v = UnityEngine.Mathf.Max(UnityEngine.Mathf.Abs(targetMood - RealMoodValue) * 0.06f, 0.1f);
             if (Mgr.me.IsSleeping || RealMoodValue < 40)      //心情低下的时候，睡眠时间心情恢复减慢
             {
                 v = v / 2;
             }
             // A sleeping player-owned resident's mood can only rise; visitors and non-player
             // characters change either way.
-            if (!Mgr.me.IsSleeping || Mgr.me.IsVistor || !Mgr.me.IsPlayerThing || vvv > RealMoodValue)
+            if (!Mgr.me.IsSleeping || Mgr.me.IsVistor || !Mgr.me.IsPlayerThing || targetMood > RealMoodValue)
             {
                 //NPC没有以下特征 自动改变心情
                 if (!Mgr.me.HasSpecialFlag(g_emNpcSpecailFlag.FLAG_NOMOOD))
-                    RealMoodValue = UnityEngine.Mathf.MoveTowards(RealMoodValue, vvv, v * dt);
+                    RealMoodValue = UnityEngine.Mathf.MoveTowards(RealMoodValue, targetMood, v * dt);
             }
 
             if (!Mgr.me.IsPlayerThing)
