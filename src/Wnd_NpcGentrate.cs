@@ -412,17 +412,17 @@ public class Wnd_NpcGentrate : Window
             {
                 if (rs == "1")
                 {
-                    EnterGame2();
+                    ConfirmTeamSizeThenEnter();
                 }
             });
         }
         else
         {
-            EnterGame2();
+            ConfirmTeamSizeThenEnter();
         }
     }
 
-    private void EnterGame2()
+    private void ConfirmTeamSizeThenEnter()
     {
         var s = string.Empty;
         // The team size advice appears only while NewCount is 3 or less. The allowed range is 2 to
