@@ -87,7 +87,7 @@ public class GameMain : MonoBehaviour
         RenderSettings.ambientSkyColor = Color.white * 0.35f;
         Destorying = false;
         // Fixed step of one thirtieth of a second, about 30 simulation steps per second.
-        Time.fixedDeltaTime = 0.033333335f;
+        Time.fixedDeltaTime = GameDefine.GAME_DT;
         Instance = this;
         GameWatch.Instance.GameMain = this;
         GameWatch.Instance.InitUISystem();

@@ -452,21 +452,21 @@ namespace XiaWorld
         public static string Second2String(float s)
         {
             string time = string.Empty;
-            if (s <= (600f - World.Instance.DaySecond))
+            if (s <= (GameDefine.DAY_SECOND - World.Instance.DaySecond))
             {
-                time = string.Format(TFMgr.Get("今天的{0:N0}点"), (World.Instance.DaySecond + s) / 25);
+                time = string.Format(TFMgr.Get("今天的{0:N0}点"), (World.Instance.DaySecond + s) / GameDefine.HOUR_SECOND);
             }
-            else if (s < 600f)
+            else if (s < GameDefine.DAY_SECOND)
             {
-                time = string.Format(TFMgr.Get("{0:N0}个小时后"), s / 25);
+                time = string.Format(TFMgr.Get("{0:N0}个小时后"), s / GameDefine.HOUR_SECOND);
             }
             else
             {
                 // E.g. s 1500 and DaySecond 450: d = 2, s2 = 300, h = 750/25 = 30, which wraps to
                 // 6, giving 2 days later at 6.
-                int d = (int)(s / 600f);
-                float s2 = s - d * 600f;
-                float h = (World.Instance.DaySecond + s2) / 25;
+                int d = (int)(s / GameDefine.DAY_SECOND);
+                float s2 = s - d * GameDefine.DAY_SECOND;
+                float h = (World.Instance.DaySecond + s2) / GameDefine.HOUR_SECOND;
                 if (h > 24)
                     h = (h / 24 - (int)(h / 24)) * 24;
                 time = string.Format(TFMgr.Get("{0}天后的{1:N0}点"), d, h);

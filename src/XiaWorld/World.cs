@@ -75,7 +75,7 @@ namespace XiaWorld
             {
                 // This maps 0..600 day seconds onto 0..24 hours. For example, DaySecond 150 gives
                 // 6 hours.
-                return (DaySecond / 600) * 24f;
+                return (DaySecond / GameDefine.DAY_SECOND) * 24f;
             }
         }
 
@@ -292,7 +292,7 @@ namespace XiaWorld
             sd.Desc = string.Format(TFMgr.Get("由{0}一手创建的修行门派，自成立以来，便如异军突起，短短数年便成就宗师气象，于修行界占据一席之地，留下赫赫威名。"), master);
             // School id 1000000 is also the one PlayerReady gives a relation to, so the two must
             // match.
-            SchoolGlobleMgr.Instance.AddNewSchool(1000000, sd);
+            SchoolGlobleMgr.Instance.AddNewSchool(GameDefine.OLD_SCHOOLID, sd);
             PlaceDef place = PlacesMgr.Instance.GetPlaceDef("Place_OldSchool");
             // This changes the shared place definition, so LoadStart calls it again on every load
             // to rename the place.
@@ -489,7 +489,7 @@ namespace XiaWorld
                     SchoolMgr.Instance.OldSchoolData = new SchoolMgr.OldData() { Name = old.SchoolName, Rank = old.SchoolRank, Master = old.SchoolMaster };
                     InitOldSchool(old.SchoolName, old.SchoolRank, old.SchoolMaster);
                     // 1000000 is the id InitOldSchool registers the old school under.
-                    SchoolMgr.Instance.AddSchoolRelation(1000000, 600f);
+                    SchoolMgr.Instance.AddSchoolRelation(GameDefine.OLD_SCHOOLID, 600f);
 
                     ItemThing fabao = null;
 
