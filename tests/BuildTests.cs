@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 10: a build order. A building placed from the build menu gets its wood brought by a disciple and is built, also after a save is loaded.</summary>
+/// <summary>A build order. A building placed from the build menu gets its wood brought by a disciple and is built, also after a save is loaded.</summary>
 public class BuildTests
 {
     [Fact]

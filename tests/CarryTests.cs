@@ -3,8 +3,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Issue 10: the people's orders and steps. A storage area drawn on the map takes the loose start wood.
-/// Issue 32: wood and stone carried at once each land in a cell of their own. Issue 39: wood carried into a partly
+/// <summary>The people's orders and steps. A storage area drawn on the map takes the loose start wood.
+/// Wood and stone carried at once each land in a cell of their own. Wood carried into a partly
 /// filled cell fills it to a stack at most, and each cell stays reserved for what it holds.</summary>
 public class CarryTests
 {

@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 7: cultivation.</summary>
+/// <summary>Cultivation.</summary>
 public class CultivationTests
 {
     /// <summary>The Lua console fills the first disciple's foundation; the practice page then offers to take them in.</summary>

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 11: the developer tools. Ctrl+F8 opens the Lua console; typed Lua runs only in a world.</summary>
+/// <summary>The developer tools. Ctrl+F8 opens the Lua console; typed Lua runs only in a world.</summary>
 public class DevToolsTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 6: inspecting things and people; job 7: cultivation.</summary>
+/// <summary>Inspecting things and people, and cultivation.</summary>
 public class InspectTests
 {
     /// <summary>A player past the tutorial starts a beginner game, enters the world and clicks the first disciple's head.</summary>

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-/// <summary>Job 9: the mods (ModsMgr, the mod list of Wnd_WorkShopUIManager); job 10: the custom editor.</summary>
+/// <summary>The mods (ModsMgr, the mod list of Wnd_WorkShopUIManager) and the custom editor.</summary>
 public class ModsTests
 {
     static string[] Screens(string output)

@@ -5,7 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 3 and 4: a new game from the main menu, and the world it makes running.</summary>
+/// <summary>A new game from the main menu, and the world it makes running.</summary>
 public class NewGameTests
 {
     /// <summary>A new player who has started the tutorial (it unlocks the other starts) and then the beginner's start.</summary>

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 5: orders on the game screen, the map's touch layer and a disciple's commands.</summary>
+/// <summary>Orders on the game screen, the map's touch layer and a disciple's commands.</summary>
 public class OrdersTests
 {
     [Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 11: the picker windows open from the game's own buttons and hand the pick back to their caller.</summary>
+/// <summary>The picker windows open from the game's own buttons and hand the pick back to their caller.</summary>
 public class PickerWindowsTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 7: a fabao refined at the refining table.</summary>
+/// <summary>A fabao refined at the refining table.</summary>
 public class RefiningTests
 {
     [Fact]

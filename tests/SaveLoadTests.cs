@@ -7,7 +7,7 @@ using UnityEngine;
 using XiaWorld;
 using Xunit;
 
-/// <summary>Job 8: saving a world, the main menu's load list, loading the save back into the world.</summary>
+/// <summary>Saving a world, the main menu's load list, loading the save back into the world.</summary>
 public class SaveLoadTests
 {
     static readonly Regex Clock = new Regex("^Wnd_GameMain/n43 GTextField \"第(\\d+)天 (\\d+):(\\d+)", RegexOptions.Multiline);

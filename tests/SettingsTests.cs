@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 2 (settings kept across starts) and job 12 (back to the menu, the quit confirmation, settings saved on the way out).</summary>
+/// <summary>Settings kept across starts, and back to the menu, the quit confirmation and settings saved on the way out.</summary>
 public class SettingsTests
 {
     [Fact]

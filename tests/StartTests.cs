@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Job 1: the launcher argument, GameWatch's waking, the main menu and its buttons.</summary>
+/// <summary>The launcher argument, GameWatch's waking, the main menu and its buttons.</summary>
 public class StartTests
 {
     [Fact]

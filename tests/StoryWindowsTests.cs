@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 11: the windows that tell a story or teach: Wnd_TeachMash, Wnd_StorySelect, Wnd_TalkPanel.</summary>
+/// <summary>The windows that tell a story or teach: Wnd_TeachMash, Wnd_StorySelect, Wnd_TalkPanel.</summary>
 public class StoryWindowsTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 11: each window opens from where the game opens it.</summary>
+/// <summary>Each window opens from where the game opens it.</summary>
 public class WindowsTests
 {
     [Fact]

@@ -2,10 +2,10 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 10: work orders. A harvest ordered on the map is gathered by a disciple and its crop lies on the ground.
-/// Issue 25: trees ordered felled and rocks ordered mined leave their logs and stone there too, and a farm
+/// Work orders. A harvest ordered on the map is gathered by a disciple and its crop lies on the ground.
+/// Trees ordered felled and rocks ordered mined leave their logs and stone there too, and a farm
 /// laid from the build menu's area tab is sown with the crop chosen for it.
-/// Issue 32: the farm's ripe wheat is harvested unasked and the farm sown again.
+/// The farm's ripe wheat is harvested unasked and the farm sown again.
 /// </summary>
 public class WorkOrderTests
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 4: the world runs; the people's needs are met and their fights land.</summary>
+/// <summary>The world runs; the people's needs are met and their fights land.</summary>
 public class WorldRunsTests
 {
     [Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 11: the windows the world opens from the map, a thing's commands and the build menu.</summary>
+/// <summary>The windows the world opens from the map, a thing's commands and the build menu.</summary>
 public class WorldWindowsTests
 {
     /// <summary>A Player in the beginner world, the first day's teacher come and his talk closed (the camera is free again).</summary>
