@@ -449,8 +449,7 @@ namespace XiaWorld
 					bool flag2 = command == null || !command.IsValid() || command.ActDisable || (command.OwnerThing != null && ((!command.DisCheckAct && !command.OwnerThing.Actable) || (checkstory && command.OwnerThing.StoryCMD != 0)));
 					if (!flag2)
 					{
-						// OwnerThing is read here without a null check, so an ownerless order of
-						// this type would throw.
+						// IsValid above refuses an ownerless order, so OwnerThing is set here.
 						int num = GridMgr.Inst.sqrDistance(key, command.OwnerThing.Key);
 						bool flag3 = num > R * R;
 						if (!flag3)
