@@ -31,17 +31,17 @@ namespace XiaWorld
         }
     }
    
-    class H : Attribute
+    class FlagHandlerAttribute : Attribute
     {
         public int eFlag;
-        public H(g_emNpcSpecailFlag eFlag)
+        public FlagHandlerAttribute(g_emNpcSpecailFlag eFlag)
         {
             this.eFlag = (int)eFlag;
         }
     }
    
     /// <summary>
-    /// Collects every instance method of the subclass marked with H into a delegate per flag;
+    /// Collects every instance method of the subclass marked with FlagHandler into a delegate per flag;
     /// several methods on one flag are all called in turn. Marked methods must match the Action
     /// signature or creation throws.
     /// </summary>
@@ -59,10 +59,10 @@ namespace XiaWorld
             MethodInfo[] methods = this.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (var method in methods)
             {
-                Attribute[] attributes = Attribute.GetCustomAttributes(method, typeof(H), true);
+                Attribute[] attributes = Attribute.GetCustomAttributes(method, typeof(FlagHandlerAttribute), true);
                 foreach (var attribute in attributes)
                 {
-                    H h = attribute as H;
+                    FlagHandlerAttribute h = attribute as FlagHandlerAttribute;
                     int nFlag = h.eFlag;
 
                     Action<T, g_emNpcSpecailFlag, int, int> action = Delegate.CreateDelegate(typeof(Action<T, g_emNpcSpecailFlag, int, int>), this, method) as Action<T, g_emNpcSpecailFlag, int, int>;
@@ -97,7 +97,7 @@ namespace XiaWorld
         /// <summary>
         /// 修炼中
         /// </summary>
-        [H(g_emNpcSpecailFlag.FLAG_PRACTIVING)]
+        [FlagHandler(g_emNpcSpecailFlag.FLAG_PRACTIVING)]
         void PractivingFlag_LingPlant(Npc npc, g_emNpcSpecailFlag eFlag, int value, int oldvalue)
         {
             if (npc.Camp != XiaWorld.Fight.g_emFightCamp.Player)
@@ -133,7 +133,7 @@ namespace XiaWorld
         /// At 0 or below the mood message is removed, at 8 or more it is shown, and at 10 a player
         /// character not already waiting to defect starts defecting.
         /// </summary>
-        [H(g_emNpcSpecailFlag.FLAG_DISSATISFACTION)]
+        [FlagHandler(g_emNpcSpecailFlag.FLAG_DISSATISFACTION)]
         void FLAG_DISSATISFACTION_Npc(Npc npc, g_emNpcSpecailFlag eFlag, int value, int oldvalue)
         {
             //value <= 0时，移除不开心信息  达到10后Npc会叛门出走
