@@ -8,7 +8,7 @@ namespace FairyGUI
 
     public class Timers
     {
-        class Anymous_T
+        class TimerItem
         {
             public float interval;
             public int repeat;
@@ -36,8 +36,8 @@ namespace FairyGUI
         public static int repeat;
         public static float time;
 
-        readonly Dictionary<TimerCallback, Anymous_T> _items = new Dictionary<TimerCallback, Anymous_T>();
-        readonly List<Anymous_T> _order = new List<Anymous_T>();
+        readonly Dictionary<TimerCallback, TimerItem> _items = new Dictionary<TimerCallback, TimerItem>();
+        readonly List<TimerItem> _order = new List<TimerItem>();
 
         /// <summary>Calls back after interval seconds, repeat times (0: forever), with param.</summary>
         public void Add(float interval, int repeat, TimerCallback callback) { Add(interval, repeat, callback, null); }
@@ -46,7 +46,7 @@ namespace FairyGUI
         {
             if (callback == null)
                 return;
-            if (_items.TryGetValue(callback, out Anymous_T t))
+            if (_items.TryGetValue(callback, out TimerItem t))
             {
                 t.interval = interval;
                 t.repeat = repeat;
@@ -54,7 +54,7 @@ namespace FairyGUI
                 t.elapsed = 0;
                 return;
             }
-            t = new Anymous_T { interval = interval, repeat = repeat, callback = callback, param = callbackParam };
+            t = new TimerItem { interval = interval, repeat = repeat, callback = callback, param = callbackParam };
             _items[callback] = t;
             _order.Add(t);
         }
@@ -71,7 +71,7 @@ namespace FairyGUI
 
         public void Remove(TimerCallback callback)
         {
-            if (callback != null && _items.TryGetValue(callback, out Anymous_T t))
+            if (callback != null && _items.TryGetValue(callback, out TimerItem t))
             {
                 t.deleted = true;
                 _items.Remove(callback);
@@ -83,7 +83,7 @@ namespace FairyGUI
         public void Update(float dt)
         {
             time += dt;
-            foreach (Anymous_T t in _order.ToArray())
+            foreach (TimerItem t in _order.ToArray())
             {
                 if (t.deleted)
                     continue;
