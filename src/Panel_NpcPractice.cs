@@ -125,15 +125,15 @@ public class Panel_NpcPractice : Panel_Base
 					// Location 0.25 puts the item at 100+200-50 = 250.
 					nitem.SetXY(nitem.x, Panel.m_n106.m_bar_v.y + Panel.m_n106.m_bar_v.height - Panel.m_n106.m_bar_v.height * gongStageNeck.Location);
 					nitem.tooltips = gongStageNeck.Desc;
-					GObject child = ((GComponent)((GObject)gButton).asButton).GetChild("ColdDown");
+					GObject child = gButton.GetChild("ColdDown");
 					child.text = string.Empty;
 					// Only the neck being touched becomes clickable and animated, and only when
 					// the character can use magic and belongs to the player.
 					if (practice.NeckIndex == i && practice.TouchNeck && npc.CanDoMagic() && npc.IsPlayerThing)
 					{
-						((GObject)((GObject)gButton).asButton).grayed = false;
-						((GObject)((GObject)gButton).asButton).onClick.Clear();
-						((GComponent)((GObject)gButton).asButton).GetTransitionAt(0).Play(-1);
+						gButton.grayed = false;
+						gButton.onClick.Clear();
+						gButton.GetTransitionAt(0).Play(-1);
 						if (npc.IsPlayerThing && !npc.IsVistor)
 						{
 							gButton.onClick.Add(delegate
@@ -154,7 +154,7 @@ public class Panel_NpcPractice : Panel_Base
 					}
 					else
 					{
-						((GComponent)((GObject)gButton).asButton).GetTransitionAt(0).Stop();
+						gButton.GetTransitionAt(0).Stop();
 					}
 				}
 			}
