@@ -29,14 +29,14 @@ public class Wnd_Message : Window
 	protected override void OnInit()
 	{
 		this.UIInfo = UI_WindowMessage.CreateInstance();
-		base.contentPane = (GComponent)(object)this.UIInfo;
-		((GObject)this.UIInfo.m_n27).data = 1;
-		((GObject)this.UIInfo.m_n30).data = 1;
-		((GObject)this.UIInfo.m_n31).data = 2;
-		((GObject)this.UIInfo.m_n27).onClick.Add(__clickMainBnt);
-		((GObject)this.UIInfo.m_n30).onClick.Add(__clickMainBnt);
-		((GObject)this.UIInfo.m_n31).onClick.Add(__clickMainBnt);
-		((GObject)this.UIInfo.m_frame.m_n5).onClick.Add(__clickX);
+		base.contentPane = this.UIInfo;
+		this.UIInfo.m_n27.data = 1;
+		this.UIInfo.m_n30.data = 1;
+		this.UIInfo.m_n31.data = 2;
+		this.UIInfo.m_n27.onClick.Add(__clickMainBnt);
+		this.UIInfo.m_n30.onClick.Add(__clickMainBnt);
+		this.UIInfo.m_n31.onClick.Add(__clickMainBnt);
+		this.UIInfo.m_frame.m_n5.onClick.Add(__clickX);
 		this.UIInfo.m_input.m_title.inputTextField.ValidateJumpTab = false;
 		Center();
 	}
@@ -103,7 +103,7 @@ public class Wnd_Message : Window
 			}
 		}, changesuff ? TFMgr.Get("选择后缀") : TFMgr.Get("创建门派"), 2, 1);
 		rs.UIInfo.m_SuffixBnt.onClick.Clear();
-		((GObject)rs.UIInfo.m_SuffixBnt).onClick.Add(delegate
+		rs.UIInfo.m_SuffixBnt.onClick.Add(delegate
 		{
 			List<string> suffixs = SchoolMgr.Instance.GetSuffixs();
 			Wnd_SelectCommon.Instance.Select(suffixs, delegate(List<int> select)
@@ -117,8 +117,8 @@ public class Wnd_Message : Window
 		});
 		if (changesuff)
 		{
-			((GObject)rs.UIInfo.m_input).text = SchoolMgr.Instance.Prefix;
-			((GObject)rs.UIInfo.m_input).enabled = false;
+			rs.UIInfo.m_input.text = SchoolMgr.Instance.Prefix;
+			rs.UIInfo.m_input.enabled = false;
 		}
 		// A Chinese language setting limits the sect name to CJK ideographs; other languages allow
 		// any input.
@@ -135,13 +135,13 @@ public class Wnd_Message : Window
 
 	public Wnd_Message SetInputRestrict(string name)
 	{
-		((GObject)this.UIInfo.m_input.m_title).asTextInput.restrict = name;
+		this.UIInfo.m_input.m_title.restrict = name;
 		return this;
 	}
 
 	public void SetInputLength(int l)
 	{
-		((GObject)this.UIInfo.m_input.m_title).asTextInput.maxLength = l;
+		this.UIInfo.m_input.m_title.maxLength = l;
 	}
 
 	private void __clickMainBnt(EventContext context)
@@ -168,7 +168,7 @@ public class Wnd_Message : Window
 			}
 			else if ((int)val.data == 1)
 			{
-				act(((GObject)this.UIInfo.m_input).text);
+				act(this.UIInfo.m_input.text);
 			}
 		}
 		clicked = true;
@@ -196,9 +196,9 @@ public class Wnd_Message : Window
 		minlenght = ml;
 		// ShowOrUpdate resets the tip and OK button, so they are set again after it.
 		ShowOrUpdate();
-		((GObject)this.UIInfo.m_tip).visible = !string.IsNullOrEmpty(tip);
-		((GObject)this.UIInfo.m_n55).text = tip;
-		((GObject)this.UIInfo.m_n30).enabled = true;
+		this.UIInfo.m_tip.visible = !string.IsNullOrEmpty(tip);
+		this.UIInfo.m_n55.text = tip;
+		this.UIInfo.m_n30.enabled = true;
 	}
 
 	protected override void OnUpdate()
@@ -207,49 +207,49 @@ public class Wnd_Message : Window
 		{
 			// The minimum length is checked every frame, so the confirm buttons follow the typed
 			// text as it changes.
-			bool flag = ((GObject)this.UIInfo.m_input).text.Length >= minlenght;
-			((GObject)this.UIInfo.m_n27).enabled = flag;
-			((GObject)this.UIInfo.m_n30).enabled = flag;
+			bool flag = this.UIInfo.m_input.text.Length >= minlenght;
+			this.UIInfo.m_n27.enabled = flag;
+			this.UIInfo.m_n30.enabled = flag;
 		}
 		base.OnUpdate();
 	}
 
 	protected override void OnShowUpdate(params object[] objs)
 	{
-		((GObject)this.UIInfo.m_tip).visible = false;
+		this.UIInfo.m_tip.visible = false;
 		clicked = false;
 		// The frame close button acts as the window close button only when bnt is above zero.
 		if (bnt > 0)
 		{
-			base.closeButton = (GObject)(object)this.UIInfo.m_frame.m_n5;
+			base.closeButton = this.UIInfo.m_frame.m_n5;
 		}
 		else
 		{
 			base.closeButton = null;
 		}
-		((GObject)this.UIInfo.m_input).enabled = true;
-		((GObject)this.UIInfo.m_n27).enabled = true;
-		((GObject)this.UIInfo.m_n30).enabled = true;
+		this.UIInfo.m_input.enabled = true;
+		this.UIInfo.m_n27.enabled = true;
+		this.UIInfo.m_n30.enabled = true;
 		this.UIInfo.m_Mode.selectedIndex = mode;
 		this.UIInfo.m_Btn.selectedIndex = bnt;
 		this.UIInfo.m_frame.m_hasClose.selectedIndex = ((bnt == 2) ? 1 : 0);
 		this.UIInfo.m_input.m_title.promptText = promptText;
 		if (!string.IsNullOrEmpty(txt))
 		{
-			((GObject)this.UIInfo.m_text).text = GameDefine.GetFixedStory(null, txt);
+			this.UIInfo.m_text.text = GameDefine.GetFixedStory(null, txt);
 		}
 		else
 		{
-			((GObject)this.UIInfo.m_text).text = GameDefine.GetFixedStory(null, promptText);
+			this.UIInfo.m_text.text = GameDefine.GetFixedStory(null, promptText);
 		}
-		((GObject)this.UIInfo.m_input).text = txt;
+		this.UIInfo.m_input.text = txt;
 		if (!string.IsNullOrEmpty(title))
 		{
-			((GObject)this.UIInfo.m_frame).text = title;
+			this.UIInfo.m_frame.text = title;
 		}
 		else
 		{
-			((GObject)this.UIInfo.m_frame).text = TFMgr.Get("消息");
+			this.UIInfo.m_frame.text = TFMgr.Get("消息");
 		}
 	}
 
@@ -260,7 +260,7 @@ public class Wnd_Message : Window
 	public void Close()
 	{
 		Hide();
-		((GObject)this.UIInfo).Dispose();
+		this.UIInfo.Dispose();
 		Dispose();
 	}
 
