@@ -45,7 +45,7 @@ public class Wnd_Setting : Window
     protected override void OnInit()
     {
         UIInfo = UI_WindowSetting.CreateInstance();
-        this.contentPane = (GComponent)this.UIInfo;
+        this.contentPane = this.UIInfo;
         this.closeButton = UIInfo.m_frame.m_n5;
         UIInfo.m_save.IntMode = true;
         UIInfo.m_save.onChanged.Add(delegate
@@ -142,8 +142,8 @@ public class Wnd_Setting : Window
             this.UIInfo.m_BGM.value = 10;
             this.UIInfo.m_BGM.onChanged.Call();
         });
-        ((GComboBox)UIInfo.m_n124).onChanged.Add(ChangeQ);
-        ((GComboBox)UIInfo.m_n113).onChanged.Add(this.ChangeResolutions);
+        UIInfo.m_n124.onChanged.Add(ChangeQ);
+        UIInfo.m_n113.onChanged.Add(this.ChangeResolutions);
         this.UIInfo.m_n137.selectedIndex = PlayerPrefs.GetInt("Screen_Wnd", 0);
         UIInfo.m_n137.onChanged.Add(ChangeWindowed);
         UIInfo.m_n129.onChanged.Add(delegate()
