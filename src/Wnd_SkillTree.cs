@@ -31,7 +31,7 @@ public class Wnd_SkillTree : Window
     protected override void OnInit()
     {
         UIInfo = UI_WindowSkillTree.CreateInstance();
-        this.contentPane = (GComponent)UIInfo;
+        this.contentPane = UIInfo;
         closeButton = UIInfo.m_frame.m_n5;
 
         foreach (UI_SkillTreeRow lv1 in UIInfo.m_tree.GetChildren())
