@@ -27,7 +27,7 @@ public class Wnd_SelectThing : Window
     protected override void OnInit()
     {
         this.UIInfo = UI_WindowSelectThing.CreateInstance();
-        this.contentPane = (GComponent)this.UIInfo;
+        this.contentPane = this.UIInfo;
         this.UIInfo.m_things.onClickItem.Add(this.OnClickItem);
     }
 
