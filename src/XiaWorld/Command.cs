@@ -436,11 +436,11 @@ namespace XiaWorld
             }
             if (owner is ItemThing)
             {
-                return ((object)(owner as ItemThing).View) as ThingViewBase;
+                return (owner as ItemThing).View;
             }
             if (owner is PlantThing)
             {
-                return ((object)(owner as PlantThing).View) as ThingViewBase;
+                return (owner as PlantThing).View;
             }
             return null;
         }
