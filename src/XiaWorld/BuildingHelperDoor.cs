@@ -257,8 +257,9 @@ namespace XiaWorld
 
         /// <summary>
         /// Walks from this door away from visited doors until it reaches a door with at most one
-        /// link, meaning an end of the chain, and returns that door. A door with zero or one link
-        /// is its own head. If the walk runs out of unvisited doors, this door is returned.
+        /// link, meaning an end of the chain, and returns the door next to that end. A door with
+        /// zero or one link is its own head. If the walk runs out of unvisited doors, this door is
+        /// returned.
         /// </summary>
         public Thing GetHeadDoor()
         {
