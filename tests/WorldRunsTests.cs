@@ -60,8 +60,11 @@ public class WorldRunsTests
                 .Select(m => (x: int.Parse(m.Groups[1].Value), y: int.Parse(m.Groups[2].Value), mode: m.Groups[3].Value)).ToList();
             var ours = marks.First(m => m.mode == "0");
             // The nearest others first: a click on the minimap brings the camera there, and clicks round
-            // the screen's middle pick what lies there until a wild rabbit is picked.
+            // the screen's middle pick what lies there until a wild rabbit is picked that the hunting
+            // order, clicked on the same point, marks (another standing on its cell may take the click):
+            // its panel's button then takes the order back, and does; a right click leaves the order.
             const string rabbit = "Wnd_GameMain/thinginfo/n12 GRichTextField \"野兔\"";
+            const string hunted = "Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消狩猎\"";
             int hitX = 0, hitY = 0;
             foreach (var other in marks.Where(m => m.mode == "2").OrderBy(m => Math.Abs(m.x - ours.x) + Math.Abs(m.y - ours.y)))
             {
@@ -73,32 +76,36 @@ public class WorldRunsTests
                     // The school's stele opens its window: closed again.
                     if (screen.Contains("Wnd_SelectGongs2 ["))
                         screen = run.Do("click Wnd_SelectGongs2/n59");
-                    if (screen.Contains(rabbit))
+                    if (!screen.Contains(rabbit))
+                        continue;
+                    if (run.Do("click Wnd_GameMain/cmds/4", "click UI_WorldLayer", "wait 0.1").Contains(hunted))
+                    {
                         (hitX, hitY) = (x, y);
+                        Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"狩猎\"", run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0"));
+                    }
+                    run.Do("rclick UI_WorldLayer");
                 }
                 if (hitX != 0)
                     break;
             }
             Assert.True(hitX != 0, PlayerRun.Tail(screen));
             Assert.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100", screen);
-            // The hunting order clicked on the rabbit marks it (its panel's button then takes the order
-            // back, and does); a right click leaves the order.
-            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"取消狩猎\"",
-                run.Do("click Wnd_GameMain/cmds/4", "mouse " + hitX + " " + hitY, "click UI_WorldLayer", "wait 0.1"));
-            Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/0 UI_ThingCMDButton \"狩猎\"", run.Do("click Wnd_GameMain/thinginfo/cmdbnts/0"));
-            run.Do("rclick UI_WorldLayer");
-            // The first disciple takes the attack order; the mouse looks for the rabbit round its place
-            // (the head message asks for a target while one is under the mouse); the game asks first.
+            // The first disciple takes the attack order; the mouse looks for the rabbit from its place
+            // outwards (the head message asks for a target while one is under the mouse); the game asks first.
             run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.1", "click Wnd_GameMain/thinginfo/atk", "mouse " + (hitX + 400) + " " + (hitY + 300), "wait 0.05");
             const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
             bool found = false;
-            for (int i = 0; i < 49 && !found; i++)
-                found = run.Do("mouse " + (hitX + (i % 7 - 3) * 20) + " " + (hitY + (i / 7 - 3) * 20), "wait 0.05").Contains(aimed);
+            for (int i = 0, j = 24; i < 49 && !found; i++, j = (j + 1) % 49)
+                found = run.Do("mouse " + (hitX + (j % 7 - 3) * 20) + " " + (hitY + (j / 7 - 3) * 20), "wait 0.05").Contains(aimed);
             Assert.True(found);
             Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", run.Do("click UI_WorldLayer"));
-            // Confirmed; the rabbit is picked again (paused a moment) and watched at top speed: the
-            // disciple's blows bring its health down.
-            Assert.Contains(rabbit, run.Do("click Wnd_Message/n30", "click Wnd_GameMain/gameplay/0", "click UI_WorldLayer", "click Wnd_GameMain/gameplay/3"));
+            // Confirmed; the rabbit is picked again (paused a moment, round its place where the aimed
+            // point takes nothing) and watched at top speed: the disciple's blows bring its health down.
+            string picked = run.Do("click Wnd_Message/n30", "click Wnd_GameMain/gameplay/0", "click UI_WorldLayer");
+            for (int i = 0; i < 49 && !picked.Contains(rabbit); i++)
+                picked = run.Do("mouse " + (hitX + (i % 7 - 3) * 20) + " " + (hitY + (i / 7 - 3) * 20), "click UI_WorldLayer");
+            Assert.Contains(rabbit, picked);
+            run.Do("click Wnd_GameMain/gameplay/3");
             string hurt = run.Until(s => !s.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100"), 240, "wait 0.25");
             Assert.Contains(rabbit, hurt);
             Assert.Matches(@"Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=\d", hurt);
