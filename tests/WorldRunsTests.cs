@@ -94,16 +94,18 @@ public class WorldRunsTests
             // outwards (the head message asks for a target while one is under the mouse); the game asks first.
             run.Do("click Wnd_GameMain/lisNpcs/0", "wait 0.1", "click Wnd_GameMain/thinginfo/atk", "mouse " + (hitX + 400) + " " + (hitY + 300), "wait 0.05");
             const string aimed = "Wnd_GameMain/HeadMsg/title GRichTextField \"请选择攻击目标\"";
+            // The mouse on the i-th point of a 7 by 7 grid, 20 px apart, round the rabbit's place (24: on it).
+            Func<int, string> near = i => "mouse " + (hitX + (i % 7 - 3) * 20) + " " + (hitY + (i / 7 - 3) * 20);
             bool found = false;
-            for (int i = 0, j = 24; i < 49 && !found; i++, j = (j + 1) % 49)
-                found = run.Do("mouse " + (hitX + (j % 7 - 3) * 20) + " " + (hitY + (j / 7 - 3) * 20), "wait 0.05").Contains(aimed);
+            for (int i = 0; i < 49 && !found; i++)
+                found = run.Do(near((i + 24) % 49), "wait 0.05").Contains(aimed);
             Assert.True(found);
             Assert.Contains("Wnd_Message/text GTextField \"攻击目标为非敌方单位，确定要发起攻击吗？\"", run.Do("click UI_WorldLayer"));
             // Confirmed; the rabbit is picked again (paused a moment, round its place where the aimed
             // point takes nothing) and watched at top speed: the disciple's blows bring its health down.
             string picked = run.Do("click Wnd_Message/n30", "click Wnd_GameMain/gameplay/0", "click UI_WorldLayer");
             for (int i = 0; i < 49 && !picked.Contains(rabbit); i++)
-                picked = run.Do("mouse " + (hitX + (i % 7 - 3) * 20) + " " + (hitY + (i / 7 - 3) * 20), "click UI_WorldLayer");
+                picked = run.Do(near(i), "click UI_WorldLayer");
             Assert.Contains(rabbit, picked);
             run.Do("click Wnd_GameMain/gameplay/3");
             string hurt = run.Until(s => !s.Contains("Wnd_GameMain/thinginfo/Hp UI_ProgressBar_Hp value=100/100"), 240, "wait 0.25");
