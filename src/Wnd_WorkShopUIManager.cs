@@ -1155,29 +1155,26 @@ public class Wnd_WorkShopUIManager : Window
             downtimer = 0;
             fristerr = true;
         }
-        // The progress text is only refreshed after the downloaded byte count changes. Polling
-        // happens below, after this check, so the first frame of a download (both counters still
-        // 0) returns here without ever asking the SDK for progress.
-        if (oldBytesDownloaded == punBytesDownloaded)
-        {
-            downtimer += Time.deltaTime;
-            return;
-        }
-        else
-        {
-            oldBytesDownloaded = punBytesDownloaded;
-        }
         if (GameWatch.Instance.gmod == GameWatch.GMode.WG && RailManager.Initialized)
         {
             //wegame 下载MOD 循环
             if (WeGameUserSpeceDown.Instance.GetSyncProgress(currWorkShopInfo.uID, out punBytesDownloaded, out punBytesTotal))
             {
+                // The SDK is asked for progress every frame; the progress text is only refreshed
+                // after the downloaded byte count changes.
+                if (oldBytesDownloaded == punBytesDownloaded)
+                {
+                    downtimer += Time.deltaTime;
+                    return;
+                }
+                else
+                {
+                    oldBytesDownloaded = punBytesDownloaded;
+                }
                 if (punBytesDownloaded == 0)
                 {
                     // A zero byte count from the SDK is replaced with one twentieth of the total,
-                    // for example 1,000,000 total gives 50,000. This makes the value differ from
-                    // oldBytesDownloaded, so the next frame gets past the check above and polls
-                    // again.
+                    // for example 1,000,000 total gives 50,000; the next frame asks the SDK again.
                     punBytesDownloaded = punBytesTotal / 20;
                 }
                 else
