@@ -685,8 +685,8 @@ namespace XiaWorld
         }
 
         /// <summary>
-        /// Gives a new list each call. The element objects themselves are shared with def, so
-        /// adding stuff power changes def.Elements in place.
+        /// Gives a new list of copies of def's elements each call, so adding stuff power leaves
+        /// def.Elements as they are.
         /// </summary>
         List<TerrainDef.TerrainElement> GetElements(TerrainDef def, string stuff)
         {
@@ -696,7 +696,7 @@ namespace XiaWorld
             if (def.Elements != null)
             {
               
-               elements.AddRange(def.Elements); 
+               elements.AddRange(def.Elements.ConvertAll(e => new TerrainDef.TerrainElement() { Kind = e.Kind, Power = e.Power })); 
             }
              if(!string.IsNullOrEmpty(stuff))
              {
