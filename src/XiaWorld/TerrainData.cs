@@ -347,11 +347,15 @@ namespace XiaWorld
                     else if (oldelements != null)
                     {
                         // Walk cost and beauty swap only when the old top was a floor or keepfloor
-                        // is set. Otherwise only the element effects change.
+                        // is set. The old Ling and elements also come off when a non-overlay def
+                        // replaces the old top, which then leaves the tile.
                         if (old.IsFloor>0 || keepfloor)
                         {
                             map.AddNodeWalkCost(key, -(old.PathCost) + def.PathCost);
                             map.AddBeauty(key, -(old.Beauty) + def.Beauty);
+                        }
+                        if (old.IsFloor>0 || keepfloor || def.OverLayer <= 0)
+                        {
                             if (old.AddionLing != 0)
                             {
                                 map.Effect.AddEffect(key, g_emMapEffectKind.LingAddion, -(old.AddionLing));
