@@ -81,7 +81,7 @@ namespace XiaWorld
         public void RefuseFloor(int key)
         {
             TerrainDataUnit data = m_Data.GetGridData(key);
-            if (data == null)
+            if (data == null || data.Top == null)
                 return;
             Color color = data.Top.Color;
             if (!string.IsNullOrEmpty(data.Stuff))
