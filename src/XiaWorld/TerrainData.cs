@@ -429,7 +429,7 @@ namespace XiaWorld
         public string GetTerrainName(int key, bool down=false)
         {
             TerrainDataUnit data = m_Data.GetGridData(key);
-            if (data == null)
+            if (data == null || data.Top == null)
                 return null;
             if (down)
             {
