@@ -105,8 +105,8 @@ namespace XiaWorld
             fabao.SetMod(oitem.GetModPath());
             fabao.Fabao.OName = oitem.GetName();
 
-            ThingMgr.Instance.RemoveThing(oitem);
             fabao.SetName(ThingMgr.Instance.RandomFabaoName(oitem));
+            ThingMgr.Instance.RemoveThing(oitem);
 
             return fabao;
         }
