@@ -48,26 +48,23 @@ namespace XiaWorld
                 });
 
                 //后处理
-                foreach (var entry in NpcSkillTree.m_mapGong2Tree)
+                foreach (string cur in NpcSkillTree.m_mapNpcSkillTreeDefs.Keys)
                 {
-                    foreach (string cur in entry.Value)
+                    NpcSkillTreeDef treeDef = GetDef(cur);
+                    if ((treeDef != null) && (treeDef.Layers != null))
                     {
-                        NpcSkillTreeDef treeDef = GetDef(cur);
-                        if ((treeDef != null) && (treeDef.Layers != null))
+                        string text = cur;
+                        for (int i = 0; i < treeDef.Layers.Count; i++)
                         {
-                            string text = cur;
-                            for (int i = 0; i < treeDef.Layers.Count; i++)
+                            NpcSkillTreeDef layerDef = GetDef(treeDef.Layers[i]);
+                            // Each layer gets the previous layer, or the tree itself for the
+                            // first one, added as a prerequisite.
+                            if (layerDef.PreUnit == null)
                             {
-                                NpcSkillTreeDef layerDef = GetDef(treeDef.Layers[i]);
-                                // Each layer gets the previous layer, or the tree itself for the
-                                // first one, added as a prerequisite.
-                                if (layerDef.PreUnit == null)
-                                {
-                                    layerDef.PreUnit = new List<string>();
-                                }
-                                layerDef.PreUnit.Add(text);
-                                text = layerDef.Name;
+                                layerDef.PreUnit = new List<string>();
                             }
+                            layerDef.PreUnit.Add(text);
+                            text = layerDef.Name;
                         }
                     }
                 }
