@@ -241,9 +241,9 @@ namespace XiaWorld
             {
                 // Cleanup runs before rethrowing, so flags and effects set on entry are undone.
                 // The later leave is skipped by the state guard.
+                m_bDid = false;
                 LeaveToil(unit);
                 unit.IsFinished = true;
-                m_bDid = false;
                 throw new ArgumentException("StepToil", ex);
             }
         }
