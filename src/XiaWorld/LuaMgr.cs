@@ -41,6 +41,11 @@ namespace XiaWorld
 				LuaMgr.fsCustomLoader = new LuaEnv.CustomLoader(LuaMgr.FsLoader);
 			}
 			luaEnv.AddLoader(LuaMgr.fsCustomLoader);
+			// io.popen and os are removed before main.lua and the mod scripts run; os also from
+			// package.loaded, so require('os') does not give it back.
+			this.DoString("io.popen=nil");
+			this.DoString("os=nil");
+			this.DoString("package.loaded.os=nil");
 			this.LoadAll();
 			if (InputMgr.Instance != null)
 			{
@@ -104,13 +109,10 @@ namespace XiaWorld
 		}
 
 		/// <summary>
-		/// Removes io.popen and os from Lua before exposing the world helpers and running
-		/// GameMain.Init.
+		/// Exposes the world helpers and runs GameMain.Init (io.popen and os were removed in Init).
 		/// </summary>
 		public void InitGloble()
 		{
-			this.DoString("io.popen=nil");
-			this.DoString("os=nil");
 			WorldLuaHelper worldLuaHelper = new WorldLuaHelper();
 			this.SetGlobal("world", worldLuaHelper);
 			this.SetGlobal("WorldLua", worldLuaHelper);
