@@ -253,6 +253,8 @@ namespace XiaWorld.JsonConver
 
             FieldInfo[] fields = t.GetFields(bf);
             PropertyInfo[] properties = t.GetProperties(bf);
+            // A new object, as reading builds one, holds the values an omitted member keeps.
+            object init = Activator.CreateInstance(t);
             foreach (var f in fields)
             {
                 if (SaveName)
@@ -271,9 +273,9 @@ namespace XiaWorld.JsonConver
                     if (v.IsValueType)
                     {
                         object def = Activator.CreateInstance(v);
-                        // Value-type fields equal to their default are skipped; reading leaves
-                        // them at the default from construction.
-                        if (Equals(def, objv))
+                        // Value-type fields equal to their default are skipped when a new
+                        // object holds the default too, as reading leaves them as constructed.
+                        if (Equals(def, objv) && Equals(def, f.GetValue(init)))
                         {
                             continue;
                         }
@@ -302,8 +304,9 @@ namespace XiaWorld.JsonConver
                     if (p.PropertyType.IsValueType)
                     {
                         object def = Activator.CreateInstance(p.PropertyType);
-                        // Properties compare defaults by ToString text, not by Equals.
-                        if (def.ToString() == objv.ToString())
+                        // Properties compare defaults by ToString text, not by Equals, and are
+                        // skipped only when a new object holds the default too.
+                        if (def.ToString() == objv.ToString() && def.ToString() == p.GetValue(init, null).ToString())
                         {
                             continue;
                         }
