@@ -97,6 +97,7 @@ namespace XiaWorld
                     def.Title = reader.GetValue<string>(i, "Title");
                     def.Desc = reader.GetValue<string>(i, "Desc");
                     def.Kind = reader.GetValue<int>(i, "Kind");
+                    def.Level = reader.GetValue<int>(i, "Level");
                     def.Type = reader.GetValue<string>(i, "Type");
                     // An empty Type gives the alert its own slot keyed by its ID. For example, ID
                     // 105 takes slot "105" and does not compete with other alerts.
