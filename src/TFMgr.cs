@@ -125,12 +125,12 @@ public class TFMgr {
             selectLanguage = "cn";
         } else {
             // Line feeds are removed and the text is split on '\r', so the file must use CRLF
-            // endings. With fewer than three lines the indexing throws.
+            // endings. A path whose line is missing is left empty.
             ret = ret.Replace("\n", string.Empty);
             var rets = ret.Split('\r');
             selectLanguage = rets[0];
-            dicPath = rets[1];
-            this.UIFilePath = rets[2];
+            dicPath = rets.Length > 1 ? rets[1] : null;
+            this.UIFilePath = rets.Length > 2 ? rets[2] : null;
         }
         readlag = true;
     }

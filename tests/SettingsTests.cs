@@ -51,6 +51,11 @@ public class SettingsTests
 
             run.Run("-st", "click Wnd_MainMenu/n12", "show");
             Assert.Contains("Wnd_Setting/n113 UI_ComboBox \"1280×720\"", run.Output);
+
+            // A language.txt holding the language's line alone, no dictionary or UI file lines.
+            File.WriteAllText(Path.Combine(run.UserFolder, "language.txt"), "en");
+            run.Run("-st", "wait 6", "show");
+            Assert.Contains("Wnd_MainMenu/LagSelect UI_FlagSelect \"en\" value=en", run.Output);
         }
     }
 
