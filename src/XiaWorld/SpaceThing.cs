@@ -217,7 +217,7 @@ namespace XiaWorld {
             {
                 LockDefName = null;
             }
-            if (Lock.FreeCount > 0)
+            if (Lock.FreeCount > 0 && this.ParentArea != null)
             {
                 this.ParentArea.SpaceFree(this);
             }
