@@ -26,8 +26,8 @@ namespace XiaWorld
         public Thing HeadDoor;
 
         /// <summary>
-        /// Swaps to the open sprite and sets the light and missile obstacle flags to true. Only a
-        /// working door reacts, and the isopen flag makes a repeat enter a no-op.
+        /// Swaps to the open sprite and clears the light and missile obstacles (true is "remove").
+        /// Only a working door reacts, and the isopen flag makes a repeat enter a no-op.
         /// </summary>
         public override void OnNpcEnter(Npc npc)
         {
