@@ -1171,13 +1171,8 @@ public class Wnd_WorkShopUIManager : Window
                 {
                     oldBytesDownloaded = punBytesDownloaded;
                 }
-                if (punBytesDownloaded == 0)
-                {
-                    // A zero byte count from the SDK is replaced with one twentieth of the total,
-                    // for example 1,000,000 total gives 50,000; the next frame asks the SDK again.
-                    punBytesDownloaded = punBytesTotal / 20;
-                }
-                else
+                // A zero byte count from the SDK shows no progress; the next frame asks again.
+                if (punBytesDownloaded != 0)
                 {
                     string size = "0B";
                     float m = punBytesTotal / 1024;
