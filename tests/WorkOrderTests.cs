@@ -41,7 +41,8 @@ public class WorkOrderTests
             // The build menu's area tab lays a farm of three by two cells by the teacher, in the screen's middle
             // (he cleared the plants there); a click on one of its cells selects it (clicked again if someone
             // stood there), its crop button offers the biome's crop, wheat, and a disciple sows it: the tip
-            // on the cell names the wheat standing there.
+            // on a cell names the wheat standing there (each cell is looked at: a wild mushroom cleared for
+            // the sowing leaves its pick on its cell, and the tip there names the pick).
             string tab = run.Do("click Wnd_NpcWork/frame/n5", "click Wnd_GameMain/buildbnt");
             Assert.Contains("Wnd_GameMain/MainList/List/1 UI_bnt_building \"农田\"", tab);
             run.Do("click Wnd_GameMain/MainList/List/1", "drag UI_WorldLayer 852 432 1068 540", "rclick UI_WorldLayer");
@@ -49,7 +50,8 @@ public class WorkOrderTests
             Assert.Contains("Wnd_GameMain/thinginfo/cmdbnts/1 UI_ThingCMDButton \"种植物\"", farm);
             Assert.Contains("Wnd_SelectThing/things/0 UI_ThingSelectItem \"小麦\"", run.Do("click Wnd_GameMain/thinginfo/cmdbnts/1"));
             run.Do("click Wnd_SelectThing/things/0");
-            run.Until(s => s.Contains("Wnd_TipPopPanel/n3 GRichTextField \"[color=#FFFFFF]小麦[/color]\""), 120, "wait 0.5", "mouse 1068 540", "wait 0.1", "mouse 1068 432", "wait 0.3");
+            run.Until(s => s.Contains("Wnd_TipPopPanel/n3 GRichTextField \"[color=#FFFFFF]小麦[/color]\""), 120, "wait 0.5", "mouse 852 432", "wait 0.3", "show",
+                "mouse 960 432", "wait 0.3", "show", "mouse 1068 432", "wait 0.3", "show", "mouse 852 540", "wait 0.3", "show", "mouse 960 540", "wait 0.3", "show", "mouse 1068 540", "wait 0.3");
             // Wild mushrooms, poplars and rocks stand here and there: the harvest, felling and mining orders
             // take every one on the screen, each dragged over the screen round the start and the eight around
             // it (the mouse at a screen edge pans).
