@@ -39,7 +39,7 @@ public class WorkOrderTests
             }
             Assert.Equal(3, turnedOn);
             // The build menu's area tab lays a farm of three by two cells by the teacher, in the screen's middle
-            // (he cleared the plants there); a click on one of its cells selects it (clicked again if someone
+            // (he cleared the tall plants there); a click on one of its cells selects it (clicked again if someone
             // stood there), its crop button offers the biome's crop, wheat, and a disciple sows it: the tip
             // on a cell names the wheat standing there (each cell is looked at: a wild mushroom cleared for
             // the sowing leaves its pick on its cell, and the tip there names the pick).
